@@ -1,0 +1,77 @@
+using System;
+using ZAP;
+using ZAP.Core;
+using ZAP.Gizmos;
+using ZAP.Graphics;
+using ZAP.Platform;
+using Valrolio.Gizmos;
+
+namespace LibraryBrowser2
+{
+    public class LibraryStyles
+    {
+        public static readonly ZImage ArtistIcon;
+        public static readonly ZImage AlbumIcon;
+        public static readonly ZImage SongIcon;
+        public static readonly ZImage GenreIcon;
+        public static readonly ZImage PlaylistIcon;
+        public static readonly ZImage DownloadManagerIcon;
+        public static readonly ZImage ShuffleAllIcon;
+        public static readonly ZImage DefaultPlaylistIcon;
+        public static readonly ZImage DefaultDownloadIcon;
+        public static readonly ZImage RecommendedDownloadIcon;
+        public static readonly ZImage MixListItemDownloadIcon;
+        public static readonly ZImage UnableToDownloadIcon;
+        public static readonly ZImage UnableToDownloadMixIcon;
+        public static readonly ZImage UnableToDownloadAlbumIcon;
+        public static readonly ZImage UnableToDownloadSongIcon;
+
+        public static readonly ZRectangle EmptyTextBounds;
+
+        #region ZStyle_Init_Method - DO NOT MODIFY
+
+        static LibraryStyles()
+        {
+            // Width is the display width less a 5-pixel inset; height is the title height less 5.
+            EmptyTextBounds = new ZRectangle(5, 7, ZAppContext.Instance.Display.Width - 5, ValrolioLibraryPage.DefaultTitleBounds.Height - 5);
+        }
+
+        /// <summary>
+        /// Calling this runs the static constructor, so style values exist before first use.
+        /// </summary>
+        private static void Init()
+        {
+            /* do nothing - here to force type constructor... */
+        }
+		#endregion
+
+		#region ZStyle_Component_Class - DO NOT MODIFY
+
+		public class Component : ZComponent
+		{
+			public Component()
+			{
+			}
+
+			static Type[] dependencies = new Type[] {};
+
+			public override Type[] Dependencies 
+			{ 
+				get { return dependencies; }
+			}
+
+			/// The Init method
+			public override void Init()
+			{
+				// / initialize style constants
+				LibraryStyles.Init();
+			}
+
+            public override void Shutdown()
+            {
+                // nothing
+            }
+        }
+        #endregion
+    }
+}

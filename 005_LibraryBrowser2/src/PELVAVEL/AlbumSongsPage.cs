@@ -1,0 +1,56 @@
+namespace LibraryBrowser2.PELVAVEL
+{
+    using System.Collections.Generic;
+    using System.Runtime.CompilerServices;
+    using Valrolio.Gizmos;
+    using ZAP;
+    using ZAP.Core;
+    using ZAP.Core.Commands;
+    using ZAP.Core.IO;
+    using ZAP.Core.Text;
+    using ZAP.Gizmos;
+    using ZAP.Graphics;
+    using ZAP.Media;
+    using ZAP.MediaUtils;
+    using ZAP.MixMaster;
+    using ZAP.Net;
+
+    /// <summary>
+    /// Album page: every entry becomes an AlbumSongItemGizmo, whatever its type.
+    /// </summary>
+    internal class AlbumSongsPage : ValrolioDataListPageGizmo
+    {
+        internal readonly ValrolioDataListGizmo AlbumSongsList;
+        internal readonly ValrolioScrollbarGizmo Scroller;
+        internal readonly ValrolioDataStatusTextGizmo EmptyText;
+        
+        internal AlbumSongsPage()
+        {
+            this.AlbumSongsList = new ValrolioDataListGizmo();
+            this.AlbumSongsList.OnCreateItem += new BaseDataListGizmo.CreateItemDelegate(this.CreateItemHandler);
+            this.Scroller = new ValrolioScrollbarGizmo();
+            this.EmptyText = new ValrolioDataStatusTextGizmo();
+            this.Bounds = ValrolioStyles.FullScreen;
+            this.List = this.AlbumSongsList;
+            this.AlbumSongsList.Scrollbar = this.Scroller;
+            this.AlbumSongsList.StatusGizmo = this.EmptyText;
+            this.EmptyText.Bounds = LibraryStyles.EmptyTextBounds;
+            this.EmptyText.Size = 15;
+            this.EmptyText.Align = ZAlign.VLEFT;
+            this.EmptyText.Ellipsis = ZAlign.VBOTTOM;
+            this.AlbumSongsList.AttachTo(this);
+            this.Scroller.AttachTo(this);
+            this.EmptyText.AttachTo(this);
+        }
+        
+        /// <summary>
+        /// No type check here; HandleModelUpdate in AlbumSongItemGizmo casts to ZMediaObject, so
+        /// every item on this list must be one.
+        /// </summary>
+        private DataItemGizmo CreateItemHandler(IZDataItem item)
+        {
+            DataItemGizmo i = new AlbumSongItemGizmo();
+            return i;
+        }
+    }
+}

@@ -1,0 +1,64 @@
+namespace LibraryBrowser2.PELVAVEL
+{
+    using System.Runtime.CompilerServices;
+    using Valrolio.Gizmos;
+    using ZAP;
+    using ZAP.Core;
+    using ZAP.Core.Logging;
+    using ZAP.Gizmos;
+    using ZAP.Graphics;
+    using ZAP.MediaUtils;
+
+    /// <summary>
+    /// Song row, used for any ZMediaObject not claimed by a more specific type in the page's item
+    /// handler.
+    /// </summary>
+    internal class SongItemGizmo : DataItemGizmo
+    {
+        private readonly ImageCacheGizmo _image;
+        private readonly TwoStringGizmo _lines;
+
+        internal SongItemGizmo()
+        {
+            ColorGizmo _outline  = new ColorGizmo();
+            ColorGizmo _hover  = new ColorGizmo();
+            this._image = new ImageCacheGizmo();
+            this._lines = new TwoStringGizmo();
+            _outline.Color = ValrolioStyles.White;
+            _outline.Bounds = ( new ZRectangle(-389, -283, 778, 283) );
+            _hover.Name = ( new ZString("hover") );
+            _hover.Color = ((uint) ZColors.White);
+            _hover.Bounds = ( new ZRectangle(32, 34, 714, 215) );
+            _hover.Transparency = ((byte) 0);
+            this._image.Name = ( new ZString("image") );
+            this._image.Cache = ValrolioStyles.AlbumArt;
+            this._image.Align = ZAlign.HRIGHT;
+            this._image.AssetName = ( new ZString("ad/sort_lib_songs.jpg") );
+            this._image.Bounds = ( new ZRectangle(-267, 34, 215, 215) );
+            this._lines.Bounds = ( new ZRectangle(52, 34, 568, 154) );
+            this._lines.Line1Bounds = ( new ZRectangle(0, -177, 600, 74) );
+            this._lines.Line1Style = ValrolioStyles.ListItemTitle;
+            this._lines.Line2Bounds = ( new ZRectangle(0, 638, 600, 80) );
+            this._lines.Line2Style = ValrolioStyles.ListItemStatus;
+            _outline.AttachTo(this);
+            _hover.AttachTo(this);
+            this._image.AttachTo(this);
+            this._lines.AttachTo(this);
+        }
+        
+        public override void HandleModelUpdate()
+        {
+            ZMediaObject item  = (ZMediaObject) this.model;
+            // Songs show their album's art.
+            this._image.URL = item.MetaData.AlbumArtURI;
+            this._lines.Line1Text = item.MetaData.Title;
+            this._lines.Line2Text = item.MetaData.Artist;
+        }
+
+        public override void HandleSelect()
+        {
+            ZMediaObject aItem  = (ZMediaObject) this.model;
+            LibraryBrowserApp.Instance.Policy.HandleSelectDataItem(aItem);
+        }
+    }
+}

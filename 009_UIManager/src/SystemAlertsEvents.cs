@@ -1,0 +1,55 @@
+using Valrolio.Gizmos;
+using Valrolio.Gizmos.PELVAVEL;
+using Valrolio.MediaConductor;
+using Valrolio.Metadata;
+using Valrolio.Toolbox;
+using Valrolio.Toolbox.PowerManagement;
+using ZAP.Core;
+using ZAP.Device;
+using ZAP.Device.Power;
+using ZAP.Graphics;
+using ZAP.Gizmos;
+using ZAP.MediaPlayer;
+using ZAP.Network;
+using ZAP.Utils;
+using ResourceStrings = Valrolio.Common.Properties.Resources;
+
+namespace UIManager
+{
+	//=========================================================
+	public class WiFiShowKeyEntryEvent : ZEvent
+	{
+		/// <summary>
+		/// The Wi-Fi setup session that the key entry overlay acts on.
+		/// </summary>
+		public readonly ZWiFiSetup Setup;
+
+		public
+		WiFiShowKeyEntryEvent( ZWiFiSetup setup )
+		{
+			Setup = setup;
+		}
+	}
+
+	/// <summary>
+	/// Asks the UI to show the provider credential overlay for the given Wi-Fi setup session.
+	/// </summary>
+	public class WiFiShowProviderCredentialsEvent : ZEvent
+	{
+		public readonly ZWiFiSetup Setup;
+
+		public
+		WiFiShowProviderCredentialsEvent( ZWiFiSetup setup )
+		{
+			Setup = setup;
+		}
+	}
+
+	public class ShowRequestAddedOverlayEvent : ZEvent
+	{
+		public
+		ShowRequestAddedOverlayEvent()
+		{
+		}
+	}
+}

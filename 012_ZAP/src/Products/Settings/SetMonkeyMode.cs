@@ -1,0 +1,34 @@
+using ZAP.Core;
+using ZAP.Utils;
+
+namespace Products.Settings
+{
+	/// <summary>
+	/// On/off node toggling automated UI testing; subclasses name the app to launch.
+	/// </summary>
+	public abstract class SetMonkeyMode : SettingsNodeOnOffWithStatus
+	{
+		public abstract ZString LibraryAppName
+		{
+			get;
+		}
+		
+		protected SetMonkeyMode()
+		{
+		}
+		
+		public override bool Enabled
+		{
+			get
+			{
+				return ZUIMonkey.Instance.Live;
+			}
+			set
+			{
+				// The app request is posted before Live changes, for both on and off.
+				ZContext.Context.Listener.PostEvent(new ZAppletRequestEvent(LibraryAppName));
+				ZUIMonkey.Instance.Live = value;
+			}
+		}
+	}
+}

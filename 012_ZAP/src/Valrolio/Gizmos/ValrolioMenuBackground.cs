@@ -1,0 +1,29 @@
+using ZAP.Core;
+using ZAP.Graphics;
+using ZAP.Gizmos;
+using Products;
+using User;
+using Products.ViewModels;
+namespace Valrolio.Gizmos
+{
+    /// <summary>
+    /// Menu background panel, 271 pixels high, with the battery indicator placed on it.
+    /// </summary>
+    public class ValrolioMenuBackground : ImageGizmo
+    {
+
+        private static readonly ZRectangle _z01 = new ZRectangle(0, 0, 1920, 271);
+        private static readonly ZRectangle _z02 = new ZRectangle(1559, 107, 282, 19);
+
+        public ValrolioMenuBackground()
+        {
+            var valrolioBattery = new ValrolioBattery();
+            Image = ValrolioStyles.BottomPanel;
+            Align = ZAlign.Left | ZAlign.Top;
+            Bounds = _z01;
+            // Battery bounds are relative to this panel.
+            valrolioBattery.Bounds = _z02;
+            valrolioBattery.AttachTo(this);
+        }
+    }
+}

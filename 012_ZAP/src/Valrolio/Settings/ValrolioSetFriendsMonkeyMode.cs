@@ -1,0 +1,38 @@
+using Valrolio.MediaConductor;
+using Valrolio.Toolbox;
+using Products.ApplicationCommon;
+using Products.Settings;
+using ZAP.Core;
+using ZAP.FXUtils;
+using ZAP.Gizmos;
+using ZAP.Graphics;
+using ZAP.Network;
+using ZAP.Sounds;
+using ZAP.Core.Xml;
+using ZAP.MediaUtils;
+using ZAP.Utils;
+using ZAP.XmlUtils;
+
+namespace Valrolio.Settings
+{
+	/// <summary>
+	/// Automated UI testing confined to the community app.
+	/// </summary>
+	public class ValrolioSetFriendsMonkeyMode : SetMonkeyMode
+	{
+		public ValrolioSetFriendsMonkeyMode()
+		{
+			// Name must match LibraryAppName so the launched app is the one allowed.
+			ZUIMonkey.Instance.SingleAppName = "Valrolio.Community";
+		}
+		
+		public override ZString LibraryAppName
+		{
+			get
+			{ 
+				return new ZString("Valrolio.Community");
+			}
+		}
+		
+	}
+}

@@ -1,0 +1,38 @@
+using Valrolio.MediaConductor;
+using Valrolio.Toolbox;
+using Products.ApplicationCommon;
+using Products.Settings;
+using ZAP.Core;
+using ZAP.FXUtils;
+using ZAP.Gizmos;
+using ZAP.Graphics;
+using ZAP.Network;
+using ZAP.Sounds;
+using ZAP.Core.Xml;
+using ZAP.MediaUtils;
+using ZAP.Utils;
+using ZAP.XmlUtils;
+
+namespace Valrolio.Settings
+{
+	/// <summary>
+	/// Automated UI testing confined to the media browser.
+	/// </summary>
+	public class ValrolioSetMediaBrowserMonkeyMode : SetMonkeyMode
+	{
+		public ValrolioSetMediaBrowserMonkeyMode()
+		{
+			// Limits the monkey to this app; the same name is launched as LibraryAppName.
+			ZUIMonkey.Instance.SingleAppName = "Valrolio.MediaBrowser";
+		}
+		
+		public override ZString LibraryAppName
+		{
+			get
+			{ 
+				return new ZString("Valrolio.MediaBrowser");
+			}
+		}
+		
+	}
+}

@@ -1,0 +1,14 @@
+using ZAP.Core;
+using ZAP.Graphics;
+using ZAP.TypoLayout;
+using ZAP.TChain;
+
+namespace ZAP.Gizmos
+{
+    /// <summary>
+    /// Concrete list type used by pages; everything comes from its bases.
+    /// </summary>
+    public class DataListGizmo : ReadAheadDataListGizmo
+    {
+    }
+}

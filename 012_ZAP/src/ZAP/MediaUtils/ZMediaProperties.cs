@@ -1,0 +1,6 @@
+namespace ZAP.MediaUtils {
+	public enum ZMediaProperties {
+		None,
+		NeedWiFi
+	}
+}

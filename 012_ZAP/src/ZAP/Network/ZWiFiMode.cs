@@ -1,0 +1,6 @@
+namespace ZAP.Network {
+	public enum ZWiFiMode {
+		Managed = 0,
+		AdHoc = 1
+	}
+}

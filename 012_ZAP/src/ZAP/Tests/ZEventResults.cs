@@ -1,0 +1,9 @@
+namespace ZAP.Tests
+{
+	public enum ZEventResults
+	{
+		Passed,
+		Failed,
+		Unknown
+	}
+}

@@ -1,0 +1,17 @@
+namespace ZAP.Tests
+{
+	public enum ZTestFailedReason
+	{
+		Passed,
+		AssertionFailed,
+		ThrewException,
+		ThrewWrongException,
+		DidNotThrowExpectedException,
+		ChildrenFailed,
+		EventFailure,
+		EventThrewException,
+		TearDownFailed,
+		TimedOut,
+		EventRunnerCrashed
+	}
+}

@@ -1,0 +1,10 @@
+namespace ZAP.Tests
+{
+	public enum ZTestSetUp
+	{
+		NotSetUp,
+		SetUpPassed,
+		SetUpFailed,
+		ParentSetUpFailed
+	}
+}

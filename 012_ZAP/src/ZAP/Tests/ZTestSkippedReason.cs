@@ -1,0 +1,10 @@
+namespace ZAP.Tests
+{
+	public enum ZTestSkippedReason
+	{
+		NotSkipped,
+		SetupFailed,
+		UserSkipped,
+		Ignored
+	}
+}

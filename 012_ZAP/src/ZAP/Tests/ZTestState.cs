@@ -1,0 +1,14 @@
+namespace ZAP.Tests
+{
+	public enum ZTestState
+	{
+		NotRun,
+		Passed,
+		Failed,
+		Mixed,
+		Skipped,
+		ExpectedFailure,
+		UnexpectedPass,
+		WaitingOnEvent
+	}
+}
