@@ -1,5 +1,4 @@
 using ZAP.Core;
-using ZAP.Core.Data;
 
 namespace Community {
     /// <summary>

@@ -1,5 +1,4 @@
 using ZAP.Core;
-using ZAP.Core.Data;
 using ZAP.Community;
 using ZAP.Utils;
 using ZAP.Gizmos;

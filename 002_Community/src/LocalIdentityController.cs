@@ -1,17 +1,14 @@
 using System;
 
 using ZAP.Core;
-using ZAP.Core.Data;
 using ZAP.Community;
 using ZAP.Device;
 using ZAP.MediaPlayer;
 using ZAP.MediaProvider;
 using ZAP.MediaUtils;
-using ZAP.PageStack;
 using ZAP.MediaConductor;
 using ZAP.Utils;
 using ZAP.ImageCache;
-using ZAP.Settings;
 
 namespace Community
 {

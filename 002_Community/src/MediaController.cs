@@ -4,7 +4,6 @@ using ZAP.Device;
 using ZAP.MediaUtils;
 using ZAP.MediaPlayer;
 using ZAP.MediaConductor;
-using ZAP.PageStack;
 using ZAP.MediaProvider;
 using Valrolio.MediaConductor;
 

@@ -1,8 +1,5 @@
 using ZAP.Core;
-using ZAP.Core.Data;
 using ZAP.MediaUtils;
-using ZAP.PageStack;
-using ZAP.Transportation;
 
 namespace Community
 {

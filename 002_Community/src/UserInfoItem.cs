@@ -2,7 +2,6 @@ using ZAP.Core;
 using ZAP.Community;
 using ZAP.Device;
 using ZAP.MediaUtils;
-using ZAP.Drm;
 using ZAP.MediaPlayer;
 using ZAP.MediaConductor;
 

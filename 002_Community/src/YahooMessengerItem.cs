@@ -1,10 +1,6 @@
 using ZAP.Core;
-using ZAP.Core.Data;
 using ZAP.Community;
-using ZAP.PageStack;
 using ZAP.Gizmos;
-using ZAP.Theme;
-using ZAP.Format;
 using ZAP.Graphics;
 using Valrolio.Toolbox;
 

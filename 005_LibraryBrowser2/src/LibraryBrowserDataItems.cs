@@ -10,7 +10,6 @@ using ZAP.MixMaster;
 using ZAP.Network;
 using Valrolio.Gizmos;
 using Valrolio.MediaConductor;
-using Valrolio.MetaData;
 
 namespace LibraryBrowser2
 {

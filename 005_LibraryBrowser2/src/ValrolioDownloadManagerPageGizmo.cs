@@ -2,9 +2,7 @@ namespace LibraryBrowser2
 {
     using Valrolio.Gizmos;
     using LibraryBrowser2.PELVAVEL;
-    using ZAP.Audio;
     using ZAP.Core;
-    using ZAP.Localization;
     using ZAP.Gizmos;
     using ZAP.Network;
     

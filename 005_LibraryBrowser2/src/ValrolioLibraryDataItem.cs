@@ -3,7 +3,6 @@ using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.MediaConductor;
 using Valrolio.MediaConductor;
-using Valrolio.MetaData;
 using LibraryCommon;
 using LibraryBrowser2.PELVAVEL;
 

@@ -7,11 +7,9 @@ using ZAP.MediaConductor;
 using ZAP.MediaUtils;
 using ZAP.MixMaster;
 using ZAP.Network;
-using ZAP.Platform;
 using LibraryCommon;
 using Valrolio.Gizmos;
 using Valrolio.MediaConductor;
-using Valrolio.MetaData;
 using Valrolio.Toolbox;
 
 namespace LibraryBrowser2

@@ -4,7 +4,6 @@ using ZAP.Gizmos;
 using ZAP.MediaConductor;
 using ZAP.MediaUtils;
 using Valrolio.MediaConductor;
-using Valrolio.MetaData;
 using LibraryCommon;
 using LibraryBrowser2.PELVAVEL;
 

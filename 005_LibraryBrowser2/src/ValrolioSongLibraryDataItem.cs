@@ -2,7 +2,6 @@ namespace LibraryBrowser2
 {
     using ZAP.Core;
     using LibraryCommon;
-    using ZAP.Localization;
     using ZAP.MediaUtils;
     using ZAP.MixMaster;
     using ZAP.Gizmos;

@@ -1,6 +1,5 @@
 using System;
 using ZAP.Core ;
-using ZAP.Core.Data ;
 using ZAP.Graphics ;
 using ZAP.ImageCache ;
 

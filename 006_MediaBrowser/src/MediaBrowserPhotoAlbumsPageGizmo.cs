@@ -1,5 +1,4 @@
 using ZAP.Gizmos;
-using ZAP.Media;
 using ZAP.Utils;
 using ZAP.Core;
 

@@ -2,26 +2,16 @@ using System ;
 using System.Drawing ;
 
 using ZAP.Core ;
-using ZAP.Core.Data ;
-using ZAP.Core.Text ;
-using ZAP.Core.Threads ;
 using ZAP.Utils ;
-using ZAP.Engine ;
 using ZAP.Graphics ;
-using ZAP.Draw2D ;
-using ZAP.Core.Assets ;
 using ZAP.ImageCache ;
 using ZAP.Gizmos ;
-using ZAP.Metrics ;
 using ZAP.MediaUtils ;
 
 using Valrolio.Gizmos ;
 using Valrolio.MediaConductor ;
 using Valrolio.Toolbox ;
-using Valrolio.Toolbox.Credentials ;
-using Valrolio.Toolbox.MediaPin ;
 
-using MediaBrowser.Gizmos ;
 using MediaBrowser.PELVAVEL ;
 
 namespace MediaBrowser

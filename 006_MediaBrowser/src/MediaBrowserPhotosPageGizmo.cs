@@ -1,7 +1,6 @@
 using System;
 
 using ZAP.Gizmos;
-using ZAP.Media;
 using ZAP.Utils;
 using ZAP.Core;
 using ZAP.Storage;

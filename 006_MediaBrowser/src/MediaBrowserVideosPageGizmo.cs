@@ -2,22 +2,15 @@ using System ;
 using System.Drawing ;
 
 using ZAP.Core ;
-using ZAP.Core.Data ;
-using ZAP.Core.Text ;
-using ZAP.Core.Threads ;
 using ZAP.Utils ;
-using ZAP.Engine ;
 using ZAP.MediaUtils ;
 using ZAP.Graphics ;
-using ZAP.Draw2D ;
-using ZAP.Core.Assets ;
 using ZAP.Gizmos ;
 using ZAP.MediaConductor ;
 
 using Valrolio.MediaConductor ;
 using Valrolio.Toolbox ;
 
-using MediaBrowser.Gizmos ;
 using MediaBrowser.PELVAVEL ;
 
 using Valrolio.Gizmos ;

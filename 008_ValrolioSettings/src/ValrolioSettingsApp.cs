@@ -1,19 +1,12 @@
 using System;
-using Valrolio.Core;
-using Valrolio.Core.ChromeOptimus;
 using Valrolio.ZAPlet;
 using Valrolio.ZAPlet.Utils;
 using Products;
-using Products.Optimus;
 using Products.Settings;
-using Products.Settings.PageEditors;
-using ZAP.Chrome;
 using ZAP.Core;
 using ZAP.Gizmos;
 using ZAPlet;
 using ZAPlet.Utils;
-using ZAPlet.Utils.Nav;
-using ZAPlet.Widgets;
 
 namespace Valrolio.Settings {
     public class ValrolioSettingsApp : ValrolioZAPlet, IDrawerProvider {

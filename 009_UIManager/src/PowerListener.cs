@@ -8,7 +8,6 @@ using ZAP.Gizmos;
 using Valrolio.Toolbox;
 using Valrolio.Gizmos;
 using Products.Gizmos;
-using Valrolio.Toolbox.PowerManagement;
 
 namespace UIManager
 {

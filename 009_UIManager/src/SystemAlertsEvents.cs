@@ -1,12 +1,9 @@
 using Valrolio.Gizmos;
 using Valrolio.Gizmos.PELVAVEL;
 using Valrolio.MediaConductor;
-using Valrolio.Metadata;
 using Valrolio.Toolbox;
-using Valrolio.Toolbox.PowerManagement;
 using ZAP.Core;
 using ZAP.Device;
-using ZAP.Device.Power;
 using ZAP.Graphics;
 using ZAP.Gizmos;
 using ZAP.MediaPlayer;

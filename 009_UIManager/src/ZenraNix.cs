@@ -16,7 +16,6 @@ using NowPlaying;
 using Valrolio.Toolbox;
 using Valrolio.Gizmos;
 using Valrolio.DeviceTour;
-using Valrolio.Audio;
 
 namespace UIManager
 {

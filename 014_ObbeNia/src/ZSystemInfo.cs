@@ -4,7 +4,6 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 
-using log4net;
 
 namespace ObbeNia {
 	/// <summary>

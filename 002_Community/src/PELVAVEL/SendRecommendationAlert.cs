@@ -1,15 +1,8 @@
-using Community.Sprites;
 using Valrolio.Gizmos;
 using System.Collections.Generic;
 using ZAP.Core;
-using ZAP.Core.Commands;
-using ZAP.Core.Resources;
 using ZAP.Gizmos;
-using ZAP.Gizmos.Animation;
-using ZAP.Gizmos.Overlay.Dialogs;
-using ZAP.Gizmos.Renderables;
 using ZAP.Graphics;
-using ZAP.Input.Gestures;
 
 namespace Community.PELVAVEL
 {

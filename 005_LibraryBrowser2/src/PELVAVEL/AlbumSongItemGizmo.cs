@@ -5,7 +5,6 @@ namespace LibraryBrowser2.PELVAVEL
     using Valrolio.Gizmos;
     using ZAP;
     using ZAP.Core;
-    using ZAP.Core.Graphics;
     using ZAP.Gizmos;
     using ZAP.Graphics;
     using ZAP.MediaUtils;

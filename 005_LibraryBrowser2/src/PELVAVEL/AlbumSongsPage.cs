@@ -5,15 +5,10 @@ namespace LibraryBrowser2.PELVAVEL
     using Valrolio.Gizmos;
     using ZAP;
     using ZAP.Core;
-    using ZAP.Core.Commands;
-    using ZAP.Core.IO;
-    using ZAP.Core.Text;
     using ZAP.Gizmos;
     using ZAP.Graphics;
-    using ZAP.Media;
     using ZAP.MediaUtils;
     using ZAP.MixMaster;
-    using ZAP.Net;
 
     /// <summary>
     /// Album page: every entry becomes an AlbumSongItemGizmo, whatever its type.

@@ -1,11 +1,8 @@
 using ZAP.Core;
-using ZAP.Engine.Argon;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.MediaUtils;
 
-using Valrolio.Circle;
-using Valrolio.Data;
 using Valrolio.Gizmos;
 
 namespace LibraryBrowser2.PELVAVEL

@@ -1,15 +1,9 @@
 using ZAP.Core;
-using ZAP.Engine.Argon;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.MediaUtils;
-using ZAP.Policy;
 
-using Valrolio.Data;
-using Valrolio.Design;
 using Valrolio.Gizmos;
-using Valrolio.MediaUtils;
-using Valrolio.MixMaster;
 
 namespace LibraryBrowser2.PELVAVEL
 {

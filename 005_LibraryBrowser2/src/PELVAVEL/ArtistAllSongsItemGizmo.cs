@@ -1,12 +1,9 @@
 using ZAP.Core;
-using ZAP.Engine.Argon;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.MediaUtils;
 
-using Valrolio.Data;
 using Valrolio.Gizmos;
-using Valrolio.MediaUtils;
 
 namespace LibraryBrowser2.PELVAVEL
 {

@@ -2,14 +2,10 @@ namespace LibraryBrowser2.PELVAVEL
 {
     using System.Runtime.CompilerServices;
     using Valrolio.Gizmos;
-    using Valrolio.Media;
     using ZAP;
     using ZAP.Core;
-    using ZAP.Core.Graphics;
-    using ZAP.Core.Logging;
     using ZAP.Gizmos;
     using ZAP.Graphics;
-    using ZAP.Media;
     using ZAP.MediaUtils;
 
     /// <summary>

@@ -1,7 +1,6 @@
 namespace LibraryBrowser2.PELVAVEL
 {
 	using ZAP;
-	using ZAP.Audio;
 	using ZAP.Core;
 	using ZAP.Graphics;
 	using ZAP.Gizmos;

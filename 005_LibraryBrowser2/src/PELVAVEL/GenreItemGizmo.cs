@@ -4,7 +4,6 @@ namespace LibraryBrowser2.PELVAVEL
     using Valrolio.Gizmos;
     using ZAP;
     using ZAP.Core;
-    using ZAP.Core.Logging;
     using ZAP.Gizmos;
     using ZAP.Graphics;
     using ZAP.MediaUtils;

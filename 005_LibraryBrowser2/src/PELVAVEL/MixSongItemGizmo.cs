@@ -1,17 +1,12 @@
 using System;
 
 using ZAP.Core;
-using ZAP.Engine.Argon;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.MediaUtils;
 using ZAP.MixMaster;
-using ZAP.Policy;
 
-using Valrolio.Data;
 using Valrolio.Gizmos;
-using Valrolio.MediaUtils;
-using Valrolio.MixMaster;
 
 namespace LibraryBrowser2.PELVAVEL
 {

@@ -1,13 +1,10 @@
 using ZAP.Core;
-using ZAP.Engine.Argon;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.MediaUtils;
 using ZAP.MixMaster;
 
-using Valrolio.Data;
 using Valrolio.Gizmos;
-using Valrolio.MixMaster;
 
 namespace LibraryBrowser2.PELVAVEL
 {

@@ -1,14 +1,11 @@
 using System;
 using Valrolio.Gizmos;
 using ZAP;
-using ZAP.ContentRelay;
 using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Input;
 using ZAP.MediaUtils;
 using ZAP.Sounds;
-using ZAP.StateMachine;
 
 namespace MediaBrowser.PELVAVEL {
   /// <summary>

@@ -4,7 +4,6 @@ using ZAP.Graphics;
 using ZAP.ImageCache;
 using ZAP.Gizmos;
 using ZAP.Sounds;
-using ZAP.StateMachine;
 using ZAP.MediaUtils;
 using Img = ZAP.Gizmos.ImageGizmo;
 using Valrolio.Gizmos;

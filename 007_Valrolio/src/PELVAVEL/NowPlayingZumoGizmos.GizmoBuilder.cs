@@ -1,15 +1,7 @@
-using System.Ext;
 
 using ZAP;
 using ZAP.Core;
-using ZAP.Core.Jobs;
-using ZAP.Core.Messaging;
-using ZAP.Core.Threading;
-using ZAP.Core.VM;
-using ZAP.Platform;
-using ZAP.Input;
 using ZAP.Graphics;
-using ZAP.Graphics.Animation;
 using PELVAVEL;
 using ZAP.Gizmos;
 using Valrolio.NowPlaying;

@@ -1,11 +1,9 @@
 using System;
 using System.Runtime.CompilerServices;
 using ZAP;
-using ZAP.Collections;
 using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Input;
 using ZAP.MediaConductor;
 using ZAP.MediaUtils;
 using ZAP.Ratings;

@@ -1,6 +1,5 @@
 using ZAP.Core;
 using ZAP.Gizmos;
-using ZAP.Gizmos.Sat;
 using ZAP.MediaConductor;
 using ZAP.MediaPlayer;
 using ZAP.MediaUtils;

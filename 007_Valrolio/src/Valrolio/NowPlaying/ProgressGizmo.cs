@@ -1,7 +1,6 @@
 using ZAP;
 using ZAP.Core;
 using ZAP.Graphics;
-using ZAP.Media3;
 using ZAP.MediaConductor;
 using ZAP.MediaPlayer;
 using ZAP.MediaProvider;

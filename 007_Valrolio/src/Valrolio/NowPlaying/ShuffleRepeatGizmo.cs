@@ -1,5 +1,4 @@
 using ZAP;
-using ZAP.Collections;
 using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Gizmos;

@@ -1,9 +1,7 @@
 using ZAP;
 using ZAP.Core;
-using ZAP.Collections;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Input;
 using ZAP.MediaConductor;
 using ZAP.MediaPlayer;
 using ZAP.MediaUtils;

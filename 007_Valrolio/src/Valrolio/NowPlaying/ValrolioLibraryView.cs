@@ -8,14 +8,11 @@ using ZAP.Graphics;
 using ZAP.Gizmos;
 using ZAP.MediaConductor;
 using ZAP.MediaProvider;
-using ZAP.MediaServer;
 using ZAP.MediaUtils;
 using ZAP.Sounds;
 using ZAP.Utils;
 using ZAP.Core;
 using ZAP.Device;
-using ZAP.CGI;
-using ZAP.Device.CGI;
 
 namespace Valrolio.NowPlaying
 {

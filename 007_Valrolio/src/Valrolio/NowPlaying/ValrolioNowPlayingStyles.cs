@@ -1,13 +1,11 @@
 using ZAP;
 using ZAP.Core;
-using ZAP.Collections;
 using ZAP.Graphics;
 using ZAP.Gizmos;
 using ZAP.Ratings;
 using ZAP.MediaConductor;
 using ZAP.MediaPlayer;
 using ZAP.MediaUtils;
-using ZAP.Input;
 using Valrolio.Gizmos;
 using Valrolio.MediaConductor;
 using Valrolio.NowPlaying;

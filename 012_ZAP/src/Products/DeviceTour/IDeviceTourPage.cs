@@ -1,7 +1,5 @@
 using ZAP.Core;
 using ZAP.Gizmos;
-using ZAP.Input;
-using ZAP.Toolbox;
 using Products.Settings;
 
 namespace Products.DeviceTour

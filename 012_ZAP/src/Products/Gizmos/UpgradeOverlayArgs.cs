@@ -1,5 +1,5 @@
 using System;
-using ZAP.Flows;
+using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.Utils;

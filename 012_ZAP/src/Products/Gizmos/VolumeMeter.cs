@@ -1,6 +1,5 @@
 using ZAP.Core;
 using ZAP.Gizmos;
-using ZAP.Resources;
 using ZAP.Sounds;
 using ZAP.Utils;
 

@@ -1,5 +1,4 @@
 using System;
-using ZAP.Flows;
 using ZAP.Gizmos;
 using ZAP.Utils;
 

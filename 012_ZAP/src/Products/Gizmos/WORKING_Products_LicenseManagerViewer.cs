@@ -1,6 +1,5 @@
 using ZAP.Core;
 using ZAP.Device;
-using ZAP.Input;
 using ZAP.Graphics;
 using ZAP.Gizmos;
 using ZAP.MediaConductor;

@@ -1,17 +1,12 @@
 using System;
 using ZAP;
-using ZAP.Alien;
 using ZAP.Core;
-using ZAP.Draw;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.MediaConductor;
-using ZAP.MediaManager;
 using ZAP.MediaPlayer;
 using ZAP.MediaProvider;
 using ZAP.MediaUtils;
-using ZAP.Resource;
-using ZAP.Utility;
 
 namespace Products.NowPlaying
 {

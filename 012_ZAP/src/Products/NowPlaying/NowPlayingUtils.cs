@@ -3,8 +3,6 @@ using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.MediaConductor;
 using ZAP.MediaUtils;
-using ZAP.Settings;
-using ZAP.UI;
 using ZAP.MediaPlayer;
 
 

@@ -1,17 +1,8 @@
 using ZAP;
-using ZAP.Alien;
 using ZAP.Core;
-using ZAP.Draw;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Input;
-using ZAP.Layout;
-using ZAP.Media;
-using ZAP.MediaManager;
 using ZAP.MediaUtils;
-using ZAP.Patterns;
-using ZAP.Resource;
-using ZAP.Utility;
 using ZAP.MediaConductor;
 using ZAP.MediaPlayer;
 

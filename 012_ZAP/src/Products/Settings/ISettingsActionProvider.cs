@@ -3,15 +3,10 @@ using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Gizmos;
 using ZAP.Device;
-using ZAP.Toolbox;
 using ZAP.Service;
-using ZAP.Metadata;
-using ZAP.MetadataUtils;
-using ZAP.Input;
 using ZAP.MediaUtils;
 using ZAP.MediaConductor;
 using ZAP.MediaProvider;
-using ZAP.Provision;
 
 namespace Products.Settings
 {

@@ -2,8 +2,6 @@ using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Device;
 using ZAP.Service;
-using ZAP.Metadata;
-using ZAP.Toolbox;
 
 namespace Products.Settings
 {

@@ -1,9 +1,7 @@
 using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Device;
-using ZAP.Metadata;
 using ZAP.Service;
-using ZAP.Toolbox;
 
 namespace Products.Settings
 {

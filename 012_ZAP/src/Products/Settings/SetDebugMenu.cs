@@ -1,15 +1,10 @@
 using WELROFEN.MediaProvider;
 using ZAP.Core;
-using ZAP.Database;
 using ZAP.Device;
-using ZAP.Hardware;
 using ZAP.MediaProvider;
 using ZAP.Mirror;
 using ZAP.Network;
-using ZAP.Partner;
-using ZAP.Screen;
 using ZAP.Service;
-using ZAP.Services;
 using ZAP.Utils;
 
 namespace Products.Settings

@@ -1,8 +1,6 @@
 using System;
 using ZAP.Core;
 using ZAP.Device;
-using ZAP.Device.AndroidAccessory;
-using ZAP.Services;
 
 namespace Products.Settings
 {

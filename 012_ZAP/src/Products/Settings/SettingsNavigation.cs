@@ -5,10 +5,7 @@ using ZAP.Device;
 using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Input;
 using ZAP.MediaPlayer;
-using ZAP.MediaStorage;
-using ZAP.Networking;
 using ZAP.Utils;
 using ZAPlet.Utils;
 

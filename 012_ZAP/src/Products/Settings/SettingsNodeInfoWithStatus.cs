@@ -1,5 +1,4 @@
 using ZAP.Core;
-using ZAP.Database;
 using ZAP.MediaLibrary;
 using ZAP.Graphics;
 

@@ -1,5 +1,4 @@
 using ZAP.Core;
-using ZAP.Events;
 using ZAP.Graphics;
 using ZAP.Network;
 using ZAP.Service;

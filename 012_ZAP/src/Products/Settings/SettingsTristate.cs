@@ -2,13 +2,8 @@ using ZAP.Core;
 using ZAP.Device;
 using ZAP.Graphics;
 using ZAP.Gizmos;
-using ZAP.Settings;
-using ZAP.Toolbox;
 using ZAP.Service;
-using ZAP.Metadata;
-using ZAP.Provision;
 using ZAP.MediaConductor;
-using ZAP.Input;
 
 namespace Products.Settings
 {

@@ -1,7 +1,6 @@
 using ZAP.Graphics;
 using ZAP.Gizmos;
 using ZAP.Core;
-using ZAP.Logger;
 using Products.Settings;
 
 namespace Products.Settings

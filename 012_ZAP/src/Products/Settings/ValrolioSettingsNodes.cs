@@ -1,20 +1,18 @@
 using System;
 
 using ZAP.Core;
-using ZAP.UI;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Logger;
 using ZAP.Device;
 
 using ZAP.Sounds;
 using ZAP.AudioIOManager;
-using ZAP.PowerManager;
 
 using Products.Settings;
 
 namespace Products.Settings
 {
+#if DUPLICATE // these four interfaces have fuller files of their own (ISettings*Provider.cs)
 	public interface ISettingsActionProvider
 	{
 		bool PopAfterAction {get; set;}
@@ -38,6 +36,7 @@ namespace Products.Settings
 		void UpdateStatus();
 		ZImage Icon {get; set;}
 	}
+#endif
 
 	public class SettingsNode : ZDataItem, IZEventHandler
 	{

@@ -1,8 +1,6 @@
 using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Gizmos;
-using ZAP.Generator;
-using ZAP.Fonts;
 using Products.Gizmos;
 
 namespace Valrolio.Gizmos

@@ -1,7 +1,6 @@
 using ZAP.Core;
 using ZAP.Gizmos;
-using ZAP.Fonts;
-using ZAP.Generator;
+using ZAP.Graphics;
 
 namespace Valrolio.Gizmos
 {

@@ -2,7 +2,6 @@ using System;
 using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Generator;
 
 namespace Valrolio.Gizmos
 {

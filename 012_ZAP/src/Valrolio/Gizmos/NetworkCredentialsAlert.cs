@@ -2,7 +2,6 @@ using System;
 using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Input;
 using ZAP.Network;
 using Products.Gizmos;
 using ZAP.Utils;

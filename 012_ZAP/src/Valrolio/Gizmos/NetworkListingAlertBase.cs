@@ -1,5 +1,4 @@
 using ZAP.AssetManager;
-using ZAP.Input;
 using ZAP.Network;
 using ZAP.Gizmos;
 using ZAP.Core;

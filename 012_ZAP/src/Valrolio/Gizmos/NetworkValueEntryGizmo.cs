@@ -1,7 +1,4 @@
 using ZAP.Core;
-using ZAP.Core.Data;
-using ZAP.Core.Resource;
-using ZAP.Core.Styles;
 using ZAP.Gizmos;
 using ZAP.MediaPlayer;
 using ZAP.MediaUtils;
@@ -9,8 +6,6 @@ using ZAP.Utils;
 using ZAP.Graphics;
 using ZAP.Device;
 using Products.Gizmos;
-using Products.NowPlaying.Gizmos;
-using Products.NowPlaying.Views;
 
 
 namespace Valrolio.Gizmos

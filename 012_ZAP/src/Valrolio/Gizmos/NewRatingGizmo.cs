@@ -8,8 +8,6 @@ using ZAP.MediaPlayer;
 using ZAP.MediaUtils;
 using Products.Gizmos;
 using Products.NowPlaying;
-using Products.NowPlaying.Gizmos;
-using Products.NowPlaying.Views;
 
 namespace Valrolio.Gizmos
 {

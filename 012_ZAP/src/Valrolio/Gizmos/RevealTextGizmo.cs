@@ -1,5 +1,4 @@
 using ZAP.Core;
-using ZAP.Core.Data;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using Products.Gizmos;

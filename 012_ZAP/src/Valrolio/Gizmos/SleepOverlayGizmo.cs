@@ -1,9 +1,7 @@
 using ZAP;
 using ZAP.Core;
-using ZAP.Core.Collections;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Tools;
 using ZAP.Utils;
 using Products.Gizmos;
 

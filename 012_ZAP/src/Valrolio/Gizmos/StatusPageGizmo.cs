@@ -1,14 +1,10 @@
 using ZAP;
 using ZAP.Core;
-using ZAP.Maps;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.Utils;
 using Products.Gizmos;
-using Products.LandingPad.Gizmos;
 using ZAP.Network;
-using ZAP.Core.Data;
-using ZAP.Core.Action;
 
 
 namespace Valrolio.Gizmos {

@@ -1,9 +1,7 @@
 using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Media.Audio;
 using Products.Gizmos;
-using Products.EntryUI;
 
 
 namespace Valrolio.Gizmos

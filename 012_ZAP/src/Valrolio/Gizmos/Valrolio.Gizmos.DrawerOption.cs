@@ -9,7 +9,6 @@ using ZAP.MediaProvider;
 using ZAP.MediaUtils;
 using ZAP.MixMaster;
 using ZAP.Network;
-using ZAP.Playback;
 using ZAP.Ratings;
 using ZAP.Utils;
 

@@ -1,7 +1,6 @@
 using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Generator;
 using Products.Gizmos;
 
 namespace Valrolio.Gizmos

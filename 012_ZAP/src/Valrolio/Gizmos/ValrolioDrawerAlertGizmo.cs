@@ -3,7 +3,6 @@ using ZAP.AssetManager;
 using ZAP.Gizmos;
 using ZAP.Core;
 using ZAP.Graphics;
-using ZAP.Input;
 using ZAP.Network;
 using ZAP.Sounds;
 using ZAP.Utils;

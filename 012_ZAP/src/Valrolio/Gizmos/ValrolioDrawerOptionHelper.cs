@@ -1,13 +1,10 @@
 using ZAP.Core;
 using ZAP.Utils;
 using ZAP.Gizmos;
-using ZAP.Logging;
 using ZAP.MediaProvider;
 using ZAP.MediaUtils;
-using ZAP.MediaManager;
 using ZAP.MixMaster;
 using ZAP.Sounds;
-using Valrolio.ResourceHandling;
 using Valrolio.Toolbox;
 
 namespace Valrolio.Gizmos

@@ -2,7 +2,6 @@ using System;
 using ZAP.Gizmos;
 using ZAP.Core;
 using ZAP.Graphics;
-using ZAP.Input;
 using ZAP.Network;
 using ZAP.Sounds;
 using ZAP.Utils;

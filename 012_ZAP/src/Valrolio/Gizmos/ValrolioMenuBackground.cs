@@ -2,8 +2,6 @@ using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Gizmos;
 using Products;
-using User;
-using Products.ViewModels;
 namespace Valrolio.Gizmos
 {
     /// <summary>

@@ -2,7 +2,6 @@ using ZAP.Core;
 using ZAP.AssetManager;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Input;
 using Products.Gizmos;
 using ZAP.Sounds;
 using ZAP.Utils;

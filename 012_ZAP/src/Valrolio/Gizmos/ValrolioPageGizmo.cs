@@ -1,5 +1,4 @@
 using ZAP.Core;
-using ZAP.Input;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 

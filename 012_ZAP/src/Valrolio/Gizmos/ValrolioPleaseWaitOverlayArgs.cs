@@ -1,11 +1,9 @@
 using ZAP;
 using ZAP.Core;
-using ZAP.Maps;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.Utils;
 using Products.Gizmos;
-using Products.LandingPad.Gizmos;
 
 
 namespace Valrolio.Gizmos

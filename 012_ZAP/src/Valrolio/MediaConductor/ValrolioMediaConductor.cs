@@ -1,6 +1,5 @@
 using System;
 using ZAP.Network;
-using ZAP.Utilities;
 using ZAP.MediaConductor;
 using ZAP.MediaUtils;
 using ZAP.MediaProvider;

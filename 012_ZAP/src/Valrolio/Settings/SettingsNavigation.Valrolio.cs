@@ -3,8 +3,6 @@ using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.MediaPlayer;
-using ZAP.MediaStorage;
-using ZAP.Networking;
 
 using Products.Settings;
 using Valrolio.Gizmos;

@@ -4,7 +4,6 @@ using Products.Settings;
 using ZAP.AudioIOManager;
 using ZAP.Core;
 using ZAP.Device;
-using ZAP.FXUtils;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.Network;

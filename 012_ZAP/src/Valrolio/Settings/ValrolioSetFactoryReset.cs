@@ -2,16 +2,12 @@ using System.Runtime.InteropServices;
 using Valrolio.Toolbox;
 using Valrolio.Gizmos;
 using Products.Settings;
-using ZAP.AppletSignatures;
 using ZAP.AudioIOManager;
-using ZAP.CommunicationUtils;
 using ZAP.Core;
 using ZAP.Device;
-using ZAP.FXUtils;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.Network;
-using ZAP.NetworkoidsCommon;
 using ZAP.Sounds;
 using ZAP.Utils;
 using ZAP.MediaUtils;
@@ -19,8 +15,6 @@ using ZAP.MediaConductor;
 using Valrolio.MediaConductor;
 using ZAP.Download;
 using ZAP.Location;
-using ZAP.CommonUtils;
-using ZAP.Weather;
 
 namespace Valrolio.Settings
 {

@@ -1,17 +1,13 @@
 using Valrolio.MediaConductor;
 using Valrolio.Toolbox;
-using Products.ApplicationCommon;
 using Products.Settings;
 using ZAP.Core;
-using ZAP.FXUtils;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.Network;
 using ZAP.Sounds;
-using ZAP.Core.Xml;
 using ZAP.MediaUtils;
 using ZAP.Utils;
-using ZAP.XmlUtils;
 
 namespace Valrolio.Settings
 {

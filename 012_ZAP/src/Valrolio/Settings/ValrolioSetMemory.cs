@@ -1,13 +1,10 @@
 using System;
 
 using ZAP.Core;
-using ZAP.Database;
 using ZAP.Storage;
 using ZAP.MediaLibrary;
-using ZAP.TextSource;
 using ZAP.Utils;
 using ZAP.Graphics;
-using ZAP.UI;
 
 using Products.Settings;
 using Valrolio.Toolbox;

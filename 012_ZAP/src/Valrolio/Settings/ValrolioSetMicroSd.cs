@@ -1,13 +1,10 @@
 using System;
 
 using ZAP.Core;
-using ZAP.Database;
 using ZAP.Device;
 using ZAP.Graphics;
 using ZAP.MediaLibrary;
 using ZAP.Storage;
-using ZAP.TextSource;
-using ZAP.UI;
 using ZAP.Utils;
 
 using Products.Settings;

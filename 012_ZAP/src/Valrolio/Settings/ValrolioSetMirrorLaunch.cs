@@ -2,7 +2,6 @@ using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Gizmos;
 using ZAP.Network;
-using ZAP.Toolbox;
 using ZAP.Utils;
 using Products.Settings;
 

@@ -4,14 +4,11 @@ using Valrolio.MediaConductor;
 using Valrolio.Toolbox;
 using Products.Settings;
 using ZAP.Core;
-using ZAP.FXUtils;
 using ZAP.Graphics;
 using ZAP.Gizmos;
 using ZAP.Network;
 using ZAP.Sounds;
-using ZAP.Core.Xml;
 using ZAP.MediaUtils;
-using ZAP.XmlUtils;
 using ZAP.Utils;
 
 namespace Valrolio.Settings

@@ -1,8 +1,5 @@
 using ZAP;
 using ZAP.Core;
-using ZAP.Core.Animators;
-using ZAP.Core.Diagnostics;
-using ZAP.Core.Implementation;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 

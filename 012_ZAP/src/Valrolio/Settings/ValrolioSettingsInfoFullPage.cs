@@ -3,9 +3,6 @@ using Products.Settings;
 using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Platform;
-using ZAP.Shell;
-using ZAP.UserInput;
 namespace Valrolio.Settings
 {
 	/// <summary>Full-screen page showing setting info for each key-value pair.</summary>
@@ -290,14 +287,8 @@ namespace Valrolio.Settings
 namespace Products.Settings
 {
 	using ZAP.Core;
-	using ZAP.Database;
 	using ZAP.Gizmos;
 	using ZAP.Graphics;
-	using ZAP.Platform;
-	using ZAP.Shell;
-	using ZAP.Shell.Dialogs;
-	using ZAP.System;
-	using ZAP.UserInput;
 	
 	/// <summary>
 	/// Data.Settings.Switcher layer.

@@ -1,15 +1,11 @@
 using Valrolio.Gizmos;
 using Valrolio.Toolbox;
-using Products.ApplicationCommon;
 using Products.Settings;
 using ZAP.Core;
-using ZAP.FXUtils;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 using ZAP.Network;
 using ZAP.Sounds;
-using ZAP.Core.Xml;
-using ZAP.XmlUtils;
 using ZAP.Utils;
 
 namespace Valrolio.Settings

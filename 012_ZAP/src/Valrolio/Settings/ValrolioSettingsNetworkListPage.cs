@@ -3,7 +3,6 @@ using ZAP.Graphics;
 using ZAP.Gizmos;
 using ZAP.Network;
 
-using Products.Network;
 using Products.Settings;
 
 using Valrolio;

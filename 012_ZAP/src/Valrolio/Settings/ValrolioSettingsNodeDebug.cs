@@ -1,6 +1,4 @@
-using ZAP.CommonUtils;
 using ZAP.Core;
-using ZAP.FXUtils;
 using ZAP.Graphics;
 using Products.Settings;
 

@@ -8,7 +8,6 @@ using ZAP.MediaUtils;
 using ZAP.FileMediaImpl;
 using ZAP.Sounds;
 using ZAP.Graphics;
-using ZAP.System;
 
 namespace Valrolio.Toolbox {
 	public class ActionBlockedDemoModeEvent:ZEvent {

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZAP.Core;
-using ZAP.Core.Data;
 using ZAP.Network;
 using ZAP.MediaConductor;
-using Valrolio.Main;
 using ZAP;
 
 using ZAP.MixMaster;

@@ -1,6 +1,5 @@
 using System.Linq;
 using ZAP.Core;
-using ZAP.Scripting;
 using ZAP;
 using ZAP.Storage;
 

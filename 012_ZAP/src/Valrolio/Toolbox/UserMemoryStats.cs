@@ -1,10 +1,6 @@
 using ZAP.Core;
-using ZAP.Scripting;
 using ZAP;
 using ZAP.Storage;
-using ZAP.Engine;
-using Products.Device.StatsTracker;
-using Valrolio.Main;
 
 
 namespace Valrolio.Toolbox

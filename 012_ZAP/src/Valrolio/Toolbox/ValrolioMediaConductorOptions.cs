@@ -1,8 +1,6 @@
 using ZAP;
 using ZAP.Core;
-using ZAP.Scripting;
 
-using ZAP.Music;
 using ZAP.MediaConductor;
 using Products.NowPlaying;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Runtime.InteropServices;     // DllImport
-using ZAP.Library;
 using ZAP.Core;
 using ZAP.MediaUtils;
 using ZAP.MediaRecorder;
 using ZAP.MediaLibrary;
-using ZAP.MetaData;
 
 namespace ZAP.BufferedMedia
 {

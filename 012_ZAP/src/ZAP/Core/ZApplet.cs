@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using ZAP.Core;
-using ZAP.Cache;
-using ZAP.XmlRpc;
 
 namespace ZAP.Core
 {

@@ -1,6 +1,4 @@
 using System;
-using ZAP.Xml;
-using ZAP.XmlRpc;
 
 namespace ZAP.Core
 {

@@ -1,7 +1,6 @@
 using System;
 using ZAP;
 using ZAP.Core;
-using ZAP.Interop;
 
 namespace ZAP.Device
 {

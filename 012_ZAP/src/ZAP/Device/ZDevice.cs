@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using ZAP.Core;
-using ZAP.Interop;
 
 namespace ZAP.Device
 {

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using ZAP.Core;
 using ZAP.Service;
 using ZAP.Storage;
-using ZAP.Utilities;
 
 
 namespace ZAP.Download

@@ -1,5 +1,4 @@
 using ZAP.Core;
-using ZAP.Utilities;
 using System;
 using System.Runtime.InteropServices;
 using System.Collections;

@@ -3,7 +3,6 @@ using ZAP.Core;
 using ZAP.Network;
 using ZAP.Storage;
 using ZAP.Tests;
-using ZAP.Utilities;
 
 namespace ZAP.Download
 {

@@ -1,5 +1,4 @@
 using ZAP.Core;
-using ZAP.Utilities;
 
 using ZAP.Network;
 using ZAP.Device;

@@ -3,7 +3,6 @@ using ZAP;
 using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.LayoutXml;
 using ZAP.Utils;
 
 namespace ZAP.Gizmos

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using ZAP.Graphics;
-using ZAP.LayoutXml;
 using ZAP.Core;
 
 namespace ZAP.Gizmos

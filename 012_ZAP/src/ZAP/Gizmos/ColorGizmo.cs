@@ -1,5 +1,4 @@
 using ZAP.Graphics;
-using ZAP.LayoutXml;
 
 namespace ZAP.Gizmos
 {

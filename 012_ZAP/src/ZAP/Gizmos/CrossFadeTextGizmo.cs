@@ -1,5 +1,4 @@
 using ZAP.Core;
-using ZAP.LayoutXml;
 using ZAP.Graphics;
 
 namespace ZAP.Gizmos

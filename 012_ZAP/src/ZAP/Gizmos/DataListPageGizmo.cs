@@ -1,7 +1,5 @@
 using ZAP.Core;
 using ZAP.Graphics;
-using ZAP.TypoLayout;
-using ZAP.TChain;
 
 namespace ZAP.Gizmos
 {

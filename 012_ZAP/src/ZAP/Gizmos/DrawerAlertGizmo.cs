@@ -3,7 +3,6 @@ using System.Reflection;
 using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Utils;
-using ZAP.TypoLayout;
 
 namespace ZAP.Gizmos
 {

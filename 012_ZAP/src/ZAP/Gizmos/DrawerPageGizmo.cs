@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Utils;
-using ZAP.Input;
 
 namespace ZAP.Gizmos
 {

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using ZAP.Core;
 using ZAP.Graphics;
-using ZAP.Input;
 using ZAP.Utils;
 
 namespace ZAP.Gizmos

@@ -1,6 +1,5 @@
 using System.Collections; 
 using ZAP.Core;
-using ZAP.LayoutXml;
 using ZAP.Graphics;
 
 namespace ZAP.Gizmos

@@ -1,7 +1,6 @@
 using System;
 using ZAP;
 using ZAP.Core;
-using ZAP.LayoutXml;
 using ZAP.Graphics;
 
 namespace ZAP.Gizmos

@@ -1,8 +1,6 @@
 using System;
 using ZAP.Core;
 using ZAP.Graphics;
-using ZAP.TChain;
-using ZAP.TypoLayout;
 
 namespace ZAP.Gizmos
 {

@@ -1,6 +1,5 @@
 using ZAP.Core;
 using ZAP.Graphics;
-using ZAP.DataHandling;
 
 namespace ZAP.Gizmos
 {

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using ZAP.Core;
-using ZAP.Metadata;
 using ZAP.MediaUtils;
 using ZAP.MediaProvider;
-using ZAP.MediaControl;
-using ZAP.Settings;
 
 namespace ZAP.MediaConductor
 {

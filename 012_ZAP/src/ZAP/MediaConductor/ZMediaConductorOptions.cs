@@ -1,12 +1,7 @@
 using System.Threading;
-using OSXInterop;
 using ZAP.Core;
-using ZAP.Song;
-using ZAP.DeviceManager;
-using ZAP.Shared;
 using ZAP.MediaPlayer;
 using ZAP.MediaUtils;
-using ZAP.MetaData;
 
 namespace ZAP.MediaConductor
 {

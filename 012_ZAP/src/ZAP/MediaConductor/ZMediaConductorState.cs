@@ -5,7 +5,6 @@ using ZAP.Core;
 using ZAP.MediaPlayer;
 using ZAP.MediaProvider;
 using ZAP.MediaUtils;
-using ZAP.Native;
 
 namespace ZAP.MediaConductor
 {

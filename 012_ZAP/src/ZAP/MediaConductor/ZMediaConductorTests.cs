@@ -3,11 +3,7 @@ using ZAP.Core;
 using ZAP.MediaPlayer;
 using ZAP.MediaUtils;
 using System.Threading;
-using ZAP.Song;
-using ZAP.DeviceManager;
-using ZAP.Shared;
 using ZAP.Tests;
-using ZAP.Library;
 
 namespace ZAP.MediaConductor
 {

@@ -2,7 +2,6 @@ using System;
 
 using ZAP;
 using ZAP.Core;
-using ZAP.Management;
 
 namespace ZAP.MediaUtils
 {

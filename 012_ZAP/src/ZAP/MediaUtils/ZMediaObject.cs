@@ -4,7 +4,6 @@ using System.Reflection;
 
 using ZAP;
 using ZAP.Core;
-using ZAP.Management;
 
 namespace ZAP.MediaUtils
 {

@@ -5,17 +5,11 @@ using System.Security;
 using System.Text;
 
 using ZAP.Core;
-using ZAP.IO;
-using ZAP.Shared;
 using ZAP.MediaUtils;
 using ZAP.MediaLibrary;
 using ZAP.Utils;
-using ZAP.Networking;
-using ZAP.Collection;
 using ZAP.Playlist;
 using ZAP.Service;
-using ZAP.Settings;
-using ZAP.Authentication;
 
 namespace ZAP.MixMaster
 {

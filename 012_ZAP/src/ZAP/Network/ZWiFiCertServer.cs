@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using ZAP;
 using ZAP.Core;
-using ZAP.Interop;
 
 namespace ZAP.Network
 {

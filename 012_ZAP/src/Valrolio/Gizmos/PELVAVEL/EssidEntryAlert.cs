@@ -1,8 +1,6 @@
 using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Gizmos;
-using ZAP.Fonts;
-using ZAP.Generator;
 using Products.Gizmos;
 
 namespace Valrolio.Gizmos.PELVAVEL

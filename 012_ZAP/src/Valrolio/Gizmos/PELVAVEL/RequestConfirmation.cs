@@ -1,7 +1,6 @@
 using Products.Gizmos;
 
 using ZAP.Core;
-using ZAP.Core.Implementation;
 using ZAP.Gizmos;
 using ZAP.Graphics;
 

@@ -1,9 +1,6 @@
 using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Gizmos;
-using Products.DrawerViewModels;
-using Products.ViewModels;
-using Valrolio.Gizmos.ViewModels;
 namespace Valrolio.Gizmos.PELVAVEL
 {
     /// <summary>

@@ -1,8 +1,6 @@
 using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Gizmos;
-using Products.ViewModels;
-using Products.DrawerViewModels;
 namespace Valrolio.Gizmos.PELVAVEL
 {
     /// <summary>

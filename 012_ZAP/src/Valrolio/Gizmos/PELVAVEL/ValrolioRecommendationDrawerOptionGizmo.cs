@@ -2,8 +2,6 @@ using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Gizmos;
 using ZAP.ImageCache;
-using Products.ViewModels;
-using Products.DrawerViewModels;
 namespace Valrolio.Gizmos.PELVAVEL
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using ZAP.Core;
 using ZAP.Graphics;
 using ZAP.Gizmos;
-using Products.ViewModels;
 namespace Valrolio.Gizmos.PELVAVEL
 {
     /// <summary>

@@ -3,7 +3,6 @@ using ZAP.Graphics;
 using ZAP.Gizmos;
 using ZAP;
 using Valrolio.Gizmos;
-using Valrolio.Gizmos.ViewModels;
 namespace Valrolio.Gizmos.PELVAVEL
 {
     /// <summary>

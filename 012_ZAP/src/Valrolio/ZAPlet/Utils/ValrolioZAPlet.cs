@@ -1,8 +1,6 @@
-using ZAP.Utilities;
 using ZAP.Gizmos;
 using ZAP.Core;
 using ZAP.Graphics;
-using ZAP.Input;
 using ZAP.Network;
 using ZAPlet.Utils;
 

@@ -1,0 +1,12 @@
+using System;
+using System.Collections;
+using ZAP.Core;
+
+namespace ZAP.Core
+{
+    public class ZLog
+    {
+        public enum ID { }
+        public enum Destination { }
+    }
+}

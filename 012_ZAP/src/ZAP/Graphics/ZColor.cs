@@ -1,0 +1,10 @@
+using System;
+using System.Collections;
+using ZAP.Core;
+
+namespace ZAP.Graphics
+{
+    public class ZColor : ZResource
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Collections;
+using ZAP.Core;
+
+namespace ZAP.Network
+{
+    public class ZWiFiNetworkList
+    {
+    }
+}
