@@ -148,7 +148,7 @@ namespace Community {
       // Correct our setting of the identity in this case.
       identityController.UseGlobalIdentity =
         MessengerPolicy.Instance.LocalVisibility ==
-        MessengerPolicy.NonFriendVisibility.ShareGlobal;
+        MessengerPolicy.NonFriendVisibility.On;
 
       // These will start watching for track changes and update the
       // appropriate media.
@@ -253,7 +253,7 @@ namespace Community {
       // Opening groups while offline does not push the page. It starts a sign-in and sets
       // connectingGlobal, and OnGlobalConnectionStatus later calls PushMessengerPage once the
       // connection reports Online.
-      if (groupsPage != null && globalNetwork.Connection.Status() != CommunityState.Online) {
+      if (groupsPage != null && globalNetwork.Connection.Status() != CommunityState.Authenticated) {
         // When Setup returns false the connection is not started here; OnNetworkConnected calls
         // Connect once the network comes up, because connectingGlobal is already set.
         if (ZNetworkManager.Instance.Setup()) {
@@ -268,14 +268,14 @@ namespace Community {
           // GroupsOnly visibility means no presence on the local network, so the local page is
           // refused with an error sound instead of opening.
           switch (MessengerPolicy.Instance.LocalVisibility) {
-          case MessengerPolicy.NonFriendVisibility.GroupsOnly:
-            ZSystemSounds.Play(ZSounds.Error);
+          case MessengerPolicy.NonFriendVisibility.Anonymous:
+            ZSystemSounds.Play(ZSounds.bonk);
             return;
           default:
             // An offline local network defers the push: connectingLocal makes
             // OnLocalConnectionStatus push the page on Online, and OnNetworkConnected start
             // Connect when the network arrives.
-            if (localNetwork.Connection.Status() != CommunityState.Online) {
+            if (localNetwork.Connection.Status() != CommunityState.Authenticated) {
               ZNetworkManager.Instance.Setup();
               PushWiFiBallForward();
               connectingLocal = true;
@@ -301,7 +301,7 @@ namespace Community {
 
     public void PushMessengerPage () {
       // Sign in to all your friends
-      if (globalNetwork.Connection.Status() != CommunityState.Online) {
+      if (globalNetwork.Connection.Status() != CommunityState.Authenticated) {
         if (ZNetworkManager.Instance.Setup()) {
           globalNetwork.Connection.Connect(false);
         } else {
@@ -372,7 +372,7 @@ namespace Community {
     }
 
     private void OnDataStateChange(IZDataState data, ZDataStatus status) {
-      if (status == ZDataStatus.Uninitialized) {
+      if (status == ZDataStatus.Error) {
         if (top != null) {
           IZDataState state = top.List.Model as IZDataState;
           // Pops until the page whose list model reported Uninitialized is on top, but never below
@@ -393,13 +393,13 @@ namespace Community {
       // connectingGlobal false and push no page.
       if (connectingGlobal) {
         switch (state) {
-        case CommunityState.Online:
+        case CommunityState.Authenticated:
           connectingGlobal = false;
           PushMessengerPage();
           break;
         // Offline ends the pending sign-in, so a later Online no longer opens the messenger page
         // on its own.
-        case CommunityState.Offline:
+        case CommunityState.Disconnected:
           connectingGlobal = false;
           break;
         }
@@ -409,11 +409,11 @@ namespace Community {
     private void OnLocalConnectionStatus(CommunityState state) {
       if (connectingLocal) {
         switch (state) {
-        case CommunityState.Online:
+        case CommunityState.Authenticated:
           connectingLocal = false;
           Push(new global::Community.PELVAVEL.LocalFriendsPage());
           break;
-        case CommunityState.Offline:
+        case CommunityState.Disconnected:
           // If we failed to ever get online, we should stop
           // caring.
           connectingLocal = false;
@@ -454,7 +454,7 @@ namespace Community {
       } else {
         network.Connection.DeclineBuddy(item.Buddy);
       }
-      ZAlertManager.Instance.DismissAlert(item.Alert, ZAlertResult.Ok);
+      ZAlertManager.Instance.DismissAlert(item.Alert, ZAlertResult.OK);
     }
 
     public void RecommendPlayingMedia(ZBuddy buddy, ZMediaObject media) {
@@ -474,7 +474,7 @@ namespace Community {
     public void HandleSendRecommendation(SendRecommendationAlertItem item) {
       if (item.AcceptOption) {
         item.Buddy.SendRecommendation(item.Media);
-        ZAlertManager.Instance.DismissAlert(item.Alert, ZAlertResult.Ok);
+        ZAlertManager.Instance.DismissAlert(item.Alert, ZAlertResult.OK);
         MessageSentArgs confirm = new MessageSentArgs(RecommendationStrings.RecommendationSent);
         ZAlertManager.Instance.ShowAlert(confirm);
       } else {
@@ -487,7 +487,7 @@ namespace Community {
         // Item.Group is null for the "don't add" option, but that option has AcceptOption false
         // and never reaches this line.
         globalNetwork.Connection.AddBuddy(item.Buddy, item.Group.Label);
-        ZAlertManager.Instance.DismissAlert(item.Alert, ZAlertResult.Ok);
+        ZAlertManager.Instance.DismissAlert(item.Alert, ZAlertResult.OK);
         MessageSentArgs account = new MessageSentArgs(CommunityStrings.InvitationSent);
         ZAlertManager.Instance.ShowAlert(account);
       } else {
@@ -507,7 +507,7 @@ namespace Community {
 
       if (id != null) {
         ZMixMaster.Instance.DownloadRecommendedTrack(id, metaData,
-                                                     ZMixMetaData.RecommendType.ReceivedRecommended,
+                                                     ZMixMetaData.RecommendType.Friend,
                                                      sender.DisplayName,
                                                      (ZString)"frps",
                                                      null);
@@ -576,7 +576,7 @@ namespace Community {
       switch(status) {
       // An aborted WiFi setup cancels both pending sign-ins, so a later connect does not start
       // while another is still in progress.
-      case ZWiFiSetupStatus.Aborted:
+      case ZWiFiSetupStatus.Cancelled:
         connectingGlobal = false;
         connectingLocal = false;
         return;
@@ -588,7 +588,7 @@ namespace Community {
       bool shareInit = false;
       // Both ShareGlobal and any other visibility except GroupsOnly allow local sign-in.
       shareInit = (MessengerPolicy.Instance.LocalVisibility !=
-                   MessengerPolicy.NonFriendVisibility.GroupsOnly);
+                   MessengerPolicy.NonFriendVisibility.Anonymous);
 
       if (shareInit) {
         LocalAutoSignIn(true);
@@ -643,13 +643,13 @@ namespace Community {
         // MessengerPolicy.NonFriendVisibility, so both enums must keep the same numbering.
         identityController.UseGlobalIdentity =
           (int)settingEvent.Setting ==
-          (int)MessengerPolicy.NonFriendVisibility.ShareGlobal;
+          (int)MessengerPolicy.NonFriendVisibility.On;
 
         // Sign in to the local network only if the user requested it
         // in settings and the network is up. If the network is not up
         // with conductivity, then we'll take a look later.
         if ((int) settingEvent.Setting ==
-            (int) MessengerPolicy.NonFriendVisibility.GroupsOnly) {
+            (int) MessengerPolicy.NonFriendVisibility.Anonymous) {
           LocalAutoSignIn(false);
         } else {
           if (ZNetworkManager.Instance.IsNetworkPresent(true)) {
@@ -701,7 +701,7 @@ namespace Community {
       // option.
       ZBuddy buddy = (ZBuddy) item;
       if (buddy != null && buddy.HasMedia) {
-        opts.Add(new RatingGroupDrawerOption(buddy.Media, ZRatingManager.RatingType.CommunityOnlineHighWater));
+        opts.Add(new RatingGroupDrawerOption(buddy.Media, ZRatingManager.RatingType.All));
       }
       opts.Add(new DrawerOption(CommunityStrings.SignOut,
                                 new DrawerOption.ActionDelegate(SignOut),
@@ -711,14 +711,14 @@ namespace Community {
     private void GetLocalFriendsPageLeftDrawerItems(IZDataItem item, ZDataListArray opts) {
       ZBuddy buddy = (ZBuddy) item;
       if (buddy != null && buddy.HasMedia) {
-        opts.Add(new RatingGroupDrawerOption(buddy.Media, ZRatingManager.RatingType.CommunityLocalHighWater));
+        opts.Add(new RatingGroupDrawerOption(buddy.Media, ZRatingManager.RatingType.All));
       }
     }
 
     private void GetRecommendationsPageLeftDrawerItems(IZDataItem item, ZDataListArray opts) {
       ZMixMediaObject song = (ZMixMediaObject) item;
       if (song != null) {
-        opts.Add(new RatingGroupDrawerOption(song.MetaData, ZRatingManager.RatingType.CommunityLocalHighWater));
+        opts.Add(new RatingGroupDrawerOption(song.MetaData, ZRatingManager.RatingType.All));
         // Only songs from a mixlist can be kept; every recommendation can be removed.
         if (song.ImplementationName == sMixlist) {
           opts.Add(new DrawerOption(CommunityStrings.KeepThisSong,
@@ -763,7 +763,7 @@ namespace Community {
         ZString sipNumber;
         // The add-to-messenger option appears only while globally online, for a local buddy who
         // has a global ID not yet in the roster.
-        if (globalNetwork.Connection.Status() == CommunityState.Online) {
+        if (globalNetwork.Connection.Status() == CommunityState.Authenticated) {
           sipNumber = buddy.GetForeignId(globalNetwork.Protocol);
           if (sipNumber != null && globalNetwork.Roster.AllBuddies.HasBuddy(sipNumber) == false) {
             opts.Add(new DrawerOption(CommunityStrings.AddToMessengerList,
@@ -903,7 +903,7 @@ namespace Community {
     // Add the local friend to your global list
     private void AddToMessengerList(object data) {
       ZBuddy buddy = (ZBuddy) data;
-      if (globalNetwork.Connection.Status() == CommunityState.Online && buddy != null) {
+      if (globalNetwork.Connection.Status() == CommunityState.Authenticated && buddy != null) {
         ZString sipNumber = buddy.GetForeignId(globalNetwork.Protocol);
         // Checked again at action time, since the connection or the roster may have changed after
         // the drawer was built.

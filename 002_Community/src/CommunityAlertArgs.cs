@@ -21,7 +21,7 @@ namespace Community
             DataList = new ZDataListArray();
             this.Modal = true;
             // Transition values are passed straight to ZTransition with no motion.
-            this.Transition = new ZTransition(255, 300, ZMotion.None);
+            this.Transition = new ZTransition(255, 300, ZMotion.LINEAR);
         }
     }
 

@@ -177,7 +177,7 @@ namespace Community
         {
             switch (state)
             {
-                case CommunityState.Signed:
+                case CommunityState.Authenticated:
                     // The identity is pushed only after the nearby network signs in, and again on
                     // every sign-in.
                     UpdateIdentity();
@@ -269,7 +269,7 @@ namespace Community
         {
             switch (state)
             {
-                case CommunityState.Signed:
+                case CommunityState.Authenticated:
                     // The ID is saved even while the anonymous identity is active, so switching
                     // later can use it without signing in again.
                     GlobalId = globalNetwork.Connection.UserID;

@@ -50,7 +50,7 @@ namespace Community
             // Signing in publishes the current track at once, because changes made while signed
             // out were not sent.
             switch(state) {
-	    case CommunityState.Signed:
+	    case CommunityState.Authenticated:
 		ZMediaConductorState mstate = conductor.State;
 		network.Connection.SetMedia(mstate.PlayerState.MediaObject, mstate.Channel);
 		break;
@@ -66,12 +66,12 @@ namespace Community
 				ZChannel channel = null;
 				bool changed = false;
                 // A stop sends SetMedia with null media and channel to clear what is shared.
-                if ((state.PlayerState.WhatChanged & (uint)ZMediaConductor.What.PlayMode) == (uint)ZMediaConductor.What.PlayMode &&
-                    state.PlayerState.PlayMode == ZMediaPlayer.PlayMode.Null)
+                if ((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedFlags.PlayMode) == ZMediaPlayerState.ChangedFlags.PlayMode &&
+                    state.PlayerState.PlayMode == ZMediaPlayer.PlayMode.Stop)
                 {
                     changed = true;
                 }
-                else if((state.PlayerState.WhatChanged & (uint)ZMediaConductor.What.MediaObject) == (uint)ZMediaConductor.What.MediaObject) {
+                else if((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedFlags.MediaObject) == ZMediaPlayerState.ChangedFlags.MediaObject) {
                     media = state.PlayerState.MediaObject;
 					channel = state.Channel;
                     // Tracks without artist or title are not sent, so the last shared track stays

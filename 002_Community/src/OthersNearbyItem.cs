@@ -84,13 +84,13 @@ namespace Community {
         /// </summary>
         public ZString Status() {
             ZString result = ZStrings.Empty;
-            if(MessengerPolicy.Instance.LocalVisibility == MessengerPolicy.NonFriendVisibility.NonVisible) {
+            if(MessengerPolicy.Instance.LocalVisibility == MessengerPolicy.NonFriendVisibility.Off) {
                 result = CommunityStrings.NotAllowed;
             }
             else {
                 switch (connection.Status())
                 {
-                case CommunityState.Signed:
+                case CommunityState.Authenticated:
                     // While signed in, the online buddies of the local network count as discovered
                     // users, e.g. "3 discovered".
                     result = onlineBuddies.Count + " " + CommunityStrings.Discovered;

@@ -91,19 +91,19 @@ namespace Community
 		
 		private void StateHandler(IZDataState data, ZDataStatus state)
 		{
-			if(state == ZDataStatus.Working) {
+			if(state == ZDataStatus.Loading) {
 				pleaseWait = new ValrolioPleaseWaitOverlayArgs();
 				pleaseWait.Message = "Loading...";
 				pleaseWait.Modal = true;
 				ZAlertManager.Instance.ShowAlert(pleaseWait);
-			} else if(state == ZDataStatus.ExpectingPopulate || state == ZDataStatus.Empty) {
+			} else if(state == ZDataStatus.Expired || state == ZDataStatus.Ready) {
 				if(pleaseWait != null) {
-					ZAlertManager.Instance.DismissAlert(pleaseWait);
+					ZAlertManager.Instance.DismissAlert(pleaseWait, ZAlertResult.OK);
 					pleaseWait = null;
 				}
 			} else if(state == ZDataStatus.Error) {
 				if(pleaseWait != null) {
-					ZAlertManager.Instance.DismissAlert(pleaseWait);
+					ZAlertManager.Instance.DismissAlert(pleaseWait, ZAlertResult.OK);
 					pleaseWait = null;
 				}
 				
@@ -134,8 +134,8 @@ namespace Community
 				ZNetworkManager.Instance.RequestMoreSecondsOfWifi(sRemoteLibraryBrowser, 300);
 				ZButtonEvent buttonEvent = evt as ZButtonEvent;
 				switch(buttonEvent.Button) {
-				case ZButton.A:
-				case ZButton.Center:
+				case ZButton.Right:
+				case ZButton.Select:
 					IZDataItem item = this.top.List.Current;
 					if(item != null) {
 						IZDataList list = item.Model;
@@ -148,7 +148,7 @@ namespace Community
 					}
 					break;
 				case ZButton.Left:
-				case ZButton.Menu:
+				case ZButton.Back:
 					PopPage();
 					return true;
 				}

@@ -82,12 +82,12 @@ namespace Community
             {
                 // Playback stopping (play mode Null) clears the track. This is checked before a
                 // media change, so a stop wins when both flags are set.
-                if ((state.PlayerState.WhatChanged & (uint)ZMediaConductor.What.PlayMode) == (uint)ZMediaConductor.What.PlayMode &&
-                    state.PlayerState.PlayMode == ZMediaPlayer.PlayMode.Null)
+                if ((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedFlags.PlayMode) == ZMediaPlayerState.ChangedFlags.PlayMode &&
+                    state.PlayerState.PlayMode == ZMediaPlayer.PlayMode.Stop)
                 {
                     SetMedia(null);
                 }
-                else if ((state.PlayerState.WhatChanged & (uint)ZMediaConductor.What.MediaObject) == (uint)ZMediaConductor.What.MediaObject)
+                else if ((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedFlags.MediaObject) == ZMediaPlayerState.ChangedFlags.MediaObject)
                 {
                     ZMediaObject media = state.PlayerState.MediaObject;
                     // Tracks missing an artist or title are ignored and the previous track stays
@@ -142,7 +142,7 @@ namespace Community
         {
             // Signing out or disconnecting returns the page stack to its home page, leaving pages
             // that need a live session.
-            if (state == CommunityState.Unsigned ||
+            if (state == CommunityState.Disconnected ||
                 state == CommunityState.Disconnecting)
             {
                 // go back to top community page

@@ -42,7 +42,7 @@ namespace Community {
                 ZString result = null;
                 switch (connection.Status())
                 {
-                case CommunityState.Signed:
+                case CommunityState.Authenticated:
                     ZString userID = connection.UserID;
                     if (userID != null)
                     {
@@ -59,9 +59,9 @@ namespace Community {
                     }
                     break;
 
-                case CommunityState.Unsigned:
+                case CommunityState.Disconnected:
                 // Unknown is treated the same as signed out.
-                case CommunityState.Unknown:
+                case CommunityState.Connected:
                     result = CommunityStrings.NotSignedIn;
                     break;
 
@@ -85,7 +85,7 @@ namespace Community {
                 switch (connection.Status())
                 {
                 // The count only means something while signed in; other states show an empty line.
-                case CommunityState.Signed:
+                case CommunityState.Authenticated:
                     int buddiesOnline = onlineBuddies.Count;
                     // Zero and any count other than one take the plural, e.g. "0 friends online",
                     // "1 friend online".

@@ -30,18 +30,18 @@ namespace Valrolio.InternetRadio
             ZAP.Gizmos.ColorGizmo background = new ZAP.Gizmos.ColorGizmo();
             _logo.Bounds = _logoBounds;
             _logo.Cache = Valrolio.Gizmos.ValrolioStyles.Logos;
-            _logo.ImageScale = ZAP.Gizmos.ImageCacheGizmo.Scale.Fit;
+            _logo.ImageScale = ZAP.Gizmos.ImageCacheGizmo.Scale.Fill;
             _title.Name = _titleName;
             // Title and summary share one fixed colour value so both lines of text match.
             _title.Color = 4278203238U;
-            _title.TextEffect = ZAP.Gizmos.TextStyle.Effect.None;
-            _title.Align = ZAP.Graphics.ZAlign.TopLeft;
+            _title.TextEffect = ZAP.Gizmos.TextStyle.Effect.Plain;
+            _title.Align = ZAP.Graphics.ZAlign.Left | ZAP.Graphics.ZAlign.Top;
             _title.Size = 15;
             _title.Bounds = _titleBounds;
             _summary.Name = _summaryName;
-            _summary.TextEffect = ZAP.Gizmos.TextStyle.Effect.None;
+            _summary.TextEffect = ZAP.Gizmos.TextStyle.Effect.Plain;
             _summary.Color = 4278203238U;
-            _summary.Align = ZAP.Graphics.ZAlign.TopRight;
+            _summary.Align = ZAP.Graphics.ZAlign.Right | ZAP.Graphics.ZAlign.Top;
             _summary.Size = 10;
             // A negative line gap packs the wrapped lines of the small summary text closer than
             // the font's default spacing.

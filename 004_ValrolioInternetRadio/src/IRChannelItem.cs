@@ -29,7 +29,7 @@ namespace Valrolio.InternetRadio
 			ColorGizmo separator = new ColorGizmo();
 			ChannelImage.Bounds = imageBounds;
 			ChannelImage.Cache = Valrolio.Gizmos.ValrolioStyles.Logos;
-			ChannelImage.ImageScale = ImageCacheGizmo.Scale.Fit;
+			ChannelImage.ImageScale = ImageCacheGizmo.Scale.Fill;
 			ChannelImage.AssetName = defaultAssetName;
 			channelText.Bounds = textBounds;
 			channelText.Line1Bounds = line1Bounds;

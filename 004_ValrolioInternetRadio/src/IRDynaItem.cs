@@ -32,17 +32,17 @@ namespace Valrolio.InternetRadio
             _logo.Cache = Valrolio.Gizmos.ValrolioStyles.Logos;
             // This row aligns its logo middle-left and sets no scale mode, unlike the category
             // row, which scales its logo to fit.
-            _logo.Align = ZAP.Graphics.ZAlign.MiddleLeft;
+            _logo.Align = ZAP.Graphics.ZAlign.Left | ZAP.Graphics.ZAlign.Center;
             _title.Name = _titleName;
             _title.Color = 4278203238U;
-            _title.TextEffect = ZAP.Gizmos.TextStyle.Effect.None;
-            _title.Align = ZAP.Graphics.ZAlign.TopLeft;
+            _title.TextEffect = ZAP.Gizmos.TextStyle.Effect.Plain;
+            _title.Align = ZAP.Graphics.ZAlign.Left | ZAP.Graphics.ZAlign.Top;
             _title.Size = 15;
             _title.Bounds = _titleBounds;
             _summary.Name = _summaryName;
-            _summary.TextEffect = ZAP.Gizmos.TextStyle.Effect.None;
+            _summary.TextEffect = ZAP.Gizmos.TextStyle.Effect.Plain;
             _summary.Color = 4278203238U;
-            _summary.Align = ZAP.Graphics.ZAlign.TopRight;
+            _summary.Align = ZAP.Graphics.ZAlign.Right | ZAP.Graphics.ZAlign.Top;
             _summary.Size = 10;
             _summary.LineGap = -2;
             _summary.Bounds = _summaryBounds;

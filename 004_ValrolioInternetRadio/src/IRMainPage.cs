@@ -37,8 +37,8 @@ namespace Valrolio.InternetRadio
 			WifiList.OnCreateItem += ItemCreator;
 			EmptyInfo.EmptyText = InternetRadioStrings.EmptyText;
 			EmptyInfo.Color=ValrolioStyles.Grey1;
-			EmptyInfo.TextEffect = TextStyle.Effect.None;
-			EmptyInfo.Align = ZAlign.ALIGN_TOP_LEFT;
+			EmptyInfo.TextEffect = TextStyle.Effect.Plain;
+			EmptyInfo.Align = ZAlign.Left | ZAlign.Top;
 			EmptyInfo.Size = 14;
 			EmptyInfo.Bounds = emptyInfoBounds;
 			StatusText.Bounds = statusTextBounds;

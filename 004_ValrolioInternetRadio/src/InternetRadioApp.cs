@@ -142,7 +142,7 @@ namespace Valrolio.InternetRadio
 		/// </summary>
 		private void InitializeWifi(IZDataState state)
 		{
-			if (state != null && state.Status == ZDataStatus.Stale)
+			if (state != null && state.Status == ZDataStatus.Expired)
 			{
 				ZNetworkManager.Instance.Setup();
 			}
@@ -369,7 +369,7 @@ namespace Valrolio.InternetRadio
 
 				// Only a stale list on a main page reloads on connect, and the lease is extended
 				// before the reload starts.
-				if (dataState != null && dataState.Status == ZDataStatus.Stale)
+				if (dataState != null && dataState.Status == ZDataStatus.Expired)
 				{
 					GetMoreWifi();
 					dataState.Refresh();

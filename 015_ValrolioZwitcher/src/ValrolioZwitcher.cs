@@ -191,7 +191,7 @@ namespace ValrolioZwitcher
 
 				long now = ZAnimation.Now;
 				ZAnimation animation =
-					new ZAnimation(now, 250, ZMotion.SlideUp);
+					new ZAnimation(now, 250, ZMotion.EASE_OUT);
 
 				if (defaultSelection)
 				{
@@ -211,7 +211,7 @@ namespace ValrolioZwitcher
 			{
 				inactivityTimer.Cancel();
 
-				ZAnimation up = new ZAnimation(250, ZMotion.SlideDown);
+				ZAnimation up = new ZAnimation(250, ZMotion.EASE_IN);
 				ZAnimation down = new ZAnimation(up.EndTime, 1);
 
 				menu.SetBounds(new ZRectangle(0, ZView.RootView.Height - 50, ZView.RootView.Width, menu.Height), up);

@@ -153,7 +153,7 @@ namespace ValrolioZwitcher
 			Spin(ZTime.Now, 0);
 			label.Transparency = 0;
 
-			ZMotion motion = ZMotion.Arc | ZMotion.Linear;
+			ZMotion motion = ZMotion.EASE_OUT | ZMotion.LINEAR;
 			ZAnimation up = new ZAnimation(now, 150, motion);
 			ZAnimation down = new ZAnimation(now+150, 250, motion);
 
@@ -168,7 +168,7 @@ namespace ValrolioZwitcher
 				}
 			}
 
-			label.SetTransparency(255, new ZAnimation(now+100, 500, ZMotion.SlideDown));
+			label.SetTransparency(255, new ZAnimation(now+100, 500, ZMotion.EASE_IN));
 		}
 
 		/// <summary>
@@ -288,9 +288,9 @@ namespace ValrolioZwitcher
 			{
 				if (bonk && !endBonkReached)
 				{
-					if (!ZSystemSounds.IsSoundPlaying(ZSounds.REACH_END))
+					if (!ZSystemSounds.IsSoundPlaying(ZSounds.end))
 					{
-						ZSystemSounds.Play(ZSounds.REACH_END);
+						ZSystemSounds.Play(ZSounds.end);
 					}
 					endBonkReached = true;
 				}
@@ -300,27 +300,27 @@ namespace ValrolioZwitcher
 				turning = false;
 				turns = 0;
 
-				LayoutIcons(new ZAnimation(wheelspeed/2, ZMotion.SlideUp), true);
+				LayoutIcons(new ZAnimation(wheelspeed/2, ZMotion.EASE_OUT), true);
 				Zwapplet cur = items[index] as Zwapplet;
 				labelText.SetResource(new ZText(cur.label, "default", 13, ValrolioStyles.AlmostBlack), ZAlign.Center);
-				label.SetTransparency(255, new ZAnimation(wheelspeed, ZMotion.SlideDown));
+				label.SetTransparency(255, new ZAnimation(wheelspeed, ZMotion.EASE_IN));
 			}
 			else
 			{
-				ZSystemSounds.Play(ZSounds.SPIN_TICK);
+				ZSystemSounds.Play(ZSounds.right);
 				endBonkReached = false;
 
-				ZMotion motion = ZMotion.None;
+				ZMotion motion = ZMotion.LINEAR;
 				if (!turning)
 				{
-					motion |= ZMotion.SlideDown;
+					motion |= ZMotion.EASE_IN;
 				}
 
 				// Arc easing only on the last queued step, so fast spins stay linear until they
 				// land.
 				if (turns == 0)
 				{
-					motion |= ZMotion.Arc;
+					motion |= ZMotion.EASE_OUT;
 				}
 
 				if (!turning)
@@ -415,35 +415,35 @@ namespace ValrolioZwitcher
 			{
 				switch (button.Button)
 				{
-				case ZButton.PLUS:
-				case ZButton.REW_PREVIOUS:
-					if (button.State == ZButtonState.Down)
+				case ZButton.Up:
+				case ZButton.Previous:
+					if (button.State == ZButtonState.Pressed)
 					{
 						Turn(-1);
 					}
 					return true;
 
-				case ZButton.MINUS:
-				case ZButton.NEXT:
-					if (button.State == ZButtonState.Down)
+				case ZButton.Down:
+				case ZButton.Next:
+					if (button.State == ZButtonState.Pressed)
 					{
 						Turn(1);
 					}
 					return true;
 
-				case ZButton.ENTER:
-					if (button.State == ZButtonState.Down)
+				case ZButton.Select:
+					if (button.State == ZButtonState.Pressed)
 					{
 						Select();
 					}
 					return true;
 
 				// These buttons are consumed here, so they do nothing while the wheel has focus.
-				case ZButton.PLAY_PAUSE:
-				case ZButton.ZUNE:
-				case ZButton.BACK:
-				case ZButton.VOLUME_UP:
-				case ZButton.VOLUME_DOWN:
+				case ZButton.PlayPause:
+				case ZButton.Home:
+				case ZButton.Back:
+				case ZButton.Louder:
+				case ZButton.Quieter:
 					return true;
 
 				}

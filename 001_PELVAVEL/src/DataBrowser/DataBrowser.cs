@@ -48,15 +48,15 @@ public class DataBrowserStyles {
 	public static readonly TextStyle HeaderStyle
 		= new TextStyle( ZStrings.Default, (uint)ZColors.Orange, 10, ZAlign.Left );
 	public static readonly TextStyle ItemTextStyle
-		= new TextStyle( ZStrings.Default, TextColor, 12, ZAlign.TopLeft );
+		= new TextStyle( ZStrings.Default, TextColor, 12, ZAlign.Left | ZAlign.Top );
 	public static readonly TextStyle TypeTextStyle
-		= new TextStyle( ZStrings.Default, TextColor, 8, ZAlign.TopLeft, ZAlign.Bottom );
+		= new TextStyle( ZStrings.Default, TextColor, 8, ZAlign.Left | ZAlign.Top, ZAlign.Bottom );
 	public static readonly TextStyle StatusTextStyle
 		= new TextStyle( ZStrings.Default, TextColor, 8, ZAlign.Left );
 	public static readonly TextStyle TotalTextStyle
 		= new TextStyle( ZStrings.Default, TextColor, 8, ZAlign.Left );
 	public static readonly TextStyle PathTextStyle
-		= new TextStyle( ZStrings.Default, TextColor, 8, ZAlign.TopLeft, ZAlign.Top );
+		= new TextStyle( ZStrings.Default, TextColor, 8, ZAlign.Left | ZAlign.Top, ZAlign.Top );
 }
 
 public class DataBrowserPageStackGizmo : PageStackGizmo {
@@ -216,7 +216,7 @@ public class DataBrowserApp : ZApplet, IZEventHandler {
 			state.OnStateChange += myStateDelegate;
 			// A list still in the Initialized state is loaded right away only when the network can
 			// be set up; otherwise NetworkHandler loads it once a connection is reported.
-			if (state.Status == ZDataStatus.Initialized && ZNetworkManager.Instance.Setup()) {
+			if (state.Status == ZDataStatus.Error && ZNetworkManager.Instance.Setup()) {
 				state.Refresh();
 			}
 		}
@@ -249,7 +249,7 @@ public class DataBrowserApp : ZApplet, IZEventHandler {
 			top.Status.Text = status.ToString();
 		}
 		switch (status) {
-		case ZDataStatus.DataLoaded:
+		case ZDataStatus.Ready:
 			// DataLoaded unwinds pages until the page whose model raised the event is on top, then
 			// pops that page as well. Because the loop stops at one page, the root page is never
 			// removed; if the loading page was the root, the final Pop does nothing.
@@ -280,7 +280,7 @@ public class DataBrowserApp : ZApplet, IZEventHandler {
 			IZDataState state = top.List.Model as IZDataState;
 			// Only the list on the top page is reloaded on connect; a pending list on a lower page
 			// stays Initialized.
-			if (state != null && state.Status == ZDataStatus.Initialized) {
+			if (state != null && state.Status == ZDataStatus.Error) {
 				ZNetworkManager.Instance.RequestMoreSecondsOfWifi(sDataBrowser, 300);
 				state.Refresh();
 			}
@@ -295,7 +295,7 @@ public class DataBrowserApp : ZApplet, IZEventHandler {
 	}
 
     public void HandlePropertySelect( ZAlertArgs args, ZAlertResult result ) {
-        if ( result == ZAlertResult.Affirmative ) {
+        if ( result == ZAlertResult.OK ) {
 			PropertyAlertArgs	pargs = (PropertyAlertArgs)args;
 			ZString prop = (ZString)pargs.Data;
 			// The added None choice is skipped through this check on its leading '<'.
@@ -357,7 +357,7 @@ public class DataBrowserApp : ZApplet, IZEventHandler {
 		if (buttonEvent != null) {
 			switch (buttonEvent.Button) {
 			case ZButton.Right:
-			case ZButton.Menu:
+			case ZButton.Options:
 				// Show item properties
 				IZDataItem item = top.List.Current;
 				// Plain ZDataItem rows have no properties of their own beyond their label, so no
@@ -366,7 +366,7 @@ public class DataBrowserApp : ZApplet, IZEventHandler {
 					PushDetails(item);
 				}
 				return true;
-			case ZButton.Play:
+			case ZButton.PlayPause:
 				// Play selected media, channel or collection.
 				item = top.List.Current;
 				ZChannel chan = item as ZChannel;
@@ -385,7 +385,7 @@ public class DataBrowserApp : ZApplet, IZEventHandler {
 					return true;
 				}
 				return true;
-			case ZButton.Skip:
+			case ZButton.Next:
 				// Delete Media
 				item = top.List.Current;
 				media = item as ZMediaObject;
@@ -394,7 +394,7 @@ public class DataBrowserApp : ZApplet, IZEventHandler {
 					return true;
 				}
 				return true;
-			case ZButton.OK:
+			case ZButton.Select:
 				// Play selected media or selected media in collection.
 				item = top.List.Current;
 				media = item as ZMediaObject;

@@ -74,7 +74,7 @@ namespace PELVAVEL
 			Timeout = 20000;
 			icon.Bounds = new ZRectangle(0, 45, 48, 30);
 			icon.AssetName = IconAssetName;
-			icon.Align = ZAlign.BottomRight;
+			icon.Align = ZAlign.Right | ZAlign.Bottom;
 			header.Bounds = new ZRectangle(96, 40, 544, 40);
 			header.Text = DataBrowserStrings.SelectProperty;
 			header.Style = DataBrowserStyles.AlertHeaderStyle;
@@ -168,7 +168,7 @@ namespace PELVAVEL
 			Timeout = 10000;
 			icon.Bounds = new ZRectangle(0, 45, 48, 30);
 			icon.AssetName = IconAssetName;
-			icon.Align = ZAlign.BottomRight;
+			icon.Align = ZAlign.Right | ZAlign.Bottom;
 			header.Bounds = new ZRectangle(96, 40, 296, 40);
 			header.Text = DataBrowserStrings.Message;
 			header.Style = DataBrowserStyles.AlertHeaderStyle;

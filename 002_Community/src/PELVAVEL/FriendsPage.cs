@@ -131,7 +131,7 @@ namespace Community.PELVAVEL
 				avatarImage.Align = ZAlign.Top | ZAlign.Left;
 
 				nameText.Bounds = new ZRectangle( 45, 0, 168, 43 );
-				nameText.Align = ZAlign.Left | ZAlign.Middle;
+				nameText.Align = ZAlign.Left | ZAlign.Center;
 				nameText.Size = 15;
 
 				statusText.Bounds = new ZRectangle( 45, 45, 168, 12 );

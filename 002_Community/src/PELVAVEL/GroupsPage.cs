@@ -176,7 +176,7 @@ namespace Community.PELVAVEL
 				background.Align = ZAlign.Top;
 
 				nameText.Bounds = new ZRectangle( 10, 0, 220, 43 );
-				nameText.Align = ZAlign.Left | ZAlign.Middle;
+				nameText.Align = ZAlign.Left | ZAlign.Center;
 				nameText.Size = 15;
 
 				onlineText.Bounds = new ZRectangle( 10, 45, 220, 12 );

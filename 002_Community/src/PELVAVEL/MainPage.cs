@@ -23,7 +23,7 @@ namespace Community.PELVAVEL
             this.MainList.LineHeight = 69;
             this.MainList.Scrollbar = Scroller;
             // Only the selected row scrolls its contents.
-            this.MainList.ScrollingItem = ScrollingItems.SelectedOnly;
+            this.MainList.ScrollingItem = ScrollingItems.Selection;
             // The three menu rows are fixed, and they show in the order they are added here.
             ZDataListArray c1 = new ZDataListArray();
             YahooMessengerItem_3 c2 = new YahooMessengerItem_3();
@@ -74,7 +74,7 @@ namespace Community.PELVAVEL
                 g1.Align = ZAlign.Left;
                 g2.Bounds = MainPage._z20;
                 g2.Text = CommunityStrings.YahooMessengerTitle;
-                g2.Align = ZAlign.BottomLeft;
+                g2.Align = ZAlign.Left | ZAlign.Bottom;
                 g2.Size = 15;
                 _g13.Bounds = MainPage._z21;
                 _g13.Size = 12;
@@ -128,7 +128,7 @@ namespace Community.PELVAVEL
                 g1.Align = ZAlign.Left;
                 g2.Bounds = MainPage._z20;
                 g2.Text = CommunityStrings.OthersNearbyTitle;
-                g2.Align = ZAlign.BottomLeft;
+                g2.Align = ZAlign.Left | ZAlign.Bottom;
                 g2.Size = 15;
                 _g25.Bounds = MainPage._z21;
                 _g25.Size = 12;
@@ -175,7 +175,7 @@ namespace Community.PELVAVEL
                 g1.Align = ZAlign.Left;
                 g2.Bounds = MainPage._z36;
                 g2.Text = CommunityStrings.RecommendationsTitle;
-                g2.Align = ZAlign.Center|ZAlign.BottomLeft;
+                g2.Align = ZAlign.Center|ZAlign.Left | ZAlign.Bottom;
                 g2.Size = 15;
                 _g30.Bounds = MainPage._z22;
                 _g30.Size = 12;

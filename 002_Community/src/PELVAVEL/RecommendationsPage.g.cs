@@ -26,7 +26,7 @@ namespace Community.PELVAVEL
 			this.List = this.myList;
 			this.myList.Bounds = _listBounds;
 			this.myList.Scrollbar = this.Scroller;
-			this.myList.ScrollingItem = ScrollingItems.Focused;
+			this.myList.ScrollingItem = ScrollingItems.Selection;
 			this.myList.StatusGizmo = this.EmptyText;
 			IZDataList dataList = ZData.Resolve(_listModel);
 			this.myList.Model = dataList;

@@ -44,10 +44,10 @@ namespace Community.PELVAVEL
 			userNameText.Align = ZAlign.Left | ZAlign.Bottom;
 			titleText.Bounds = new ZRectangle( 40, 24, 158, 14 );
 			titleText.Size = 12;
-			titleText.Align = ZAlign.Left | ZAlign.Middle | ZAlign.Bottom;
+			titleText.Align = ZAlign.Left | ZAlign.Center | ZAlign.Bottom;
 			artistText.Bounds = new ZRectangle( 40, 32, 158, 14 );
 			artistText.Size = 12;
-			artistText.Align = ZAlign.Left | ZAlign.Middle | ZAlign.Bottom;
+			artistText.Align = ZAlign.Left | ZAlign.Center | ZAlign.Bottom;
 
 			// The avatar shares the background's 43 by 43 box and is attached after it, so it
 			// draws on top; "music.png" is its asset name until the URL image is available from

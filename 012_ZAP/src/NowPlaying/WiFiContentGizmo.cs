@@ -45,7 +45,7 @@ public class WiFiContentGizmo : Gizmo {
     /// the raw code name on the second line.
     /// </summary>
     public void DisplayTuningStatus (ZResultCode errorCode) {
-        if (errorCode == ZResultCode.NoError) {
+        if (errorCode == ZResultCode.OK) {
             Artist.Text = NowPlayingStrings.Tuning;
             Track.Text = null;
         }

@@ -42,7 +42,7 @@ public class SatContentGizmo : Gizmo {
     /// the raw code name.
     /// </summary>
     public virtual void DisplayTuningStatus(ZResultCode errorCode) {
-        if (errorCode == ZResultCode.NoError) {
+        if (errorCode == ZResultCode.OK) {
             Artist.Text = NowPlayingStrings.Tuning;
             Track.Text = null;
         }

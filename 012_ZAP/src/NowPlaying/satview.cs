@@ -321,7 +321,7 @@ public class PlayerGizmo: PageGizmo {
         if (doNotUpdate) {
             if (    (state.PlayerState.PlayMode == ZMediaPlayer.PlayMode.Stop)
                     && (state.ChannelStatus == SPTuneStatus.Successful)
-                    && (state.PlayerState.PlaybackError == PlaybackError.NoError)) {
+                    && (state.PlayerState.PlaybackError == ZResultCode.OK)) {
                 return;
             }
             doNotUpdate = false;

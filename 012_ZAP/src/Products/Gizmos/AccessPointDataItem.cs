@@ -43,7 +43,7 @@ public class AccessPointDataItem : ZDataItem
 			{
 				icon = GetLockIcon();
 			}
-			else if (accessPoint.Cipher != ZWiFiAccessPoint.ChipherAlgorithm.None)
+			else if (accessPoint.Cipher != ZWiFiCipher.Clear)
 			{
 				icon = GetLockIcon();
 			}
@@ -131,7 +131,7 @@ public class AccessPointDataItem : ZDataItem
 			{
 				ap.Configure(privateNetDescriptor);
 			}
-			if ((ap.Cipher != ZWiFiAccessPoint.ChipherAlgorithm.None ) && (privateNetDescriptor == null))
+			if ((ap.Cipher != ZWiFiCipher.Clear ) && (privateNetDescriptor == null))
 			{
 				ZEventDistributor.Instance.DistributeEvent(new NetworkKeyPromptEvent(ap));
 			}

@@ -284,7 +284,7 @@ namespace Products.Gizmos
             // A hidden access point found by name takes precedence over the list. If it has no
             // cipher, it is joined directly without asking for a key.
             if (wifiSetup.HiddenAP != null) {
-                if (wifiSetup.HiddenAP.Cipher != ZCipherType.None) {
+                if (wifiSetup.HiddenAP.Cipher != ZWiFiCipher.Clear) {
                     ShowNetworkKeyEntry(wifiSetup.HiddenAP);
                 } else {
                     wifiSetup.Connect(wifiSetup.HiddenAP);
@@ -458,7 +458,7 @@ namespace Products.Gizmos
         private void ChangePasswordConnection(object data)
         {
             if (wifiSetup.AccessPoint != null) {
-                if (wifiSetup.AccessPoint.Cipher != ZCipherType.None) {
+                if (wifiSetup.AccessPoint.Cipher != ZWiFiCipher.Clear) {
                     ShowNetworkKeyEntry(wifiSetup.AccessPoint);
                 } else {
                     wifiSetup.Connect(wifiSetup.AccessPoint);

@@ -33,16 +33,16 @@ namespace Products.Gizmos
 			if (buttonEvent != null)
 			{
 				if (buttonEvent.Button == ZButton.Select
-					|| (int) ZButton.N0 <= (int) buttonEvent.Button
-					&&  (int) buttonEvent.Button <= (int) ZButton.N9)
+					|| (int) ZButton.Num0 <= (int) buttonEvent.Button
+					&&  (int) buttonEvent.Button <= (int) ZButton.Num9)
 				{
 					DigitLoopGizmo digitLoop = focus as DigitLoopGizmo;
 					if (digitLoop != null)
 					{
-						if ((int) ZButton.N0 <= (int) buttonEvent.Button
-							&&  (int) buttonEvent.Button <= (int) ZButton.N9)
+						if ((int) ZButton.Num0 <= (int) buttonEvent.Button
+							&&  (int) buttonEvent.Button <= (int) ZButton.Num9)
 						{
-							digitLoop.Index = (int) buttonEvent.Button - (int) ZButton.N0;
+							digitLoop.Index = (int) buttonEvent.Button - (int) ZButton.Num0;
 						}
 						// On the last digit the key is not handled here, so the page's owner can
 						// act on completion.

@@ -141,7 +141,7 @@ namespace Valrolio.Gizmos {
 		}
 
 		protected virtual void HandleUpdate(IZDataList list, ZDataListUpdate update, int pos, int nitems) {
-			if (update == ZDataListUpdate.Clear) {
+			if (update == ZDataListUpdate.Delete) {
 				// A cleared list hides the overlay.
 				ShowLoadingOverlay(false);
 			}

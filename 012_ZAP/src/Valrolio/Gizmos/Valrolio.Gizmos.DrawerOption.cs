@@ -351,7 +351,7 @@ namespace Valrolio.Gizmos
 
 		protected virtual void HandleUpdate(IZDataList changeList, ZDataListUpdate update, int pos, int nitems)
 		{
-			if (update == ZDataListUpdate.Append)
+			if (update == ZDataListUpdate.Insert)
 			{
 				// The placeholder is removed only when it is the sole entry, on the first append.
 				if (Model != null && Model.Count == 1 && Model[0] is RecommendNoBuddiesOption)

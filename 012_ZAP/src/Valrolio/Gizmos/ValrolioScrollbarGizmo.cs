@@ -100,7 +100,7 @@ namespace Valrolio.Gizmos
                     {
                         int left;
                         
-                        if (anchor == AnchorFlavor.Left)
+                        if (anchor == AnchorFlavor.Start)
                         {
                             left = pos + margin;
                         }
@@ -131,7 +131,7 @@ namespace Valrolio.Gizmos
                     
                     if (carView != null)
                     {
-                        if (anchor == AnchorFlavor.Left)
+                        if (anchor == AnchorFlavor.Start)
                         {
                             top = pos + margin;
                         }

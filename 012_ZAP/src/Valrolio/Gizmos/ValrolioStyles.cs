@@ -86,14 +86,14 @@ namespace Valrolio.Gizmos
 		public static readonly TextStyle HelpStyle           = new TextStyle(16, Gray);
 		public static readonly TextStyle TermStyle           = new TextStyle(16, DarkBlue);
 		public static readonly TextStyle MatchStyle          = new TextStyle(16, MatchColor);
-		public static readonly TextStyle MatchStyleEllipse   = new TextStyle(16, MatchColor, Font.PLAIN, ZAlign.End);
-		public static readonly TextStyle HintLeftStyle       = new TextStyle(12, HintColor, Font.PLAIN, ZAlign.End | ZAlign.Center);
-		public static readonly TextStyle HintRightStyle      = new TextStyle(12, HintColor, Font.PLAIN, ZAlign.Start | ZAlign.Center);
+		public static readonly TextStyle MatchStyleEllipse   = new TextStyle(16, MatchColor, Font.PLAIN, ZAlign.Right);
+		public static readonly TextStyle HintLeftStyle       = new TextStyle(12, HintColor, Font.PLAIN, ZAlign.Right | ZAlign.Center);
+		public static readonly TextStyle HintRightStyle      = new TextStyle(12, HintColor, Font.PLAIN, ZAlign.Left | ZAlign.Center);
 
 		//
 		// Sound loading
 		//
-		public static readonly ZSounds   BonkSound           = new ZSounds(FileStructure.pathForSkinsValrolio + FileStructure.DeviceFileSeparator + @"sound_en-US" + FileStructure.DeviceFileSeparator + @"alert_when_speech-done.wav");
+		public static readonly ZSound   BonkSound           = new ZSound(FileStructure.pathForSkinsValrolio + FileStructure.DeviceFileSeparator + @"sound_en-US" + FileStructure.DeviceFileSeparator + @"alert_when_speech-done.wav");
 		
 		//
 		// Layer constants (from bottom to top)
@@ -128,15 +128,14 @@ namespace Valrolio.Gizmos
 		public static readonly ZString sTransient = @"";
 
 		/// <summary>
-		/// The constructor arguments are not described by the code shown; each cache has its own
-		/// values.
+		/// Each cache is named by its path above; its budget is the product of its three figures, in KB.
 		/// </summary>
-		public static readonly ZImageCache AlbumArt = new ZImageCache(20, 116, 20);
-		public static readonly ZImageCache Thumbnails = new ZImageCache(20, 49, 10);
-		public static readonly ZImageCache Logos = new ZImageCache(20, 49, 10);
-		public static readonly ZImageCache Photos = new ZImageCache(20, 175, 20);
-		public static readonly ZImageCache Avatars = new ZImageCache(20, 100, 50);
-		public static readonly ZImageCache Transient = new ZImageCache(10, 0, 1);
+		public static readonly ZImageCache AlbumArt = new ZImageCache(sAlbumArt, 20 * 116 * 20 * 1024);
+		public static readonly ZImageCache Thumbnails = new ZImageCache(sThumbnails, 20 * 49 * 10 * 1024);
+		public static readonly ZImageCache Logos = new ZImageCache(sLogos, 20 * 49 * 10 * 1024);
+		public static readonly ZImageCache Photos = new ZImageCache(sPhotos, 20 * 175 * 20 * 1024);
+		public static readonly ZImageCache Avatars = new ZImageCache(sAvatars, 20 * 100 * 50 * 1024);
+		public static readonly ZImageCache Transient = new ZImageCache(sTransient, 10 * 0 * 1 * 1024, true);
 
 		/// <summary>
 		/// Inner class to ZAP.Core.ZComponent, set up to execute the above static constructor and initialize a few things.

@@ -141,7 +141,7 @@ namespace Valrolio.MediaConductor
 			{
 				// If we are not connect/disconnected OR aren't supposed to be connected we need to drop this.
 				if (networkIsUp && dataHasFlowed && lastRetune < DateTime.UtcNow
-					&& ZResultCode.ZAPtuneCancel != thisState.ProviderState.ChannelError
+					&& ZResultCode.CANCELLED != thisState.ProviderState.ChannelError
 					)
 				{
 					if (SPTuneStatus.ConnectionLost == thisState.ChannelStatus ||
@@ -284,7 +284,7 @@ namespace Valrolio.MediaConductor
 		{
 			lock (conductorLock)
 			{
-				if (ZPowerManager.SleepNotificationType.SasSleep == type)
+				if (ZPowerManager.SleepNotificationType.Sleep == type)
 				{
 					ZMediaConductorState conductorState = State;
 					if (conductorState.PlayerState.MediaIter != null)
@@ -387,11 +387,11 @@ namespace Valrolio.MediaConductor
 								{
 									// A channel that was playing is reported as lost. A queued
 									// channel that never started is reported as failed.
-									privateProviderState = ZMediaProviderState.StateCreator( privateProviderState, SPTuneStatus.ConnectionLost, ZResultCode.ErrStreamConnectionLost);
+									privateProviderState = ZMediaProviderState.StateCreator( privateProviderState, SPTuneStatus.ConnectionLost, ZResultCode.EPIPE);
 								}
 								else
 								{
-									privateProviderState = ZMediaProviderState.StateCreator( privateProviderState, SPTuneStatus.Failed, ZResultCode.ErrUnknownState);
+									privateProviderState = ZMediaProviderState.StateCreator( privateProviderState, SPTuneStatus.Failed, ZResultCode.FAIL);
 								}
 								if (t1)
 								{
@@ -669,6 +669,11 @@ namespace Valrolio.MediaConductor
 		#endregion // overrides
 
 		#region Member Functions
+
+		private ValrolioMediaConductor(ZString name) : base(name)
+		{
+			valrolioInstance = this;
+		}
 
 		public override void Start(params object[] args)
 		{

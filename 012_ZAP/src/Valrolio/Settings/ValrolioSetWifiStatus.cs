@@ -107,7 +107,7 @@ public class ValrolioSetWifiStatus : SettingsNodeInfoWithStatus, IDrawerProvider
 			ZCheckNetworkStatus nwStatus = ZNetworkProvider.Instance.NetworkCheckStatus;
 			// A failed network check shows ahead of the disconnect cause; any other status falls
 			// through to that cause.
-			if (WifiPowered && !WifiConnected && nwStatus != ZCheckNetworkStatus.Clean )
+			if (WifiPowered && !WifiConnected && nwStatus != ZCheckNetworkStatus.Success )
 			{
 				switch (nwStatus)
 				{

@@ -92,7 +92,7 @@ namespace Valrolio.Toolbox {
              
     public void SetDefaults() {
       ZResultCode err = ValrolioAutoDelete_SetDefaults(_obj); 
-      if (err != ZResultCode.kSuccess) { 
+      if (err != ZResultCode.OK) { 
         // Any result other than kSuccess is turned into a ZException carrying the native code.
         throw new ZException(err, "ValrolioStoragePolicy.SetDefaults()");
       }
@@ -130,7 +130,7 @@ namespace Valrolio.Toolbox {
       // Media objects with no implementation name are ignored.
       if (mobj.ImplementationName == null) { return; } 
 
-      if (changeType == ZMediaManager.ChangeType.Changed) {
+      if (changeType == ZMediaManager.ChangeType.Updated) {
         if (!longListRebuildTimer.Running) {
           longListRebuildTimer.Reset(kLongTableRebuildTimeout);
         }

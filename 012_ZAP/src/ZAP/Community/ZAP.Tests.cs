@@ -24,7 +24,7 @@ namespace ZAP.Community
         ZAP.Core.ZResultCode resultCode = NZAuthenticationFailedEvent_GetMessage(_obj,out result);
         // Any native result other than kCode_OK yields null rather than an exception, so callers
         // must null-check Message.
-        if(resultCode != ZAP.Core.ZResultCode.kCode_OK) { return null; }
+        if(resultCode != ZAP.Core.ZResultCode.OK) { return null; }
         // Inflate is given only the handle here, so the managed type comes from the native object,
         // and the cast assumes it is a ZString.
         return (ZAP.Core.ZString)ZAP.Core.ZObject.Inflate(result); 
@@ -144,7 +144,7 @@ namespace ZAP.Community
       {
         IntPtr result;
         ZAP.Core.ZResultCode resultCode = NZGroup_GetName(_obj, out result);
-        if (resultCode != ZAP.Core.ZResultCode.kCode_OK)
+        if (resultCode != ZAP.Core.ZResultCode.OK)
         {
           return null;
         }
@@ -160,7 +160,7 @@ namespace ZAP.Community
     {
       IntPtr bl;
       ZAP.Core.ZResultCode resultCode = NZGroup_GetBuddies(_obj, (int)category, out bl);
-      if(resultCode != ZAP.Core.ZResultCode.kCode_OK) { return null; }
+      if(resultCode != ZAP.Core.ZResultCode.OK) { return null; }
       return (ZAP.Core.IZDataList)ZAP.Core.ZObject.Inflate(bl);
     }
 

@@ -103,7 +103,7 @@ namespace ZAP.Community
                 ZResultCode result = NZBuddy_GetGroup(_obj, ref obj);
 
                 // Any result other than Ok gives null instead of throwing.
-                if (result != ZResultCode.Ok)
+                if (result != ZResultCode.OK)
                 {
                     return null;
                 }
@@ -145,7 +145,7 @@ namespace ZAP.Community
                 IntPtr value = IntPtr.Zero;
                 ZResultCode result = NZBuddy_GetPhoto(_obj, ref value);
 
-                if (result != ZResultCode.Ok)
+                if (result != ZResultCode.OK)
                 {
                     return null;
                 }
@@ -169,7 +169,7 @@ namespace ZAP.Community
                 IntPtr obj = IntPtr.Zero;
                 ZResultCode result = NZBuddy_GetMedia(_obj, ref obj);
 
-                if (result != ZResultCode.Ok)
+                if (result != ZResultCode.OK)
                 {
                     return null;
                 }
@@ -245,7 +245,7 @@ namespace ZAP.Community
             IntPtr value = IntPtr.Zero;
             ZResultCode result = NZBuddy_GetForeignId(_obj, network._obj, ref value);
 
-            if (result != ZResultCode.Ok)
+            if (result != ZResultCode.OK)
             {
                 return null;
             }

@@ -248,7 +248,7 @@ namespace ZAP.Community
       ZResultCode result = NZCommunityConnection_GetNetwork(_obj, ref network);
       // A failed native call gives null rather than an exception. FirstName, LastName and Photo
       // follow the same rule.
-      if (result != ZResultCode.kSuccess)
+      if (result != ZResultCode.OK)
       {
         return null;
       }
@@ -320,7 +320,7 @@ namespace ZAP.Community
     {
       IntPtr name = IntPtr.Zero;
       ZResultCode result = NZCommunityConnection_GetFirstName(_obj, ref name);
-      if (result != ZResultCode.kSuccess)
+      if (result != ZResultCode.OK)
       {
         return null;
       }
@@ -331,7 +331,7 @@ namespace ZAP.Community
     {
       IntPtr name = IntPtr.Zero;
       ZResultCode result = NZCommunityConnection_GetLastName(_obj, ref name);
-      if (result != ZResultCode.kSuccess)
+      if (result != ZResultCode.OK)
       {
         return null;
       }
@@ -370,7 +370,7 @@ namespace ZAP.Community
     {
       IntPtr uri = IntPtr.Zero;
       ZResultCode result = NZCommunityConnection_GetPhoto(_obj, ref uri);
-      if (result != ZResultCode.kSuccess)
+      if (result != ZResultCode.OK)
       {
         return null;
       }

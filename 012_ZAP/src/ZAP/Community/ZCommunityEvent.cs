@@ -79,7 +79,7 @@ namespace ZAP.Community
       IntPtr buddyPtr = IntPtr.Zero;
       ZResultCode result = NZCommunityMessage_GetSender(_obj, ref buddyPtr);
       // Any result other than success gives a null sender.
-      if (result == ZResultCode.kSuccess)
+      if (result == ZResultCode.OK)
       {
         buddy = (ZBuddy)Inflate(buddyPtr);
       }
@@ -105,7 +105,7 @@ namespace ZAP.Community
       ZMetaData data = null;
       IntPtr dataPtr = IntPtr.Zero;
       ZResultCode result = NZRecommendation_GetMetaData(_obj, ref dataPtr);
-      if (result == ZResultCode.kSuccess)
+      if (result == ZResultCode.OK)
       {
         data = (ZMetaData)Inflate(dataPtr);
       }
@@ -136,7 +136,7 @@ namespace ZAP.Community
       {
         IntPtr msg = IntPtr.Zero;
         ZResultCode result = NZTextMessageEvent_GetMessage(_obj, ref msg);
-        if (result != ZResultCode.kSuccess)
+        if (result != ZResultCode.OK)
         {
           return null;
         }
@@ -163,7 +163,7 @@ namespace ZAP.Community
       {
         IntPtr media = IntPtr.Zero;
         ZResultCode result = NZAudioMessageEvent_GetMediaObject(_obj, ref media);
-        if (result != ZResultCode.kSuccess)
+        if (result != ZResultCode.OK)
         {
           return null;
         }
@@ -194,7 +194,7 @@ namespace ZAP.Community
       {
         IntPtr first = IntPtr.Zero;
         ZResultCode result = NZAccountInfoEvent_GetFirst(_obj, ref first);
-        if (result != ZResultCode.kSuccess)
+        if (result != ZResultCode.OK)
         {
           return null;
         }
@@ -208,7 +208,7 @@ namespace ZAP.Community
       {
         IntPtr last = IntPtr.Zero;
         ZResultCode result = NZAccountInfoEvent_GetLast(_obj, ref last);
-        if (result != ZResultCode.kSuccess)
+        if (result != ZResultCode.OK)
         {
           return null;
         }
@@ -222,7 +222,7 @@ namespace ZAP.Community
       {
         IntPtr avatar = IntPtr.Zero;
         ZResultCode result = NZAccountInfoEvent_GetAvatar(_obj, ref avatar);
-        if (result != ZResultCode.kSuccess)
+        if (result != ZResultCode.OK)
         {
           return null;
         }
@@ -250,7 +250,7 @@ namespace ZAP.Community
       {
         IntPtr buddy = IntPtr.Zero;
         ZResultCode result = NZBuddyRequestEvent_GetBuddy(_obj, ref buddy);
-        if (result != ZResultCode.kSuccess)
+        if (result != ZResultCode.OK)
         {
           return null;
         }

@@ -16,7 +16,7 @@ public class ZDebug : ZFacelessApplet, IZEventHandler
 
     public class Component : ZComponent
 	{
-	    private static readonly Type[] dependencies = new Type[] {typeof(global::ZAP.ZAPManager.Component),
+	    private static readonly Type[] dependencies = new Type[] {typeof(global::ZAP.Core.ZAPManager.Component),
 	                                                             typeof(global::ZAP.Core.ZEventDistributor.Component)};
 	    public override Type[] Dependencies
 	    {
@@ -51,7 +51,7 @@ public class ZDebug : ZFacelessApplet, IZEventHandler
 	{
 		// The debug applet runs in its own context under the root context, at below-normal
 		// priority, so periodic tasks yield to normal-priority work.
-		global::ZAP.ZContext context = new global::ZAP.ZContext(global::ZAP.ZAPManager.Instance.RootContext, new ZString("ZDebug"), this, ThreadPriority.BelowNormal, null);
+		global::ZAP.Core.ZContext context = new global::ZAP.Core.ZContext(global::ZAP.Core.ZAPManager.Instance.RootContext, new ZString("ZDebug"), this, ThreadPriority.BelowNormal, null);
 		// Start waits until the context is running, so the handlers registered in Start exist
 		// before construction returns.
 		context.WaitForRunning = true;

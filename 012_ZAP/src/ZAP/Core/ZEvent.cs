@@ -26,7 +26,7 @@ namespace ZAP.Core
 		public ZEvent(IntPtr obj) : base(obj)
 		{
 		   Time = GetLongField(timeField);
-		   Context = GetZObjectField(contextField, null) as ZContext;
+		   Context = GetZObjectField(contextField, (ZObject)null) as ZContext;
 		}
 
 		public ZEvent() : this(ZTime.Now, null)

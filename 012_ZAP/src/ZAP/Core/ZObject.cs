@@ -228,7 +228,7 @@ namespace ZAP.Core
 			// A null value is passed as a zero pointer.
 			IntPtr valuePtr = (value==null?IntPtr.Zero:value._obj);
 			ZResultCode result = NZObject_SetStringField( _obj, field._obj, valuePtr );
-			if(result!=ZResultCode.kZResultCode_Ok)
+			if(result!=ZResultCode.OK)
 				throw new ZException(result, "{0}.SetStringField({1}, {2})", GetType(), field, value);
 		}
 		#endregion
@@ -262,7 +262,7 @@ namespace ZAP.Core
 		protected void SetIntField( ZString field, int value )
 		{
 			ZResultCode result = NZObject_SetLongField( _obj, field._obj, value );
-			if(result!=ZResultCode.kZResultCode_Ok)
+			if(result!=ZResultCode.OK)
 				throw new ZException(result, "{0}.SetIntField({1}, {2})", GetType(), field, value);
 		}
 		#endregion
@@ -295,7 +295,7 @@ namespace ZAP.Core
 		protected void SetLongField( ZString field, long value )
 		{
 			ZResultCode result = NZObject_SetLongLongField( _obj, field._obj, value );
-			if(result!=ZResultCode.kZResultCode_Ok)
+			if(result!=ZResultCode.OK)
 				throw new ZException(result, "{0}.SetLongField({1}, {2})", GetType(), field, value);
 		}
 		#endregion
@@ -365,7 +365,7 @@ namespace ZAP.Core
 
 			IntPtr valuePtr = (value==null ? IntPtr.Zero : value._obj);
 			ZResultCode result = NZObject_SetNZObjectField( _obj, field._obj, valuePtr );
-			if(result!=ZResultCode.kZResultCode_Ok)
+			if(result!=ZResultCode.OK)
 				throw new ZException(result, "{0}.SetZObjectField({1}, {2})", GetType(), field, value);
 		}
 		#endregion
@@ -401,7 +401,7 @@ namespace ZAP.Core
 		protected void SetTimeField( ZString field, uint value )
 		{
 			ZResultCode result = NZObject_SetTimeField( _obj, field._obj, value );
-			if(result!=ZResultCode.kZResultCode_Ok)
+			if(result!=ZResultCode.OK)
 				throw new ZException(result, "{0}.SetTimeField({1}, {2})", GetType(), field, value);
 		}
 
@@ -436,7 +436,7 @@ namespace ZAP.Core
 		protected void SetDateTimeField( ZString field, System.DateTime value )
 		{
 			ZResultCode result = NZObject_SetTimeField( _obj, field._obj, ZAP.Core.ZTime.Unix(value) );
-			if(result!=ZResultCode.kZResultCode_Ok)
+			if(result!=ZResultCode.OK)
 				throw new ZException(result, "{0}.SetDateTimeField({1}, {2})", GetType(), field, value);
 		}
 		#endregion

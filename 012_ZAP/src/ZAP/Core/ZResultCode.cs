@@ -106,6 +106,9 @@ namespace ZAP.Core
         /// </summary>
         CORRUPTDATA = -19,
         UNSUPPORTED_VIDEO_FORMAT = -21,
+        DeviceDisabled = -22,
+        MediaProviderServiceUpdating = -23,
+        FailedNoDialog = -24,
         
     }
 }

@@ -17,7 +17,7 @@ namespace ZAP.Core {
 	    // length.
 	    IntPtr[] stringObjects = new IntPtr[length];
 	    ZResultCode result = NZStringTable_Load(source._obj, version, length, stringObjects);
-	    if (result != ZResultCode.kErrNone) {
+	    if (result != ZResultCode.OK) {
 		throw new ZException(result, "ZStringTable.Load({0}, {1}, {2}, ...)", source, version, length);
 	    }
 

@@ -107,6 +107,7 @@ namespace ZAP.Device
 			Full = 8,
             Charging = 20,
 			Unknown = 0,
+			Conditioning = 32,
 		}
 
 		public delegate void BatteryChangeDelegate(int percent,

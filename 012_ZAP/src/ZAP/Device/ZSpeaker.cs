@@ -62,7 +62,7 @@ namespace ZAP.Device
 			set
 			{
 				ZResultCode result = NZSpeaker_SetPower(_obj, (value == false) ? 0 : 1);
-				if (result != ZResultCode.ZResults_OK)
+				if (result != ZResultCode.OK)
 				{
 					throw new ZException(result, "ZSpeaker.Power={0}, Result={1}", value, result);
 				}
@@ -82,7 +82,7 @@ namespace ZAP.Device
 			set
 			{
 				ZResultCode result = NZSpeaker_SetVolume(_obj, value);
-				if (result != ZResultCode.ZResults_OK)
+				if (result != ZResultCode.OK)
 				{
 					throw new ZException(result, "ZSpeaker.Volume={0}, Result={1}", value, result);
 				}

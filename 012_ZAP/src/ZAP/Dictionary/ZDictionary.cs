@@ -20,7 +20,7 @@ namespace ZAP.Dictionary
 			// Loading runs right after native creation, and a failed load throws, so a built
 			// dictionary is always loaded.
 			ZResultCode res = NZDictionary_Load(_obj);
-			if (res != ZResultCode.kSuccess)
+			if (res != ZResultCode.OK)
 				throw new ArgumentException(uri.ToString() + ": could not load: " + res);
 		}
 

@@ -16,6 +16,8 @@ namespace ZAP.Gizmos
         #region Data
 
         private const int kNoOpenDrawer = -1;
+        public const int TAB_LEFT = 0;
+        public const int TAB_RIGHT = 1;
 
         private DrawerAlertArgs drawerArgs;
         private IDrawerProvider provider;

@@ -436,7 +436,7 @@ namespace ZAP.Gizmos
 			ZString remoteURL = ice.RemoteURI;
 			// The cache event goes to every listener, so only a successful result for this gizmo's
 			// own address triggers a reload.
-			if ( remoteURL == this.URL && ice.ResultCode == ZResultCode.ZOkay )
+			if ( remoteURL == this.URL && ice.ResultCode == ZResultCode.OK )
 			{
 				Load();
 			}

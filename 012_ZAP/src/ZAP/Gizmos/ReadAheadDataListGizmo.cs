@@ -155,7 +155,7 @@ namespace ZAP.Gizmos
         /// </summary>
         protected override void HandleUpdate(IZDataList list, ZDataListUpdate update, int pos, int nitems)
         {
-            if (this.items.Count == 0 && update == ZDataListUpdate.MODIFIED && !moreToDo &&
+            if (this.items.Count == 0 && update == ZDataListUpdate.Insert && !moreToDo &&
                 idleDelegate != null)
             {
                 direction = 1;

@@ -213,7 +213,7 @@ namespace ZAP.Gizmos
             int max = model.Count - 1;
             scroller.Min = min;
             scroller.Max = max;
-            if (scrollingItem == ScrollingItems.Bulk)
+            if (scrollingItem == ScrollingItems.Viewport)
             {
                 scroller.SetSize(nvisible, a);
                 scroller.SetPosition(top, a);

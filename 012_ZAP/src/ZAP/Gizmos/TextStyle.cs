@@ -51,8 +51,16 @@ namespace ZAP.Gizmos
             effectColor = copy.effectColor;
         }
 
-        public TextStyle(ZString font, uint color, int size, ZAlign align, ZAlign ellipsis, int lineGap,
-                         Effect effect, int outlineSize, ZPoint shadowSize, uint effectColor)
+        /// <summary>
+        /// Size first, for short styles: the font defaults to ZStrings.Default.
+        /// </summary>
+        public TextStyle(int size, uint color, ZString font = null, ZAlign align = ZAlign.None)
+            : this(font ?? ZStrings.Default, color, size, align)
+        {
+        }
+
+        public TextStyle(ZString font, uint color, int size, ZAlign align, ZAlign ellipsis = ZAlign.None, int lineGap = 0,
+                         Effect effect = Effect.Plain, int outlineSize = 0, ZPoint shadowSize = default(ZPoint), uint effectColor = 0)
         {
             this.font = font;
             this.color = color;

@@ -4,7 +4,12 @@ using ZAP.Core;
 
 namespace ZAP.Graphics
 {
-    public class Font
-    {
-    }
+	/// <summary>
+	/// Font names for TextStyle and ZText.
+	/// </summary>
+	public class Font
+	{
+		public static readonly ZString PLAIN = ZStrings.Default;
+		public static readonly ZString BOLD_SYSTEM_FONT = new ZString("system-bold");
+	}
 }

@@ -12,7 +12,7 @@ namespace ZAP.Graphics {
 		[Test]
 		public void BasicConstruction ()
 		{
-			ZColor d1 = ZColor.Parse("Blue");
+			ZColor d1 = ZColors.Parse("Blue");
 			// The uint constructor takes ARGB order, so 0xff00ff00 is opaque green, and the string
 			// form accepts a 0x-prefixed hex literal.
 			ZColor d2 = new ZColor(0xff00ff00);
@@ -23,23 +23,23 @@ namespace ZAP.Graphics {
 			ZColor d4 = new ZColor ((byte)255, (byte)255, 0, 255);
 			
 			Assert.IsTrue (d1 == 0xFF0000FF, "Blue is not equal to blue");
-			Assert.AreEqual ((uint)d2, (uint)ZColor.Parse ("Green"), "Color should be green");
-			Assert.AreEqual ((uint)d3, (uint)ZColor.Parse ("Red"), "Color should be red");
-			Assert.AreEqual ((uint)d4, (uint)ZColor.Parse ("Purple"));
+			Assert.AreEqual ((uint)d2, (uint)ZColors.Parse ("Green"), "Color should be green");
+			Assert.AreEqual ((uint)d3, (uint)ZColors.Parse ("Red"), "Color should be red");
+			Assert.AreEqual ((uint)d4, (uint)ZColors.Parse ("Purple"));
 			
 		}
 		
 		[Test]
 		public void BasicColors ()
 		{
-			ZColor c1 = ZColor.Parse ("Black");
-			ZColor c2 = ZColor.Parse ("White");
-			ZColor c3 = ZColor.Parse ("Orange");
-			ZColor c4 = ZColor.Parse ("Red");
-			ZColor c5 = ZColor.Parse ("Blue");
-			ZColor c6 = ZColor.Parse ("Green");
-			ZColor c7 = ZColor.Parse ("Purple");
-			ZColor c8 = ZColor.Parse ("Yellow");
+			ZColor c1 = ZColors.Parse ("Black");
+			ZColor c2 = ZColors.Parse ("White");
+			ZColor c3 = ZColors.Parse ("Orange");
+			ZColor c4 = ZColors.Parse ("Red");
+			ZColor c5 = ZColors.Parse ("Blue");
+			ZColor c6 = ZColors.Parse ("Green");
+			ZColor c7 = ZColors.Parse ("Purple");
+			ZColor c8 = ZColors.Parse ("Yellow");
 
 			Assert.AreEqual ((uint)c1, 0xff000000, "Color should be Black");
 			Assert.AreEqual ((uint)c2, 0xffffffff, "Color should be White");
@@ -56,15 +56,15 @@ namespace ZAP.Graphics {
 		[Test]
 		public void ColorPieces()
 		{
-			ZColor c1 = ZColor.Parse ("Black");
-			ZColor c2 = ZColor.Parse ("White");
-			ZColor c3 = ZColor.Parse ("Orange");
-			ZColor c4 = ZColor.Parse ("Red");
-			ZColor c5 = ZColor.Parse ("Blue");
-			ZColor c6 = ZColor.Parse ("Green");
-			ZColor c7 = ZColor.Parse ("Purple");
-			ZColor c8 = ZColor.Parse ("Yellow");
-			ZColor c9 = ZColor.Parse ("Grey");
+			ZColor c1 = ZColors.Parse ("Black");
+			ZColor c2 = ZColors.Parse ("White");
+			ZColor c3 = ZColors.Parse ("Orange");
+			ZColor c4 = ZColors.Parse ("Red");
+			ZColor c5 = ZColors.Parse ("Blue");
+			ZColor c6 = ZColors.Parse ("Green");
+			ZColor c7 = ZColors.Parse ("Purple");
+			ZColor c8 = ZColors.Parse ("Yellow");
+			ZColor c9 = ZColors.Parse ("Grey");
 
 			Assert.AreEqual (c1.Alpha, (byte)255,   "Alpha should be opaque in black");
 			Assert.AreEqual (c1.Red,   (byte)0,     "No red in black");
@@ -118,23 +118,23 @@ namespace ZAP.Graphics {
 		public void BadValues ()
 		{
 			ZColor d1;
-			d1 = ZColor.Parse ("Red");
+			d1 = ZColors.Parse ("Red");
 			// If Parse throws, d1 keeps the earlier Red value; the test only needs a failed parse
 			// to not yield Black, whether it throws or returns something else.
 			try {
-				d1 = ZColor.Parse ("xFF00FF00");
+				d1 = ZColors.Parse ("xFF00FF00");
 			} catch (ArgumentException) {
 			}
-			Assert.IsFalse (d1 == ZColor.Parse ("Black"), "Mistakenly spelled colors should not turn black");
-			d1 = ZColor.Parse ("Red");
+			Assert.IsFalse (d1 == ZColors.Parse ("Black"), "Mistakenly spelled colors should not turn black");
+			d1 = ZColors.Parse ("Red");
 			try {
 				// Lower-case "red" is treated as a misspelling here, so name parsing is expected
 				// to be case-sensitive or to fail without falling back to Black.
-				d1 = ZColor.Parse ("red");
+				d1 = ZColors.Parse ("red");
 			} catch (ArgumentException) {
 			}
 			
-			Assert.IsFalse (d1 == ZColor.Parse ("Black"), "Mistakenly spelled colors should not turn black");
+			Assert.IsFalse (d1 == ZColors.Parse ("Black"), "Mistakenly spelled colors should not turn black");
 		}
 		
 	}

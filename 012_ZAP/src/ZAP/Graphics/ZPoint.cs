@@ -4,7 +4,26 @@ using ZAP.Core;
 
 namespace ZAP.Graphics
 {
-    public struct ZPoint
-    {
-    }
+	/// <summary>
+	/// A point or a size; a plain value, copied and compared field by field.
+	/// </summary>
+	public struct ZPoint
+	{
+		public int X;
+		public int Y;
+
+		public static readonly ZPoint Empty = new ZPoint(0, 0);
+
+		public ZPoint(int x, int y)
+		{
+			X = x;
+			Y = y;
+		}
+
+		public void Offset(int dx, int dy)
+		{
+			X += dx;
+			Y += dy;
+		}
+	}
 }

@@ -454,7 +454,7 @@ namespace ZAP.Graphics
 			ZButtonEvent buttonEvt = (ZButtonEvent)evt;
 			// An IDLE state ends the hold, so the entry is removed and the same button can be
 			// requested again.
-			if (buttonEvt.State == ZButtonState.IDLE)
+			if (buttonEvt.State == ZButtonState.Released)
 			{
 				this.watchers.Remove(buttonEvt.Raw);
 			}

@@ -22,7 +22,7 @@ namespace ZAP.Graphics
             ZText t = new ZText("This is a test", "default", 10, 0xff000000);
 
             Assert.AreEqual(t.ARGB, 0xff000000, "argb was munged");
-            Assert.AreEqual((uint) t.Color, (uint) ZColor.Parse("Black"), "Color was munged");
+            Assert.AreEqual((uint) t.Color, (uint) ZColors.Parse("Black"), "Color was munged");
             Assert.IsTrue(t.Text == "This is a test", "Text was munged");
             Assert.IsTrue(t.Font == "default", "Font was munged");
 

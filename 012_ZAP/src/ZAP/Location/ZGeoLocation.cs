@@ -231,7 +231,7 @@ namespace ZAP.Location
         protected void SetDoubleField(ZString field, double value)
         {
             ZResultCode rslt = NZGeoLocation_SetDoubleField(_obj, field._obj, value);
-            if (rslt != ZResultCode.kResultOk)
+            if (rslt != ZResultCode.OK)
             {
                 throw new ZException(rslt, "{0}.SetDoubleField({1}, {2})", this.GetType(), field, value);
             }

@@ -1713,6 +1713,14 @@ namespace ZAP.MediaConductor
 #endregion
 #region ZApplet Overide Methods
 
+		/** Constructor: hooks the player and provider delegates and creates (without starting) the conductor context */
+		protected ZMediaConductorModel(ZString name) {
+			player = ZMediaPlayer.Instance;
+			mpDele = new ZMediaPlayer.StateChangeDelegate(MediaPlayerStateChange);
+			mediaProviderStateChangeDelegate = new ZMediaProviderStreamer.StateChangeDelegate(MediaProviderStateChanged);
+			new ZContext(ZAPManager.Instance.RootContext, name, this, ThreadPriority.Normal, null);
+		}
+
 		/** Start up the conductor context if it hasn't happened yet */
 		protected void StartConductorContext() {
 			// Context.WaitForRunning controls whether Start blocks until the context runs.

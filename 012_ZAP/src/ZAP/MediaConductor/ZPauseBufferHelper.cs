@@ -15,7 +15,7 @@ namespace ZAP.MediaConductor
     internal ZPauseBufferHelper() 
     {
       // Create new context for this helper
-      ZContext context = new ZContext(ZAPManager.Instance.RootContext, PauseBufferHelperName, this, ThreadPriority.Normal);
+      ZContext context = new ZContext(ZAPManager.Instance.RootContext, PauseBufferHelperName, this, ThreadPriority.Normal, null);
       // The context is started here, so the helper begins handling events as soon as it is
       // constructed.
       context.Start();

@@ -46,7 +46,7 @@ namespace ZAP.MediaLibrary {
 
 		private void EnumerateAllSongsDSDelegate(IZDataState state, ZDataStatus status) {
 			if (state != null) {
-				if (status == ZDataStatus.Broken) {
+				if (status == ZDataStatus.Error) {
 					ZContext.Context.Parent.PostEvent(new FailedEvent("DataList failed to load!  Probable bad path issue."));
 					return;
 				}

@@ -138,7 +138,7 @@ namespace ZAP.MediaLibrary
 		public void Begin()
 		{
 			ZResultCode result = NZMediaLibrary_Begin(_obj);
-			if (result != ZResultCode.kResult_OK)
+			if (result != ZResultCode.OK)
 			{
 				throw CreateException(result);
 			}
@@ -152,7 +152,7 @@ namespace ZAP.MediaLibrary
 		public void Commit()
 		{
 			ZResultCode result = NZMediaLibrary_Commit(_obj);
-			if (result != ZResultCode.kResult_OK)
+			if (result != ZResultCode.OK)
 			{
 				throw CreateException(result);
 			}

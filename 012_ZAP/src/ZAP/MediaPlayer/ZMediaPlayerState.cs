@@ -46,6 +46,7 @@ namespace ZAP.MediaPlayer {
       VideoMimeType            = 1 << 12,            
       AudioMimeType            = 1 << 13,             
       DebugStats               = 1 << 14,             
+      BackwardSeek             = 1 << 15,
       /// <summary>
       /// AllFields sets every bit below the sign bit, so HasModifiedField(x) is true for any
       /// combination x.

@@ -7,5 +7,6 @@ namespace ZAP.MediaProvider {
 		Successful     = 1,
 		Failed         = 2,
 		ConnectionLost = 3,
+		Unknown        = 4,
 	}
 }

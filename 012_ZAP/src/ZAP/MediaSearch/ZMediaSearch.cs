@@ -171,7 +171,7 @@ namespace ZAP.MediaSearch {
 					ZMediaObject zmo = (ZMediaObject) list[0];
 					action(queryItem, zmo);
 				}
-			} else if (state == ZDataStatus.Broken) {
+			} else if (state == ZDataStatus.Error) {
 				HandleError(queryItem);
 			}
 		}

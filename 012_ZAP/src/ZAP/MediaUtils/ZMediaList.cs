@@ -385,7 +385,7 @@ namespace ZAP.MediaUtils
             // Native failures, such as an index out of range, come back as a result code and are
             // turned into a ZException here.
             ZResultCode errTest = NZMediaList_RemoveAt(_obj, index);
-            if (errTest != ZResultCode.kZNoErr)
+            if (errTest != ZResultCode.OK)
             {
                 throw new ZException(errTest, "{0}.RemoveAt({1})", this, index);
             }
@@ -409,7 +409,7 @@ namespace ZAP.MediaUtils
             {
                 ZResultCode errTest =
                     NZMediaList_Insert(_obj, index, newObj._obj);
-                if (errTest != ZResultCode.kZNoErr)
+                if (errTest != ZResultCode.OK)
                 {
                     throw new ZException(errTest, "{0}.Insert({1}, {2})",
                         GetType(), index, value);
@@ -460,7 +460,7 @@ namespace ZAP.MediaUtils
         {
             // Clear reports failure only through the native result code.
             ZResultCode errTest = NZMediaList_Clear(_obj);
-            if (errTest != ZResultCode.kZNoErr)
+            if (errTest != ZResultCode.OK)
             {
                 throw new ZException(errTest, "{0}.Clear()", GetType());
             }
@@ -519,7 +519,7 @@ namespace ZAP.MediaUtils
             // A null source throws NullReferenceException when its pointer is read. Errors from
             // the native side become a ZException.
             ZResultCode err = NZMediaList_AddSource(_obj, source._obj);
-            if (err != ZResultCode.kZNoErr)
+            if (err != ZResultCode.OK)
             {
                 throw new ZException(err,
                     "{0}.Add({1})", GetType(), source);
@@ -540,7 +540,7 @@ namespace ZAP.MediaUtils
             // Range checks on startIndex and count, including the -1 meaning "to the end", are
             // made natively and come back as a result code.
             ZResultCode err = NZMediaList_AddSourceSubset(_obj, source._obj, startIndex, count);
-            if (err != ZResultCode.kZNoErr)
+            if (err != ZResultCode.OK)
             {
                 throw new ZException(err,
                     "{0}.Add({1}, {2}, {3})", GetType(), source, startIndex, count);
@@ -561,7 +561,7 @@ namespace ZAP.MediaUtils
             // startAt must belong to source. A null startAt throws before the native call.
             ZResultCode err = NZMediaList_AddSourceIteratorSubset(
                 _obj, source._obj, startAt._obj, count);
-            if (err != ZResultCode.kZNoErr)
+            if (err != ZResultCode.OK)
             {
                 throw new ZException(err,
                     "{0}.Add({1}, {2}, {3})", GetType(), source, startAt, count);
@@ -589,7 +589,7 @@ namespace ZAP.MediaUtils
             // Items at index and after it shift forward by the length of source, so indexes held
             // by callers become stale.
             ZResultCode err = NZMediaList_InsertSource(_obj, index, source._obj);
-            if (err != ZResultCode.kZNoErr)
+            if (err != ZResultCode.OK)
             {
                 throw new ZException(err,
                     "{0}.Insert({1}, {2})", GetType(), index, source);
@@ -611,7 +611,7 @@ namespace ZAP.MediaUtils
             // With count -1 the native side takes items from startIndex to the end of source.
             ZResultCode err = NZMediaList_InsertSourceSubset(
                 _obj, index, source._obj, startIndex, count);
-            if (err != ZResultCode.kZNoErr)
+            if (err != ZResultCode.OK)
             {
                 throw new ZException(err,
                     "{0}.Insert({1}, {2}, {3}, {4})", GetType(),
@@ -634,7 +634,7 @@ namespace ZAP.MediaUtils
             // in this list.
             ZResultCode err = NZMediaList_InsertSourceSubsetIterator(
                 _obj, index, source._obj, startAt._obj, count);
-            if (err != ZResultCode.kZNoErr)
+            if (err != ZResultCode.OK)
             {
                 throw new ZException(err,
                     "{0}.Insert({1}, {2}, {3}, {4})", GetType(),
@@ -655,7 +655,7 @@ namespace ZAP.MediaUtils
             {
                 ZResultCode err =
                     NZMediaList_InsertIterator(_obj, at._obj, newObj._obj);
-                if (err != ZResultCode.kZNoErr)
+                if (err != ZResultCode.OK)
                 {
                     throw new ZException(err,
                         "{0}.Insert({1}, {2})", GetType(), at, value);
@@ -678,7 +678,7 @@ namespace ZAP.MediaUtils
             // A null iterator or a null source throws NullReferenceException before the native
             // call.
             ZResultCode err = NZMediaList_InsertIteratorSource(_obj, at._obj, source._obj);
-            if (err != ZResultCode.kZNoErr)
+            if (err != ZResultCode.OK)
             {
                 throw new ZException(err,
                     "{0}.Insert({1}, {2})", GetType(), at, source);
@@ -702,7 +702,7 @@ namespace ZAP.MediaUtils
             // source.
             ZResultCode err = NZMediaList_InsertIteratorSourceSubset(_obj, at._obj,
                 source._obj, startIndex, count);
-            if (err != ZResultCode.kZNoErr)
+            if (err != ZResultCode.OK)
             {
                 throw new ZException(err,
                     "{0}.Insert({1}, {2}, {3}, {4})", GetType(),
@@ -724,7 +724,7 @@ namespace ZAP.MediaUtils
             // Two iterators are involved: at belongs to this list and startAt belongs to source.
             ZResultCode err = NZMediaList_InsertIteratorSourceIterator(_obj, at._obj,
                 source._obj, startAt._obj, count);
-            if (err != ZResultCode.kZNoErr)
+            if (err != ZResultCode.OK)
             {
                 throw new ZException(err,
                     "{0}.Insert({1}, {2}, {3}, {4})", GetType(),
@@ -811,7 +811,7 @@ namespace ZAP.MediaUtils
             {
                 // A missing item comes back as a native result code and surfaces as a ZException.
                 ZResultCode err = NZMediaList_Remove(_obj, newObj._obj, startIndex, direction);
-                if (err != ZResultCode.kZNoErr)
+                if (err != ZResultCode.OK)
                 {
                     throw new ZException(err,
                         "{0}.Remove({1}, {2}, {3})", GetType(),
@@ -844,7 +844,7 @@ namespace ZAP.MediaUtils
         {
             // Items after the iterator's position shift down by one.
             ZResultCode errTest = NZMediaList_RemoveAtIterator(_obj, at._obj);
-            if (errTest != ZResultCode.kZNoErr)
+            if (errTest != ZResultCode.OK)
             {
                 throw new ZException(errTest,
                     "RemoveAt({1})", GetType(), at);
@@ -861,7 +861,7 @@ namespace ZAP.MediaUtils
             // Items after the range move down by count, so indexes held past startIndex become
             // stale.
             ZResultCode err = NZMediaList_RemoveRange(_obj, startIndex, count);
-            if (err != ZResultCode.kZNoErr)
+            if (err != ZResultCode.OK)
             {
                 throw new ZException(err,
                     "{0}.RemoveRange({1}, {2})", GetType(), startIndex, count);
@@ -878,7 +878,7 @@ namespace ZAP.MediaUtils
         {
             // The range starts at and includes the iterator's position.
             ZResultCode err = NZMediaList_RemoveRangeIterator(_obj, at._obj, count);
-            if (err != ZResultCode.kZNoErr)
+            if (err != ZResultCode.OK)
             {
                 throw new ZException(err,
                     "{0}.RemoveRange({1}, {2})", GetType(), at, count);
@@ -896,7 +896,7 @@ namespace ZAP.MediaUtils
             {
                 ZResultCode err =
                     NZMediaList_SetItem(_obj, index, newObj._obj);
-                if (err != ZResultCode.kZNoErr)
+                if (err != ZResultCode.OK)
                 {
                     throw new ZException(err,
                         "{0}.SetItem({1}, {2})", GetType(), index, value);
@@ -923,7 +923,7 @@ namespace ZAP.MediaUtils
             {
                 ZResultCode err =
                     NZMediaList_SetItemIterator(_obj, at._obj, newObj._obj);
-                if (err != ZResultCode.kZNoErr)
+                if (err != ZResultCode.OK)
                 {
                     throw new ZException(err,
                         "SetItem({1}, {2})", GetType(), at, value);

@@ -268,7 +268,7 @@ namespace ZAP.MediaUtils
             int hack = (int)mode; // create look-a-like but different type to prevent ambiguous method selection
             ZResultCode result = NZMediaListIterator_Shuffle(_obj, hack);
             // Any result other than SUCCESS becomes a ZException naming the requested mode.
-            if (result != ZResultCode.SUCCESS)
+            if (result != ZResultCode.OK)
                 throw new ZException(result, "ZMediaList.Shuffle({0})", mode);
         }
 

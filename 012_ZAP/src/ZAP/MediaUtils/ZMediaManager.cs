@@ -108,14 +108,14 @@ namespace ZAP.MediaUtils
             ZContext.Context.PreventBlockingExceptions = true;
             ZResultCode result = NZMediaManager_RepairMedia(_obj);
             ZContext.Context.PreventBlockingExceptions = false;
-            if (result != ZResultCode.SUCCESS)
+            if (result != ZResultCode.OK)
                 throw new ZException(result, "ZMediaManager.RepairMedia()");
         }
 
         public bool VerifyMedia()
         {
             ZResultCode result = NZMediaManager_VerifyMedia(_obj);
-            if (result == ZResultCode.SUCCESS)
+            if (result == ZResultCode.OK)
                 return true;
             // ENOENT means verification ran and found a problem, so it maps to false; every other
             // failure throws.
@@ -127,7 +127,7 @@ namespace ZAP.MediaUtils
         public void RebuildMedia()
         {
             ZResultCode result = NZMediaManager_RebuildMedia(_obj);
-            if (result != ZResultCode.SUCCESS)
+            if (result != ZResultCode.OK)
                 throw new ZException(result, "ZMediaManager.RebuildMedia()");
         }
 
@@ -136,7 +136,7 @@ namespace ZAP.MediaUtils
             ZContext.Context.PreventBlockingExceptions = true;
             ZResultCode result = NZMediaManager_DeleteAllMedia(_obj);
             ZContext.Context.PreventBlockingExceptions = false;
-            if (result != ZResultCode.SUCCESS)
+            if (result != ZResultCode.OK)
                 throw new ZException(result, "ZMediaManager.DeleteAllMedia()");
         }
         #endregion

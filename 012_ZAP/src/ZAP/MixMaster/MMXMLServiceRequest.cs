@@ -70,7 +70,7 @@ namespace ZAP.MixMaster
                 return false;
             }
 
-            if (response.Error != ErrorCode.NoError) {
+            if (response.ServiceError != ErrorCode.NoError) {
                 switch (response.ServiceError) {
                     // Login-type errors keep the rows and set stopProcessing. PerformRequest then
                     // requeues the remaining requests without sending them.

@@ -138,7 +138,7 @@ namespace ZAP.MixMaster
 			
 			if (response != null)
 			{
-				if (response.Error == ZResultCode.S_OK)
+				if (response.Error == ZResultCode.OK)
 				{	
 	                newNode = response.GetXml();
 				} 

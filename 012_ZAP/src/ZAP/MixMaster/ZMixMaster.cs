@@ -35,7 +35,11 @@ namespace ZAP.MixMaster
             MixListRequest = 2,
             TrackRequest = 0,
             AlbumRequest = 1,
-            PlaylistRequest = 3
+            PlaylistRequest = 3,
+            Remove = 4,
+            AddMedia = 5,
+            DiskMode = 6,
+            KillShow = 7
         }
 
         public static ZString AppName = (ZString)"Music";

@@ -91,7 +91,7 @@ namespace ZAP.MixMaster
 		public void RetryRequest()
 		{
 			ZResultCode result = ZMixMasterFailedRequest_Retry( _obj );
-            if (result != ZResultCode.S_OK)
+            if (result != ZResultCode.OK)
             {
                 throw new ZException(result, "ZMixMasterFailedRequest.RetryRequest");
             }
@@ -101,7 +101,7 @@ namespace ZAP.MixMaster
 		public void Delete()
 		{
 			ZResultCode result = ZMixMasterFailedRequest_Delete( _obj );
-            if (result != ZResultCode.S_OK)
+            if (result != ZResultCode.OK)
             {
                 throw new ZException(result, "ZMixMasterFailedRequest.Delete");
             }
@@ -139,7 +139,7 @@ namespace ZAP.MixMaster
 				pSavedObj,
 				pSavedValue,
 				pRealm );		
-			if ( result != ZResultCode.S_OK )
+			if ( result != ZResultCode.OK )
 			{
 				throw new ZException(result, "ZMixMasterFailedRequest.AddFailure");
 			}
@@ -149,7 +149,7 @@ namespace ZAP.MixMaster
 		internal static void DeleteAll()
 		{
 			ZResultCode result = ZMixMasterFailedRequest_DeleteAll();
-            if (result != ZResultCode.S_OK)
+            if (result != ZResultCode.OK)
             {
                 throw new ZException(result, "ZMixMasterFailedRequest.DeleteAll");
             }

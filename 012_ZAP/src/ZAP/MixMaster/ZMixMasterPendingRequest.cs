@@ -75,7 +75,7 @@ namespace ZAP.MixMaster
 		public void PrioritizeRequest()
 		{
 			ZResultCode result = ZMixMasterRequest_PrioritzeRequest( _obj );
-            if (result != ZResultCode.S_OK)
+            if (result != ZResultCode.OK)
             {
                 throw new ZException(result, "ZMixMasterPendingRequest.PrioritizeRequest");
             }
@@ -85,7 +85,7 @@ namespace ZAP.MixMaster
 		public void Delete()
 		{
 			ZResultCode result = ZMixMasterRequest_Delete( _obj );
-            if (result != ZResultCode.S_OK)
+            if (result != ZResultCode.OK)
             {
                 throw new ZException(result, "ZMixMasterPendingRequest.Delete");
             }
@@ -115,7 +115,7 @@ namespace ZAP.MixMaster
 			IntPtr pRealm = ( realm == null ) ? IntPtr.Zero : realm._obj;
 			
 			ZResultCode result = ZMixMasterPendingRequest_Create( pType, pObj, pValue, pTitle, pArtist, pAlbum, (int)recomendationType, pRecommended, pSource, pRealm );
-			if ( result != ZResultCode.S_OK )
+			if ( result != ZResultCode.OK )
 			{
 				throw new ZException(result, "ZMixMasterPendingRequest.AddFailure");
 			}
@@ -135,7 +135,7 @@ namespace ZAP.MixMaster
 		internal static void RemovePendingRequests(ZString sql)
 		{
 			ZResultCode result = ZMixMasterPendingRequest_RemoveBySql(sql._obj);
-			if (result != ZResultCode.S_OK)
+			if (result != ZResultCode.OK)
 			{
 				throw new ZException(result, "ZMixMasterPendingRequest.RemovePendingRequests");
 			}
@@ -147,7 +147,7 @@ namespace ZAP.MixMaster
 		internal static void RemovePendingRequests(long rowid)
 		{
 			ZResultCode result = ZMixMasterPendingRequest_Remove(rowid);
-			if (result != ZResultCode.S_OK)
+			if (result != ZResultCode.OK)
 			{
 				throw new ZException(result, "ZMixMasterPendingRequest.RemovePendingRequests");
 			}

@@ -561,7 +561,7 @@ namespace ZAP.MixMaster
                 // if we need to download ratings (don't have a local copy)
                 RatingsDownloadType dlStatus = mixPolicy.NeedDownloadRatings();
 
-                if (dlStatus != RatingsDownloadType.NoUpdateNeeded)
+                if (dlStatus != RatingsDownloadType.NotNeeded)
                 {
                     // Incremental is requested only when the policy says so; any other non-none
                     // status asks for a full download.
@@ -1466,7 +1466,7 @@ namespace ZAP.MixMaster
 
             // Any recommendation type other than Bio gets Recommendation priority. A Bio item with
             // a mixlist name gets MixList priority, and the rest stay at UserRequest.
-            if (md.RecommendationType != ZMixMetaData.RecommendType.Bio)
+            if (md.RecommendationType != ZMixMetaData.RecommendType.None)
             {
                 priority = ZMixMasterItem.DownloadPriority.Recommendation;
             }

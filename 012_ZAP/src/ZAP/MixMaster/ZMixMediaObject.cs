@@ -84,7 +84,7 @@ namespace ZAP.MixMaster
 			// place.
 			ZMixMediaObject obj = new ZMixMediaObject(implementation);
 			ZResultCode result = obj.Parse(track, albumArtUri);
-			if (result != ZResultCode.S_OK)
+			if (result != ZResultCode.OK)
 			{
 				obj = null;
 			}
@@ -95,7 +95,7 @@ namespace ZAP.MixMaster
 		public void Add()
 		{
 			ZResultCode result = NZMixMasterObject_Add(_obj) ;
-			if (result != ZResultCode.S_OK)
+			if (result != ZResultCode.OK)
 			{
 				throw new ZMixMasterException(result, "Error Adding media object");
 			}

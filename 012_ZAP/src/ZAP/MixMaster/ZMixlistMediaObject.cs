@@ -43,7 +43,7 @@ public class ZMixlistMediaObject : ZPlaylistMediaObject
 			_obj,
 			out nzPersistedMediaObject);
 
-		if (resultCode != ZResultCode.ZR_SUCCESS)
+		if (resultCode != ZResultCode.OK)
 			throw new ZException(resultCode, "Error from NZMixlistMediaObject_Persist");
 		
 		// Inflate wraps the native pointer in the managed type registered for it; the cast assumes

@@ -211,7 +211,7 @@ namespace ZAP.Network
                         ZWiFiSetupStatus status = (ZWiFiSetupStatus)lua.PopInt();
                         bool result = lua.PopBool();
 
-                        if ( result && status != ZWiFiSetupStatus.None ) {
+                        if ( result && status != ZWiFiSetupStatus.Unknown ) {
                                 switch ( status ) {
                                         case ZWiFiSetupStatus.Done:
                                                 // A script reporting Done without confirming a

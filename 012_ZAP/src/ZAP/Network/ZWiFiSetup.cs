@@ -487,7 +487,7 @@ public class ZWiFiSetup : IZEventHandler
 		accesspoint = ap;
 		// An encrypted access point with an empty key cannot connect. accesspoint is still set
 		// first, so ESSID and NetworkName report the network that failed.
-		if (ap.Cipher != ZWiFiCipher.None && ap.Key.Length == 0) {
+		if (ap.Cipher != ZWiFiCipher.Clear && ap.Key.Length == 0) {
 			SetStatus(ZWiFiSetupStatus.Failed);
 			return;
 		}

@@ -27,7 +27,7 @@ namespace ZAP.Playlist {
     public override void Persist(out ZMediaObject persisted) {
       IntPtr outMediaObject;
       ZResultCode error = NZPlaylistMediaObject_Persist(_obj, out outMediaObject);
-      if (error != ZResultCode.ZR_OK) {
+      if (error != ZResultCode.OK) {
         throw new ZException(error, "Error from NZPlaylistMediaObject_Persist");
       }
       persisted = (ZMediaObject) ZObject.Inflate(outMediaObject);

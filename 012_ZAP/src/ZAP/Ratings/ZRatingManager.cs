@@ -274,7 +274,7 @@ namespace ZAP.Ratings
 			IntPtr d3 = data3 == null ? IntPtr.Zero : data3._obj;
 
 			ZResultCode setResult = NZRatingManager_SetRating(_obj, property._obj, value._obj, rating, d1, d2, d3);
-			if (setResult != ZResultCode.kResult_OK)
+			if (setResult != ZResultCode.OK)
 			{
 				throw new ZRatingManagerException(setResult, "Error storing rating");
 			}
@@ -284,7 +284,7 @@ namespace ZAP.Ratings
 		{
 			int result;
 			ZResultCode getResult = NZRatingManager_GetRating(_obj, property._obj, value._obj, out result);
-			if (getResult != ZResultCode.kResult_OK)
+			if (getResult != ZResultCode.OK)
 			{
 				throw new ZRatingManagerException(getResult, "Error retrieving rating");
 			}

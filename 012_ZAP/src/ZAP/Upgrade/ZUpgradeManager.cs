@@ -39,7 +39,8 @@ namespace ZAP.Upgrade
             Waiting     = 6,
             Verifying   = 7,
             Transferring = 8,
-            Decrypting  = 9
+            Decrypting  = 9,
+            Cancelled   = 10
         }
         
         /// <summary>

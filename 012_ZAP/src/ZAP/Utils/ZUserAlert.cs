@@ -43,7 +43,7 @@ namespace ZAP.Utils
 			{
 				int val = 0;
 				ZResultCode rc = NZUserAlert_GetModal(_obj, ref val);
-				if (rc != ZResultCode.Ok)
+				if (rc != ZResultCode.OK)
 						return false;
 				else
 					return val == 0 ? false : true;
@@ -60,7 +60,7 @@ namespace ZAP.Utils
 			{
 				IntPtr strPtr = IntPtr.Zero;
 				ZResultCode rc = NZUserAlert_GetName (_obj, ref strPtr);
-				if (rc != ZResultCode.Ok)
+				if (rc != ZResultCode.OK)
 					return null;
 				else
 					return (ZString) ZObject.Inflate(strPtr);
@@ -73,7 +73,7 @@ namespace ZAP.Utils
 			{
 				IntPtr strPtr = IntPtr.Zero;
 				ZResultCode rc = NZUserAlert_GetText (_obj, ref strPtr);
-				if (rc != ZResultCode.Ok)
+				if (rc != ZResultCode.OK)
 					return null;
 				else
 					return (ZString) ZObject.Inflate(strPtr);
@@ -86,7 +86,7 @@ namespace ZAP.Utils
 			{
 				IntPtr strPtr = IntPtr.Zero;
 				ZResultCode rc = NZUserAlert_GetTitle (_obj, ref strPtr);
-				if (rc != ZResultCode.Ok)
+				if (rc != ZResultCode.OK)
 					return null;
 				else
 					return (ZString) ZObject.Inflate(strPtr);

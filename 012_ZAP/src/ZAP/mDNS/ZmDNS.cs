@@ -103,7 +103,7 @@ public class ZmDNSService : ZObject, ZAP.Core.IZEventHandler
     {
       IntPtr localObj;
       ZResultCode zrc = NZmDNS_Resolve(out localObj, Title._obj, Type._obj, Domain._obj);
-      if (zrc != ZResultCode.kZResultOk) { throw new ZException(zrc,"ZmDNS.Resolve(...)"); }
+      if (zrc != ZResultCode.OK) { throw new ZException(zrc,"ZmDNS.Resolve(...)"); }
       // The handle must be set before registering, because HandleEvent ignores events while it is
       // zero.
       SetObj(localObj);
@@ -124,7 +124,7 @@ public class ZmDNSService : ZObject, ZAP.Core.IZEventHandler
   public void ResolveNULLRecord(ResolveNULLDelegate callback)
   {
     ZResultCode zrc = NZmDNS_ResolveNULLRecord(Title._obj, Type._obj, Domain._obj);
-    if (zrc != ZResultCode.kZResultOk) { throw new ZException(zrc,"ZmDNS.ResolveNULLRecord"); }
+    if (zrc != ZResultCode.OK) { throw new ZException(zrc,"ZmDNS.ResolveNULLRecord"); }
     nullcallback = callback;
   }
   public readonly byte[] NULLRecord;
@@ -264,7 +264,7 @@ public class ZmDNSResolveEvent : ZEvent
     {
       NULLRecord = new byte[l];
       ZResultCode z = NZmDNS_GetNULLRecord(_obj, l, NULLRecord);
-      if (z != ZResultCode.kZResultOk) { throw new ZException(z,"ZmDNSResolveEvent() could not get NULL record"); }
+      if (z != ZResultCode.OK) { throw new ZException(z,"ZmDNSResolveEvent() could not get NULL record"); }
     }
 
     Dispose();
@@ -308,7 +308,7 @@ public class ZmDNSRegistration : ZObject
     }
     IntPtr[] txt = GetTxtArray(svc.TXT);
     ZResultCode zrc = NZmDNS_Register(out this._obj, svc.Title._obj, svc.Type._obj, svc.Domain._obj, svc.Port, txt.Length, txt);
-    if (zrc != ZResultCode.kZResultOk) { throw new ZException(zrc,"ZmDNSRegistration({0})", svc); }
+    if (zrc != ZResultCode.OK) { throw new ZException(zrc,"ZmDNSRegistration({0})", svc); }
   }
 
   public Hashtable TXT
@@ -318,7 +318,7 @@ public class ZmDNSRegistration : ZObject
     {
       IntPtr[] txt = GetTxtArray(value);
       ZResultCode zrc = NZmDNS_UpdateText(_obj, txt.Length, txt);
-      if (zrc != ZResultCode.kZResultOk) { throw new ZException(zrc,"ZmDNSRegistration.TXT = {0} update failed", value); }
+      if (zrc != ZResultCode.OK) { throw new ZException(zrc,"ZmDNSRegistration.TXT = {0} update failed", value); }
       Service.txt = value;
     }
   }
@@ -328,7 +328,7 @@ public class ZmDNSRegistration : ZObject
     set 
     {
       ZResultCode zrc = NZmDNS_AddNULLRecord(_obj, value.Length, value);
-      if (zrc != ZResultCode.kZResultOk) { throw new ZException(zrc,"ZmDNSRegistration.NULL = {0}", value); }
+      if (zrc != ZResultCode.OK) { throw new ZException(zrc,"ZmDNSRegistration.NULL = {0}", value); }
     }
   }
 
@@ -399,7 +399,7 @@ public class ZmDNSBrowser : ZObject, ZAP.Core.IZEventHandler
   public void Setup()
   {
     ZResultCode zrc = NZmDNS_Browse(out this._obj, type._obj, domain._obj);
-    if (zrc != ZResultCode.kZResultOk) { throw new ZException(zrc,"ZmDNSBrowser({0}, {1}, ...)", type, domain); }
+    if (zrc != ZResultCode.OK) { throw new ZException(zrc,"ZmDNSBrowser({0}, {1}, ...)", type, domain); }
 
     ctx = ZContext.Context;
     ZEventDistributor.Instance.RequestEvent(typeof(ZmDNSBrowseEvent), ctx);

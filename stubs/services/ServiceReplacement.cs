@@ -1,0 +1,161 @@
+// The stand-in for the outside services the code calls, NOT the real services: the routing
+// service of ServiceAccessHelper (RouteUserPortal.ashx and the portals it routes to) and the
+// update service of ObbeNia (Updates/Polling.aspx, Updates/Recovery.aspx). Every answer comes
+// from its data file; it listens on http://127.0.0.1:<port>/ only and logs each request.
+//   Usage: ServiceReplacement <port> [data file, default services.xml beside the program]
+using System;
+using System.Collections;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Xml;
+
+namespace ServiceReplacement
+{
+	class ServiceReplacement
+	{
+		private XmlDocument _data=new XmlDocument();
+		private string _base;
+
+		static int Main(string[] args)
+		{
+			if (args.Length<1)
+			{
+				Console.WriteLine("Usage: ServiceReplacement <port> [data file]");
+				return 1;
+			}
+			string dataFile=args.Length>1 ? args[1] : Path.Combine(AppContext.BaseDirectory,"services.xml");
+			new ServiceReplacement(int.Parse(args[0]),dataFile).Run();
+			return 0;
+		}
+
+		public ServiceReplacement(int port,string dataFile)
+		{
+			_base="http://127.0.0.1:" + port + "/";
+			_data.Load(dataFile);
+		}
+
+		private void Run()
+		{
+			HttpListener listener=new HttpListener();
+			listener.Prefixes.Add(_base);
+			listener.Start();
+			Console.WriteLine("listening on {0}",_base);
+			while(true)
+			{
+				HttpListenerContext context=listener.GetContext();
+				string body=null;
+				try
+				{
+					body=Answer(context.Request,context.Response);
+				}
+				catch(Exception e)
+				{
+					Console.WriteLine("error: {0}",e.Message);
+					context.Response.StatusCode=500;
+				}
+				// Logged before the answer leaves, so a caller that has its answer finds it logged.
+				Console.WriteLine("{0} {1} -> {2}",context.Request.HttpMethod,context.Request.RawUrl,context.Response.StatusCode);
+				if (body!=null)
+				{
+					byte[] bytes=Encoding.UTF8.GetBytes(body);
+					context.Response.ContentLength64=bytes.Length;
+					context.Response.OutputStream.Write(bytes,0,bytes.Length);
+				}
+				context.Response.Close();
+			}
+		}
+
+		private string Answer(HttpListenerRequest request,HttpListenerResponse response)
+		{
+			string path=request.Url.AbsolutePath.Substring(1);
+			string zinfo=request.QueryString["_zinfo"];
+			XmlElement service=_data.DocumentElement.SelectSingleNode("*[@path='" + path.Replace("'","") + "']") as XmlElement;
+			if (service!=null && service.Name=="route") return Route(service,ParseZInfo(zinfo),response);
+			if (service!=null && service.Name=="update") return Update(service,ParseZInfo(zinfo),response);
+			if (IsPortal(request.Url.AbsolutePath)) return Body(response,"text/html","<html><body>User portal " + path + "</body></html>");
+			response.StatusCode=404;
+			return null;
+		}
+
+		// _zinfo is "names=value,...": names with equal values are run together (vb=2 is v=2,b=2).
+		private static Hashtable ParseZInfo(string zinfo)
+		{
+			Hashtable values=new Hashtable();
+			if (zinfo==null) return values;
+			foreach(string entry in zinfo.Split(','))
+			{
+				int eq=entry.IndexOf('=');
+				if (eq<0) continue;
+				foreach(char name in entry.Substring(0,eq)) values[name.ToString()]=entry.Substring(eq+1);
+			}
+			return values;
+		}
+
+		private string Route(XmlElement service,Hashtable zinfo,HttpListenerResponse response)
+		{
+			foreach(XmlElement device in service.SelectNodes("device"))
+			{
+				if (device.GetAttribute("id")!=zinfo["d"] as string) continue;
+				response.Redirect(device.GetAttribute("portal").Replace("{base}",_base));
+				return null;
+			}
+			response.StatusCode=500;
+			response.Headers.Add("X-ZSI-Result",service.GetAttribute("unknownCode"));
+			return Body(response,"text/html","<html><body>Unknown device</body></html>");
+		}
+
+		private bool IsPortal(string path)
+		{
+			foreach(XmlElement device in _data.SelectNodes("/services/route/device"))
+			{
+				if (new Uri(device.GetAttribute("portal").Replace("{base}",_base)).AbsolutePath==path) return true;
+			}
+			return false;
+		}
+
+		private string Update(XmlElement service,Hashtable zinfo,HttpListenerResponse response)
+		{
+			string id=zinfo["d"] as string;
+			XmlElement model=null;
+			foreach(XmlElement candidate in service.SelectNodes("model"))
+			{
+				if (id!=null && id.StartsWith(candidate.GetAttribute("id"))) model=candidate;
+			}
+			if (model==null)
+			{
+				response.StatusCode=404;
+				return null;
+			}
+			response.Headers.Add("X-EVRETIX-PollingInterval",service.GetAttribute("pollingInterval"));
+
+			XmlElement zcl=model.SelectSingleNode("*") as XmlElement;
+			if (zcl==null) return Body(response,"text/xml",model.InnerText);
+			zcl=(XmlElement)zcl.CloneNode(true);
+			for(int i=zcl.ChildNodes.Count-1;i>=0;i--)
+			{
+				XmlElement statement=zcl.ChildNodes[i] as XmlElement;
+				if (statement==null) continue;
+				string key=statement.GetAttribute("if");
+				if (key.Length>0 && !IsBelow(zinfo[key] as string,statement.GetAttribute("below"))) zcl.RemoveChild(statement);
+				statement.RemoveAttribute("if");
+				statement.RemoveAttribute("below");
+			}
+			if (zcl.SelectSingleNode("*")!=null) return Body(response,"text/xml",zcl.OuterXml.Replace("{base}",_base));
+			response.StatusCode=304;
+			return null;
+		}
+
+		private static bool IsBelow(string version,string latest)
+		{
+			Version have,want;
+			return Version.TryParse(version,out have) && Version.TryParse(latest,out want) && have<want;
+		}
+
+		private static string Body(HttpListenerResponse response,string contentType,string body)
+		{
+			response.ContentType=contentType;
+			return body;
+		}
+	}
+}
