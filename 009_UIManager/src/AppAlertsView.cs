@@ -71,7 +71,7 @@ public class AppAlertsView : ZView {
         ZAnimation dimAnim = anim;
 
         if (dimAnim == null) {
-            dimAnim = new ZAnimation(ZAnimation.Now, 300, ZMotion.EaseOut);
+            dimAnim = new ZAnimation(ZAnimation.Now, 300, ZMotion.EASE_OUT);
         }
 
         // search through top layers first to see if any alerts are showing

@@ -78,7 +78,7 @@ namespace UIManager
 
 		public void HandleMtpStatus(ZMtpConnectionEvent zmce)
 		{
-			if ( zmce.GetState() == ZMtpConnectionEvent.ConnectionState.Disconnected)
+			if ( zmce.GetState() == ZMtpConnectionEvent.ConnectionState.DoneConnecting)
 			{
 				if ( mtpStatusOverlay != null)
 				{
@@ -93,7 +93,7 @@ namespace UIManager
 				// The overlay is created only on Connecting. Other states that are not
 				// Disconnected just update the overlay that is already showing, and do nothing
 				// when there is none.
-				if ( zmce.GetState() == ZMtpConnectionEvent.ConnectionState.Connecting &&
+				if ( zmce.GetState() == ZMtpConnectionEvent.ConnectionState.Started &&
 					 mtpStatusOverlay == null )
 				{
 					mtpStatusOverlay = new ValrolioPleaseWaitOverlayArgs();

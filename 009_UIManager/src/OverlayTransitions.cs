@@ -5,12 +5,6 @@ namespace UIManager
 	using ZAP.Gizmos;
 	using ZAP.MediaConductor;
 
-	#if (ENABLE_BRITISH_ENGLISH)
-	using ResourceStrings = Valrolio.Common.Properties.Resources_en_GB;
-	#else
-	using ResourceStrings = Valrolio.Common.Properties.Resources;
-	#endif
-
 	using HardwareControls  = Valrolio.Gizmos.BronxStyles;
 	using ValrolioControls = Valrolio.Gizmos.ValrolioStyles;
 
@@ -30,7 +24,7 @@ namespace UIManager
 			get
 			{
 				return new ZAnimation( 250,
-									   ZMotion.Linear );
+									   ZMotion.LINEAR );
 			}
 		}
 

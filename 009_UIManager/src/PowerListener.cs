@@ -127,7 +127,7 @@ namespace UIManager
 		{
 			// On Begin the acknowledgement is held back, and OnSleepDelegateTimer releases it 1 s
 			// later. If Begin comes again before that, only the latest responseDelegate is kept.
-			if ( type == ZPowerManager.SleepNotificationType.Begin )
+			if ( type == ZPowerManager.SleepNotificationType.Sleep )
 			{
 				//	this machine is going to sleep
 
@@ -156,7 +156,7 @@ namespace UIManager
 				// Sleep continues only after this 1 s delay, when the stored delegate is called.
 				ackSleepTimer.Reset( 1000 ); // 1 second
 			}
-			else if ( type == ZPowerManager.SleepNotificationType.Courtesy )
+			else if ( type == ZPowerManager.SleepNotificationType.PreSleep )
 			{
 				//	this is just a courtesy declaration, do nothing, acknowledge immediately
 				if ( responseDelegate != null )
@@ -234,7 +234,7 @@ namespace UIManager
 						// state comes back to this handler.
 						new ZButtonWatcher( button, this, 750, 0 );
 					}
-					else if ( button.State == ZButtonState.Up )
+					else if ( button.State == ZButtonState.Released )
 					{
 						// The overlay shows on release, not on press.
 						ShowSleepOverlay( SleepOverlayGizmo.StatusSleep );

@@ -251,7 +251,7 @@ namespace UIManager
                 // finishes within the show delay never reaches the alert manager.
                 if (notify)
                 {
-                    ZAlertManager.Instance.DismissAlert(overlayState.CardOverlay, ZAlertResult.Success);
+                    ZAlertManager.Instance.DismissAlert(overlayState.CardOverlay, ZAlertResult.OK);
                 }
 
                 // Reverse lookup by value. Removal happens after the loop because a Hashtable must

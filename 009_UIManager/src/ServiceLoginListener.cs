@@ -249,7 +249,7 @@ namespace UIManager
 			// Are we handling the results of our request?
 			if (args == networkCredentialsArgs)
 			{
-				if ( result == ZAlertResult.Okay)
+				if ( result == ZAlertResult.OK)
 				{
 					// Passback the values
 					if (!pendingLoginEvent.Verified)

@@ -50,7 +50,7 @@ namespace UIManager
 			// The first app other than IgnoreApp to become active removes the backdrop; a null
 			// IgnoreApp excludes no app.
 			if ( (ase != null) &&
-				(ase.Status == ZAppletStatus.Active) &&
+				(ase.Status == ZAppletStatus.Running) &&
 				(ase.Context.Name != IgnoreApp))
 			{
 				// Stop listening for applet status events.

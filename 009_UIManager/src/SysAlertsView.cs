@@ -105,7 +105,7 @@ namespace UIManager
 				ZAnimation animation = anim;
 				if (animation == null)
 				{
-					animation = new ZAnimation(ZAnimation.Now, 300, ZMotion.Linear);
+					animation = new ZAnimation(ZAnimation.Now, 300, ZMotion.LINEAR);
 				}
 
 				for (int i=this.layerCount-1 ; i>=0 ; --i)

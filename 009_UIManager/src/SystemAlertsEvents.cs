@@ -9,7 +9,6 @@ using ZAP.Gizmos;
 using ZAP.MediaPlayer;
 using ZAP.Network;
 using ZAP.Utils;
-using ResourceStrings = Valrolio.Common.Properties.Resources;
 
 namespace UIManager
 {

@@ -96,12 +96,12 @@ namespace UIManager
         /// </summary>
         public void UpgradeEventHandler(ZUpgradeEvent evt)
         {
-            if (evt.State == ZUpgradeEvent.UpgradeState.Error || evt.State == ZUpgradeEvent.UpgradeState.Cancelled
-                 || evt.State == ZUpgradeEvent.UpgradeState.Success)
+            if (evt.State == ZUpgradeEvent.UpgradeState.Failed || evt.State == ZUpgradeEvent.UpgradeState.Cancelled
+                 || evt.State == ZUpgradeEvent.UpgradeState.Successful)
             {
                 // Only failures and cancels are logged. A successful upgrade closes the alert
                 // without logging.
-                if (evt.State != ZUpgradeEvent.UpgradeState.Success && ZLog.LogPreflight(ZLog.ID.VALROLIO_UPGRADE))
+                if (evt.State != ZUpgradeEvent.UpgradeState.Successful && ZLog.LogPreflight(ZLog.ID.VALROLIO_UPGRADE))
                 {
                     System.String sFormat = "DateTime={0}, UpgradeState={1}, Type={2}, Why={3}";
                     System.String s = System.String.Format(sFormat, new object[] {System.DateTime.Now, evt.State, evt.Type,
@@ -111,13 +111,13 @@ namespace UIManager
                 // alert cleanup
                 if (upgradeArgs != null)
                 {
-                    ZAlertManager.Instance.DismissAlert(upgradeArgs, ZAlertResult.Ok);
+                    ZAlertManager.Instance.DismissAlert(upgradeArgs, ZAlertResult.OK);
                     upgradeArgs = null;
                 }
                 return;
             }
 
-            if (evt.State == ZUpgradeEvent.UpgradeState.NotNecessary)
+            if (evt.State == ZUpgradeEvent.UpgradeState.None)
             {
                 return;
             }
@@ -130,7 +130,7 @@ namespace UIManager
                 return;
             }
 
-            if (evt.State == ZUpgradeEvent.UpgradeState.Downloading || evt.State == ZUpgradeEvent.UpgradeState.Processing
+            if (evt.State == ZUpgradeEvent.UpgradeState.Downloading || evt.State == ZUpgradeEvent.UpgradeState.Extracting
                 || evt.State == ZUpgradeEvent.UpgradeState.Transferring || evt.State == ZUpgradeEvent.UpgradeState.Verifying)
             {
                 if (!evt.Forced)
@@ -177,7 +177,7 @@ namespace UIManager
 
             // The flags are checked in a fixed order, and the first one set wins. A processing
             // event with none of these flags keeps the previous message.
-            if (nstate == ZUpgradeEvent.UpgradeState.Processing)
+            if (nstate == ZUpgradeEvent.UpgradeState.Extracting)
             {
                 if ((ntype & (int)ZUpgradeEvent.ZAP) != 0)
                 {

@@ -62,7 +62,7 @@ namespace UIManager
                     ZContext.Context.PostEvent( new ZAppletRequestEvent( sHome ));
                     break;
 
-                case ZButton.Pause:
+                case ZButton.PlayPause:
                     {
                         // The select sound works as feedback when nothing was toggled: either
                         // nothing is loaded or the player threw.
@@ -87,7 +87,7 @@ namespace UIManager
 
                         if ( soundPlayed )
                         {
-                            ZSystemSounds.Play( ZSounds.Select );
+                            ZSystemSounds.Play( ZSounds.select );
                         }
                     }
                     break;
@@ -124,14 +124,14 @@ namespace UIManager
                                 // changes it by one.
                                 ZVolume.Level += delta;
                                 break;
-                            case ZButtonState.Up:
+                            case ZButtonState.Released:
                             // Each Held repeat and the release step the volume again, so one tap
                             // that gets Pressed and then Up moves it by 2.
                             case ZButtonState.Held:
                                 //	Buttons handled elsewhere
                                 ZVolume.Level += delta;
                                 break;
-                            case ZButtonState.Down:
+                            case ZButtonState.Repeat:
                             default:
                                 //	Do nothing
                                 break;

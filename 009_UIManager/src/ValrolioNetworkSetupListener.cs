@@ -9,12 +9,6 @@ using Products.Gizmos;
 using Valrolio.Gizmos;
 using Valrolio.Gizmos.PELVAVEL;
 
-#if (ENABLE_BRITISH_ENGLISH)
-using ResourceStrings = Valrolio.Common.Properties.Resources_en_GB;
-#else
-using ResourceStrings = Valrolio.Common.Properties.Resources;
-#endif
-
 namespace UIManager
 {
 	using ZString = ZAP.Core.ZString;
@@ -28,7 +22,7 @@ namespace UIManager
 		override protected PleaseWaitOverlayArgs GetPleaseWaitArgs()
 		{
 			PleaseWaitOverlayArgs alert  =   new ValrolioPleaseWaitOverlayArgs();
-			alert.CancelButton = ZButton.Red;
+			alert.CancelButton = ZButton.Back;
 			return alert;
 		}
 
@@ -153,10 +147,10 @@ namespace UIManager
 			ZImage icon  =   null;
 			switch ( status )
 			{
-			case ZWiFiSetupStatus.exiting:
+			case ZWiFiSetupStatus.Cancelled:
 				icon = new ZImage( "asset:/System/WiFiSetup/ExitingArrow.png" );
 				break;
-			case ZWiFiSetupStatus.assigned:
+			case ZWiFiSetupStatus.Connected:
 				icon = new ZImage( "asset:/System/WiFiSetup/AssignedCheckmark.png" );
 				break;
 			}

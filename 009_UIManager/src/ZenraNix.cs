@@ -101,8 +101,8 @@ namespace UIManager
             running = new Hashtable();
             // Enter and leave transitions each take 300 ms, which sets the hide-then-show delay
             // when switching apps.
-            enterTransition = new ZTransition(255, 300, ZMotion.Linear);
-            leaveTransition = new ZTransition(255, 300, ZMotion.Linear);
+            enterTransition = new ZTransition(255, 300, ZMotion.LINEAR);
+            leaveTransition = new ZTransition(255, 300, ZMotion.LINEAR);
 
             ZRegistry reg = ZRegistry.Instance;
             inactivityDelay = reg.GetInt("ZAP.Config.appshorttimeout", 10000);
@@ -470,7 +470,7 @@ namespace UIManager
             // alert replaces the confirmation. AllowAutoDelete later posts the confirmation.
             if (!ValrolioStoragePolicy.Instance.UserPartitionAutoDelete)
             {
-                if (status != ZMixMaster.UserRequestStatus.Rejected &&
+                if (status != ZMixMaster.UserRequestStatus.InsufficientCapabilities &&
                     requestType
                     != ZMixMaster.UserRequestType.Remove)
                 {
@@ -501,7 +501,7 @@ namespace UIManager
                 }
             }
 
-            if (status == ZMixMaster.UserRequestStatus.Rejected)
+            if (status == ZMixMaster.UserRequestStatus.InsufficientCapabilities)
             {
                 ShowRequestDenied();
             }
@@ -515,11 +515,11 @@ namespace UIManager
         {
             switch (status.Status)
             {
-                case ZAppletStatus.Installed:
+                case ZAppletStatus.Loading:
                     break;
-                case ZAppletStatus.Uninstalled:
+                case ZAppletStatus.Disposed:
                     break;
-                case ZAppletStatus.Preflighted:
+                case ZAppletStatus.Started:
                     break;
                 case ZAppletStatus.Running:
                     if (firstAppRunning == false)
@@ -572,7 +572,6 @@ namespace UIManager
                         launcherApp.Show(ZTime.Now, enterTransition);
                     }
                     break;
-                case ZAppletStatus.Paused:
                 case ZAppletStatus.Suspended:
                 {
                     ZSublaunch app = (ZSublaunch) running[status.Context.Name];
@@ -587,7 +586,7 @@ namespace UIManager
                     }
                     break;
                 }
-                case ZAppletStatus.Preflush:
+                case ZAppletStatus.Stopping:
                     // Removed from running before it is flushed, so a later request creates a new
                     // sublaunch. Losing the active app brings the menu back.
                     running.Remove(status.Context.Name);
@@ -598,11 +597,11 @@ namespace UIManager
                         ShowMenu(true, false);
                     }
                     break;
-                case ZAppletStatus.Flushing:
+                case ZAppletStatus.Stopped:
                     // Collects once an app is flushing, to reclaim its managed memory.
                     System.GC.Collect();
                     break;
-                case ZAppletStatus.Custom:
+                case ZAppletStatus.Invalid:
                     // Custom statuses are passed to the context listener. They are not handled
                     // here.
                     ZContext.Context.Listener.PostEvent(status);
@@ -828,11 +827,11 @@ namespace UIManager
             {
                 switch (b.State)
                 {
-                    case ZButtonState.Down:
+                    case ZButtonState.Pressed:
                         holdWatcher = new ZButtonWatcher(b, this, 0, 0);
                         ShowHoldOnOverlay();
                         break;
-                    case ZButtonState.Up:
+                    case ZButtonState.Released:
                         holdWatcher = null;
                         break;
                     default:
@@ -849,7 +848,7 @@ namespace UIManager
                 return true;
             }
 
-            if (b.Button == ZButton.Menu)
+            if (b.Button == ZButton.Home)
             {
                 // The menu key is ignored while the welcome tour is up.
                 if (WelcomeGizmoPresent) return false;
@@ -861,7 +860,7 @@ namespace UIManager
                 }
 
                 // The toggle acts on Down only, so one press toggles once.
-                if (hasLauncher && b.State == ZButtonState.Down)
+                if (hasLauncher && b.State == ZButtonState.Pressed)
                 {
                     ShowMenu(!LauncherVisible);
                 }
@@ -869,7 +868,7 @@ namespace UIManager
                 return false;
             }
 
-            if (b.Button == ZButton.VolumeUp || b.Button == ZButton.VolumeDown)
+            if (b.Button == ZButton.Louder || b.Button == ZButton.Quieter)
             {
                 VolumeButtonHandler(b);
                 return true;
@@ -877,7 +876,7 @@ namespace UIManager
 
             if (b.Button == ZButton.Mute)
             {
-                if (b.State == ZButtonState.Down)
+                if (b.State == ZButtonState.Pressed)
                 {
                     ZVolume.Muted = !ZVolume.Muted;
                 }
@@ -898,19 +897,19 @@ namespace UIManager
             }
 
             // Each press or repeat moves the level by 2 steps.
-            int dir = b.Button == ZButton.VolumeUp ? 2 : -2;
+            int dir = b.Button == ZButton.Louder ? 2 : -2;
 
             switch (b.State)
             {
-                case ZButtonState.Down:
+                case ZButtonState.Pressed:
                     new ZButtonWatcher(b, this, 400, 50);
                     ZVolume.SetLevel(ZVolume.Level + dir, false, false);
                     break;
-                case ZButtonState.Click:
+                case ZButtonState.Held:
                 case (ZButtonState.Repeat):
                     ZVolume.SetLevel(ZVolume.Level + dir, false, false);
                     break;
-                case ZButtonState.Up:
+                case ZButtonState.Released:
                     // Release re-applies the current level with both flags set, unlike the
                     // per-step calls.
                     ZVolume.SetLevel(ZVolume.Level, true, true);
