@@ -80,13 +80,13 @@ namespace PELVAVEL
             // This same packed color value is repeated for the artist, track and progress texts.
             // Change all of them together to keep the text uniform.
             this.ValrolioGenericSkinChannelText.Color = (uint)(4278203238/*MAGIC NUMBER*/);
-            this.ValrolioGenericSkinChannelText.TextEffect = ZAP.Gizmos.TextStyle.Effect.None;
+            this.ValrolioGenericSkinChannelText.TextEffect = ZAP.Gizmos.TextStyle.Effect.Plain;
             // The logo image is cached with the transient policy.
             this.ValrolioGenericSkinLogo.Cache = ValrolioStyles.Transient;
-            this.ValrolioGenericSkinLogo.Align = ZAlign.TopLeft;
+            this.ValrolioGenericSkinLogo.Align = ZAlign.Left | ZAlign.Top;
             this.ValrolioGenericSkinLogo.Bounds = ValrolioGenericSkin._z09;
             RatingGizmo.Bounds = ValrolioGenericSkin._z10;
-            RatingGizmo.RatingType = ZRatingManager.RatingType.IncreaseDecrease;
+            RatingGizmo.RatingType = ZRatingManager.RatingType.Track;
             RatingGizmo.NumberMax = 4L;
             // The rating is built hidden with a maximum of 4, the same as the LaunchCast skin.
             RatingGizmo.Visible = false;
@@ -119,7 +119,7 @@ namespace PELVAVEL
                 this.Artist = this.ValrolioGenericSkinArtist;
                 this.Track = this.ValrolioGenericSkinTrack;
                 this.ValrolioGenericSkinArtist.Color = (uint)(4278203238/*MAGIC NUMBER*/);
-                this.ValrolioGenericSkinArtist.TextEffect = ZAP.Gizmos.TextStyle.Effect.None;
+                this.ValrolioGenericSkinArtist.TextEffect = ZAP.Gizmos.TextStyle.Effect.Plain;
                 // The negative line gaps pull wrapped lines closer together: -7 for the size-20
                 // artist and -4 for the size-16 track.
                 this.ValrolioGenericSkinArtist.LineGap = -7; /* MAGIC NUMBER */
@@ -129,7 +129,7 @@ namespace PELVAVEL
                 this.ValrolioGenericSkinArtist.Align = ZAlign.Bottom;
                 this.ValrolioGenericSkinArtist.Bounds = ValrolioGenericSkin._z17;
                 this.ValrolioGenericSkinTrack.Color = (uint)(4278203238/*MAGIC NUMBER*/);
-                this.ValrolioGenericSkinTrack.TextEffect = ZAP.Gizmos.TextStyle.Effect.None;
+                this.ValrolioGenericSkinTrack.TextEffect = ZAP.Gizmos.TextStyle.Effect.Plain;
                 this.ValrolioGenericSkinTrack.Size = 16; /* MAGIC NUMBER */
                 this.ValrolioGenericSkinTrack.Align = ZAlign.Top;
                 this.ValrolioGenericSkinTrack.LineGap = -4; /* MAGIC NUMBER */

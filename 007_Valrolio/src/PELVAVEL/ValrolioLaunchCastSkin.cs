@@ -63,7 +63,7 @@ namespace PELVAVEL
             RatingGizmo.Bounds = ValrolioLaunchCastSkin._z10;
             // The rating starts hidden and allows at most 4. Its "selected" star image goes below
             // the level and the "unselected" image above it.
-            RatingGizmo.RatingType = ZRatingManager.RatingType.IncreaseDecrease;
+            RatingGizmo.RatingType = ZRatingManager.RatingType.Track;
             RatingGizmo.NumberMax = 4L;
             RatingGizmo.Visible = false;
             RatingGizmo.BelowImage = ValrolioNowPlayingStyles.StarSelected;

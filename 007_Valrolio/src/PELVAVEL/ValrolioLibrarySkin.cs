@@ -80,7 +80,7 @@ namespace PELVAVEL
             theShuffleRepeat.RepeatImage = global::Valrolio.NowPlaying.ValrolioNowPlayingStyles.Repeat;
             ValrolioLibrarySkinRating.Bounds = RatingBounds;
             // Ratings are numbers from 0 to 4, each drawn as a star. It starts hidden.
-            ValrolioLibrarySkinRating.RatingType = ZRatingManager.RatingType.Number;
+            ValrolioLibrarySkinRating.RatingType = ZRatingManager.RatingType.Track;
             ValrolioLibrarySkinRating.NumberMax = 4L;
             ValrolioLibrarySkinRating.Visible = false;
             // BelowImage is the selected star and AboveImage the unselected one.

@@ -127,7 +127,7 @@ namespace PELVAVEL
                 this.Bounds = ValrolioProgress._z02;
                 this.ProgressLeftSongTime.SmallSize = 9;
                 this.ProgressLeftSongTime.LargeSize = 12;
-                this.ProgressLeftSongTime.Align = ZAlign.BottomLeft;
+                this.ProgressLeftSongTime.Align = ZAlign.Left | ZAlign.Bottom;
                 this.ProgressLeftSongTime.Bounds = ValrolioProgress._z07;
                 // Both sliders run from 0 to 100. For example, a value of 25 marks one quarter of
                 // the range.
@@ -138,13 +138,13 @@ namespace PELVAVEL
                 this.ProgressMediaProgress.Bounds = ValrolioProgress._z09;
                 this.ProgressRightSongTime.SmallSize = 9;
                 this.ProgressRightSongTime.LargeSize = 12;
-                this.ProgressRightSongTime.Align = ZAlign.BottomRight;
+                this.ProgressRightSongTime.Align = ZAlign.Right | ZAlign.Bottom;
                 this.ProgressRightSongTime.Bounds = ValrolioProgress._z11;
                 this.ProgressPlayPoint.NumberMax = 100L;
                 // The play point uses a wider margin than the progress bar (15 against 3) and is
                 // anchored left.
                 this.ProgressPlayPoint.Margin = 15;
-                this.ProgressPlayPoint.Anchor = SliderGizmo.AnchorFlavor.Left;
+                this.ProgressPlayPoint.Anchor = SliderGizmo.AnchorFlavor.Start;
                 this.ProgressPlayPoint.Bounds = ValrolioProgress._z13;
                 this.ProgressLeftSongTime.AttachTo(this);
                 this.ProgressMediaProgress.AttachTo(this);
@@ -172,12 +172,12 @@ namespace PELVAVEL
                 this.Bounds = ValrolioProgress._z02;
                 this.ProgressSimplePlayText.Size = 9;
                 this.ProgressSimplePlayText.Color = (uint)(4278203238/*MAGIC NUMBER*/);
-                this.ProgressSimplePlayText.TextEffect = ZAP.Gizmos.TextStyle.Effect.None;
-                this.ProgressSimplePlayText.Align = ZAlign.TopLeft;
+                this.ProgressSimplePlayText.TextEffect = ZAP.Gizmos.TextStyle.Effect.Plain;
+                this.ProgressSimplePlayText.Align = ZAlign.Left | ZAlign.Top;
                 this.ProgressSimplePlayText.Bounds = ValrolioProgress._z16;
                 this.ProgressSimpleTime.SmallSize = 9;
                 this.ProgressSimpleTime.LargeSize = 12;
-                this.ProgressSimpleTime.Align = ZAlign.BottomRight;
+                this.ProgressSimpleTime.Align = ZAlign.Right | ZAlign.Bottom;
                 // The simple time reuses the right-time rectangle _z11 and its bottom-right
                 // alignment, so it appears where the remaining time would.
                 this.ProgressSimpleTime.Bounds = ValrolioProgress._z11;
@@ -220,7 +220,7 @@ namespace PELVAVEL
                 this._g20.Text = ValrolioNowPlayingStrings.Connecting;
                 this._g20.Size = 9;
                 this._g20.Color = (uint)(4278203238/*MAGIC NUMBER*/);
-                this._g20.TextEffect = ZAP.Gizmos.TextStyle.Effect.None;
+                this._g20.TextEffect = ZAP.Gizmos.TextStyle.Effect.Plain;
                 this._g20.Align = ZAlign.Top;
                 this._g20.Bounds = ValrolioProgress._z25;
                 this.ProgressConnectAnimation.AttachTo(this);
@@ -256,7 +256,7 @@ namespace PELVAVEL
                 this.ProgressBufferText.Text = ValrolioNowPlayingStrings.Buffering;
                 this.ProgressBufferText.Size = 9;
                 this.ProgressBufferText.Color = (uint)(4278203238/*MAGIC NUMBER*/);
-                this.ProgressBufferText.TextEffect = ZAP.Gizmos.TextStyle.Effect.None;
+                this.ProgressBufferText.TextEffect = ZAP.Gizmos.TextStyle.Effect.Plain;
                 this.ProgressBufferText.Align = ZAlign.Top;
                 this.ProgressBufferText.Bounds = ValrolioProgress._z25;
                 this.ProgressBufferAnimation.AttachTo(this);
@@ -278,11 +278,11 @@ namespace PELVAVEL
                 this.ProgressErrorText = new TextGizmo();
                 this.Bounds = ValrolioProgress._z22;
                 ErrorImage.AssetName = ValrolioProgress._z31;
-                ErrorImage.Align = ZAlign.TopLeft;
+                ErrorImage.Align = ZAlign.Left | ZAlign.Top;
                 ErrorImage.Bounds = ValrolioProgress._z32;
                 this.ProgressErrorText.Size = 9;
                 this.ProgressErrorText.Color = (uint)(4278203238/*MAGIC NUMBER*/);
-                this.ProgressErrorText.TextEffect = ZAP.Gizmos.TextStyle.Effect.None;
+                this.ProgressErrorText.TextEffect = ZAP.Gizmos.TextStyle.Effect.Plain;
                 this.ProgressErrorText.Align = ZAlign.Top;
                 this.ProgressErrorText.Bounds = ValrolioProgress._z25;
                 ErrorImage.AttachTo(this);

@@ -31,7 +31,7 @@ namespace Valrolio.NowPlaying
         {
             // The gizmo only reacts to player-state changes that carry new metadata.
             PlayerStateChangedFlags =
-                ZMediaPlayerState.ChangedFlags.UpdateMetaData;
+                ZMediaPlayerState.ChangedFlags.MediaMetaData;
         }
         
         public override void SyncToState()

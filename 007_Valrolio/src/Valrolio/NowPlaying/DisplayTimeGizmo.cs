@@ -14,35 +14,35 @@ namespace Valrolio.NowPlaying
 		public DisplayTimeGizmo()
 		{
 			hoursHigh = new TextGizmo();
-			hoursHigh.Align = ZAlign.MIDDLE;
+			hoursHigh.Align = ZAlign.Center;
 			hoursHigh.AttachTo(this);
    
 			hoursLow = new TextGizmo();
-			hoursLow.Align = ZAlign.MIDDLE;
+			hoursLow.Align = ZAlign.Center;
 			hoursLow.AttachTo(this);
    
 			hoursSeparator = new TextGizmo();
-			hoursSeparator.Align = ZAlign.MIDDLE;
+			hoursSeparator.Align = ZAlign.Center;
 			hoursSeparator.AttachTo(this);
    
 			minutesHigh = new TextGizmo();
-			minutesHigh.Align = ZAlign.MIDDLE;
+			minutesHigh.Align = ZAlign.Center;
 			minutesHigh.AttachTo(this);
    
 			minutesLow = new TextGizmo();
-			minutesLow.Align = ZAlign.MIDDLE;
+			minutesLow.Align = ZAlign.Center;
 			minutesLow.AttachTo(this);
    
 			minutesSeparator = new TextGizmo();
-			minutesSeparator.Align = ZAlign.MIDDLE;
+			minutesSeparator.Align = ZAlign.Center;
 			minutesSeparator.AttachTo(this);
    
 			secondsHigh = new TextGizmo();
-			secondsHigh.Align = ZAlign.MIDDLE;
+			secondsHigh.Align = ZAlign.Center;
 			secondsHigh.AttachTo(this);
    
 			secondsLow = new TextGizmo();
-			secondsLow.Align = ZAlign.MIDDLE;
+			secondsLow.Align = ZAlign.Center;
 			secondsLow.AttachTo(this);
    
 			// Hidden reference digit whose width sets the slot size of every digit in Layout, so
@@ -386,7 +386,7 @@ namespace Valrolio.NowPlaying
 				// width. For example, digits 10 wide and separator 4 wide give 10*6 + 4*2 = 68, so
 				// hours occupy 0..20 and seconds end at 68. Any other alignment anchors seconds to
 				// the right edge.
-				if ((textAlign & ZAlign.LEFT) != 0)
+				if ((textAlign & ZAlign.Left) != 0)
 					pos = 0 + (digitWidth * 6 + wordSpace * 2);
 				else
 					pos = Bounds.Width;
@@ -400,7 +400,7 @@ namespace Valrolio.NowPlaying
 				
 				// After minutesHigh is placed, pos is the left edge of the minutes. This is the
 				// shift that moves mm:ss to x=0 when the hour slots are hidden.
-				if ((textAlign & ZAlign.LEFT) != 0)
+				if ((textAlign & ZAlign.Left) != 0)
 					minuteTranslation = pos;
 				else
 					minuteTranslation = 0;				
@@ -417,7 +417,7 @@ namespace Valrolio.NowPlaying
 		}
 		
 		#region private stuff:
-		private ZAlign textAlign = ZAlign.LEFT;
+		private ZAlign textAlign = ZAlign.Left;
 		private int minuteTranslation = 0;
 		private int lastTimeInSeconds = -1;
 		#endregion

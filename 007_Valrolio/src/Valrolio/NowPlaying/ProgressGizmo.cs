@@ -60,10 +60,10 @@ namespace Valrolio.NowPlaying
 		/// </summary>
 		public void DisplayMediaListStatusInfo(ZMediaConductorState state, UpdateType update)
 		{
-			if ((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedVars.MediaPosition) == ZMediaPlayerState.ChangedVars.MediaPosition 
-				|| (state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedVars.MediaDuration) == ZMediaPlayerState.ChangedVars.MediaDuration 
-				|| (state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedVars.ExpectedMediaDuration) == ZMediaPlayerState.ChangedVars.ExpectedMediaDuration
-				|| update == UpdateType.Force)
+			if ((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedFlags.MediaPosition) == ZMediaPlayerState.ChangedFlags.MediaPosition 
+				|| (state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedFlags.MediaDuration) == ZMediaPlayerState.ChangedFlags.MediaDuration 
+				|| (state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedFlags.ExpectedMediaDuration) == ZMediaPlayerState.ChangedFlags.ExpectedMediaDuration
+				|| update == UpdateType.UpdateAll)
 			{
 				// An expected duration of 0 means the length is unknown, so only the simple
 				// elapsed time is shown instead of the slider and remaining time.
@@ -82,7 +82,7 @@ namespace Valrolio.NowPlaying
 					PlayInfo.Visible = true;
 
 					//Track the elapsed time.
-					if ((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedVars.MediaPosition) == ZMediaPlayerState.ChangedVars.MediaPosition || update == UpdateType.Force)
+					if ((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedFlags.MediaPosition) == ZMediaPlayerState.ChangedFlags.MediaPosition || update == UpdateType.UpdateAll)
 					{
 						int elapsed = state.PlayerState.MediaPositionInMs / 1000;
 						LeftSongTime.SetTime(elapsed);
@@ -91,7 +91,7 @@ namespace Valrolio.NowPlaying
 						// The slider glides over 1 second only for normal forward progress. It
 						// jumps without animation at position 0, on forced refresh and after a
 						// backward seek, so it never slides backwards.
-						if (elapsed > 0 && update != UpdateType.Force && (state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedVars.BackwardSeek) != ZMediaPlayerState.ChangedVars.BackwardSeek)
+						if (elapsed > 0 && update != UpdateType.UpdateAll && (state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedFlags.BackwardSeek) != ZMediaPlayerState.ChangedFlags.BackwardSeek)
 							anim = new ZAnimation(1000, ZMotion.LINEAR);
 
 						PlayPoint.SetNumber(elapsed, anim);
@@ -99,7 +99,7 @@ namespace Valrolio.NowPlaying
 					}
 
 					//Couldn't get a reliable ExpectedMediaDuration - expand the actual duration
-					if ((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedVars.MediaDuration) == ZMediaPlayerState.ChangedVars.MediaDuration || update == UpdateType.Force)
+					if ((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedFlags.MediaDuration) == ZMediaPlayerState.ChangedFlags.MediaDuration || update == UpdateType.UpdateAll)
 					{
 						int duration = state.PlayerState.MediaDurationInMs / 1000;
 						int expected = state.PlayerState.ExpectedMediaDurationInMs / 1000;
@@ -110,7 +110,7 @@ namespace Valrolio.NowPlaying
 					}
 
 					//Apply the expected duration
-					if ((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedVars.ExpectedMediaDuration) == ZMediaPlayerState.ChangedVars.ExpectedMediaDuration || update == UpdateType.Force)
+					if ((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedFlags.ExpectedMediaDuration) == ZMediaPlayerState.ChangedFlags.ExpectedMediaDuration || update == UpdateType.UpdateAll)
 					{
 						int expected = state.PlayerState.ExpectedMediaDurationInMs / 1000;
 						RightSongTime.SetTime(expected);
@@ -139,7 +139,7 @@ namespace Valrolio.NowPlaying
 						}
 						break;
 					case ZMediaPlayer.PlayMode.Pause:
-					case ZMediaPlayer.PlayMode.Mute:
+					case ZMediaPlayer.PlayMode.Stop:
 						PlayPoint.TickImage = ValrolioNowPlayingStyles.PlayPointPause;
 						SimplePlayMeter.Image = ValrolioNowPlayingStyles.PlayPointPause;
 						SimplePlayText.Text = new ZString("Muted");
@@ -149,7 +149,7 @@ namespace Valrolio.NowPlaying
 						SimplePlayMeter.Image = ValrolioNowPlayingStyles.PlayPointFF;
 						SimplePlayText.Text = new ZString("Playing");
 						break;
-					case ZMediaPlayer.PlayMode.Rewind:
+					case ZMediaPlayer.PlayMode.Reverse:
 						PlayPoint.TickImage = ValrolioNowPlayingStyles.PlayPointRW;
 						SimplePlayMeter.Image = ValrolioNowPlayingStyles.PlayPointRW;
 						SimplePlayText.Text = new ZString("Playing");
@@ -169,10 +169,10 @@ namespace Valrolio.NowPlaying
 		/// </summary>
 		public void DisplayTuneStatus(ZMediaConductorState state)
 		{
-			ZAnimation fadeIn = new ZAnimation(333, ZMotion.OVERFLOW);
-			ZAnimation fadeOut = new ZAnimation(333, ZMotion.DF);
+			ZAnimation fadeIn = new ZAnimation(333, ZMotion.EASE_IN);
+			ZAnimation fadeOut = new ZAnimation(333, ZMotion.EASE_OUT);
 			
-			if (state.ChannelStatus == SPTuneStatus.IP_OPEN_CONNECTING)
+			if (state.ChannelStatus == SPTuneStatus.Connecting)
 			{
 				ConnectInfo.SetTransparency(255, fadeIn);
 				ConnectAnimation.Start();
@@ -182,7 +182,7 @@ namespace Valrolio.NowPlaying
 				PlayInfo.SetTransparency(0, fadeOut);
 				PlaySimpleInfo.SetTransparency(0, fadeOut);
 			}
-			else if (state.ChannelStatus == SPTuneStatus.IP_CHANNEL_ACTIVE && state.PlayerState.PlaybackError == ZResultCode.SP_OK)
+			else if (state.ChannelStatus == SPTuneStatus.Successful && state.PlayerState.PlaybackError == ZResultCode.OK)
 			{
 				ConnectInfo.SetTransparency(0, fadeOut);
 				ConnectAnimation.Stop();
@@ -220,7 +220,7 @@ namespace Valrolio.NowPlaying
 						// When the percent itself did not change, the text is refreshed here.
 						// DisplayBufferingPercent calls back into DisplayTuneStatus only when the
 						// panel is hidden or at 100%.
-						if ((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedVars.BufferingPercent) != ZMediaPlayerState.ChangedVars.BufferingPercent)
+						if ((state.PlayerState.WhatChanged & ZMediaPlayerState.ChangedFlags.BufferingPercent) != ZMediaPlayerState.ChangedFlags.BufferingPercent)
 							DisplayBufferingPercent(state);
 					}
 					else
@@ -269,8 +269,8 @@ namespace Valrolio.NowPlaying
 
 		public void DisplayMediaError(ZMediaConductorState state, ZString errorMessage)
 		{
-			ZAnimation fadeIn = new ZAnimation(333, ZMotion.OVERFLOW);
-			ZAnimation fadeOut = new ZAnimation(333, ZMotion.DF);
+			ZAnimation fadeIn = new ZAnimation(333, ZMotion.EASE_IN);
+			ZAnimation fadeOut = new ZAnimation(333, ZMotion.EASE_OUT);
 			
 			ConnectInfo.SetTransparency(0, fadeOut);
 			BufferInfo.SetTransparency(0, fadeOut);

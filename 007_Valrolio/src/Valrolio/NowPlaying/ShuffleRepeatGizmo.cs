@@ -21,8 +21,8 @@ namespace Valrolio.NowPlaying
         {
             shuffleIndicator = new ImageGizmo();
             repeatIndicator = new ImageGizmo();
-            shuffleIndicator.Align = ZAlign.StartHorizontal;
-            repeatIndicator.Align = ZAlign.StartHorizontal;
+            shuffleIndicator.Align = ZAlign.Left;
+            repeatIndicator.Align = ZAlign.Left;
             shuffleIndicator.AttachTo(this);
             repeatIndicator.AttachTo(this);
         }
@@ -85,7 +85,7 @@ namespace Valrolio.NowPlaying
                 (ZValrolioConductorState)ZMediaConductorModel.Instance.State;
             bool show = shuffle ||
                         (state != null &&
-                        state.ContentType == ValrolioMediaConductor.MedialistContentType.INDIVIDUALCONTENT);
+                        state.ContentType == ValrolioMediaConductor.MedialistContentType.ShuffleAll);
             return show;
         }
         

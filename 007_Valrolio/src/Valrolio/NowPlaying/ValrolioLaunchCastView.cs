@@ -72,7 +72,7 @@ namespace Valrolio.NowPlaying
 		
 		public void OnSleepHandler( ZPowerManager.SleepNotificationType type, ZPowerManager.AcknowledgeSleepDelegate responseDelegate )
 		{
-			if (ZPowerManager.SleepNotificationType.Forced == type)
+			if (ZPowerManager.SleepNotificationType.Sleep == type)
 			{
 				// For Forced sleep we will keep the current state but we need exit back from the now playing
 				NowPlayingUtils.Instance.GoBack();
@@ -102,8 +102,8 @@ namespace Valrolio.NowPlaying
 		{
 			Progress.DisplayTuneStatus(state);
 			// Unlike the library views, OPERATION_FAILED also counts as an error here.
-			if (SPTuneStatus.MEDIA_ERROR == state.ChannelStatus ||
-				SPTuneStatus.OPERATION_FAILED == state.ChannelStatus ||
+			if (SPTuneStatus.Failed == state.ChannelStatus ||
+				SPTuneStatus.ConnectionLost == state.ChannelStatus ||
 				ZResultCode.Success != state.PlayerState.PlaybackError)
 			{
 				DisplayMediaError( state );
@@ -136,7 +136,7 @@ namespace Valrolio.NowPlaying
 			// Permission denied on an item that needs Wi-Fi is read as missing network when no
 			// network is present, and as a service error otherwise.
 			if (null != state.PlayerState.MediaObject
-				&& ZResultCode.CgiPermissionDenied == state.PlayerState.PlaybackError 
+				&& ZResultCode.EACCES == state.PlayerState.PlaybackError 
 				&& state.PlayerState.MediaObject.NeedWiFi)
 			{
 				if (!ZNetworkManager.Instance.IsNetworkPresent(true))

@@ -54,7 +54,7 @@ namespace Valrolio.NowPlaying
 			if (GetRootMediaObject(out mediaObject))
 				ZMediaLibrary.Instance.DeleteMediaObjectAsync(mediaObject);
 			else 
-				ZSystemSounds.Play(ZSounds.UnSupported);
+				ZSystemSounds.Play(ZSounds.bonk);
 		}
 	}
 }

@@ -41,7 +41,7 @@ namespace Valrolio.NowPlaying
 			if (GetMediaObject(out mediaObject))
 				mediaObject.Delete();
 			else 
-				ZSystemSounds.Play(ZSounds.UnSupported);
+				ZSystemSounds.Play(ZSounds.bonk);
 		}
 	}
 }

@@ -58,12 +58,12 @@ namespace Valrolio.NowPlaying
 		{
 			Progress.UpdatePlaymode(mode, playSpeed, time,PlayModeDisplayPlayLater);
 			
-			ZTransition transTop = new ZTransition (0, SkinTop.Height, transitionDuration, ZMotion.Linear);
+			ZTransition transTop = new ZTransition (0, SkinTop.Height, transitionDuration, ZMotion.LINEAR);
 			// The bottom skin slides by minus its height, the opposite way from the top; for
 			// example, a height of 40 gives 0 to -40.
-			ZTransition transBottom = new ZTransition (0, -1 * SkinBottom.Height, transitionDuration, ZMotion.Linear);
+			ZTransition transBottom = new ZTransition (0, -1 * SkinBottom.Height, transitionDuration, ZMotion.LINEAR);
 			
-			if (ZMediaPlayer.PlayMode.Cued == mode)
+			if (ZMediaPlayer.PlayMode.Play == mode)
 			{
 				transTop.Hide(SkinTop);
 				transBottom.Hide(SkinBottom);
@@ -84,7 +84,7 @@ namespace Valrolio.NowPlaying
 		public override void DisplayTuneStatus ( ZMediaConductorState state )
 		{
 			Progress.DisplayTuneStatus(state);
-			if (SPTuneStatus.MEDIA_ERROR == state.ChannelStatus ||
+			if (SPTuneStatus.Failed == state.ChannelStatus ||
 				ZResultCode.Success != state.PlayerState.PlaybackError)
 			{
 				DisplayMediaError( state );
@@ -111,7 +111,7 @@ namespace Valrolio.NowPlaying
 			base.DisplayMediaError( state );
 			
 			// Special handling for weird error.
-			if (ZResultCode.MediaUnsupportedVideoFormat == state.PlayerState.PlaybackError)
+			if (ZResultCode.UNSUPPORTED_VIDEO_FORMAT == state.PlayerState.PlaybackError)
 			{
 				// The alert is shown only once until the user dismisses it, so repeated errors
 				// don't stack alerts.

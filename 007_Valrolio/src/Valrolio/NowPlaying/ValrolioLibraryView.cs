@@ -53,7 +53,7 @@ namespace Valrolio.NowPlaying
 			Progress.DisplayTuneStatus(state);
 			// Only a channel MEDIA_ERROR or a failed playback result shows an error; other tune
 			// states only update progress.
-			if (SPTuneStatus.MEDIA_ERROR == state.ChannelStatus ||
+			if (SPTuneStatus.Failed == state.ChannelStatus ||
 				ZResultCode.Success != state.PlayerState.PlaybackError)
 			{
 				DisplayMediaError( state );

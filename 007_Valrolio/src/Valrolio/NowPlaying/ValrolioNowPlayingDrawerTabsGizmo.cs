@@ -24,7 +24,7 @@ namespace Valrolio.NowPlaying
 		{
 					// Only a change of media object triggers a state update, so tab visibility is
 					// rechecked per item.
-					this.PlayerStateChangedFlags = ZMediaPlayerState.ChangedFlags.ChangedMediaObject;
+					this.PlayerStateChangedFlags = ZMediaPlayerState.ChangedFlags.MediaObject;
 		}
 		
 		public DrawerTabsGizmo DrawerTabs

@@ -59,7 +59,7 @@ namespace Valrolio.NowPlaying
             ValrolioStyles.DarkBlue,
             20,
             ZAlign.Top | ZAlign.Center,
-            ZAlign.CenterHorizontal,
+            ZAlign.Center,
             -7);
         /// <summary>
         /// Track text sits at the bottom of its box, so a one-line title reads close to the album
@@ -69,31 +69,31 @@ namespace Valrolio.NowPlaying
             ZStrings.Default,
             ValrolioStyles.DarkBlue,
             16,
-            ZAlign.Bottom | ZAlign.StartHorizontal,
-            ZAlign.CenterHorizontal,
+            ZAlign.Bottom | ZAlign.Left,
+            ZAlign.Center,
             -4);
         public static readonly TextStyle Position = new TextStyle(
             ZStrings.Default,
             ValrolioStyles.DarkBlue,
             12,
-            ZAlign.Bottom | ZAlign.StartHorizontal);
+            ZAlign.Bottom | ZAlign.Left);
         public static readonly TextStyle Album = new TextStyle(
             ZStrings.Default,
             ValrolioStyles.DarkBlue,
             14,
             ZAlign.Bottom | ZAlign.Center,
-            ZAlign.CenterHorizontal,
+            ZAlign.Center,
             -3);
         /// <summary>
         /// Year reuses the 12-point Position style and changes only its alignment, so it always
         /// keeps the same font and color as the position text.
         /// </summary>
-        public static readonly TextStyle Year = Position.SetAlign(ZAlign.StartVertical);
+        public static readonly TextStyle Year = Position.SetAlign(ZAlign.Top);
         public static readonly TextStyle VideoTitle = new TextStyle(
             ZStrings.Default,
             (uint)ZColors.White,
             14,
-            ZAlign.StartHorizontal | ZAlign.CenterVertical,
+            ZAlign.Left | ZAlign.Center,
             ZAlign.Top);
 
         
