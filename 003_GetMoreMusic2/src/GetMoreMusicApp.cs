@@ -319,7 +319,7 @@ namespace GetMoreMusic2
 		public void ShowTracks( ZAlbumMediaObject album )
 		{
 			// Track list opens only when the download status check passes.
-			if ( ZMixMaster.Instance.VerifyDownloadStatus( null, Instance.Name ) ==  ZMixMaster.UserRequestStatus.Success )
+			if ( ZMixMaster.Instance.VerifyDownloadStatus( null, Instance.Name ) ==  ZMixMaster.UserRequestStatus.Successful )
 			{
 				pendingReq = PendingRequest.None;
 				SearchResultsPage matches = new SearchResultsPage();
@@ -348,7 +348,7 @@ namespace GetMoreMusic2
 					ZButton btn = btnevt.Button;
 	
 					// Acts on release only, so one press toggles once.
-					if ( btn == ZButton.PlayPause && btnevt.State == ZButtonState.Up )
+					if ( btn == ZButton.PlayPause && btnevt.State == ZButtonState.Released )
 					{
 						PlayPauseMediaOrBonk();
 						return true;
@@ -384,8 +384,8 @@ namespace GetMoreMusic2
 			ZMediaPlayerState state = ZMediaConductorModel.Instance.State.PlayerState;
 			if ( state != null )
 			{
-				if ( state.PlayMode == ZMediaPlayer.PlayMode.Paused 
-					|| state.PlayMode == ZMediaPlayer.PlayMode.Stopped )
+				if ( state.PlayMode == ZMediaPlayer.PlayMode.Pause 
+					|| state.PlayMode == ZMediaPlayer.PlayMode.Stop )
 				{
 					played = PlayMedia();
 				}
@@ -397,7 +397,7 @@ namespace GetMoreMusic2
 			// Plays the not-allowed sound when there is no player state or nothing playable.
 			if ( !played )
 			{
-				ZSystemSounds.Play( ZSounds.NotAllowed );
+				ZSystemSounds.Play( ZSounds.bonk );
 			}
 		}
 
@@ -436,7 +436,7 @@ namespace GetMoreMusic2
 					}
 					// Returns true even when this check blocks playback, so no not-allowed sound
 					// is played then.
-					if ( ZMixMaster.Instance.VerifyDownloadStatus( null, Instance.Name ) ==  ZMixMaster.UserRequestStatus.Success )
+					if ( ZMixMaster.Instance.VerifyDownloadStatus( null, Instance.Name ) ==  ZMixMaster.UserRequestStatus.Successful )
 					{
 						ValrolioMediaConductorOptions opts = new ValrolioMediaConductorOptions( ValrolioMediaConductorOptions.InternetSkin );
 						opts.PlaylistName = GetMoreMusicStrings.ContentPartner;

@@ -82,7 +82,7 @@ namespace GetMoreMusic2
 			ZButtonEvent button = e as ZButtonEvent;
 			if ( listing )
 			{
-				if ( button != null && button.Button == ZButton.Exit )
+				if ( button != null && button.Button == ZButton.Back )
 				{
 					SetListing( false );
 					return true;
@@ -96,7 +96,7 @@ namespace GetMoreMusic2
 			{
 				// Exit pops the page only when the box is empty; otherwise the keyboard handles
 				// it.
-				if ( button != null && button.Button == ZButton.Exit 
+				if ( button != null && button.Button == ZButton.Back 
 								&& SearchText.Text.Length == 0 )
 				{
 					PageStack.Pop();
@@ -170,14 +170,14 @@ namespace GetMoreMusic2
 		{
 			switch ( status )
 			{
-			case ZDataStatus.Invalid:
+			case ZDataStatus.Error:
 			case ZDataStatus.Expired:
 				MatchText.Text = GetMoreMusicStrings.Error;
 				break;
 			case ZDataStatus.Loading:
 				MatchText.Text = GetMoreMusicStrings.Searching;
 				break;
-			case ZDataStatus.Loaded:
+			case ZDataStatus.Ready:
 				int count = matchList.Count;
 				if ( count == 0 )
 				{

@@ -30,7 +30,7 @@ namespace GetMoreMusic2
         // As the list's status gizmo, EmptyText shows NoResultsMessage when a search returns no
         // matches.
         MatchList.StatusGizmo = EmptyText;
-        EmptyText.EmptyText = global::GetMoreMusic2.PELVAVEL.GetMoreMusicStrings.NoResultsMessage;
+        EmptyText.EmptyText = global::GetMoreMusic2.GetMoreMusicStrings.NoResultsMessage;
         EmptyText.Bounds = new global::ZAP.Graphics.ZRectangle (8, 8, 304, 104);
         EmptyText.Style = global::Valrolio.Gizmos.ValrolioStyles.ListItemTitle;
         // The status text and the empty-results text share one rectangle, so they draw over the
@@ -70,7 +70,7 @@ namespace GetMoreMusic2
           albumText = new global::ZAP.Gizmos.TwoStringGizmo ();
           highlight.Color = global::Valrolio.Gizmos.ValrolioStyles.White;
           highlight.Bounds = new global::ZAP.Graphics.ZRectangle (2, 4, 300, 96);
-          albumArt.Align = global::ZAP.Graphics.ZAlign.MiddleLeft;
+          albumArt.Align = global::ZAP.Graphics.ZAlign.Left | global::ZAP.Graphics.ZAlign.Center;
           albumArt.Bounds = new global::ZAP.Graphics.ZRectangle (8, 16, 80, 80);
           albumArt.AssetName = @"Resources/default-album";
           albumText.Bounds = new global::ZAP.Graphics.ZRectangle (96, 16, 8, 80);
@@ -120,7 +120,7 @@ namespace GetMoreMusic2
           // This row binds its art cache once here, while the album row binds it on every model
           // update.
           mediaArt.Cache = global::ZAP.ImageCache.ZImageCache.GetByName ("albumart");
-          mediaArt.Align = global::ZAP.Graphics.ZAlign.MiddleLeft;
+          mediaArt.Align = global::ZAP.Graphics.ZAlign.Left | global::ZAP.Graphics.ZAlign.Center;
           mediaArt.Bounds = new global::ZAP.Graphics.ZRectangle (8, 16, 80, 80);
           mediaArt.AssetName = @"Resources/default-album";
           mediaText.Bounds = new global::ZAP.Graphics.ZRectangle (96, 16, 8, 80);

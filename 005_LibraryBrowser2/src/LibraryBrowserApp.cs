@@ -77,10 +77,10 @@ namespace LibraryBrowser2
                 ZButton b = btn.Button;
 
                 // the play button toggles play/pause
-                if (b == ZButton.Play)
+                if (b == ZButton.PlayPause)
                 {
                     // Only the press toggles; the release falls through to base handling.
-                    if (btn.State == ZButtonState.Down)
+                    if (btn.State == ZButtonState.Pressed)
                     {
                         // Play Pause when the button is pressed.  Don't handle handled when up.
                         // This blocks the Main Page from handling the event, which hangs him

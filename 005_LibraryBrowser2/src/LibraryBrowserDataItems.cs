@@ -99,7 +99,7 @@ namespace LibraryBrowser2
 
             // Any kind other than Recommendation counts as explicit; missing metadata counts as
             // neither.
-            return metadata.RecommendationType != ZMixMetaData.RecommendType.Recommendation;
+            return metadata.RecommendationType != ZMixMetaData.RecommendType.Friend;
         }
 
         public static bool IsRecommendedPendingDownload(ZMixMasterPendingItem item)
@@ -109,7 +109,7 @@ namespace LibraryBrowser2
             if (metadata == null)
                 return false;
 
-            return metadata.RecommendationType == ZMixMetaData.RecommendType.Recommendation;
+            return metadata.RecommendationType == ZMixMetaData.RecommendType.Friend;
         }
 
         public static bool IsExplicitDownload(ZMixMasterDownload download)
@@ -121,7 +121,7 @@ namespace LibraryBrowser2
             if (metadata == null)
                 return false;
 
-            return metadata.RecommendationType != ZMixMetaData.RecommendType.Recommendation;
+            return metadata.RecommendationType != ZMixMetaData.RecommendType.Friend;
         }
 
         public static bool IsRecommendedDownload(ZMixMasterDownload download)
@@ -131,7 +131,7 @@ namespace LibraryBrowser2
             if (metadata == null)
                 return false;
 
-            return metadata.RecommendationType == ZMixMetaData.RecommendType.Recommendation;
+            return metadata.RecommendationType == ZMixMetaData.RecommendType.Friend;
         }
 
         public static ZString GetDownloadPercentComplete(ZMixMasterDownload download)

@@ -3,7 +3,6 @@ using ZAP;
 using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.Graphics;
-using ZAP.Platform;
 using Valrolio.Gizmos;
 
 namespace LibraryBrowser2
@@ -27,13 +26,15 @@ namespace LibraryBrowser2
         public static readonly ZImage UnableToDownloadSongIcon;
 
         public static readonly ZRectangle EmptyTextBounds;
+        public static readonly ZAlign PageEmptyTextAlign = ZAlign.Center;
+        public static readonly ZAlign PageEmptyTextEllipsis = ZAlign.Right;
 
         #region ZStyle_Init_Method - DO NOT MODIFY
 
         static LibraryStyles()
         {
             // Width is the display width less a 5-pixel inset; height is the title height less 5.
-            EmptyTextBounds = new ZRectangle(5, 7, ZAppContext.Instance.Display.Width - 5, ValrolioLibraryPage.DefaultTitleBounds.Height - 5);
+            EmptyTextBounds = new ZRectangle(5, 7, ValrolioStyles.FullScreen.Width - 5, ValrolioStyles.HeaderBounds.Height - 5);
         }
 
         /// <summary>

@@ -99,7 +99,7 @@ namespace LibraryBrowser2
 					{
 						// Mixes that are recommendations get their own icon; other mixes keep the
 						// mix icon.
-						if(mmd.RecommendationType == ZMixMetaData.RecommendType.MFC) {
+						if(mmd.RecommendationType == ZMixMetaData.RecommendType.Friend) {
 							icon = LibraryStyles.RecommendedDownloadIcon;
 						}
 						else {

@@ -103,7 +103,7 @@ namespace LibraryBrowser2
         // Methods
         public override ZAP.Gizmos.PageGizmo GetPage()
         {
-            ValrolioRecommendationsPage p = new ValrolioRecommendationsPage();
+            RecommendationsPage p = new RecommendationsPage();
             this.InitializePage(p);
             return p;
         }

@@ -79,11 +79,11 @@ namespace LibraryBrowser2
 		{
 			var reason = ZStrings.Empty;
 
-			if (errorType == ZMixMasterFailedRequest.Error.notavailable)
+			if (errorType == ZMixMasterFailedRequest.Error.NotAvailable)
 			{
 				reason = LibraryBrowserStrings.DownloadErrorSongNotAvailable;
 			}
-			else if (errorType == ZMixMasterFailedRequest.Error.other)
+			else if (errorType == ZMixMasterFailedRequest.Error.DownloadError)
 			{
 				reason = LibraryBrowserStrings.DownloadErrorSong;
 			}
@@ -94,11 +94,11 @@ namespace LibraryBrowser2
 		{
 			var reason = ZStrings.Empty;
 			
-			if (errorType == ZMixMasterFailedRequest.Error.notavailable)
+			if (errorType == ZMixMasterFailedRequest.Error.NotAvailable)
 			{
 				reason = LibraryBrowserStrings.DownloadErrorAlbumNotAvailable;
 			}
-			else if (errorType == ZMixMasterFailedRequest.Error.other)
+			else if (errorType == ZMixMasterFailedRequest.Error.DownloadError)
 			{
 				reason = LibraryBrowserStrings.DownloadErrorAlbum;
 			}
@@ -112,14 +112,14 @@ namespace LibraryBrowser2
 		{
 			var reason = ZStrings.Empty;
 
-			if (errorType == ZMixMasterFailedRequest.Error.notavailable)
+			if (errorType == ZMixMasterFailedRequest.Error.NotAvailable)
 			{
 				reason = LibraryBrowserStrings.DownloadErrorMixNotAvailable;
 			}
-			else if (errorType == ZMixMasterFailedRequest.Error.other) {
+			else if (errorType == ZMixMasterFailedRequest.Error.DownloadError) {
 				reason = LibraryBrowserStrings.DownloadErrorMix;
 			}
-			else if (errorType == ZMixMasterFailedRequest.Error.empty) {
+			else if (errorType == ZMixMasterFailedRequest.Error.EmptyContainer) {
 				reason = LibraryBrowserStrings.DownloadErrorEmptyList;
 			}
 			return reason;
@@ -173,7 +173,7 @@ namespace LibraryBrowser2
 
 			// Specific icons are used only for items not available; other errors keep the generic
 			// icon.
-			if (errorType == ZMixMasterFailedRequest.Error.notavailable)
+			if (errorType == ZMixMasterFailedRequest.Error.NotAvailable)
 			{
 				var type = item.GetType();
 				if (type == typeof(ZMixMasterFailedTrackItem))

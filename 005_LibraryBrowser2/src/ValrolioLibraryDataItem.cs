@@ -10,7 +10,7 @@ namespace LibraryBrowser2
 {
 	public class ValrolioLibraryDataItem : LibraryDataItem
 	{
-        ValrolioMediaConductor.MedialistContentType contentType = ValrolioMediaConductor.MedialistContentType.Album;
+        ValrolioMediaConductor.MedialistContentType contentType = ValrolioMediaConductor.MedialistContentType.Normal;
 
 		public ValrolioLibraryDataItem() : base()
 		{

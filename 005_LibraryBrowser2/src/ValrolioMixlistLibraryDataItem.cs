@@ -23,7 +23,7 @@ namespace LibraryBrowser2
 			Mixlist = mixlist;
 			IsCollection = true;
 			this.EmptyText = LibraryBrowserStrings.NoSongsForMixlist;
-			this.ContentType = Valrolio.MediaConductor.ValrolioMediaConductor.MedialistContentType.ValrolioMedialistContentTypeMixlist;
+			this.ContentType = Valrolio.MediaConductor.ValrolioMediaConductor.MedialistContentType.Mixlist;
 			this.MediaListName = this.Label;
 		}
 		
@@ -79,7 +79,7 @@ namespace LibraryBrowser2
 
 				// Dismissed in both cases, so the overlay never waits out the full timeout after a
 				// failed save.
-				ZAlertManager.Instance.DismissAlert(pleaseWait);
+				ZAlertManager.Instance.DismissAlert(pleaseWait, ZAlertResult.OK);
 			}
         }
 	}

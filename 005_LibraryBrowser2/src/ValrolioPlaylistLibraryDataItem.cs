@@ -20,7 +20,7 @@ namespace LibraryBrowser2
 			Playlist = playlist;
 			IsCollection = true;
 			this.EmptyText = LibraryBrowserStrings.NoSongsForPlaylist;
-			this.ContentType = Valrolio.MediaConductor.ValrolioMediaConductor.MedialistContentType.ValrolioMedialistContentTypePlaylist;
+			this.ContentType = Valrolio.MediaConductor.ValrolioMediaConductor.MedialistContentType.Playlist;
 			// Label is read after the base constructor has set it from the playlist.
 			this.MediaListName = this.Label;
 		}

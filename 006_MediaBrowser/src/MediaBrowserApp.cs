@@ -82,5 +82,14 @@ namespace MediaBrowser
             else
                 return new ZString(count.ToString() + ' ' + plural);
         }
+
+
+        /// <summary>
+        /// Asset name of this applet's art image of the given name, such as "allphotos".
+        /// </summary>
+        public static ZString AlbumArt(string name)
+        {
+            return new ZString("asset:/Valrolio.MediaBrowser/" + name + ".png");
+        }
     }
 }

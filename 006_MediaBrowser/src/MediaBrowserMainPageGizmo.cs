@@ -30,8 +30,8 @@ namespace MediaBrowser
                 {
                     // Play is always consumed on both press and release, but acts only on release,
                     // and only for the photo library entry when it holds at least one photo.
-                    case ZButton.Play:
-                        if (be.State == ZButtonState.Up)
+                    case ZButton.PlayPause:
+                        if (be.State == ZButtonState.Released)
                         {
                             MediaBrowserPlaylistItem item = List.Current as MediaBrowserPlaylistItem;
                             if(item != null && item.Name == MediaBrowserStrings.PhotoLibrary && item.Count > 0)

@@ -53,8 +53,8 @@ namespace MediaBrowser
             {
                 switch (be.Button)
                 {
-                    case ZButton.Play:
-                        if (be.State == ZButtonState.Up)
+                    case ZButton.PlayPause:
+                        if (be.State == ZButtonState.Released)
                         {
                             MediaBrowserMenuItem item = List.Current as MediaBrowserMenuItem;
                             if(item != null)

@@ -153,7 +153,7 @@ namespace MediaBrowser
 				ZRectangle startBounds = new ZRectangle( this.Parent.TX, 0, 240, 320 ) ;
 				this.Bounds = startBounds ;
 				this.SetTransparency( 255 ) ;
-				this.SetVisible( true, new ZAnimation( 333, ZMotion.Decelerate ) ) ;
+				this.SetVisible( true, new ZAnimation( 333, ZMotion.EASE_OUT ) ) ;
 			}
 
 			base.Activate(deeper);
@@ -251,7 +251,7 @@ namespace MediaBrowser
 							this.TogglePlayPause() ;
 						}
 						return true ;
-					case ZButton.Menu:
+					case ZButton.Options:
 						// handle the event, but don't do anything
 						return true ;
 				}
@@ -278,7 +278,7 @@ namespace MediaBrowser
 
 		public void HandleListFocusChanged( BaseDataListGizmo list, DataItemGizmo oldItem, DataItemGizmo newItem )
 		{
-			ZAnimation animation = new ZAnimation( 333, ZMotion.Decelerate ) ;
+			ZAnimation animation = new ZAnimation( 333, ZMotion.EASE_OUT ) ;
 
 			if( newItem != null )
 			{
@@ -392,7 +392,7 @@ namespace MediaBrowser
 
 			if( previousSlide != null && loading == false )
 			{
-				ZAnimation animation = new ZAnimation( 333, ZMotion.Decelerate ) ;
+				ZAnimation animation = new ZAnimation( 333, ZMotion.EASE_OUT ) ;
 				previousSlide.SetTransparency( 0, animation ) ;
 				previousSlide.SetVisible( false, animation ) ;
 				previousSlide = null ;

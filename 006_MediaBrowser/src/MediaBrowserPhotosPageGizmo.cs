@@ -62,8 +62,8 @@ namespace MediaBrowser
             {
                 switch (be.Button)
                 {
-                    case ZButton.Play:
-                        if (be.State == ZButtonState.Up)
+                    case ZButton.PlayPause:
+                        if (be.State == ZButtonState.Released)
                         {
                             PushSlideShowPage();
                         }

@@ -9,7 +9,7 @@ namespace MediaBrowser
         /// <summary>
         /// White, size 10 text aligned to the bottom centre, used for slide show status.
         /// </summary>
-        public static readonly TextStyle SlideShowStatus = new TextStyle(ZStrings.Default, (uint)ZColors.White, 10, ZAlign.Center | ZAlign.Bottom, ZAlign.Leading);
+        public static readonly TextStyle SlideShowStatus = new TextStyle(ZStrings.Default, (uint)ZColors.White, 10, ZAlign.Center | ZAlign.Bottom, ZAlign.Left);
 
 
         public MediaBrowserStyles() { }

@@ -16,7 +16,7 @@ namespace MediaBrowser
             : base()
         {
             // This value has to be set or we will see the thumbnails.
-            this.ImageScale = Scale.Original;
+            this.ImageScale = Scale.None;
         }
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace MediaBrowser
             set
             {
                 // This value has to be set or we will see the thumbnails.
-                this.ImageScale = Scale.Original;
+                this.ImageScale = Scale.None;
 
                 // Don't forget to call the base class method.
                 base.URL = value;
@@ -40,7 +40,7 @@ namespace MediaBrowser
 
         public override void SetImage(ZImage img, int fade)
         {
-            if (this.ImageScale == Scale.Original
+            if (this.ImageScale == Scale.None
                 && img != null
                 && img.Valid)
             {
@@ -59,7 +59,7 @@ namespace MediaBrowser
 
                     // Switching away from Original means the reload does not take this branch
                     // again, which prevents a loop.
-                    this.ImageScale = Scale.Fit;
+                    this.ImageScale = Scale.Fill;
                     
                     // Set the rotation value because we use this for landscape/portrait scaling
                     this.Rotation = Rotation;

@@ -189,7 +189,7 @@ namespace MediaBrowser
 
             switch( update )
             {
-                case ZDataListUpdate.RemoveElements:
+                case ZDataListUpdate.Delete:
                     // go through all the items, and adjust the pointers appropriately!
                     for (int i = 0; i < length; i++)
                     {
@@ -225,12 +225,12 @@ namespace MediaBrowser
                         {
                             // Each removal is reported as one element because the removed items
                             // are generally not adjacent in shuffled order.
-                            OnListUpdate(this, ZDataListUpdate.RemoveElements, idx, 1);
+                            OnListUpdate(this, ZDataListUpdate.Delete, idx, 1);
                         }
                     }
                     break;
 
-                case ZDataListUpdate.InsertRange:
+                case ZDataListUpdate.Insert:
 
                     // go through all the elements and adjust them.
                     for (int i = 0; i < length; i++)
@@ -269,7 +269,7 @@ namespace MediaBrowser
                         {
                             // Reported one at a time because inserted items land in scattered
                             // positions.
-                            OnListUpdate(this, ZDataListUpdate.InsertRange, idx, 1); 
+                            OnListUpdate(this, ZDataListUpdate.Insert, idx, 1); 
                         }
                     }
                    // Other update kinds are ignored, so they leave the pointers unchanged.

@@ -19,7 +19,7 @@ namespace GetMoreMusic2.PELVAVEL {
 		public readonly TextGizmo StatusText = new TextGizmo();
 
 		public CategoryPage() {
-			Bounds = PELVAVEL.GetMoreMusicStyles.FullScreen;
+			Bounds = ValrolioStyles.FullScreen;
 			List = ItemList;
 			Status = StatusText; 
 		

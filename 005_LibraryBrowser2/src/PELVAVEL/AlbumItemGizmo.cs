@@ -30,7 +30,7 @@ namespace LibraryBrowser2.PELVAVEL
             _hover.Transparency = ((byte) 0);
             this._image.Name = ( new ZString("image") );
             this._image.Cache = ValrolioStyles.AlbumArt;
-            this._image.Align = ZAlign.HRIGHT;
+            this._image.Align = ZAlign.Right;
             this._image.AssetName = ( new ZString("ad/sort_lib_albums.jpg") );
             this._image.Bounds = ( new ZRectangle(-267, 34, 215, 215) );
             this._lines.Bounds = ( new ZRectangle(52, 34, 568, 154) );

@@ -34,7 +34,7 @@ namespace LibraryBrowser2.PELVAVEL
             _hover.Transparency = ((byte) 0);
             _image.Name = ( new ZString("image") );
             _image.Cache = ValrolioStyles.AlbumArt;
-            _image.Align = ZAlign.HRIGHT;
+            _image.Align = ZAlign.Right;
             _image.URL = ( new ZString("SongImage") );
             _image.AssetName = ( new ZString("SongImage") );
             _image.Bounds = ( new ZRectangle(-267, 34, 215, 215) );
@@ -46,12 +46,12 @@ namespace LibraryBrowser2.PELVAVEL
             this._lines.Line2Bounds = ( new ZRectangle(0, 638, 508, 80) );
             this._lines.Line2Style = ValrolioStyles.ListItemStatus;
             this._trackNumber.Bounds = ( new ZRectangle(32, 120, 90, 30) );
-            this._trackNumber.Align = ZAlign.HRIGHT;
+            this._trackNumber.Align = ZAlign.Right;
             this._trackNumber.Size = 8;
             this._trackNumber.Color = ((uint) ZColors.Black);
             this._mixImage.Name = ( new ZString("image") );
             this._mixImage.Cache = ValrolioStyles.AlbumArt;
-            this._mixImage.Align = ZAlign.HRIGHT;
+            this._mixImage.Align = ZAlign.Right;
             this._mixImage.URL = ( new ZString("MixImage") );
             this._mixImage.AssetName = ( new ZString("MixImage") );
             // Same bounds as the song image, so when visible it is drawn over it, being attached

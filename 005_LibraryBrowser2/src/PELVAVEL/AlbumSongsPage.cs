@@ -31,8 +31,8 @@ namespace LibraryBrowser2.PELVAVEL
             this.AlbumSongsList.StatusGizmo = this.EmptyText;
             this.EmptyText.Bounds = LibraryStyles.EmptyTextBounds;
             this.EmptyText.Size = 15;
-            this.EmptyText.Align = ZAlign.VLEFT;
-            this.EmptyText.Ellipsis = ZAlign.VBOTTOM;
+            this.EmptyText.Align = ZAlign.Left;
+            this.EmptyText.Ellipsis = ZAlign.Bottom;
             this.AlbumSongsList.AttachTo(this);
             this.Scroller.AttachTo(this);
             this.EmptyText.AttachTo(this);

@@ -30,18 +30,18 @@ namespace LibraryBrowser2.PELVAVEL
             _hover.Transparency = ((byte) 0);
             this._image.Name = ( new ZString("image") );
             this._image.Cache = ValrolioStyles.AlbumArt;
-            this._image.Align = ZAlign.HRIGHT;
+            this._image.Align = ZAlign.Right;
             this._image.AssetName = ( new ZString("ad/sort_lib_albums.jpg") );
             this._image.Bounds = ( new ZRectangle(-267, 34, 215, 215) );
             this._lines.Bounds = ( new ZRectangle(52, 34, 508, 154) );
             this._lines.Line1Bounds = ( new ZRectangle(0, -177, 500, 74) );
             // Styled field by field instead of through the shared ListItemTitle and ListItemStatus
             // styles, so style changes there do not reach this row.
-            this._lines.Line1Align = ZAlign.VLEFT;
+            this._lines.Line1Align = ZAlign.Left;
             this._lines.Line1Size = 15;
             this._lines.Line1Color = 0xFF003366u;
             this._lines.Line2Bounds = ( new ZRectangle(0, 638, 500, 80) );
-            this._lines.Line2Align = ZAlign.VLEFT;
+            this._lines.Line2Align = ZAlign.Left;
             this._lines.Line2Size = 10;
             this._lines.Line2Color = 0xFF003366u;
             // Line spacing 0 leaves the two lines placed only by their own bounds.

@@ -40,7 +40,7 @@ namespace LibraryBrowser2.PELVAVEL
 
             _g00.Bounds = new ZRectangle(49, 0, 100, 50);
             _g00.Line1Bounds = new ZRectangle(0, 0, 100, 25);
-            _g00.Line1Text = Valrolio.GUI.LibraryBrowserStrings.AllSongs;
+            _g00.Line1Text = LibraryBrowserStrings.AllSongs;
             _g00.Line1Style = ValrolioStyles.ListItemTitle;
             _g00.Line2Bounds = new ZRectangle(0, 25, 100, 25);
             _g00.Line2Style = ValrolioStyles.ListItemStatus;

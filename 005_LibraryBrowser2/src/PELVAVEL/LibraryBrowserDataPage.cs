@@ -36,8 +36,8 @@ namespace LibraryBrowser2.PELVAVEL
             this.DataList.StatusGizmo = this.EmptyText;
             this.EmptyText.Bounds = LibraryStyles.EmptyTextBounds;
             this.EmptyText.Size = 15;
-            this.EmptyText.Align = ZAlign.VLEFT;
-            this.EmptyText.Ellipsis = ZAlign.VBOTTOM;
+            this.EmptyText.Align = ZAlign.Left;
+            this.EmptyText.Ellipsis = ZAlign.Bottom;
             // Attach order sets stacking: list first, then scrollbar and status text above it.
             this.DataList.AttachTo(this);
             this.Scroller.AttachTo(this);
@@ -133,9 +133,9 @@ namespace LibraryBrowser2.PELVAVEL
                 _hover.Transparency = ((byte) 0);
                 this._text.Name = ( new ZString("text") );
                 this._text.Bounds = ( new ZRectangle(52, 34, 600, 154) );
-                this._text.Align = ZAlign.VLEFT;
+                this._text.Align = ZAlign.Left;
                 this._text.Size = 15;
-                this._text.TextEffect = TextStyle.Effect.None;
+                this._text.TextEffect = TextStyle.Effect.Plain;
                 this._text.Color = 0xFF003366u;
                 _outline.AttachTo(this);
                 _hover.AttachTo(this);

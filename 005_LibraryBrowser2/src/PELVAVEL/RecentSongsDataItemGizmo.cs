@@ -45,7 +45,7 @@ namespace LibraryBrowser2.PELVAVEL
 
             _temp3.Bounds = _z07;
             _temp3.AssetName = _z08;
-            _temp3.Align = ZAlign.HCenterVTop;
+            _temp3.Align = ZAlign.Center | ZAlign.Top;
 
             _g00.Bounds = _z09;
             _g00.Line1Bounds = _z10;

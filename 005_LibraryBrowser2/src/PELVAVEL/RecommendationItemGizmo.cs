@@ -58,7 +58,7 @@ namespace LibraryBrowser2.PELVAVEL
             _g00.AssetName = _z10;
 
             _g01.Bounds = _z11;
-            _g01.Align = ZAlign.HLeftVTop;
+            _g01.Align = ZAlign.Left | ZAlign.Top;
             _g01.Size = 15;
 
             _g02.Bounds = _z12;

@@ -36,7 +36,7 @@ namespace LibraryBrowser2.PELVAVEL
             EmptyText.Ellipsis = LibraryStyles.PageEmptyTextEllipsis;
             // Only this page sets its own empty text, so an empty list shows a
             // recommendations-specific message.
-            EmptyText.EmptyText = LibraryBrowser2.Valrolio.GUI.LibraryBrowserStrings.RecommendationsEmptyText;
+            EmptyText.EmptyText = LibraryBrowserStrings.RecommendationsEmptyText;
 
             RecommendationsList.AttachTo(this);
             Scroller.AttachTo(this);

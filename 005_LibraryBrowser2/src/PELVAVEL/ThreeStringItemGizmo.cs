@@ -39,7 +39,7 @@ namespace LibraryBrowser2.PELVAVEL
 			// Text starts to the right of the icon: 70 wide plus a 2-pixel margin plus a 7-pixel
 			// gap, giving x=79, and its width 156 ends it at 235.
 			TextGizmo1.Bounds = new ZRectangle(70 + 2 + 7, 2, 237 - 70 - 4 - 7, 30);
-			TextGizmo1.Align = (ZAlign)(ZAlign.Left | ZAlign.Middle);
+			TextGizmo1.Align = (ZAlign)(ZAlign.Left | ZAlign.Center);
 			TextGizmo1.Size = 15;
 
 			TextGizmo2.Bounds = new ZRectangle(70 + 2 + 7, 35 + 2, 237 - 70 - 4 - 7, 30);

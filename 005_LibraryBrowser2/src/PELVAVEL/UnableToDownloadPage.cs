@@ -46,9 +46,9 @@ namespace LibraryBrowser2.PELVAVEL
             // The status text shows this message when the list has no failed downloads.
             EmptyText.EmptyText = LibraryBrowserStrings.UnableToDownloadEmptyText;
             EmptyText.Size = 15;
-            EmptyText.Align = ZAlign.HCenterVCenter;
+            EmptyText.Align = ZAlign.Center;
             // Text too long for the box is cut with an ellipsis on the right.
-            EmptyText.Ellipsis = ZAlign.HRight;
+            EmptyText.Ellipsis = ZAlign.Right;
 
             DataList.AttachTo (this);
             Scroller.AttachTo (this);
@@ -98,10 +98,10 @@ namespace LibraryBrowser2.PELVAVEL
                 _temp2.Transparency = 0;
 
                 _g06.Bounds = _z15;
-                _g06.Align = ZAlign.HCenterVTop;
+                _g06.Align = ZAlign.Center | ZAlign.Top;
 
                 _g07.Bounds = _z16;
-                _g07.Align = ZAlign.HLeftVTop;
+                _g07.Align = ZAlign.Left | ZAlign.Top;
                 _g07.Size = 15;
 
                 _g08.Bounds = _z17;
@@ -154,10 +154,10 @@ namespace LibraryBrowser2.PELVAVEL
                 _temp2.Transparency = 0;
 
                 _g19.Bounds = _z15;
-                _g19.Align = ZAlign.HCenterVTop;
+                _g19.Align = ZAlign.Center | ZAlign.Top;
 
                 _g20.Bounds = _z16;
-                _g20.Align = ZAlign.HLeftVTop;
+                _g20.Align = ZAlign.Left | ZAlign.Top;
                 _g20.Size = 15;
 
                 _g21.Bounds = _z17;
@@ -206,10 +206,10 @@ namespace LibraryBrowser2.PELVAVEL
                 _temp2.Transparency = 0;
 
                 _g25.Bounds = _z15;
-                _g25.Align = ZAlign.HCenterVTop;
+                _g25.Align = ZAlign.Center | ZAlign.Top;
 
                 _g26.Bounds = _z16;
-                _g26.Align = ZAlign.HLeftVTop;
+                _g26.Align = ZAlign.Left | ZAlign.Top;
                 _g26.Size = 15;
 
                 _g27.Bounds = _z17;

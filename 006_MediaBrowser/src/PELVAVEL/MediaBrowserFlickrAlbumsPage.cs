@@ -41,7 +41,7 @@ internal class MediaBrowserFlickrAlbumsPage : MediaBrowserPhotoAlbumsPageGizmo {
 
 		this.EmptyText.Bounds = new ZRectangle(30, 0, 420, 228);
 		this.EmptyText.Size = 15;
-		this.EmptyText.Align = ZAlign.Left + ZAlign.VCenter;
+		this.EmptyText.Align = ZAlign.Left | ZAlign.Center;
 		this.EmptyText.Ellipsis = ZAlign.Right;
 		this.EmptyText.EmptyText = MediaBrowserStrings.NoPhotos;
 
@@ -75,7 +75,7 @@ internal class MediaBrowserFlickrAlbumsPage : MediaBrowserPhotoAlbumsPageGizmo {
 			_g01.Transparency = 0;
 			_g07.Name = "Image";
 			_g07.Cache = ValrolioStyles.AlbumArt;
-			_g07.Align = ZAlign.HCenter;
+			_g07.Align = ZAlign.Center;
 			_g07.Bounds = new ZRectangle(1, 1, 60, 93);
 			_g08.Bounds = new ZRectangle(67, 33, 112, 57);
 			_g08.Line1Bounds = new ZRectangle(0, 5, 112, 26);

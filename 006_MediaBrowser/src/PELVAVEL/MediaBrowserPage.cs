@@ -28,7 +28,7 @@ namespace MediaBrowser.PELVAVEL {
 
       // The cache is looked up by name on every model update, so both slide types share the
       // "photos" cache and a URL loaded by one can be reused by the other.
-      Photo.Cache = ImageCache.ZImageCache.GetByName("photos");
+      Photo.Cache = ZAP.ImageCache.ZImageCache.GetByName("photos");
       Photo.URL = item.URI;
     }
   }
@@ -53,7 +53,7 @@ namespace MediaBrowser.PELVAVEL {
       // The cast relies on the factory creating this gizmo only for ZPhoto items.
       ZPhoto photo = (ZPhoto)model;
 
-      Photo.Cache = ImageCache.ZImageCache.GetByName("photos");
+      Photo.Cache = ZAP.ImageCache.ZImageCache.GetByName("photos");
       Photo.URL = photo.Image;
     }
   }
@@ -178,7 +178,7 @@ namespace MediaBrowser.PELVAVEL {
       // bottom edge of a 1080-pixel-high screen (780 + 300 = 1080).
       IndexGizmo.Bounds = new ZRectangle(0, 780, 1920, 300);
       IndexGizmo.Style = MediaBrowserStyles.SlideShowStatus;
-      IndexGizmo.Align = ZAlign.BottomCenter;
+      IndexGizmo.Align = ZAlign.Center | ZAlign.Bottom;
       
       // Recursively attach all gizmos together to define the visual display tree.
       Background.AttachTo(this);

@@ -31,7 +31,7 @@ internal class MediaBrowserPhotoAlbumsPage : MediaBrowserPhotoAlbumsPageGizmo {
 
 		AllPhotosAlbumMenuItem all;
 		all = new AllPhotosAlbumMenuItem();
-		all.Image = ValrolioMediaBrowserApp.AlbumArt("allphotos");
+		all.Image = MediaBrowserApp.AlbumArt("allphotos");
 		all.Name = MediaBrowserStrings.AllPhotos;
 		all.Description = MediaBrowserStrings.Photo;
 		all.PluralDescription = MediaBrowserStrings.Photos;
@@ -42,7 +42,7 @@ internal class MediaBrowserPhotoAlbumsPage : MediaBrowserPhotoAlbumsPageGizmo {
 
 		SDCardPhotoAlbumMenuItem sd;
 		sd = new SDCardPhotoAlbumMenuItem();
-		sd.Image = ValrolioMediaBrowserApp.AlbumArt("sdcardphotos");
+		sd.Image = MediaBrowserApp.AlbumArt("sdcardphotos");
 		sd.Name = MediaBrowserStrings.SDCardPhotos;
 		sd.Description = MediaBrowserStrings.Photo;
 		sd.PluralDescription = MediaBrowserStrings.Photos;
@@ -88,7 +88,7 @@ internal class MediaBrowserPhotoAlbumsPage : MediaBrowserPhotoAlbumsPageGizmo {
 			_g01.Transparency = 0;
 			_g10.Name = "Image";
 			_g10.Cache = ValrolioStyles.AlbumArt;
-			_g10.Align = ZAlign.HCenter;
+			_g10.Align = ZAlign.Center;
 			_g10.Bounds = new ZRectangle(1, 1, 60, 93);
 			_g11.Bounds = new ZRectangle(67, 33, 112, 57);
 			_g11.Line1Bounds = new ZRectangle(0, 5, 112, 26);

@@ -37,7 +37,7 @@ internal class MediaBrowserPhotosPage : MediaBrowserPhotosPageGizmo {
 
 		this.EmptyText.Bounds = new ZRectangle(30, 0, 420, 228);
 		this.EmptyText.Size = 15;
-		this.EmptyText.Align = ZAlign.Left + ZAlign.VCenter;
+		this.EmptyText.Align = ZAlign.Left | ZAlign.Center;
 		this.EmptyText.Ellipsis = ZAlign.Right;
 		this.EmptyText.EmptyText = MediaBrowserStrings.NoPhotos;
 
@@ -84,7 +84,7 @@ internal class MediaBrowserPhotosPage : MediaBrowserPhotosPageGizmo {
 			_g01.Transparency = 0;
 			_g02.Name = "Image";
 			_g02.Cache = ValrolioStyles.AlbumArt;
-			_g02.Align = ZAlign.HCenter;
+			_g02.Align = ZAlign.Center;
 			// Sub-albums always show the fixed folder image; no cover is loaded for them.
 			_g02.AssetName = "folder";
 			_g02.Bounds = new ZRectangle(1, 1, 60, 93);
@@ -142,13 +142,13 @@ internal class MediaBrowserPhotosPage : MediaBrowserPhotosPageGizmo {
 			// URL.
 			this.Thumbnail.SetupNetwork = true;
 			this._g20.Bounds = new ZRectangle(117, 1, 62, 30);
-			this._g20.Align = ZAlign.Left + ZAlign.Top;
+			this._g20.Align = ZAlign.Left | ZAlign.Top;
 			this._g20.Size = 15;
 			this._g21.Bounds = new ZRectangle(117, 32, 62, 30);
-			this._g21.Align = ZAlign.Left + ZAlign.Top;
+			this._g21.Align = ZAlign.Left | ZAlign.Top;
 			this._g21.Size = 10;
 			this._g22.Bounds = new ZRectangle(117, 63, 62, 36);
-			this._g22.Align = ZAlign.Left + ZAlign.VCenter;
+			this._g22.Align = ZAlign.Left | ZAlign.Center;
 			this._g22.LineGap = -2;
 			this._g22.Size = 10;
 
@@ -219,13 +219,13 @@ internal class MediaBrowserPhotosPage : MediaBrowserPhotosPageGizmo {
 			this.Thumbnail.Cache = ZImageCache.GetByName("thumbnails");
 			this.Thumbnail.AssetName = "blank-photo";
 			this._g30.Bounds = new ZRectangle(117, 1, 62, 30);
-			this._g30.Align = ZAlign.Left + ZAlign.Top;
+			this._g30.Align = ZAlign.Left | ZAlign.Top;
 			this._g30.Size = 15;
 			this._g31.Bounds = new ZRectangle(117, 32, 62, 30);
-			this._g31.Align = ZAlign.Left + ZAlign.Top;
+			this._g31.Align = ZAlign.Left | ZAlign.Top;
 			this._g31.Size = 10;
 			this._g32.Bounds = new ZRectangle(117, 63, 62, 36);
-			this._g32.Align = ZAlign.Left + ZAlign.VCenter;
+			this._g32.Align = ZAlign.Left | ZAlign.Center;
 			this._g32.LineGap = -2;
 			this._g32.Size = 10;
 

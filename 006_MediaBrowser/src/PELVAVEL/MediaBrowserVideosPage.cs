@@ -7,7 +7,6 @@ using ZAP.Sounds;
 using ZAP.MediaUtils;
 using Img = ZAP.Gizmos.ImageGizmo;
 using Valrolio.Gizmos;
-using Log = ZAP.Log;
 
 namespace MediaBrowser.PELVAVEL {
   /// <summary>
@@ -49,7 +48,7 @@ namespace MediaBrowser.PELVAVEL {
         // The list may look the thumbnail up by the name "icon", so renaming it can break that
         // lookup.
         Thumbnail.Name = "icon";
-        Thumbnail.Cache = ImageCache.ZImageCache.GetByName("thumbnails");
+        Thumbnail.Cache = ZAP.ImageCache.ZImageCache.GetByName("thumbnails");
         Thumbnail.Align = ZAlign.Center;
         // MissingVideoThumb is shown until the URL set in HandleModelUpdate loads, and also if it
         // fails.
@@ -114,7 +113,7 @@ namespace MediaBrowser.PELVAVEL {
       DataList.Model = DataListModel;
       EmptyText.Bounds = new ZRectangle(0, 557, 1080, 40);
       EmptyText.Size = 15;
-      EmptyText.Align = (ZAlign.Middle | ZAlign.Center);
+      EmptyText.Align = (ZAlign.Center | ZAlign.Center);
       EmptyText.Ellipsis = ZAlign.Center;
       // EmptyText is shown by the list through StatusGizmo when the model has no items.
       EmptyText.EmptyText = MediaBrowserStrings.NoVideos;
