@@ -27,10 +27,8 @@ namespace DeviceTests
 		[Fact]
 		public void ListsEachComponentAfterItsDependencies()
 		{
-			string root=Directory.CreateTempSubdirectory().FullName;
-			File.Copy(Path.Combine(AppContext.BaseDirectory,"ZAP.dll"),Path.Combine(root,"ZAP.dll"));
 			string output;
-			Assert.Equal(0,Run(out output,root));
+			Assert.Equal(0,Run(out output,Path.Combine(DeviceRun.RepoRoot(),"out","device","assets","System")));
 			Assert.Contains("public class ZAPLoader : IZComponentList",output);
 
 			List<string> names=new List<string>();
@@ -38,11 +36,11 @@ namespace DeviceTests
 			Assert.True(names.IndexOf("ZAP.Core.ZRegistry+Component")<names.IndexOf("ZAP.Core.ZAPManager+Component"));
 			foreach(string name in names)
 			{
-				ZAP.Core.ZComponent component=(ZAP.Core.ZComponent)Activator.CreateInstance(typeof(ZAP.Core.ZComponent).Assembly.GetType(name));
+				Type type=typeof(ZAP.Core.ZComponent).Assembly.GetType(name) ?? Type.GetType(name+", Valrolio.LibraryBrowser");
+				ZAP.Core.ZComponent component=(ZAP.Core.ZComponent)Activator.CreateInstance(type);
 				foreach(Type dependency in component.Dependencies)
 					Assert.True(names.IndexOf(dependency.FullName)<names.IndexOf(name),dependency+" after "+name);
 			}
-			Directory.Delete(root,true);
 		}
 
 		[Fact]

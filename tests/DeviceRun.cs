@@ -1,0 +1,58 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+
+namespace DeviceTests
+{
+	/// <summary>
+	/// Runs the device software as the README's start command does, on a fresh copy of the
+	/// device root out/device, with a button script on standard input.
+	/// </summary>
+	public sealed class DeviceRun
+	{
+		public int ExitCode;
+		public string Output;
+
+		public static string RepoRoot()
+		{
+			string dir=AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(dir,"ZAPDevice.slnx"))) dir=Path.GetDirectoryName(dir);
+			return dir;
+		}
+
+		public static DeviceRun Start(string script,int timeoutMs=60000)
+		{
+			string root=Directory.CreateTempSubdirectory("device").FullName;
+			Copy(Path.Combine(RepoRoot(),"out","device"),root);
+			ProcessStartInfo start=new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet","ZAPLauncher.dll");
+			start.WorkingDirectory=Path.Combine(root,"bin");
+			start.Environment["MEDIAROOT"]=root;
+			start.Environment["quitzap"]="1";
+			start.RedirectStandardInput=true;
+			start.RedirectStandardOutput=true;
+			start.RedirectStandardError=true;
+			StringBuilder output=new StringBuilder();
+			Process process=new Process { StartInfo=start };
+			process.OutputDataReceived+=(s,e) => { if (e.Data!=null) lock(output) output.AppendLine(e.Data); };
+			process.ErrorDataReceived+=(s,e) => { if (e.Data!=null) lock(output) output.AppendLine(e.Data); };
+			process.Start();
+			process.BeginOutputReadLine();
+			process.BeginErrorReadLine();
+			process.StandardInput.Write(script);
+			process.StandardInput.Close();
+			if (!process.WaitForExit(timeoutMs)) process.Kill(true);
+			process.WaitForExit();
+			Directory.Delete(root,true);
+			lock(output) return new DeviceRun { ExitCode=process.HasExited ? process.ExitCode : -1, Output=output.ToString() };
+		}
+
+		private static void Copy(string from,string to)
+		{
+			foreach (string dir in Directory.GetDirectories(from,"*",SearchOption.AllDirectories))
+				Directory.CreateDirectory(dir.Replace(from,to));
+			foreach (string file in Directory.GetFiles(from,"*",SearchOption.AllDirectories))
+				File.Copy(file,file.Replace(from,to));
+		}
+	}
+}
