@@ -9,7 +9,7 @@ make -C stubs/native
 dotnet build ZAPDevice.slnx -c "$CONFIG"
 out() { echo "$1/bin/$CONFIG/net10.0"; }
 D=out/device
-rm -rf "$D/bin" "$D/assets"
+rm -rf "$D/bin" "$D/assets" "$D/zsm"
 mkdir -p "$D/bin" "$D/assets/System" "$D/zsm"
 cp -r "$(out 010_part)"/. "$D/bin/"
 cp stubs/native/lib__Internal.so "$D/bin/"
@@ -23,6 +23,6 @@ for applet in 009_UIManager:ZenraNix 015_ValrolioZwitcher:Zwitcher 007_Valrolio:
 	002_Community:Valrolio.Community 008_ValrolioSettings:Valrolio.Settings 001_PELVAVEL:DataBrowser; do
 	name=${applet#*:}
 	mkdir -p "$D/assets/$name"
-	cp "$(out ${applet%%:*})/$name.dll" "$D/assets/$name/"
+	cp "$(out ${applet%%:*})/$name".{dll,pdb} "$D/assets/$name/"
 done
 echo "device root: $D"

@@ -79,6 +79,13 @@ namespace ValrolioZwitcher
 			labelText.AttachTo(label);
 
 			Bounds = new ZRectangle(0, 0, 240, HEIGHT);
+			// Icon slots along the wheel: two left of the current one, two right, and one off each side.
+			bigRect = new ZRectangle(60, HEIGHT - 200, 120, 120);
+			smallRect = new ZRectangle(85, HEIGHT - 175, 70, 70);
+			smallRects = new ZRectangle[] { new ZRectangle(-20, HEIGHT - 135, 70, 70), new ZRectangle(30, HEIGHT - 160, 70, 70),
+				smallRect, new ZRectangle(140, HEIGHT - 160, 70, 70), new ZRectangle(190, HEIGHT - 135, 70, 70) };
+			leftRect = new ZRectangle(-70, HEIGHT - 110, 70, 70);
+			rightRect = new ZRectangle(240, HEIGHT - 110, 70, 70);
 
 			wheelspeed = ZRegistry.Instance.GetInt("system.menu.speed", 300);
 			wheeldirection = ZRegistry.Instance.GetInt("system.menu.direction", 1);

@@ -1704,3 +1704,68 @@ int32_t NZWiFiNetworkList_Succeeded(ZObj *list, ZObj *ap)
 	zderef(old);
 	return Z_OK;
 }
+
+/* ---- data tree (NZData_*): the media database's tree of lists; no list is served yet, so the
+ * root is an empty list (an item looked up in it is not found) */
+void *NZData_GetRoot(void)
+{
+	static ZObj *root;
+	static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+	pthread_mutex_lock(&lock);
+	if (!root)
+		root = zlist_new("ZAP.Core.ZDataListProxy");
+	pthread_mutex_unlock(&lock);
+	return zref(root);
+}
+
+/* a data list: items are inflated by their own type names */
+void *NZDataListProxy_GetItemType(void *list)
+{
+	(void)list;
+	return NULL;
+}
+
+int32_t NZDataListProxy_Count(void *list)
+{
+	ZList *l = zlist_of(list);
+	return l ? l->n : 0;
+}
+
+void *NZDataListProxy_Item(void *list, int32_t index)
+{
+	ZList *l = zlist_of(list);
+	return l && index >= 0 && index < l->n ? zref(l->items[index]) : NULL;
+}
+
+void *NZDataListProxy_ItemByName(void *list, void *name)
+{
+	ZList *l = zlist_of(list);
+	ZObj *name_atom = zstr("name");
+	for (int i = 0; l && i < l->n; i++) {
+		ZField *f = zget(l->items[i], name_atom);
+		if (f && f->type == ZF_STR && f->v.s == name)
+			return zref(l->items[i]);
+	}
+	return NULL;
+}
+
+int32_t NZDataListProxy_GetUpdate(void *list, int32_t *update, int32_t *pos, int32_t *nitems)
+{
+	(void)list;
+	*update = 0;
+	*pos = 0;
+	*nitems = 0;
+	return 0;
+}
+
+int32_t NZDataListProxy_GetDataStatus(void *list)
+{
+	(void)list;
+	return 3; /* ZDataStatus.Ready */
+}
+
+int32_t NZDataListProxy_Refresh(void *list)
+{
+	(void)list;
+	return 0;
+}

@@ -481,6 +481,7 @@ void *NZContext_CreateContext(void *name)
 	}
 	/* the name, for the screen dump and other areas */
 	zset_str(o, "name", name ? (ZObj *)name : zstr(""));
+	zlog("context %s created", zstr_c(name));
 	/* Contexts are few and live as long as the program: one reference is kept for good, so a
 	 * context pointer is never reused (ZContext is a cached object keyed by this pointer). */
 	zref(o);

@@ -114,6 +114,8 @@ namespace Valrolio.Gizmos
 		/// </summary>
 		private static void Init()
 		{
+			// The style of text gizmos built without one.
+			TextStyle.SetDefault(new TextStyle(16, AlmostBlack));
 		}
 
 		/// <summary>

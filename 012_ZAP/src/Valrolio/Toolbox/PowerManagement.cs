@@ -325,6 +325,79 @@ namespace Valrolio.Toolbox {
 			ZEventDistributor.Instance.DistributeEvent(e);
 		}
 
+		private PowerManagement()
+		{
+			disableSleepLock = new object();
+			registeredForConductorStateLock = new object();
+			zBacklightLevelUserSelectedReg = new ZString("Backlight.Level.UserSelected");
+			zSavedStateReg = new ZString("Timeout.Backlight.SavedState");
+			zUserSelectedReg = new ZString("Timeout.Backlight.UserSelected");
+			zAppSelectedReg = new ZString("Timeout.Backlight.AppSelected");
+			defaultBacklightDimTimeout = UNPOWERED_DIM_TIMEOUT_DEFAULT;
+			mtpTransferCompleteTimeoutInSeconds = 30;
+
+			dockSettings = new DockSettings();
+			dockSettings.battery = new PowerSettings();
+			dockSettings.battery.BacklightDimTimeout = UNPOWERED_DIM_TIMEOUT_DEFAULT;
+			dockSettings.battery.ScreenOffTimeout = UNPOWERED_MINUTES_AFTER_NO_UIEVENTS_TO_BLANK * 60 * 1000 - UNPOWERED_DIM_TIMEOUT_DEFAULT;
+			dockSettings.battery.SleepTimeout = UNPOWERED_SLEEP_TIMEOUT_DEFAULT;
+			dockSettings.battery.BacklightOnPercent = 100;
+			dockSettings.battery.BacklightDimPercent = 10;
+			dockSettings.externalPower = new PowerSettings();
+			dockSettings.externalPower.BacklightDimTimeout = POWERED_DIM_TIMEOUT_DEFAULT;
+			dockSettings.externalPower.ScreenOffTimeout = POWERED_SCREENOFF_TIMEOUT_DEFAULT;
+			dockSettings.externalPower.SleepTimeout = POWERED_SLEEP_TIMEOUT_DEFAULT;
+			dockSettings.externalPower.BacklightOnPercent = 100;
+			dockSettings.externalPower.BacklightDimPercent = 10;
+			settings = CurrentSetting();
+			lastCheckTheDeviceHadPower = ZDevice.Device.ExternalPower;
+
+			// The screen is on at boot; the user's level is applied later by UseUserBacklightLevel.
+			gfxstate = PowerState.FullPower;
+			maxBrightness = BACKLIGHT_LEVEL;
+			NZGraphics_GetBacklightLevel(out currentBackLightLevel);
+
+			// The timers post to this context, the one the event handlers below are registered in.
+			myContext = ZContext.Context;
+			timer = new ZTimer(name);
+			timer.OnTimerExpire += Timeout;
+			sleepTimer = new ZTimer(sSleepCheckerTimer);
+			sleepTimer.OnTimerExpire += SleepTimeout;
+			comaModeTimer = new ZTimer(sComaModeTimer);
+			comaModeTimer.OnTimerExpire += ComaModeTimeout;
+			shutdownTimer = new ZTimer(sShutdownTimer);
+			shutdownTimer.OnTimerExpire += ShutdownTimer;
+			mtpTransfersDoneTimer = new ZTimer(sMTPDoneTimer);
+			mtpTransfersDoneTimer.OnTimerExpire += MTPTransfersDoneTimer;
+			gcRunner = new ZTimer(sGCRunnerTimer, 60 * 1000);	// GCRunner rearms it with this delay
+			gcRunner.OnTimerExpire += GCRunner;
+
+			ZPowerManager.OnSleep += Instance_OnSleep;
+			ZPowerManager.OnWake += Instance_OnWake;
+			ZPowerManager.OnScreenPowerChange += Instance_OnScreenPowerChange;
+			ZDock.OnDockChange += DockChange;
+			ZBattery.OnBatteryChange += BatteryChange;
+			ZResourceManager.Instance.InstallHandler(this);
+
+			ZContext.Context.RegisterEventHandler(this, typeof(ZUIEvent));
+			ZContext.Context.RegisterEventHandler(this, typeof(PowerManagementEvent));
+			ZEventDistributor.Instance.RequestEvent(typeof(ZPowerManagementFeatureEvent));
+			ZContext.Context.RegisterEventHandler(this, typeof(ZPowerManagementFeatureEvent));
+			ZEventDistributor.Instance.RequestEvent(typeof(ZWiFiStatusEvent));
+			ZContext.Context.RegisterEventHandler(this, typeof(ZWiFiStatusEvent));
+			ZEventDistributor.Instance.RequestEvent(typeof(ZMtpTransferEvent));
+			ZContext.Context.RegisterEventHandler(this, typeof(ZMtpTransferEvent));
+			ZEventDistributor.Instance.RequestEvent(typeof(ZGraphicsPowerStateChangeCompleteEvent));
+			ZContext.Context.RegisterEventHandler(this, typeof(ZGraphicsPowerStateChangeCompleteEvent));
+			ZEventDistributor.Instance.RequestEvent(typeof(WiFiCertModeEvent));
+			ZContext.Context.RegisterEventHandler(this, typeof(WiFiCertModeEvent));
+			ZEventDistributor.Instance.RequestEvent(typeof(Valrolio.MediaConductor.ValrolioConductorReadyEvent));
+			ZContext.Context.RegisterEventHandler(this, typeof(Valrolio.MediaConductor.ValrolioConductorReadyEvent));
+			AttemptToRegisterForConductorStates();
+
+			RespectWiFiCertificationMode(true);
+		}
+
 		public static void Start()
 		{
 			if (instance == null)

@@ -1292,7 +1292,7 @@ public sealed class ZFixed
     
     //****************** Private *********************//
     
-    static readonly int SHIFT = 8;
+    const int SHIFT = 8;
     /// <summary>
     /// Masking SHIFT with 31 mirrors how C# masks int shift counts.
     /// </summary>
