@@ -14,6 +14,18 @@ namespace DeviceTests
 		public int ExitCode;
 		public string Output;
 
+		/// <value>What each `screen` line of the script printed, in order.</value>
+		public string[] Screens
+		{
+			get
+			{
+				System.Collections.Generic.List<string> screens=new System.Collections.Generic.List<string>();
+				for (int at=Output.IndexOf("--- screen"); at>=0; at=Output.IndexOf("--- screen",at+1))
+					screens.Add(Output.Substring(at,Output.IndexOf("--- end",at)-at));
+				return screens.ToArray();
+			}
+		}
+
 		public static string RepoRoot()
 		{
 			string dir=AppContext.BaseDirectory;
@@ -21,10 +33,12 @@ namespace DeviceTests
 			return dir;
 		}
 
-		public static DeviceRun Start(string script,int timeoutMs=60000)
+		/// <param name="registry">registry changes (key=value lines) kept on the device before the start</param>
+		public static DeviceRun Start(string script,string registry=null,int timeoutMs=60000)
 		{
 			string root=Directory.CreateTempSubdirectory("device").FullName;
 			Copy(Path.Combine(RepoRoot(),"out","device"),root);
+			if (registry!=null) File.WriteAllText(Path.Combine(root,"zsm","registry.txt"),registry);
 			ProcessStartInfo start=new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet","ZAPLauncher.dll");
 			start.WorkingDirectory=Path.Combine(root,"bin");
 			start.Environment["MEDIAROOT"]=root;
