@@ -7,12 +7,13 @@ namespace DeviceTests
 	/// Job J3: the launcher menu lists the applets of Zwitcher.config.xml, the wheel turns it,
 	/// Select launches the chosen applet and Home brings the menu back.
 	/// </summary>
+	[Collection("device")]
 	public class LauncherTests
 	{
 		[Fact]
 		public void TurnSelectAndHome()
 		{
-			DeviceRun run=DeviceRun.Start("wait 2500\nHome\nscreen\nwheel +1\nscreen\nwheel +1\nwheel +1\nwheel +1\nwheel +1\nSelect\nwait 1500\nscreen\nHome\nscreen\n");
+			DeviceRun run=DeviceRun.Start("wait 2000\nHome\nscreen\nwheel +1\nwait 300\nscreen\nwheel +1\nwheel +1\nwheel +1\nwheel +1\nSelect\nwait 1000\nscreen\nHome\nwait 300\nscreen\n");
 			Assert.DoesNotContain("exception",run.Output);
 			string[] screens=run.Screens;
 			Assert.Equal(4,screens.Length);

@@ -7,6 +7,7 @@ namespace DeviceTests
 	/// Job J1: the device software starts on the firmware stand-in, as the README starts it, up to
 	/// the launcher, and quitzap ends it with 0.
 	/// </summary>
+	[Collection("device")]
 	public class StartTests
 	{
 		[Fact]
