@@ -668,17 +668,25 @@ int NZObject_SetStringField(ZObj *o, ZObj *name, ZObj *s)
 	return Z_OK;
 }
 
-uint8_t NZObject_GetLongField(ZObj *o, ZObj *name, int32_t *out)
+/* a numeric field read, coerced; found as the Get*Field natives answer */
+static int get_number(ZObj *o, ZObj *name, int64_t *v)
 {
-	int64_t v = 0;
 	int found = 0;
+	*v = 0;
 	if (zvalid(o) && name) {
 		pthread_mutex_lock(&o->lock);
 		ZField *f = zget(o, name);
-		if (f) found = field_as_i64(f, &v);
+		if (f) found = field_as_i64(f, v);
 		else if (!answers_honestly(o)) found = 1;
 		pthread_mutex_unlock(&o->lock);
 	}
+	return found;
+}
+
+uint8_t NZObject_GetLongField(ZObj *o, ZObj *name, int32_t *out)
+{
+	int64_t v;
+	int found = get_number(o, name, &v);
 	if (out) *out = found ? (int32_t)v : 0;
 	return (uint8_t)found;
 }
@@ -693,15 +701,8 @@ int NZObject_SetLongField(ZObj *o, ZObj *name, int32_t v)
 
 uint8_t NZObject_GetLongLongField(ZObj *o, ZObj *name, int64_t *out)
 {
-	int64_t v = 0;
-	int found = 0;
-	if (zvalid(o) && name) {
-		pthread_mutex_lock(&o->lock);
-		ZField *f = zget(o, name);
-		if (f) found = field_as_i64(f, &v);
-		else if (!answers_honestly(o)) found = 1;
-		pthread_mutex_unlock(&o->lock);
-	}
+	int64_t v;
+	int found = get_number(o, name, &v);
 	if (out) *out = found ? v : 0;
 	return (uint8_t)found;
 }
@@ -744,15 +745,8 @@ int NZObject_SetNZObjectField(ZObj *o, ZObj *name, ZObj *v)
 
 uint8_t NZObject_GetTimeField(ZObj *o, ZObj *name, uint32_t *out)
 {
-	int64_t v = 0;
-	int found = 0;
-	if (zvalid(o) && name) {
-		pthread_mutex_lock(&o->lock);
-		ZField *f = zget(o, name);
-		if (f) found = field_as_i64(f, &v);
-		else if (!answers_honestly(o)) found = 1;
-		pthread_mutex_unlock(&o->lock);
-	}
+	int64_t v;
+	int found = get_number(o, name, &v);
 	if (out) *out = found ? (uint32_t)v : 0;
 	return (uint8_t)found;
 }
