@@ -1,7 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
 
 namespace DeviceTests
 {
@@ -34,7 +37,9 @@ namespace DeviceTests
 		}
 
 		/// <param name="registry">registry changes (key=value lines) kept on the device before the start</param>
-		public static DeviceRun Start(string script,string registry=null,int timeoutMs=60000)
+		/// <param name="quit">with quitzap the program ends itself after 10 s; without, it is ended
+		/// once every `screen` of the script has printed</param>
+		public static DeviceRun Start(string script,string registry=null,bool quit=true,int timeoutMs=60000)
 		{
 			string root=Directory.CreateTempSubdirectory("device").FullName;
 			Copy(Path.Combine(RepoRoot(),"out","device"),root);
@@ -42,7 +47,7 @@ namespace DeviceTests
 			ProcessStartInfo start=new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet","ZAPLauncher.dll");
 			start.WorkingDirectory=Path.Combine(root,"bin");
 			start.Environment["MEDIAROOT"]=root;
-			start.Environment["quitzap"]="1";
+			if (quit) start.Environment["quitzap"]="1";
 			start.RedirectStandardInput=true;
 			start.RedirectStandardOutput=true;
 			start.RedirectStandardError=true;
@@ -55,7 +60,14 @@ namespace DeviceTests
 			process.BeginErrorReadLine();
 			process.StandardInput.Write(script);
 			process.StandardInput.Close();
-			if (!process.WaitForExit(timeoutMs)) process.Kill(true);
+			int screens=script.Split('\n').Count(line => line=="screen");
+			Stopwatch clock=Stopwatch.StartNew();
+			while (!quit && clock.ElapsedMilliseconds<timeoutMs && !process.HasExited)
+			{
+				lock(output) if (Regex.Matches(output.ToString(),"^--- end$",RegexOptions.Multiline).Count>=screens) break;
+				Thread.Sleep(100);
+			}
+			if (!process.WaitForExit(quit ? timeoutMs : 0)) process.Kill(true);
 			process.WaitForExit();
 			Directory.Delete(root,true);
 			lock(output) return new DeviceRun { ExitCode=process.HasExited ? process.ExitCode : -1, Output=output.ToString() };

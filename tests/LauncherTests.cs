@@ -13,7 +13,7 @@ namespace DeviceTests
 		[Fact]
 		public void TurnSelectAndHome()
 		{
-			DeviceRun run=DeviceRun.Start("wait 2000\nHome\nscreen\nwheel +1\nwait 300\nscreen\nwheel +1\nwheel +1\nwheel +1\nwheel +1\nSelect\nwait 1000\nscreen\nHome\nwait 300\nscreen\n");
+			DeviceRun run=DeviceRun.Start("wait 3000\nHome\nwait 500\nscreen\nwheel +1\nwait 500\nscreen\nwheel +1\nwheel +1\nwheel +1\nwheel +1\nwait 500\nSelect\nwait 2000\nscreen\nHome\nwait 500\nscreen\n",quit: false);
 			Assert.DoesNotContain("exception",run.Output);
 			string[] screens=run.Screens;
 			Assert.Equal(4,screens.Length);
