@@ -675,19 +675,18 @@ static uint32_t be32(const unsigned char *p)
 }
 
 /* valid when the URI maps to an existing file; size from a PNG or JPEG header, else 0 */
-ZObj *zcontext_current(void);
-
 /* an image named without a scheme is an asset of the calling applet, else of the system */
 static char *image_path(ZObj *uri)
 {
 	const char *name = zstr_c(uri);
 	char buf[1024];
+	ZObj *current = zcontext_current();
 	ZField *ctx;
 	char *path;
 	struct stat st;
 	if (strchr(name, ':'))
 		return zuri_path(name);
-	ctx = zcontext_current() ? zget(zcontext_current(), zstr("name")) : NULL;
+	ctx = current ? zget(current, zstr("name")) : NULL;
 	snprintf(buf, sizeof buf, "asset:/%s/%s", ctx && ctx->type == ZF_STR ? zstr_c(ctx->v.s) : "System", name);
 	path = zuri_path(buf);
 	if (path && stat(path, &st) == 0)

@@ -9,6 +9,7 @@
 
 #include <stdint.h>
 #include <stddef.h>
+#include <stdio.h>
 #include <pthread.h>
 
 #define Z_OK 0
@@ -69,6 +70,10 @@ void zqueue_post(ZObj *event);              /* takes over the caller's reference
 const char *zroot(void);                    /* device root: $MEDIAROOT, else ".." */
 /* maps asset:/X, zsm:/X, file:///X to a file path (malloc'd), NULL if not mappable */
 char *zuri_path(const char *uri);
+
+/* the calling thread's context (borrowed; events.c) and the display's view tree dump (render.c) */
+ZObj *zcontext_current(void);
+void zrender_dump(FILE *out);
 
 /* logging to stderr, one line */
 void zlog(const char *fmt, ...);
