@@ -37,13 +37,15 @@ namespace DeviceTests
 		}
 
 		/// <param name="registry">registry changes (key=value lines) kept on the device before the start</param>
+		/// <param name="newDevice">a new device shows its welcome tour; else it was shown, as on a used one</param>
 		/// <param name="quit">with quitzap the program ends itself after 10 s; without, it is ended
 		/// once every `screen` of the script has printed</param>
-		public static DeviceRun Start(string script,string registry=null,bool quit=true,int timeoutMs=60000)
+		public static DeviceRun Start(string script,string registry=null,bool quit=true,int timeoutMs=60000,bool newDevice=false)
 		{
 			string root=Directory.CreateTempSubdirectory("device").FullName;
 			Copy(Path.Combine(RepoRoot(),"out","device"),root);
-			if (registry!=null) File.WriteAllText(Path.Combine(root,"zsm","registry.txt"),registry);
+			if (!newDevice) registry="OBLAVAN.WelcomeShown=true\n"+registry;
+			File.WriteAllText(Path.Combine(root,"zsm","registry.txt"),registry ?? "");
 			ProcessStartInfo start=new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet","ZAPLauncher.dll");
 			start.WorkingDirectory=Path.Combine(root,"bin");
 			start.Environment["MEDIAROOT"]=root;

@@ -12,9 +12,11 @@
  *   NZCardMediaImpl_*.
  *
  * Device readings are plain values kept here: battery 80 % and not charging (no external
- * power), not docked, no headphone plugged in, no storage card, no FM transmitter, LED set or
- * light sensor on the unit; the speaker, headphone, line-out and microphone keep what they are
- * told. The backlight level, graphics power state, volume (max 20), mute and sound factor are
+ * power), not docked, no headphone plugged in, no storage card in the card slot, no FM
+ * transmitter, LED set or light sensor on the unit; the speaker, headphone, line-out and
+ * microphone keep what they are told. The device-event lines of standard input (events.c) change
+ * them through zdevice_event: a dock or the USB cable gives external power, which charges the
+ * battery. The backlight level, graphics power state, volume (max 20), mute and sound factor are
  * kept. Nothing is heard and nothing is recorded.
  *
  * Storage is real: each storage section is a folder <root>/zsm/<section> (state, temp, data,
@@ -115,13 +117,22 @@ static void post_i32(const char *type, const char *field, int32_t v)
 #define BATTERY_STATUS_LOW 2
 #define BATTERY_STATUS_CRITICAL 1
 #define CHARGER_MODE_ENABLED 2
+#define BATTERY_STATUS_CHARGING 20
+#define BATTERY_STATUS_CHARGED 24
+#define CHARGER_STATUS_CHARGING 2
+#define CHARGER_STATUS_CHARGED 3
 #define CHARGER_STATUS_SUSPENDED 4
+#define DOCK_KIND_HOME 3
 #define OUTPUT_MAX_VOLUME 20
 
 static pthread_once_t dev_once = PTHREAD_ONCE_INIT;
 static ZObj *g_device, *g_battery, *g_charger, *g_speaker, *g_headphone, *g_lineout, *g_mic;
+static ZObj *g_card;                            /* the card slot (slot 0) */
+static ZObj *g_dock;                            /* the dock the player stands in, or NULL */
 static int g_headphone_in;                      /* plugged-in headphone: none */
 static int g_docked;                            /* dock: none */
+static int g_usb;                               /* USB cable: none */
+static int g_charger_in;                        /* a charger ("battery N charging"): none */
 
 /* 32 hex digits naming this device, derived from the device root so it stays the same */
 static void device_id(char out[33])
@@ -138,11 +149,17 @@ static void device_id(char out[33])
 
 static void battery_status_locked(int percent)
 {
+	int power = g_docked || g_usb || g_charger_in;
 	int status = percent <= 5 ? BATTERY_STATUS_CRITICAL
 		: percent <= 15 ? BATTERY_STATUS_LOW : BATTERY_STATUS_NORMAL;
+	if (power)
+		status = percent >= 100 ? BATTERY_STATUS_CHARGED : BATTERY_STATUS_CHARGING;
 	zset_i32(g_battery, "percent", percent);
 	zset_i64(g_battery, "timeRemaining", (int64_t)BATTERY_FULL_SECONDS * percent / 100);
 	zset_i32(g_battery, "status", status);
+	zset_i32(g_device, "externalPower", power);
+	zset_i32(g_charger, "status", !power ? CHARGER_STATUS_SUSPENDED
+		: percent >= 100 ? CHARGER_STATUS_CHARGED : CHARGER_STATUS_CHARGING);
 }
 
 static void *uptime_ticker(void *arg)
@@ -176,8 +193,10 @@ static void device_init(void)
 	zset_str(g_device, "bootLoader", zstr("stand-in"));
 	zset_str(g_device, "fileSystem", zstr("stand-in"));
 	zset_str(g_device, "platform", zstr("stand-in"));
-	zset_i32(g_device, "externalPower", 0);
 	zset_i64(g_device, "uptime", 0);
+
+	g_charger = zobj_new(ZK_OTHER, "ZAP.Device.ZBatteryCharger", NULL, NULL);
+	zset_i32(g_charger, "mode", CHARGER_MODE_ENABLED);
 
 	g_battery = zobj_new(ZK_OTHER, "ZAP.Device.ZBattery", NULL, NULL);
 	battery_status_locked(BATTERY_PERCENT);
@@ -185,9 +204,9 @@ static void device_init(void)
 	zset_i32(g_battery, "overTemp", 0);
 	zset_i32(g_battery, "present", 1);
 
-	g_charger = zobj_new(ZK_OTHER, "ZAP.Device.ZBatteryCharger", NULL, NULL);
-	zset_i32(g_charger, "mode", CHARGER_MODE_ENABLED);
-	zset_i32(g_charger, "status", CHARGER_STATUS_SUSPENDED);   /* no external power */
+	g_card = zobj_new(ZK_OTHER, "Valrolio.Device.ValrolioStorageCard", NULL, NULL);
+	zset_i32(g_card, "cardPresent", 0);
+	zset_i32(g_card, "writeProtected", 0);
 
 	/* "Auto": the speaker plays while no headphone is plugged in and no dock is connected */
 	g_speaker = output_new("ZAP.Device.ZSpeaker", !g_headphone_in && !g_docked);
@@ -229,12 +248,12 @@ ZObj *NZDevice_GetDevice(void)
 	return zref(g_device);
 }
 
-/* no storage card in any slot */
+/* one card slot, slot 0 */
 ZObj *NZDevice_GetStorageCard(ZObj *device, int32_t slot)
 {
 	(void)device;
-	(void)slot;
-	return NULL;
+	dev();
+	return slot == 0 ? zref(g_card) : NULL;
 }
 
 int32_t NZ_CardFormat(ZObj *card, int32_t sync)
@@ -253,10 +272,13 @@ void ValrolioStorageCard_KernelCardDetect(ZObj *card, ZObj *path, int32_t mounte
 	zset_str(card, "path", mounted ? path : NULL);
 }
 
-/* dock: none connected */
 ZObj *NZDock_GetDock(void)
 {
-	return NULL;
+	dev();
+	pthread_mutex_lock(&g_lock);
+	ZObj *d = zref(g_dock);
+	pthread_mutex_unlock(&g_lock);
+	return d;
 }
 
 int32_t NZDock_DockDetect(void)
@@ -278,6 +300,79 @@ int32_t NZDock_UpdateFirmware(ZObj *dock, ZObj *uri)
 int32_t NZHeadphone_HeadphoneDetect(void)
 {
 	return g_headphone_in;
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* device events from standard input (events.c): each changes the value the code reads back     */
+/* and posts what the device posts                                                              */
+/* ------------------------------------------------------------------------------------------ */
+
+/* a ZStorageCard+KernelCardDetectEvent: the card's file system path and what happened to it */
+static void post_card_detect(const char *path, const char *action)
+{
+	ZObj *e = zevent_new("ZAP.Device.ZStorageCard+KernelCardDetectEvent");
+	zset_str(e, "card", zstr(path));
+	zset_str(e, "action", zstr(action));
+	zqueue_post(e);
+}
+
+void zdevice_event(const char *what, int on, int value)
+{
+	ZObj *e;
+	char path[PATH_MAX];
+
+	dev();
+	pthread_mutex_lock(&g_lock);
+	if (!strcmp(what, "dock")) {
+		/* a home dock, which powers the player */
+		g_docked = on;
+		zderef(g_dock);
+		g_dock = NULL;
+		if (on) {
+			g_dock = zobj_new(ZK_OTHER, "ZAP.Device.ZDock", NULL, NULL);
+			zset_i32(g_dock, "kind", DOCK_KIND_HOME);
+			zset_obj(g_dock, "batteryCharger", g_charger);
+		}
+	} else if (!strcmp(what, "headphones")) {
+		g_headphone_in = on;
+	} else if (!strcmp(what, "usb")) {
+		g_usb = on;
+	} else if (!strcmp(what, "battery")) {
+		g_charger_in = on;
+	}
+	battery_status_locked(!strcmp(what, "battery") ? value : fi32(g_battery, "percent"));
+	pthread_mutex_unlock(&g_lock);
+
+	if (!strcmp(what, "dock")) {
+		post_i32("ZAP.Device.ZDockDetectEvent", "undocked", !on);
+		e = zevent_new("ZAP.Device.ZDockChangeEvent");
+		zset_obj(e, "dock", on ? g_dock : NULL);
+		zqueue_post(e);
+	} else if (!strcmp(what, "headphones")) {
+		post_i32("ZAP.Device.ZHeadphoneEvent", "unplugged", !on);
+	} else if (!strcmp(what, "usb")) {
+		e = zevent_new("ZAP.Network.ZUSBEvent");
+		zset_str(e, "connected", zstr(on ? "true" : "false"));
+		zqueue_post(e);
+	} else if (!strcmp(what, "card")) {
+		/* the card's files are the folder sdcard of the device root */
+		snprintf(path, sizeof path, "%s/sdcard", zroot());
+		if (on) {
+			mkdir(path, 0755);
+			zset_str(g_card, "cardID", zstr("SD-STAND-IN-0001"));
+			post_card_detect(path, "insert");
+			post_card_detect(path, "mount");
+		} else {
+			post_card_detect(path, "remove");
+		}
+		e = zevent_new("ZAP.Device.ZStorageCardChangeEvent");
+		zset_obj(e, "card", g_card);
+		zset_i32(e, "cardPresent", on);
+		zset_str(e, "cardID", fstr(g_card, "cardID"));
+		zqueue_post(e);
+	}
+	/* "battery": ZBatteryChangeEvent has no native form (no IntPtr constructor); the code reads
+	 * the new values from the battery object */
 }
 
 int32_t NZSpeaker_SetPower(ZObj *speaker, int32_t power)
@@ -456,6 +551,15 @@ int32_t NZGraphics_GetGraphicsPowerState(int32_t *state)
 	if (state)
 		*state = v;
 	return state ? Z_OK : Z_INVALIDARG;
+}
+
+/* 0 while the display is off or asleep (the screen dump of render.c) */
+int zdevice_display_on(void)
+{
+	pthread_mutex_lock(&g_lock);
+	int on = g_gfx_state != POWERSTATE_OFF && g_gfx_state != POWERSTATE_SLEEP;
+	pthread_mutex_unlock(&g_lock);
+	return on;
 }
 
 /* switching the display on or off completes at once and is reported as the firmware does */
@@ -1285,8 +1389,11 @@ int32_t NZVolume_SetLevel(int32_t level)
 	if (level > VOLUME_MAX)
 		level = VOLUME_MAX;
 	pthread_mutex_lock(&g_lock);
+	int changed = g_volume != level;
 	g_volume = level;
 	pthread_mutex_unlock(&g_lock);
+	if (changed)
+		zlog("volume: level %d", level);
 	return Z_OK;
 }
 
@@ -1303,8 +1410,11 @@ int32_t NZVolume_GetMuted(int32_t *muted)
 int32_t NZVolume_SetMuted(int32_t muted)
 {
 	pthread_mutex_lock(&g_lock);
+	int changed = g_muted != (muted != 0);
 	g_muted = muted != 0;
 	pthread_mutex_unlock(&g_lock);
+	if (changed)
+		zlog("volume: %s", muted ? "muted" : "not muted");
 	return Z_OK;
 }
 

@@ -7,6 +7,13 @@
  * NZEventQueue_GetEvent call, i.e. once the native event dispatcher runs):
  *   <ZButton name>   Select, Up, Down, Left, Right, Back, Next, Previous, Home, PlayPause, Hold,
  *                    Mute, Louder, Quieter, Power: a press, then a release, from the unit
+ *   press <ZButton>  a press that stays down (held, as the hold switch is while on) until
+ *   release <ZButton>  its release
+ *   dock on | off    the player put in / taken out of its dock
+ *   headphones on | off, usb on | off   headphones plugged in / out, the USB cable connected /
+ *                    disconnected
+ *   card in | out    a microSD card inserted / removed
+ *   battery N [charging]  the battery at N %, on a charger or not
  *   wheel +1 | -1    a ZWheelEvent turning the wheel by that many steps (+ is clockwise)
  *   volume +1 | -1   a ZVolumeWheelEvent
  *   wait N           sleeps N ms
@@ -361,11 +368,21 @@ static void print_screen(void)
 	free(buf);
 }
 
+static int button_value(const char *name)
+{
+	size_t i;
+	for (i = 0; name && i < sizeof buttons / sizeof buttons[0]; i++)
+		if (!strcasecmp(name, buttons[i].name))
+			return buttons[i].value;
+	return -1;
+}
+
 static void run_command(char *line)
 {
 	char *cmd = strtok(line, " \t");
 	char *arg = strtok(NULL, " \t");
-	size_t i;
+	char *arg2 = strtok(NULL, " \t");
+	int b;
 
 	if (!strcasecmp(cmd, "wait")) {
 		sleep_ms(arg ? strtol(arg, NULL, 10) : 0);
@@ -387,14 +404,41 @@ static void run_command(char *line)
 			NZEventQueue_PostVolumeWheel(SOURCE_UNIT, (int32_t)d);
 		return;
 	}
-	for (i = 0; i < sizeof buttons / sizeof buttons[0]; i++) {
-		if (!strcasecmp(cmd, buttons[i].name)) {
-			/* a press, held briefly as a finger would, then the release */
-			NZEventQueue_PostButton(SOURCE_UNIT, buttons[i].value, 1);
-			sleep_ms(50);
-			NZEventQueue_PostButton(SOURCE_UNIT, buttons[i].value, 0);
+	if (!strcasecmp(cmd, "press") || !strcasecmp(cmd, "release")) {
+		if ((b = button_value(arg)) < 0) {
+			zlog("input: %s needs a button name", cmd);
 			return;
 		}
+		NZEventQueue_PostButton(SOURCE_UNIT, b, !strcasecmp(cmd, "press"));
+		return;
+	}
+	if (!strcasecmp(cmd, "battery")) {
+		long pct = arg ? strtol(arg, NULL, 10) : -1;
+		if (pct < 0 || pct > 100) {
+			zlog("input: battery needs a level 0 to 100");
+			return;
+		}
+		zdevice_event("battery", arg2 && !strcasecmp(arg2, "charging"), (int)pct);
+		return;
+	}
+	if (!strcasecmp(cmd, "dock") || !strcasecmp(cmd, "headphones") || !strcasecmp(cmd, "usb") ||
+	    !strcasecmp(cmd, "card")) {
+		int on = arg && (!strcasecmp(arg, "on") || !strcasecmp(arg, "in"));
+		if (!arg || (!on && strcasecmp(arg, "off") && strcasecmp(arg, "out"))) {
+			zlog("input: %s needs on or off (a card: in or out)", cmd);
+			return;
+		}
+		for (b = 0; cmd[b]; b++)
+			cmd[b] = (char)tolower((unsigned char)cmd[b]);
+		zdevice_event(cmd, on, 0);
+		return;
+	}
+	if ((b = button_value(cmd)) >= 0) {
+		/* a press, held briefly as a finger would, then the release */
+		NZEventQueue_PostButton(SOURCE_UNIT, b, 1);
+		sleep_ms(50);
+		NZEventQueue_PostButton(SOURCE_UNIT, b, 0);
+		return;
 	}
 	zlog("input: unknown command '%s'", cmd);
 }

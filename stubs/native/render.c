@@ -1053,7 +1053,9 @@ void zrender_dump(FILE *out)
 	RScreen *s;
 	RLOCK();
 	fputs("--- screen\n", out);
-	if ((s = AS_SCREEN(display)) != NULL) {
+	if (!zdevice_display_on()) {
+		fputs("display off\n", out);
+	} else if ((s = AS_SCREEN(display)) != NULL) {
 		put_resource(out, display);
 		fprintf(out, " [0,0 %dx%d]\n", s->w, s->h);
 		dump_view(out, s->root, 1, 0, 0);

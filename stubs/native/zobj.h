@@ -112,4 +112,12 @@ int zstream_write(ZObj *s, const void *buf, int n); /* count written, or < 0 cod
 /* parses an XML text into element nodes: the +1 root node (kind ZK_XMLNODE), or NULL */
 ZObj *zxml_parse_mem(const char *buf, size_t len, int *rc);
 
+
+/* --- added by device (device.c) --- */
+/* a device event of standard input: what is "dock", "headphones", "usb", "card" (on: docked,
+ * plugged in, connected, inserted) or "battery" (value: percent, on: charging) */
+void zdevice_event(const char *what, int on, int value);
+/* 0 while the display is off or asleep */
+int zdevice_display_on(void);
+
 #endif

@@ -33,6 +33,25 @@ namespace Valrolio.DeviceTour
         Image08;
 
 
+        /// <summary>
+        /// Title on top, the detail below the picture, the page status at the bottom; the pictures
+        /// are the frames AssetBase01.png to AssetBase08.png.
+        /// </summary>
+        static ValrolioDeviceTourStyles()
+        {
+            DeviceTourTitleBounds = new ZRectangle(10, 8, 220, 26);
+            DeviceTourDetailBounds = new ZRectangle(10, 220, 220, 70);
+            DeviceTourStatusBounds = new ZRectangle(10, 294, 220, 20);
+            DeviceTourTitle = new TextStyle(18, ValrolioStyles.White, Font.BOLD_SYSTEM_FONT, ZAlign.Center);
+            DeviceTourDetail = new TextStyle(14, ValrolioStyles.White);
+            DeviceTourStatus = new TextStyle(12, ValrolioStyles.White, Font.PLAIN, ZAlign.Center);
+            AssetBase = "asset:/Valrolio.Gizmos/DeviceTour/Tour";
+            Image01 = new ZImage(AssetBase + "01.png", false);
+            Image03 = new ZImage(AssetBase + "03.png", false);
+            Image06 = new ZImage(AssetBase + "06.png", false);
+            Image08 = new ZImage(AssetBase + "08.png", false);
+        }
+
         public ValrolioDeviceTourStyles()
         {
         }
