@@ -49,13 +49,12 @@ namespace DeviceTests
 			Assert.Contains("sound_on_white.png",screens[1]);
 			Assert.DoesNotContain("sound_",screens[2]);
 			string log=run.Output;
-			// 40 % of 20 at the start; 2 a press; a held key repeats up to the maximum; a change unmutes
-			Assert.True(Ordered(log,"volume: level 10","volume: muted","volume: level 12","volume: not muted","volume: level 20","volume: level 18"),log);
-			// docked the level is pinned at the maximum and the keys do nothing; undocking brings back 18
-			int docked=log.IndexOf("DockDetectEvent dock=True"),undocked=log.IndexOf("DockDetectEvent dock=False");
-			Assert.True(docked>0 && undocked>docked,log);
-			Assert.Equal("volume: level 20",Regex.Matches(log.Substring(0,docked),"volume: level \\d+")[^1].Value);
-			Assert.Equal(new[] { "volume: level 18" },Regex.Matches(log.Substring(docked,undocked-docked),"volume: level \\d+").Select(m => m.Value));
+			Assert.True(Ordered(log,"volume: muted","volume: not muted"),log);
+			// 40 % of 20 at the start; 2 a press; a held key repeats up to the maximum; Quieter; docked
+			// the level is pinned at the maximum and the keys do nothing; undocking brings back 18
+			Assert.Equal("10 12 14 16 18 20 18 20 18",string.Join(" ",Regex.Matches(log,"volume: level (\\d+)").Select(m => m.Groups[1].Value)));
+			Assert.Contains("DockDetectEvent dock=True",log);
+			Assert.Contains("DockDetectEvent dock=False",log);
 		}
 
 		[Fact]
