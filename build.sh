@@ -9,7 +9,7 @@ make -C stubs/native
 dotnet build ZAPDevice.slnx -c "$CONFIG"
 out() { echo "$1/bin/$CONFIG/net10.0"; }
 D=out/device
-rm -rf "$D/bin" "$D/assets" "$D/zsm"
+rm -rf "$D/bin" "$D/assets" "$D/zsm" "$D/sample"
 mkdir -p "$D/bin" "$D/assets/System" "$D/zsm"
 cp -r "$(out 010_part)"/. "$D/bin/"
 cp stubs/native/lib__Internal.so "$D/bin/"
@@ -25,4 +25,7 @@ for applet in 009_UIManager:ZenraNix 015_ValrolioZwitcher:Zwitcher 007_Valrolio:
 	mkdir -p "$D/assets/$name"
 	cp "$(out ${applet%%:*})/$name".{dll,pdb} "$D/assets/$name/"
 done
+# the sample content the firmware stand-in loads at its first start
+mkdir -p "$D/sample"
+cp stubs/device/* "$D/sample/"
 echo "device root: $D"

@@ -44,6 +44,9 @@ namespace DeviceTests
 		{
 			string root=Directory.CreateTempSubdirectory("device").FullName;
 			Copy(Path.Combine(RepoRoot(),"out","device"),root);
+			// the device's state starts as the build laid it out: none
+			Directory.Delete(Path.Combine(root,"zsm"),true);
+			Directory.CreateDirectory(Path.Combine(root,"zsm"));
 			if (!newDevice) registry="OBLAVAN.WelcomeShown=true\n"+registry;
 			File.WriteAllText(Path.Combine(root,"zsm","registry.txt"),registry ?? "");
 			ProcessStartInfo start=new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet","ZAPLauncher.dll");

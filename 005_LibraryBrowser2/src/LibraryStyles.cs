@@ -35,6 +35,20 @@ namespace LibraryBrowser2
         {
             // Width is the display width less a 5-pixel inset; height is the title height less 5.
             EmptyTextBounds = new ZRectangle(5, 7, ValrolioStyles.FullScreen.Width - 5, ValrolioStyles.HeaderBounds.Height - 5);
+            // The row icons of the library pages, the applet's own images.
+            ArtistIcon = new ZImage("asset:/Valrolio.LibraryBrowser/artist.png", false);
+            AlbumIcon = new ZImage("asset:/Valrolio.LibraryBrowser/album.png", false);
+            SongIcon = new ZImage("asset:/Valrolio.LibraryBrowser/song.png", false);
+            GenreIcon = new ZImage("asset:/Valrolio.LibraryBrowser/genre.png", false);
+            PlaylistIcon = new ZImage("asset:/Valrolio.LibraryBrowser/playlist.png", false);
+            ShuffleAllIcon = new ZImage("asset:/Valrolio.LibraryBrowser/shuffle_all.png", false);
+            DefaultDownloadIcon = new ZImage("asset:/Valrolio.LibraryBrowser/download.png", false);
+            RecommendedDownloadIcon = new ZImage("asset:/Valrolio.LibraryBrowser/download_recommended.png", false);
+            MixListItemDownloadIcon = new ZImage("asset:/Valrolio.LibraryBrowser/download_mix.png", false);
+            UnableToDownloadIcon = new ZImage("asset:/Valrolio.LibraryBrowser/unable_to_download.png", false);
+            UnableToDownloadMixIcon = new ZImage("asset:/Valrolio.LibraryBrowser/unable_to_download_mix.png", false);
+            UnableToDownloadAlbumIcon = new ZImage("asset:/Valrolio.LibraryBrowser/unable_to_download_album.png", false);
+            UnableToDownloadSongIcon = new ZImage("asset:/Valrolio.LibraryBrowser/unable_to_download_song.png", false);
         }
 
         /// <summary>

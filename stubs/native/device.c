@@ -7,7 +7,7 @@
  *   ValrolioStorageCard_*; NZStorageManager_*, NZStorageSection_*, NZStorageFile_*,
  *   NZStorageAllocation_*, ValrolioAutoDelete_*; NZMediaManager_*; NZSoundManager_*,
  *   NZVolume_*, NZAudioIOManager_*; NZMixMaster_Instance, NZLicenseManager_InitClockSet,
- *   NZDownloadManager_Instance, NZMediaPlayer_New / NZMediaPlayer_Reset; NZWiFi_*,
+ *   NZDownloadManager_Instance; NZWiFi_*,
  *   NZWiFiAccessPoint_*, NZWiFiNetwork_*, NZWiFiNetworkList_*; NZMediaRecorder_*,
  *   NZCardMediaImpl_*.
  *
@@ -38,6 +38,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <strings.h>
 #include <sys/stat.h>
 #include <sys/types.h>
 #include <unistd.h>
@@ -1426,7 +1427,7 @@ void NZAudioIOManager_SetPreset(int32_t id)
 }
 
 /* ------------------------------------------------------------------------------------------ */
-/* singletons asked for at start-up, the media player handle                                   */
+/* singletons asked for at start-up                                                            */
 /* ------------------------------------------------------------------------------------------ */
 
 static ZObj *g_mixmaster, *g_downloads, *g_recorder, *g_cardmedia;
@@ -1462,24 +1463,6 @@ void NZLicenseManager_InitClockSet(void)
 }
 
 /* a player handle, idle: mode 0 (nothing playing), position 0 */
-ZObj *NZMediaPlayer_New(ZObj *name)
-{
-	ZObj *p = zobj_new(ZK_OTHER, NULL, NULL, NULL);
-	zset_str(p, "name", name);
-	zset_i32(p, "mode", 0);
-	zset_i64(p, "position", 0);
-	return p;
-}
-
-int32_t NZMediaPlayer_Reset(ZObj *player)
-{
-	if (!zvalid(player))
-		return Z_INVALIDARG;
-	zset_i32(player, "mode", 0);
-	zset_i64(player, "position", 0);
-	return Z_OK;
-}
-
 /* ------------------------------------------------------------------------------------------ */
 /* media recorder, card media                                                                   */
 /* ------------------------------------------------------------------------------------------ */
@@ -1815,19 +1798,7 @@ int32_t NZWiFiNetworkList_Succeeded(ZObj *list, ZObj *ap)
 	return Z_OK;
 }
 
-/* ---- data tree (NZData_*): the media database's tree of lists; no list is served yet, so the
- * root is an empty list (an item looked up in it is not found) */
-void *NZData_GetRoot(void)
-{
-	static ZObj *root;
-	static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
-	pthread_mutex_lock(&lock);
-	if (!root)
-		root = zlist_new("ZAP.Core.ZDataListProxy");
-	pthread_mutex_unlock(&lock);
-	return zref(root);
-}
-
+/* ---- data lists (NZDataListProxy_*) of the data tree (media.c) and media lists */
 /* a data list: items are inflated by their own type names */
 void *NZDataListProxy_GetItemType(void *list)
 {
@@ -1851,9 +1822,10 @@ void *NZDataListProxy_ItemByName(void *list, void *name)
 {
 	ZList *l = zlist_of(list);
 	ZObj *name_atom = zstr("name");
+	/* the code names paths in any case ("library/music/songs") */
 	for (int i = 0; l && i < l->n; i++) {
 		ZField *f = zget(l->items[i], name_atom);
-		if (f && f->type == ZF_STR && f->v.s == name)
+		if (f && f->type == ZF_STR && !strcasecmp(zstr_c(f->v.s), zstr_c(name)))
 			return zref(l->items[i]);
 	}
 	return NULL;

@@ -1,0 +1,605 @@
+/*
+ * Stand-in for the device firmware (lib__Internal.so), not the real firmware.
+ * Area: the media library (NZMediaLibrary_*, NZMediaObject_*) and the data tree the applets
+ * browse (NZData_GetRoot, NZDataItem_*).
+ *
+ * The library is SQLite (libsqlite3) in <root>/zsm/state/media.db, with the plainest schema the
+ * code's own SQL reads:
+ *   media (rowid, uri, title, artist, album, albumID, genre, trackNumber, duration (ms),
+ *          implementationName, visibleAudioPolicy, visibleImagesPolicy, videoPolicy, playcount,
+ *          added)
+ *   collections (list_rowid, item_rowid, position): the items of a playlist or mix
+ * Library songs are implementationName 'file' with visibleAudioPolicy 1; a mix ('mixplaylist')
+ * holds its own songs ('mixlist', visibleAudioPolicy NULL, not in the library); a playlist is
+ * 'playlist'. At the first start (no database yet) it is filled from the sample content
+ * <root>/sample/music.txt (stubs/device/music.txt; its format is told there).
+ *
+ * A row is one media object (kept for the run, so the same row is the same handle), of the
+ * managed type its implementationName names, with the fields ZMediaObject and ZMetaData read.
+ * The data tree is built from the database: Library/Music/{Songs, Artists, Albums, Genres,
+ * Playlists, Mixlists, MixAndPlayLists, Recent, Recommendations}, each a playlist-like media
+ * object whose "list" is a media list (artists, albums and genres are media objects with their
+ * own lists). Every list is Ready when read.
+ */
+#define _GNU_SOURCE
+#include "zobj.h"
+
+#include <errno.h>
+#include <limits.h>
+#include <sqlite3.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <strings.h>
+#include <sys/stat.h>
+
+/* medialist.c and sqlite.c (declared by the managed code with these signatures) */
+void *NZMediaList_New(void);
+int32_t NZMediaList_Add(void *list, void *item);
+int32_t SQLite_open_uri(void *uri, int32_t safe, int32_t check, int32_t delete_old, void **db);
+int32_t SQLite_prepare(void *db, void *sql, void **st);
+
+#define ZDATA_READY 3
+
+static pthread_mutex_t m_lock = PTHREAD_MUTEX_INITIALIZER;
+static pthread_once_t m_once = PTHREAD_ONCE_INIT;
+static sqlite3 *g_db;
+static ZObj *g_library;                         /* the NZMediaLibrary_Instance handle */
+static ZObj *g_sqldb;                           /* the same database as a SQLiteDatabase */
+static ZObj **g_rows;                           /* media objects by rowid */
+static int64_t g_nrows;
+static ZObj *g_root;                            /* the data tree */
+static char g_errmsg[256];
+
+static const char SCHEMA[] =
+	"CREATE TABLE IF NOT EXISTS media (uri TEXT, title TEXT, artist TEXT, album TEXT,"
+	" albumID TEXT, genre TEXT, trackNumber INTEGER, duration INTEGER,"
+	" implementationName TEXT, visibleAudioPolicy INTEGER, visibleImagesPolicy INTEGER,"
+	" videoPolicy INTEGER, playcount INTEGER DEFAULT 0, added TEXT DEFAULT CURRENT_TIMESTAMP);"
+	"CREATE TABLE IF NOT EXISTS collections (list_rowid INTEGER, item_rowid INTEGER,"
+	" position INTEGER);";
+
+/* ------------------------------------------------------------------------------------------ */
+/* the database and its sample content                                                          */
+
+static int64_t insert_media(const char *title, const char *artist, const char *album,
+	const char *genre, int track, int seconds, const char *impl, int visible)
+{
+	sqlite3_stmt *st;
+	char uri[512];
+	snprintf(uri, sizeof uri, "zsm:/media/%s/%s/%02d %s.mp3", artist ? artist : "",
+		album ? album : "", track, title);
+	sqlite3_prepare_v2(g_db, "INSERT INTO media (uri, title, artist, album, albumID, genre,"
+		" trackNumber, duration, implementationName, visibleAudioPolicy)"
+		" VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?)", -1, &st, NULL);
+	sqlite3_bind_text(st, 1, seconds > 0 ? uri : NULL, -1, SQLITE_TRANSIENT);
+	sqlite3_bind_text(st, 2, title, -1, SQLITE_TRANSIENT);
+	sqlite3_bind_text(st, 3, artist, -1, SQLITE_TRANSIENT);
+	sqlite3_bind_text(st, 4, album, -1, SQLITE_TRANSIENT);
+	sqlite3_bind_text(st, 5, album, -1, SQLITE_TRANSIENT);
+	sqlite3_bind_text(st, 6, genre, -1, SQLITE_TRANSIENT);
+	sqlite3_bind_int(st, 7, track);
+	sqlite3_bind_int(st, 8, seconds * 1000);
+	sqlite3_bind_text(st, 9, impl, -1, SQLITE_STATIC);
+	if (visible)
+		sqlite3_bind_int(st, 10, 1);
+	else
+		sqlite3_bind_null(st, 10);
+	sqlite3_step(st);
+	sqlite3_finalize(st);
+	return sqlite3_last_insert_rowid(g_db);
+}
+
+static int64_t find_row(const char *sql, const char *a, const char *b)
+{
+	sqlite3_stmt *st;
+	int64_t id = 0;
+	sqlite3_prepare_v2(g_db, sql, -1, &st, NULL);
+	sqlite3_bind_text(st, 1, a, -1, SQLITE_TRANSIENT);
+	if (b)
+		sqlite3_bind_text(st, 2, b, -1, SQLITE_TRANSIENT);
+	if (sqlite3_step(st) == SQLITE_ROW)
+		id = sqlite3_column_int64(st, 0);
+	sqlite3_finalize(st);
+	return id;
+}
+
+static void add_to_collection(int64_t list, int64_t item)
+{
+	sqlite3_stmt *st;
+	sqlite3_prepare_v2(g_db, "INSERT INTO collections (list_rowid, item_rowid, position)"
+		" VALUES (?1, ?2, (SELECT COUNT(*) FROM collections WHERE list_rowid = ?1))", -1, &st,
+		NULL);
+	sqlite3_bind_int64(st, 1, list);
+	sqlite3_bind_int64(st, 2, item);
+	sqlite3_step(st);
+	sqlite3_finalize(st);
+}
+
+/* the sample content: tab-separated lines
+ *   song <title> <artist> <album> <genre> <track> <seconds> [<mix name>]
+ *   playlist <name> <title>|<title>|...  */
+static void load_sample(void)
+{
+	char path[PATH_MAX], line[1024];
+	int songs = 0, lists = 0;
+	snprintf(path, sizeof path, "%s/sample/music.txt", zroot());
+	FILE *f = fopen(path, "r");
+	if (!f) {
+		zlog("media: no sample content %s", path);
+		return;
+	}
+	sqlite3_exec(g_db, "BEGIN", NULL, NULL, NULL);
+	while (fgets(line, sizeof line, f)) {
+		char *col[9] = { 0 };
+		int n = 0;
+		line[strcspn(line, "\r\n")] = 0;
+		if (!line[0] || line[0] == '#')
+			continue;
+		for (char *p = line; p && n < 9; n++) {
+			col[n] = p;
+			p = strchr(p, '\t');
+			if (p)
+				*p++ = 0;
+		}
+		if (!strcmp(col[0], "song") && n >= 7) {
+			int mix = n >= 8 && col[7][0];
+			int64_t id = insert_media(col[1], col[2], col[3], col[4], atoi(col[5]), atoi(col[6]),
+				mix ? "mixlist" : "file", !mix);
+			if (mix) {
+				int64_t list = find_row("SELECT rowid FROM media WHERE implementationName ="
+					" 'mixplaylist' AND title = ?", col[7], NULL);
+				if (!list)
+					list = insert_media(col[7], NULL, NULL, NULL, 0, 0, "mixplaylist", 0);
+				add_to_collection(list, id);
+			}
+			songs++;
+		} else if (!strcmp(col[0], "playlist") && n >= 3) {
+			int64_t list = insert_media(col[1], NULL, NULL, NULL, 0, 0, "playlist", 0);
+			for (char *t = strtok(col[2], "|"); t; t = strtok(NULL, "|")) {
+				int64_t id = find_row("SELECT rowid FROM media WHERE title = ? AND"
+					" implementationName = 'file'", t, NULL);
+				if (id)
+					add_to_collection(list, id);
+			}
+			lists++;
+		}
+	}
+	fclose(f);
+	sqlite3_exec(g_db, "COMMIT", NULL, NULL, NULL);
+	zlog("media: library filled from %s: %d songs, %d playlists", path, songs, lists);
+}
+
+static void media_init(void)
+{
+	char path[PATH_MAX];
+	struct stat sb;
+	snprintf(path, sizeof path, "%s/zsm/state", zroot());
+	mkdir(path, 0755);
+	snprintf(path, sizeof path, "%s/zsm/state/media.db", zroot());
+	int fresh = stat(path, &sb) != 0;
+	if (sqlite3_open(path, &g_db) != SQLITE_OK) {
+		zlog("media: cannot open %s: %s", path, sqlite3_errmsg(g_db));
+		return;
+	}
+	sqlite3_exec(g_db, SCHEMA, NULL, NULL, NULL);
+	if (fresh)
+		load_sample();
+	g_library = zobj_new(ZK_OTHER, "ZAP.MediaLibrary.ZMediaLibrary", NULL, NULL);
+}
+
+static void media(void)
+{
+	pthread_once(&m_once, media_init);
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* media objects                                                                                */
+
+static void set_text(ZObj *o, const char *field, const unsigned char *v)
+{
+	if (v)
+		zset_str(o, field, zstr((const char *)v));
+}
+
+static ZObj *new_list(void)
+{
+	return NZMediaList_New();
+}
+
+/* a data list (what ZData and a data item's Model read) of a media list's items (+1) */
+static ZObj *data_list(ZObj *medialist)
+{
+	ZObj *d = zlist_new("ZAP.Core.ZDataListProxy");
+	ZList *l = zlist_of(medialist);
+	for (int i = 0; l && i < l->n; i++)
+		zlist_add(d, l->items[i]);
+	return d;
+}
+
+/* a collection's items: "list" the media list its player and List read, "content" the same items
+ * as a data list */
+static void set_items(ZObj *o, ZObj *medialist)
+{
+	ZObj *d = data_list(medialist);
+	zset_obj(o, "list", medialist);
+	zset_obj(o, "content", d);
+	zset_i32(o, "TrackCount", zlist_of(medialist) ? zlist_of(medialist)->n : 0);
+	zset_i32(o, "isCollection", 1);
+	zderef(d);
+}
+
+/* the items of a playlist or mix, in order (+1) */
+static ZObj *collection_list(int64_t rowid);
+
+static const char *type_of(const char *impl)
+{
+	if (!strcmp(impl, "mixlist"))
+		return "ZAP.MixMaster.ZMixMediaObject";
+	if (!strcmp(impl, "playlist"))
+		return "ZAP.MediaUtils.ZPlaylistMediaObject";
+	if (!strcmp(impl, "mixplaylist"))
+		return "ZAP.MixMaster.ZMixlistMediaObject";
+	return "ZAP.MediaUtils.ZMediaObject";
+}
+
+/* a metaData object with the given texts (+1) */
+static ZObj *metadata(const char *title, const char *artist, const char *album,
+	const char *genre, int track)
+{
+	ZObj *md = zobj_new(ZK_OTHER, "ZAP.MediaUtils.ZMetaData", NULL, NULL);
+	set_text(md, "title", (const unsigned char *)title);
+	set_text(md, "artist", (const unsigned char *)artist);
+	set_text(md, "album", (const unsigned char *)album);
+	set_text(md, "albumID", (const unsigned char *)album);
+	set_text(md, "genre", (const unsigned char *)genre);
+	if (track)
+		zset_i32(md, "trackNumber", track);
+	return md;
+}
+
+/* the media object of a row (borrowed: kept for the run), NULL if there is none; caller holds
+ * m_lock */
+static ZObj *row_object(int64_t rowid)
+{
+	sqlite3_stmt *st;
+	ZObj *o = NULL;
+	if (rowid <= 0)
+		return NULL;
+	if (rowid < g_nrows && g_rows[rowid])
+		return g_rows[rowid];
+	sqlite3_prepare_v2(g_db, "SELECT uri, title, artist, album, genre, trackNumber, duration,"
+		" implementationName, playcount FROM media WHERE rowid = ?", -1, &st, NULL);
+	sqlite3_bind_int64(st, 1, rowid);
+	if (sqlite3_step(st) == SQLITE_ROW) {
+		const char *impl = (const char *)sqlite3_column_text(st, 7);
+		impl = impl ? impl : "file";
+		o = zobj_new(ZK_OTHER, type_of(impl), NULL, NULL);
+		zset_i64(o, "libraryID", rowid);
+		set_text(o, "uri", sqlite3_column_text(st, 0));
+		set_text(o, "label", sqlite3_column_text(st, 1));
+		zset_str(o, "implementationName", zstr(impl));
+		zset_i32(o, "duration", sqlite3_column_int(st, 6));
+		zset_i32(o, "playCount", sqlite3_column_int(st, 8));
+		zset_i32(o, "isPersistent", 1);
+		ZObj *md = metadata((const char *)sqlite3_column_text(st, 1),
+			(const char *)sqlite3_column_text(st, 2), (const char *)sqlite3_column_text(st, 3),
+			(const char *)sqlite3_column_text(st, 4), sqlite3_column_int(st, 5));
+		zset_obj(o, "metaData", md);
+		zderef(md);
+		if (strstr(impl, "playlist")) {
+			zset_i32(o, "isCollection", 1);
+		} else {
+			zset_str(o, "mimeType", zstr("audio/mpeg"));
+		}
+		if (rowid >= g_nrows) {
+			int64_t n = rowid + 64;
+			g_rows = realloc(g_rows, (size_t)n * sizeof *g_rows);
+			memset(g_rows + g_nrows, 0, (size_t)(n - g_nrows) * sizeof *g_rows);
+			g_nrows = n;
+		}
+		g_rows[rowid] = o;
+	}
+	sqlite3_finalize(st);
+	if (o && zget_i32(o, "isCollection", &(int32_t){ 0 })) {
+		ZObj *items = collection_list(rowid);
+		set_items(o, items);
+		zderef(items);
+	}
+	return o;
+}
+
+/* a media list of the rows a query gives in its first column (+1); caller holds m_lock */
+static ZObj *query_list(sqlite3_stmt *st)
+{
+	ZObj *list = new_list();
+	while (sqlite3_step(st) == SQLITE_ROW) {
+		ZObj *o = row_object(sqlite3_column_int64(st, 0));
+		if (o)
+			NZMediaList_Add(list, o);
+	}
+	sqlite3_finalize(st);
+	return list;
+}
+
+static ZObj *collection_list(int64_t rowid)
+{
+	sqlite3_stmt *st;
+	sqlite3_prepare_v2(g_db, "SELECT item_rowid FROM collections WHERE list_rowid = ?"
+		" ORDER BY position", -1, &st, NULL);
+	sqlite3_bind_int64(st, 1, rowid);
+	return query_list(st);
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* the library natives                                                                          */
+
+void *NZMediaLibrary_Instance(void)
+{
+	media();
+	return zref(g_library);
+}
+
+void *NZMediaLibrary_GetMediaObject(void *library, int64_t id, void *impl)
+{
+	(void)library;
+	(void)impl;
+	media();
+	pthread_mutex_lock(&m_lock);
+	ZObj *o = zref(row_object(id));
+	pthread_mutex_unlock(&m_lock);
+	return o;
+}
+
+/* "SELECT media.rowid FROM " + the helper's sql, its arguments bound by the "keys" types */
+void *NZMediaLibrary_ListSelectFrom(void *helper)
+{
+	sqlite3_stmt *st;
+	char *sql;
+	ZObj *h = helper, *list;
+	media();
+	ZField *f;
+	pthread_mutex_lock(&h->lock);
+	f = zget(h, zstr("sql"));
+	const char *from = f && f->type == ZF_STR ? zstr_c(f->v.s) : "media";
+	f = zget(h, zstr("keys"));
+	const char *keys = f && f->type == ZF_STR ? zstr_c(f->v.s) : "";
+	pthread_mutex_unlock(&h->lock);
+	if (asprintf(&sql, "SELECT media.rowid FROM %s", from) < 0)
+		return NULL;
+	pthread_mutex_lock(&m_lock);
+	if (sqlite3_prepare_v2(g_db, sql, -1, &st, NULL) != SQLITE_OK) {
+		snprintf(g_errmsg, sizeof g_errmsg, "%s", sqlite3_errmsg(g_db));
+		zlog("media: %s: %s", sql, g_errmsg);
+		pthread_mutex_unlock(&m_lock);
+		free(sql);
+		return new_list();
+	}
+	free(sql);
+	for (int i = 0; keys[i]; i++) {
+		char name[16];
+		snprintf(name, sizeof name, "%d", i);
+		pthread_mutex_lock(&h->lock);
+		f = zget(h, zstr(name));
+		if (keys[i] == 'n' || !f)
+			sqlite3_bind_null(st, i + 1);
+		else if (f->type == ZF_STR)
+			sqlite3_bind_text(st, i + 1, zstr_c(f->v.s), -1, SQLITE_TRANSIENT);
+		else if (f->type == ZF_I64)
+			sqlite3_bind_int64(st, i + 1, f->v.i64);
+		else
+			sqlite3_bind_int(st, i + 1, f->v.i32);
+		pthread_mutex_unlock(&h->lock);
+	}
+	list = query_list(st);
+	pthread_mutex_unlock(&m_lock);
+	return list;
+}
+
+/* the code's own SQL, as a SQLiteStatement over the same database file (+1) */
+void *NZMediaLibrary_Prepare(void *library, void *sql)
+{
+	void *st = NULL;
+	(void)library;
+	media();
+	pthread_mutex_lock(&m_lock);
+	if (!g_sqldb)
+		SQLite_open_uri(zstr("zsm:/state/media.db"), 0, 0, 0, (void **)&g_sqldb);
+	pthread_mutex_unlock(&m_lock);
+	if (SQLite_prepare(g_sqldb, sql, &st) != 0)
+		zlog("media: cannot prepare %s", zstr_c(sql));
+	return st;
+}
+
+void *NZMediaLibrary_Select(void *library, void *sql)
+{
+	return NZMediaLibrary_Prepare(library, sql);
+}
+
+int32_t NZMediaLibrary_Begin(void *library)
+{
+	(void)library;
+	media();
+	return sqlite3_exec(g_db, "BEGIN", NULL, NULL, NULL) == SQLITE_OK ? Z_OK : Z_FAIL;
+}
+
+int32_t NZMediaLibrary_Commit(void *library)
+{
+	(void)library;
+	media();
+	return sqlite3_exec(g_db, "COMMIT", NULL, NULL, NULL) == SQLITE_OK ? Z_OK : Z_FAIL;
+}
+
+void *NZMediaLibrary_ErrorMessage(void *library)
+{
+	(void)library;
+	return g_errmsg[0] ? g_errmsg : NULL;
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* the data tree                                                                                */
+
+static ZObj *tree_item(const char *type, const char *name, ZObj *list)
+{
+	ZObj *o = zobj_new(ZK_OTHER, type, NULL, NULL);
+	zset_str(o, "name", zstr(name));
+	zset_str(o, "label", zstr(name));
+	if (list)
+		set_items(o, list);
+	return o;
+}
+
+/* a folder of the tree: a data item whose content is a data list of the given items */
+static ZObj *tree_folder(const char *name, ZObj **items, int n)
+{
+	ZObj *list = zlist_new("ZAP.Core.ZDataListProxy");
+	for (int i = 0; i < n; i++) {
+		zlist_add(list, items[i]);
+		zderef(items[i]);
+	}
+	ZObj *o = tree_item("ZAP.Core.ZDataItem", name, NULL);
+	zset_obj(o, "content", list);
+	zderef(list);
+	return o;
+}
+
+static ZObj *select_list(const char *sql)
+{
+	sqlite3_stmt *st;
+	if (sqlite3_prepare_v2(g_db, sql, -1, &st, NULL) != SQLITE_OK)
+		return new_list();
+	return query_list(st);
+}
+
+/* artists, albums or genres: one media object per distinct value of a column, each with the
+ * songs that have it (+1 list) */
+static ZObj *group_list(const char *column, const char *type)
+{
+	sqlite3_stmt *st, *songs;
+	char sql[512];
+	ZObj *list = new_list();
+	snprintf(sql, sizeof sql, "SELECT DISTINCT %s, artist, genre FROM media WHERE"
+		" visibleAudioPolicy NOT NULL AND %s NOT NULL GROUP BY %s ORDER BY %s", column,
+		column, column, column);
+	sqlite3_prepare_v2(g_db, sql, -1, &st, NULL);
+	while (sqlite3_step(st) == SQLITE_ROW) {
+		const char *value = (const char *)sqlite3_column_text(st, 0);
+		snprintf(sql, sizeof sql, "SELECT rowid FROM media WHERE visibleAudioPolicy NOT NULL"
+			" AND %s = ? ORDER BY album, trackNumber, title", column);
+		sqlite3_prepare_v2(g_db, sql, -1, &songs, NULL);
+		sqlite3_bind_text(songs, 1, value, -1, SQLITE_TRANSIENT);
+		ZObj *tracks = query_list(songs);
+		ZObj *o = tree_item(type, value, tracks);
+		ZObj *md = metadata(strcmp(column, "album") ? NULL : value,
+			strcmp(column, "genre") ? (const char *)sqlite3_column_text(st, 1) : NULL,
+			strcmp(column, "album") ? NULL : value,
+			strcmp(column, "genre") ? NULL : value, 0);
+		zset_obj(o, "metaData", md);
+		zderef(md);
+		if (!strcmp(column, "artist")) {
+			/* an artist's albums (the albums list of the tree, filtered) and songs */
+			sqlite3_stmt *al;
+			ZObj *albums = new_list();
+			sqlite3_prepare_v2(g_db, "SELECT DISTINCT album FROM media WHERE visibleAudioPolicy"
+				" NOT NULL AND artist = ? ORDER BY album", -1, &al, NULL);
+			sqlite3_bind_text(al, 1, value, -1, SQLITE_TRANSIENT);
+			while (sqlite3_step(al) == SQLITE_ROW) {
+				sqlite3_stmt *at;
+				const char *album = (const char *)sqlite3_column_text(al, 0);
+				sqlite3_prepare_v2(g_db, "SELECT rowid FROM media WHERE visibleAudioPolicy"
+					" NOT NULL AND artist = ? AND album = ? ORDER BY trackNumber", -1, &at, NULL);
+				sqlite3_bind_text(at, 1, value, -1, SQLITE_TRANSIENT);
+				sqlite3_bind_text(at, 2, album, -1, SQLITE_TRANSIENT);
+				ZObj *atracks = query_list(at);
+				ZObj *a = tree_item("ZAP.MediaUtils.ZAlbumMediaObject", album, atracks);
+				ZObj *amd = metadata(album, value, album, NULL, 0);
+				zset_obj(a, "metaData", amd);
+				zderef(amd);
+				NZMediaList_Add(albums, a);
+				zderef(a);
+				zderef(atracks);
+			}
+			sqlite3_finalize(al);
+			ZObj *album_data = data_list(albums), *track_data = data_list(tracks);
+			zset_obj(o, "Albums", album_data);
+			zset_i32(o, "AlbumCount", zlist_of(albums) ? zlist_of(albums)->n : 0);
+			zset_obj(o, "Tracks", track_data);
+			zderef(album_data);
+			zderef(track_data);
+			zderef(albums);
+		}
+		NZMediaList_Add(list, o);
+		zderef(o);
+		zderef(tracks);
+	}
+	sqlite3_finalize(st);
+	return list;
+}
+
+static ZObj *tree_build(void)
+{
+	const char *P = "ZAP.MediaUtils.ZPlaylistMediaObject";
+	ZObj *songs = select_list("SELECT rowid FROM media WHERE visibleAudioPolicy NOT NULL"
+		" ORDER BY title");
+	ZObj *artists = group_list("artist", "ZAP.MediaUtils.ZArtistMediaObject");
+	ZObj *albums = group_list("album", "ZAP.MediaUtils.ZAlbumMediaObject");
+	ZObj *genres = group_list("genre", "ZAP.MediaUtils.ZGenreMediaObject");
+	ZObj *playlists = select_list("SELECT rowid FROM media WHERE implementationName ="
+		" 'playlist' ORDER BY title");
+	ZObj *mixlists = select_list("SELECT rowid FROM media WHERE implementationName ="
+		" 'mixplaylist' ORDER BY title");
+	ZObj *both = select_list("SELECT rowid FROM media WHERE implementationName IN"
+		" ('playlist', 'mixplaylist') ORDER BY title");
+	ZObj *recent = select_list("SELECT rowid FROM media WHERE visibleAudioPolicy NOT NULL"
+		" ORDER BY added DESC, rowid DESC LIMIT 25");
+	ZObj *none = new_list();
+	ZObj *music[] = {
+		tree_item(P, "Songs", songs), tree_item(P, "Artists", artists),
+		tree_item(P, "Albums", albums), tree_item(P, "Genres", genres),
+		tree_item(P, "Playlists", playlists), tree_item(P, "Mixlists", mixlists),
+		tree_item(P, "MixAndPlayLists", both), tree_item(P, "Recent", recent),
+		tree_item(P, "Recommendations", none),
+	};
+	ZObj *lists[] = { songs, artists, albums, genres, playlists, mixlists, both, recent, none };
+	for (size_t i = 0; i < sizeof lists / sizeof lists[0]; i++)
+		zderef(lists[i]);
+	ZObj *library[] = { tree_folder("Music", music, sizeof music / sizeof music[0]) };
+	ZObj *top[] = { tree_folder("Library", library, 1) };
+	ZObj *root = zlist_new("ZAP.Core.ZDataListProxy");
+	zlist_add(root, top[0]);
+	zderef(top[0]);
+	return root;
+}
+
+void *NZData_GetRoot(void)
+{
+	media();
+	pthread_mutex_lock(&m_lock);
+	if (!g_root && g_db)
+		g_root = tree_build();
+	ZObj *r = zref(g_root);
+	pthread_mutex_unlock(&m_lock);
+	return r;
+}
+
+/* a data item's content: its "content" list, else the media list it holds */
+void *NZDataItem_GetContent(void *item)
+{
+	ZObj *o = item, *c = NULL;
+	if (!zvalid(o))
+		return NULL;
+	pthread_mutex_lock(&o->lock);
+	ZField *f = zget(o, zstr("content"));
+	if (!f || f->type != ZF_OBJ || !f->v.o)
+		f = zget(o, zstr("list"));
+	if (f && f->type == ZF_OBJ)
+		c = zref(f->v.o);
+	pthread_mutex_unlock(&o->lock);
+	return c;
+}
+
+int32_t NZDataItem_GetDataState(void *item)
+{
+	(void)item;
+	return ZDATA_READY;
+}
