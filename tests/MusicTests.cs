@@ -21,6 +21,9 @@ namespace DeviceTests
 			return string.Concat(Regex.Matches(screen,"text \"([0-9:])\"").Select(m => m.Groups[1].Value));
 		}
 
+		/// <value>from the Artists page: Mira Vale -> City Sleep -> Neon Avenue plays, in Now Playing</value>
+		const string PlayNeonAvenue="Select\nwait 1500\nwheel +1\nSelect\nwait 1500\nSelect\nwait 2500\n";
+
 		[Fact]
 		public void BrowseAnArtistsAlbumAndPlayASong()
 		{
@@ -39,6 +42,54 @@ namespace DeviceTests
 			Assert.Contains("text \"City Sleep\"",screens[1]);
 			Assert.Matches("^00:0[0-9]$",Clock(screens[1]));
 			Assert.True(string.CompareOrdinal(Clock(screens[2]),Clock(screens[1]))>0,Clock(screens[1])+" then "+Clock(screens[2]));
+		}
+
+		[Fact]
+		public void NowPlayingNextPauseShuffleAndBack()
+		{
+			DeviceRun run=DeviceRun.Start(ToArtists+PlayNeonAvenue+"Next\nwait 1500\nscreen\nPlayPause\nwait 1000\nscreen\nwait 1500\nscreen\nPlayPause\nwait 500\n"
+				+"Left\nwait 1000\nSelect\nwait 800\nSelect\nwait 1000\nscreen\nBack\nwait 1000\nscreen\n",quit: false);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			// Next plays the album's next song
+			Assert.Contains("text \"Night Bus\"",screens[0]);
+			Assert.DoesNotContain("text \"Neon Avenue\"",screens[0]);
+			// paused, the time holds
+			Assert.Contains("player: paused",run.Output);
+			Assert.Contains("PlayPointPause.png",screens[1]);
+			Assert.Equal(Clock(screens[1]),Clock(screens[2]));
+			// the drawer's shuffle option turns shuffle on (its icon no longer dimmed)
+			Assert.Contains("Shuffle.png [5,30 40x21]\n",screens[3]);
+			Assert.Contains("PlayPointPlay.png",screens[3]);
+			// Back goes to the app that started the music
+			Assert.Contains("screen Valrolio.LibraryBrowser",screens[4]);
+			Assert.DoesNotContain("screen Valrolio.NowPlaying",screens[4]);
+		}
+
+		[Fact]
+		public void PlayPauseAndIdleReachTheMusicFromAnotherApp()
+		{
+			// Settings (the last of the launcher's items) handles neither Play/Pause nor its idle time
+			string toSettings="Home\nwait 500\n"+string.Concat(Enumerable.Repeat("wheel +1\n",6))+"wait 500\nSelect\nwait 2000\n";
+			DeviceRun run=DeviceRun.Start(ToArtists+PlayNeonAvenue+toSettings+"screen\nPlayPause\nwait 1000\nPlayPause\nwait 6000\nscreen\n","ZAP.Config.applongtimeout=3000\n",quit: false);
+			Assert.DoesNotContain("exception",run.Output);
+			Assert.Contains("screen Valrolio.Settings",run.Screens[0]);
+			Assert.True(Regex.IsMatch(run.Output,"player: playing(.|\n)*player: paused(.|\n)*player: playing"),run.Output);
+			// idle with music loaded: Now Playing
+			Assert.Contains("screen Valrolio.NowPlaying",run.Screens[1]);
+			Assert.Contains("text \"Neon Avenue\"",run.Screens[1]);
+		}
+
+		[Fact]
+		public void AtTheEndOfASongTheNextOnePlays()
+		{
+			// The Harbour Lights -> Salt and Stone -> Lanterns (9 s), then Old Pier
+			DeviceRun run=DeviceRun.Start(ToArtists+"wheel +1\nwheel +1\nSelect\nwait 1500\nwheel +1\nSelect\nwait 1500\nwheel +1\nSelect\nwait 2000\nscreen\nwait 9000\nscreen\n",quit: false);
+			Assert.DoesNotContain("exception",run.Output);
+			Assert.Contains("text \"Lanterns\"",run.Screens[0]);
+			Assert.Contains("player: next item",run.Output);
+			Assert.Contains("text \"Old Pier\"",run.Screens[1]);
+			Assert.Contains("PlayPointPlay.png",run.Screens[1]);
 		}
 	}
 }

@@ -261,6 +261,19 @@ void NZEventQueue_PostButton(int32_t source, int32_t button, int32_t state)
 	int32_t data = (int32_t)(((uint32_t)source << 16) | ((uint32_t)(state & 0xF) << 12) |
 		((uint32_t)button & 0xFFF));
 
+	/* A release posts no event of its own: as the device does, it ends the held press (its "down"
+	 * field) and posts the CheckEvent on which ZButtonWatcher delivers Released. */
+	if (state == 0) {
+		pthread_mutex_lock(&held_lock);
+		old = held_take(source, button);
+		pthread_mutex_unlock(&held_lock);
+		if (old)
+			zset_i32(old, "down", 0);
+		zderef(old);
+		idle_reset();
+		post_check_event();
+		return;
+	}
 	ev = zevent_new("ZAP.Core.ZButtonEvent");
 	if (!ev)
 		return;
@@ -278,15 +291,13 @@ void NZEventQueue_PostButton(int32_t source, int32_t button, int32_t state)
 		nheld++;
 	}
 	pthread_mutex_unlock(&held_lock);
-	/* a release ends the held press; so does a new press without a release */
+	/* a new press without a release ends the held one */
 	if (old)
 		zset_i32(old, "down", 0);
 	zderef(old);
 
 	idle_reset();
 	zqueue_post(ev);
-	if (state == 0)
-		post_check_event();
 }
 
 void NZEventQueue_ResetKeyDownEvents(void)

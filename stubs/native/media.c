@@ -282,6 +282,7 @@ static ZObj *row_object(int64_t rowid)
 		zset_i32(o, "duration", sqlite3_column_int(st, 6));
 		zset_i32(o, "playCount", sqlite3_column_int(st, 8));
 		zset_i32(o, "isPersistent", 1);
+		zset_i32(o, "permissions", 0x7ffffffe);         /* ZMediaPermission.Everything */
 		ZObj *md = metadata((const char *)sqlite3_column_text(st, 1),
 			(const char *)sqlite3_column_text(st, 2), (const char *)sqlite3_column_text(st, 3),
 			(const char *)sqlite3_column_text(st, 4), sqlite3_column_int(st, 5));

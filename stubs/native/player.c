@@ -2,9 +2,9 @@
  * Stand-in for the device firmware (lib__Internal.so), not the real firmware.
  * Area: the media player (NZMediaPlayer_*). Nothing is heard: playing advances the position in
  * real time from the item's duration; the player posts ZMediaPlayerStateInternalEvent with the
- * fields of ZMediaPlayerState that changed (mode, the item's iterator, position, duration, at
- * start / at end); at the end of an item it moves its nested-list iterator to the next item
- * (auto advance) or, after the last one, stops at the end.
+ * fields of ZMediaPlayerState that changed (mode, the item's iterator and metadata, position,
+ * duration, at start / at end); at the end of an item it moves its nested-list iterator to the
+ * next item (auto advance) or, after the last one, stops at the end.
  */
 #define _GNU_SOURCE
 #include "zobj.h"
@@ -22,7 +22,7 @@ int32_t NZNestedListIter_Shuffle(void *iter, int32_t mode);
 
 /* ZMediaPlayer.PlayMode, ZMediaPlayerState.ChangedFlags, SeekOrigin */
 enum { PLAY, PAUSE, FASTFORWARD, REVERSE, STOP, NOP };
-enum { F_MODE = 1, F_ITER = 1 << 2, F_POS = 1 << 4, F_DUR = 1 << 5, F_START = 1 << 9,
+enum { F_MODE = 1, F_ITER = 1 << 2, F_META = 1 << 3, F_POS = 1 << 4, F_DUR = 1 << 5, F_START = 1 << 9,
 	F_END = 1 << 10, F_AUDIO = 1 << 13 };
 enum { ORIGIN_BEGIN, ORIGIN_CURRENT, ORIGIN_END };
 #define TICK_MS 250
@@ -90,7 +90,7 @@ static void advance_locked(void)
 		p_pos = 0;
 		p_since = znow_ms();
 		zlog("player: next item, %d ms", p_dur);
-		post_state_locked(F_ITER | F_POS | F_DUR | F_START);
+		post_state_locked(F_ITER | F_META | F_POS | F_DUR | F_START);
 		return;
 	}
 	p_pos = p_dur;
@@ -173,7 +173,7 @@ int32_t NZMediaPlayer_PlayConfig(void *player, uint32_t mode, int32_t ratio, voi
 		p_dur = duration_of_current_locked();
 		pos = 0;
 		p_at_end = 0;
-		changed |= F_ITER | F_DUR | F_START;
+		changed |= F_ITER | F_META | F_DUR | F_START;
 	}
 	if (!p_iter) {
 		pthread_mutex_unlock(&p_lock);

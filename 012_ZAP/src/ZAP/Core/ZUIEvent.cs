@@ -23,5 +23,15 @@ namespace ZAP.Core {
 		}
 		public ZUIEvent(int deviceID) : this(deviceID, ZTime.Now) {
 		}
+
+		/// <summary>
+		/// An event that no handler of its context took goes on to the last-chance handlers as a
+		/// ZUnhandledUIEvent.
+		/// </summary>
+		protected override void Handled(ZContext context, bool handled) {
+			if (!handled) {
+				ZEventDistributor.Instance.DistributeEvent(new ZUnhandledUIEvent(this));
+			}
+		}
 	}
 }

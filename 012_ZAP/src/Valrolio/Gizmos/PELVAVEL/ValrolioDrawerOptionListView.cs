@@ -9,7 +9,7 @@ namespace Valrolio.Gizmos.PELVAVEL
     /// </summary>
     public class ValrolioDrawerOptionListView : DataListGizmo
     {
-        private static readonly ZString _z01 = "DrawerOption";
+        private static readonly ZString _z01 = "DrawerOption.png";
         private static readonly ZRectangle _z00 = new ZRectangle(9, 46, 1881, 440);
 
         public ValrolioDrawerOptionListView()
