@@ -24,9 +24,11 @@
  * are the files there, and the numbers (used, file count, reserved, available) are counted from
  * them against a device capacity of 8 GiB.
  *
- * WiFi is offline: the radio is on but finds no access point; a scan ends with a "Scanned"
- * status event and a connection attempt with a "Failed" one. The preferred-network list is kept
- * in memory.
+ * WiFi: a scan finds the sample networks of <root>/sample/wifi.txt (stubs/device/wifi.txt; its
+ * format is told there), each posted as a ZWiFiAccessPointEvent, then a "Scanned" status event; a
+ * hidden network is found only by a scan for its name. Connecting needs the network's key (none
+ * for a clear one): the status goes Connecting, then Connected, or Failed with the cause
+ * (BadPassword, OutOfRange). The preferred-network list is kept in memory.
  */
 #define _GNU_SOURCE
 #include "zobj.h"
@@ -1512,11 +1514,12 @@ int32_t NZCardMediaImpl_WatchCard(ZObj *impl, ZObj *card)
 }
 
 /* ------------------------------------------------------------------------------------------ */
-/* WiFi: on, offline                                                                            */
+/* WiFi: the sample networks                                                                    */
 /* ------------------------------------------------------------------------------------------ */
 
-enum { WIFI_UNKNOWN = 0, WIFI_DISABLED = 1, WIFI_ENABLED = 3, WIFI_CONNECTED = 5,
-	WIFI_FAILED = 7, WIFI_SCANNED = 8 };
+enum { WIFI_UNKNOWN = 0, WIFI_DISABLED = 1, WIFI_ENABLED = 3, WIFI_CONNECTING = 4,
+	WIFI_CONNECTED = 5, WIFI_FAILED = 7, WIFI_SCANNED = 8 };
+#define WIFI_CAUSE_BADPASSWORD 1
 #define WIFI_CAUSE_OUTOFRANGE 2
 #define WIFI_CAUSE_SELF 6
 #define WIFI_STATUS_EVENT "ZAP.Network.ZWiFiStatusEvent"
@@ -1524,6 +1527,58 @@ enum { WIFI_UNKNOWN = 0, WIFI_DISABLED = 1, WIFI_ENABLED = 3, WIFI_CONNECTED = 5
 
 static pthread_once_t wifi_once = PTHREAD_ONCE_INIT;
 static ZObj *g_wifi, *g_preferred;
+
+/* ZWiFiCipher and the ZWiFiAuth that goes with it */
+static const struct { const char *name; int cipher, auth; } ciphers[] = {
+	{ "clear", 0, 0 }, { "wep", 1, 1 }, { "tkip", 2, 2 }, { "aes", 3, 4 },
+};
+typedef struct { char essid[64], key[64], mac[18]; int cipher, auth, signal, hidden; } SampleNet;
+static SampleNet g_nets[16];
+static int g_nnets;
+
+/* tab-separated lines: network <essid> <clear|wep|tkip|aes> <key> <signal %> [hidden] */
+static void wifi_load(void)
+{
+	char path[PATH_MAX], line[512];
+	snprintf(path, sizeof path, "%s/sample/wifi.txt", zroot());
+	FILE *f = fopen(path, "r");
+	if (!f)
+		return;
+	while (fgets(line, sizeof line, f) && g_nnets < (int)(sizeof g_nets / sizeof g_nets[0])) {
+		char *col[6] = { 0 };
+		int n = 0;
+		line[strcspn(line, "\r\n")] = 0;
+		for (char *p = line; p && n < 6; n++) {
+			col[n] = p;
+			p = strchr(p, '\t');
+			if (p)
+				*p++ = 0;
+		}
+		if (n < 5 || strcmp(col[0], "network"))
+			continue;
+		SampleNet *w = &g_nets[g_nnets];
+		snprintf(w->essid, sizeof w->essid, "%s", col[1]);
+		snprintf(w->key, sizeof w->key, "%s", col[3]);
+		for (size_t i = 0; i < sizeof ciphers / sizeof ciphers[0]; i++)
+			if (!strcmp(col[2], ciphers[i].name)) {
+				w->cipher = ciphers[i].cipher;
+				w->auth = ciphers[i].auth;
+			}
+		w->signal = atoi(col[4]);
+		w->hidden = n > 5 && !strcmp(col[5], "hidden");
+		snprintf(w->mac, sizeof w->mac, "02:00:00:00:00:%02x", g_nnets + 1);
+		g_nnets++;
+	}
+	fclose(f);
+}
+
+static SampleNet *sample_net(ZObj *essid)
+{
+	for (int i = 0; essid && i < g_nnets; i++)
+		if (!strcmp(g_nets[i].essid, zstr_c(essid)))
+			return &g_nets[i];
+	return NULL;
+}
 
 static void wifi_init(void)
 {
@@ -1546,6 +1601,7 @@ static void wifi_init(void)
 	zset_str(g_wifi, "macAddress", zstr(mac));
 	zset_obj(g_wifi, "accessPoint", NULL);
 	g_preferred = zlist_new("ZAP.Network.ZWiFiNetworkList");
+	wifi_load();
 }
 
 static void wifi(void)
@@ -1576,23 +1632,52 @@ ZObj *NZWiFi_GetPreferredNetworks(void)
 	return zref(g_preferred);
 }
 
-/* a scan finds no access point; it ends at once with a "Scanned" status event */
+/* a scan posts each sample network in range (a hidden one only to a scan for its name), then a
+ * "Scanned" status event */
 int32_t NZWiFi_Scanning(ZObj *w, int32_t enable, ZObj *ssid)
 {
-	(void)ssid;
 	if (!zvalid(w))
 		return Z_INVALIDARG;
 	zset_i32(w, "scanning", enable != 0);
 	if (!enable)
 		return Z_OK;
-	if (wifi_status(w) == WIFI_DISABLED)
+	if (wifi_status(w) == WIFI_DISABLED) {
 		post_i32(WIFI_STATUS_EVENT, "status", WIFI_DISABLED);
-	else
-		post_i32(WIFI_STATUS_EVENT, "status", WIFI_SCANNED);
+		return Z_OK;
+	}
+	for (int i = 0; i < g_nnets; i++) {
+		SampleNet *n = &g_nets[i];
+		if (n->hidden && (!ssid || strcmp(zstr_c(ssid), n->essid)))
+			continue;
+		ZObj *ap = zobj_new(ZK_OTHER, "ZAP.Network.ZWiFiAccessPoint", NULL, NULL);
+		zset_str(ap, "essid", zstr(n->essid));
+		zset_str(ap, "name", zstr(n->essid));
+		zset_str(ap, "macAddress", zstr(n->mac));
+		zset_i32(ap, "signal", n->signal);
+		zset_i32(ap, "dBm", n->signal / 2 - 100);
+		zset_i32(ap, "cipher", n->cipher);
+		zset_i32(ap, "auth", n->auth);
+		zset_i32(ap, "canConnect", 1);
+		zset_i32(ap, "hidden", n->hidden);
+		ZObj *e = zevent_new("ZAP.Network.ZWiFiAccessPointEvent");
+		zset_obj(e, "accessPoint", ap);
+		zderef(ap);
+		zqueue_post(e);
+	}
+	post_i32(WIFI_STATUS_EVENT, "status", WIFI_SCANNED);
 	return Z_OK;
 }
 
-/* no access point is in range: the attempt fails */
+/* the WiFi interface up (with the device's address on it) or down: a ZNetworkEvent */
+static void post_link(int up)
+{
+	ZObj *e = zevent_new("ZAP.Network.ZNetworkEvent");
+	zset_str(e, "interface", zstr("wlan0"));
+	zset_str(e, "address", up ? zstr("127.0.0.1") : NULL);
+	zqueue_post(e);
+}
+
+/* joins a sample network in range with its key: Connecting, then Connected, or Failed */
 int32_t NZWiFi_Connect(ZObj *w, ZObj *ap)
 {
 	if (!zvalid(w) || !zvalid(ap))
@@ -1601,11 +1686,31 @@ int32_t NZWiFi_Connect(ZObj *w, ZObj *ap)
 		post_i32(WIFI_STATUS_EVENT, "status", WIFI_DISABLED);
 		return Z_OK;
 	}
+	SampleNet *n = sample_net(fstr(ap, "essid"));
+	ZObj *key = fstr(ap, "key");
+	int cause = !n ? WIFI_CAUSE_OUTOFRANGE
+		: n->cipher && strcmp(zstr_c(key), n->key) ? WIFI_CAUSE_BADPASSWORD : 0;
 	zset_i32(w, "connected", 0);
 	zset_obj(w, "accessPoint", NULL);
-	zset_i32(w, "disconnectCause", WIFI_CAUSE_OUTOFRANGE);
-	zset_i32(w, "status", WIFI_FAILED);
-	post_i32(WIFI_STATUS_EVENT, "status", WIFI_FAILED);
+	zset_i32(w, "status", WIFI_CONNECTING);
+	post_i32(WIFI_STATUS_EVENT, "status", WIFI_CONNECTING);
+	if (cause) {
+		zlog("wifi: cannot join %s (cause %d)", zstr_c(fstr(ap, "essid")), cause);
+		zset_i32(w, "disconnectCause", cause);
+		zset_i32(w, "status", WIFI_FAILED);
+		post_i32(WIFI_STATUS_EVENT, "status", WIFI_FAILED);
+		return Z_OK;
+	}
+	zlog("wifi: joined %s", n->essid);
+	zset_i32(ap, "auth", n->auth);
+	zset_i32(w, "connected", 1);
+	zset_i32(w, "configured", 1);
+	zset_i32(w, "signal", n->signal);
+	zset_i32(w, "disconnectCause", 0);
+	zset_obj(w, "accessPoint", ap);
+	zset_i32(w, "status", WIFI_CONNECTED);
+	post_i32(WIFI_STATUS_EVENT, "status", WIFI_CONNECTED);
+	post_link(1);
 	return Z_OK;
 }
 
@@ -1621,6 +1726,7 @@ int32_t NZWiFi_Disconnect(ZObj *w)
 	if (was) {
 		zset_i32(w, "disconnectCause", WIFI_CAUSE_SELF);
 		post_i32(WIFI_STATUS_EVENT, "status", fi32(w, "status"));
+		post_link(0);
 	}
 	return Z_OK;
 }

@@ -1,6 +1,7 @@
 // The stand-in for the outside services the code calls, NOT the real services: the routing
-// service of ServiceAccessHelper (RouteUserPortal.ashx and the portals it routes to) and the
-// update service of ObbeNia (Updates/Polling.aspx, Updates/Recovery.aspx). Every answer comes
+// service of ServiceAccessHelper (RouteUserPortal.ashx and the portals it routes to), the
+// update service of ObbeNia (Updates/Polling.aspx, Updates/Recovery.aspx) and the services
+// that only need a plain answer (the WiFi network check). Every answer comes
 // from its data file; it listens on http://127.0.0.1:<port>/ only and logs each request.
 //   Usage: ServiceReplacement <port> [data file, default services.xml beside the program]
 using System;
@@ -73,6 +74,7 @@ namespace ServiceReplacement
 			XmlElement service=_data.DocumentElement.SelectSingleNode("*[@path='" + path.Replace("'","") + "']") as XmlElement;
 			if (service!=null && service.Name=="route") return Route(service,ParseZInfo(zinfo),response);
 			if (service!=null && service.Name=="update") return Update(service,ParseZInfo(zinfo),response);
+			if (service!=null && service.Name=="ok") return Body(response,"text/plain",service.InnerText);
 			if (IsPortal(request.Url.AbsolutePath)) return Body(response,"text/html","<html><body>User portal " + path + "</body></html>");
 			response.StatusCode=404;
 			return null;

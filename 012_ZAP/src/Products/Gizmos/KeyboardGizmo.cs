@@ -55,6 +55,10 @@ namespace Products.Gizmos
       keyboardTable[KEYBOARD_sym] = ZString.Create("@. /,~!#$%^&*()_+`-={}|[]\\:\";'<>?");
       keyboardTable[KEYBOARD_AB0] = ZString.Create("ABCDEFGHIJKLMNOPQRSTUVWXYZ 0123456789");
       keyboardTable[KEYBOARD_AaB] = ZString.Create("AaBbCcDdEeFfGgHhIiJjKkLlMmNnOoPpQqRrSsTtUuVvWwXxYyZz0123456789@./,~!#$%^&*()_+`-={}|[]\\:\";'<>? ");
+      // The layouts of the network key and credentials entry (NetworkCredentialPage).
+      keyboardTable[(ZString)"ValrolioLowerCase"] = ZString.Create("abcdefghijklmnopqrstuvwxyz");
+      keyboardTable[(ZString)"ValrolioUpperCase"] = ZString.Create("ABCDEFGHIJKLMNOPQRSTUVWXYZ");
+      keyboardTable[(ZString)"ValrolioNumberSymbol"] = ZString.Create("0123456789@. /,~!#$%^&*()_+`-={}|[]\\:\";'<>?");
 		}
 		
     /// <summary>

@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace DeviceTests
+{
+	/// <summary>
+	/// WiFi and the online services, with the service replacement as the device's service
+	/// (registry Service.Primary): joining a network (J28).
+	/// </summary>
+	[Collection("device")]
+	public class NetworkTests : IClassFixture<ServiceReplacementFixture>
+	{
+		private ServiceReplacementFixture _services;
+
+		public NetworkTests(ServiceReplacementFixture services)
+		{
+			_services=services;
+		}
+
+		/// <returns>the script lines that type a word on the network key's wheel keyboard (it starts on "a")</returns>
+		private static string Type(string word)
+		{
+			string script="";
+			char at='a';
+			foreach (char c in word)
+			{
+				script+="wheel "+(c-at>0 ? "+" : "")+(c-at)+"\nSelect\n";
+				at=c;
+			}
+			return script.Replace("wheel 0\n","");
+		}
+
+		[Fact]
+		public void GetMoreMusicJoinsANetworkAfterAWrongKey()
+		{
+			// Get More Music asks for a network: the list, HomeNet's key wrong, then right
+			string script="wait 3000\nHome\nwait 500\nwheel +1\nwheel +1\nwait 300\nSelect\nwait 3000\nscreen\nSelect\nwait 2000\n"
+				+Type("sun")+"Right\nwait 2000\nscreen\nSelect\nwait 1500\nBack\nBack\nBack\n"+Type("sunflower")+"Right\nwait 3000\nscreen\n";
+			DeviceRun run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\n",quit: false);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			// the sample networks in range; the hidden one is not listed
+			Assert.Contains("text \"HomeNet\"",screens[0]);
+			Assert.Contains("text \"CafeFree\"",screens[0]);
+			Assert.DoesNotContain("Attic",screens[0]);
+			// a wrong key fails, and the failure is shown with its choices
+			Assert.Contains("wifi: cannot join HomeNet (cause 1)",run.Output);
+			Assert.Contains("text \"[NetworkSetup.zsb #11]\"",screens[1]);
+			// the right key joins, the network check reaches the service, the app goes on
+			Assert.Contains("wifi: joined HomeNet",run.Output);
+			Assert.Contains("GET /WiFi/Check -> 200",_services.Log);
+			Assert.Contains("ZNetworkConnectedEvent",run.Output);
+			Assert.Contains("screen Valrolio.GetMoreMusic",screens[2]);
+			Assert.DoesNotContain("NetworkSetup.zsb",screens[2]);
+			Assert.DoesNotContain("Network_RIM_Key",screens[2]);
+		}
+	}
+}
