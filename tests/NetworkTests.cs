@@ -6,7 +6,8 @@ namespace DeviceTests
 {
 	/// <summary>
 	/// WiFi and the online services, with the service replacement as the device's service
-	/// (registry Service.Primary): joining a network (J28).
+	/// (registry Service.Primary): joining a network (J28), the service login (J36), the location
+	/// lookup (J37).
 	/// </summary>
 	[Collection("device")]
 	public class NetworkTests : IClassFixture<ServiceReplacementFixture>
@@ -54,6 +55,22 @@ namespace DeviceTests
 			Assert.Contains("screen Valrolio.GetMoreMusic",screens[2]);
 			Assert.DoesNotContain("NetworkSetup.zsb",screens[2]);
 			Assert.DoesNotContain("Network_RIM_Key",screens[2]);
+		}
+
+		[Fact]
+		public void AJoinedNetworkLogsInToTheServiceAndLooksUpItsLocation()
+		{
+			// the open network CafeFree (second in the list) needs no key
+			string script="wait 3000\nHome\nwait 500\nwheel +1\nwheel +1\nwait 300\nSelect\nwait 3000\nwheel +1\nSelect\nwait 6000\nscreen\n";
+			DeviceRun run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\nService.connect.delay=2\n",quit: false);
+			Assert.DoesNotContain("exception",run.Output);
+			Assert.Contains("wifi: joined CafeFree",run.Output);
+			string log=_services.Log;
+			// J37: the access points seen, the joined one selected, posted to the location service
+			Assert.Matches("POST /WiFi/GetLocation body: .*<AccessPoint selected=\"true\"><MacAddress>[0-9a-f]{12}</MacAddress><SSID>CafeFree</SSID><SignalStrength>-?[0-9]+</SignalStrength>",log);
+			Assert.Contains("POST /WiFi/GetLocation -> 200",log);
+			// J36: the service login after Service.connect.delay seconds
+			Assert.Contains("GET /Auth/Login -> 200",log);
 		}
 	}
 }

@@ -36,6 +36,8 @@
  *
  * NZResponseEvent_Complete / _WaitComplete work on any event object: the first completion wins
  * and is kept in the fields "response.done" / "response.result"; WaitComplete blocks until then.
+ * A service login (svc://Auth/Login) that succeeds records its time in the registry's
+ * Service.connect.last, as the device's service manager does.
  */
 #define _GNU_SOURCE
 #include "zobj.h"
@@ -46,6 +48,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <time.h>
 #include <strings.h>
 
 #define R_OUTOFMEMORY (-3)
@@ -67,6 +70,7 @@
 
 /* the registry (store.c, core.c) */
 ZObj *NZRegistry_GetRegistry(void);
+int NZObject_SetTimeField(ZObj *o, ZObj *name, uint32_t v);
 uint8_t NZObject_GetStringField(ZObj *o, ZObj *name, ZObj **out);
 
 /* ------------------------------------------------------------------------------------------ */
@@ -790,6 +794,13 @@ static ZObj *transfer_run(Transfer *t, int *rc)
 			d->error = NET_HTTPERROR;
 	} else {
 		d->error = *rc;
+	}
+	/* the service manager keeps the time of the device's last service login (ZServiceManager
+	 * reads it to space the next) */
+	if (t->service && !*rc && !d->error && strstr(t->url, "/Auth/Login")) {
+		ZObj *reg = NZRegistry_GetRegistry();
+		NZObject_SetTimeField(reg, zstr("Service.connect.last"), (uint32_t)time(NULL));
+		zderef(reg);
 	}
 	ZObj *o = zobj_new(ZK_EVENT, t->service ? SERVICE_RESPONSE_TYPE : HTTP_RESPONSE_TYPE, d,
 		resp_free);

@@ -1,7 +1,8 @@
 // The stand-in for the outside services the code calls, NOT the real services: the routing
 // service of ServiceAccessHelper (RouteUserPortal.ashx and the portals it routes to), the
 // update service of ObbeNia (Updates/Polling.aspx, Updates/Recovery.aspx) and the services
-// that only need a plain answer (the WiFi network check). Every answer comes
+// that only need a plain answer (the WiFi network check, the service login, the location
+// lookup). Every answer comes
 // from its data file; it listens on http://127.0.0.1:<port>/ only and logs each request.
 //   Usage: ServiceReplacement <port> [data file, default services.xml beside the program]
 using System;
@@ -74,7 +75,7 @@ namespace ServiceReplacement
 			XmlElement service=_data.DocumentElement.SelectSingleNode("*[@path='" + path.Replace("'","") + "']") as XmlElement;
 			if (service!=null && service.Name=="route") return Route(service,ParseZInfo(zinfo),response);
 			if (service!=null && service.Name=="update") return Update(service,ParseZInfo(zinfo),response);
-			if (service!=null && service.Name=="ok") return Body(response,"text/plain",service.InnerText);
+			if (service!=null && service.Name=="ok") return Ok(service,request);
 			if (IsPortal(request.Url.AbsolutePath)) return Body(response,"text/html","<html><body>User portal " + path + "</body></html>");
 			response.StatusCode=404;
 			return null;
@@ -154,6 +155,13 @@ namespace ServiceReplacement
 			return Version.TryParse(version,out have) && Version.TryParse(latest,out want) && have<want;
 		}
 
+		// The answer is the element's XML content, else its text; a posted body is logged first.
+		private static string Ok(XmlElement service,HttpListenerRequest request)
+		{
+			if (request.HasEntityBody) Console.WriteLine("{0} {1} body: {2}",request.HttpMethod,request.RawUrl,new StreamReader(request.InputStream).ReadToEnd());
+			XmlElement answer=service.SelectSingleNode("*") as XmlElement;
+			return answer!=null ? answer.OuterXml : service.InnerText;
+		}
 		private static string Body(HttpListenerResponse response,string contentType,string body)
 		{
 			response.ContentType=contentType;
