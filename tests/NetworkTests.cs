@@ -7,7 +7,7 @@ namespace DeviceTests
 	/// <summary>
 	/// WiFi and the online services, with the service replacement as the device's service
 	/// (registry Service.Primary): joining a network (J28), the service login (J36), the location
-	/// lookup (J37).
+	/// lookup (J37), signing in to the service account when it asks (J29).
 	/// </summary>
 	[Collection("device")]
 	public class NetworkTests : IClassFixture<ServiceReplacementFixture>
@@ -69,8 +69,36 @@ namespace DeviceTests
 			// J37: the access points seen, the joined one selected, posted to the location service
 			Assert.Matches("POST /WiFi/GetLocation body: .*<AccessPoint selected=\"true\"><MacAddress>[0-9a-f]{12}</MacAddress><SSID>CafeFree</SSID><SignalStrength>-?[0-9]+</SignalStrength>",log);
 			Assert.Contains("POST /WiFi/GetLocation -> 200",log);
-			// J36: the service login after Service.connect.delay seconds
-			Assert.Contains("GET /Auth/Login -> 200",log);
+			// J36: the service login after Service.connect.delay seconds; with no sign-in given
+			// the service asks for one (J29)
+			Assert.Contains("GET /Auth/Login -> 401",log);
+			Assert.Contains("service error 0xBEAD1101, ZLoginEvent",run.Output);
+		}
+
+		[Fact]
+		public void TheServiceLoginAsksToSignInAndAcceptsTheAccountAfterAWrongPassword()
+		{
+			// CafeFree as above; the login's 401 asks to sign in: "Sign in now", user id and a wrong
+			// password, "Try to sign in again" (the user id is kept), the right password
+			string script="wait 3000\nHome\nwait 500\nwheel +1\nwheel +1\nwait 300\nSelect\nwait 3000\nwheel +1\nSelect\nwait 7000\nscreen\n"
+				+"Select\nwait 1500\nscreen\n"+Type("robin")+"Right\nwait 1000\n"+Type("tulp")+"Right\nwait 3000\nscreen\n"
+				+"Select\nwait 1500\nscreen\nRight\nwait 1000\n"+Type("tulip")+"Right\nwait 3000\nscreen\n";
+			DeviceRun run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\nService.connect.delay=2\n",quit: false);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			// "Please sign in" (#0) with "Sign in now" (#4) and "Cancel" (#6), then the user id page (#15)
+			Assert.Contains("service error 0xBEAD1101, ZLoginEvent, waiting",run.Output);
+			Assert.Contains("text \"[ServiceRequest.zsb #0]\"",screens[0]);
+			Assert.Contains("text \"[ServiceRequest.zsb #4]\"",screens[0]);
+			Assert.Contains("text \"[ServiceRequest.zsb #15]\"",screens[1]);
+			// the wrong password is refused: "Sign-in failed" (#1), "Try to sign in again" (#5)
+			Assert.Contains("service error 0xBEAD1104, ZLoginEvent, waiting",run.Output);
+			Assert.Contains("text \"[ServiceRequest.zsb #1]\"",screens[2]);
+			Assert.Contains("text \"[ServiceRequest.zsb #5]\"",screens[2]);
+			Assert.Contains("text \"robin|\"",screens[3]);
+			// the account's password signs in: the login is sent again and accepted
+			Assert.Contains("GET /Auth/Login -> 200",_services.Log);
+			Assert.DoesNotContain("ServiceRequest.zsb",screens[4]);
 		}
 	}
 }

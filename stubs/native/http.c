@@ -31,8 +31,11 @@
  * Timeouts are seconds: the connect timeout bounds connecting, the transfer timeout bounds a
  * stall (no byte received for that long). Redirects are followed unless turned off. Cookies are
  * kept in memory, shared by all requests (NZCookieJar_DeleteAll drops them). The retry interval,
- * network check, session cache, interface, session pooling and the auth prompt are recorded
- * only: there is no device network to check or pick here.
+ * network check, session cache, interface and session pooling are recorded only: there is no
+ * device network to check or pick here. A service answer whose error needs the user posts its
+ * event and may send the request again (service_ask, at the end): sign-in needed or refused
+ * (unless the auth prompt is turned off), partner service unavailable, too many devices, version
+ * not supported.
  *
  * NZResponseEvent_Complete / _WaitComplete work on any event object: the first completion wins
  * and is kept in the fields "response.done" / "response.result"; WaitComplete blocks until then.
@@ -61,6 +64,13 @@
 #define SVC_SERVICEERROR (-3004)
 #define SVC_SERVICENOTREACHABLE (-3007)
 #define SVC_UNSPECIFIEDERROR 0xBEAD0001u
+/* the service errors that ask the user (ErrorCode of ZAP.Service) */
+#define SVC_PARTNERSERVICEERROR 0xBEAD0E01u
+#define SVC_PARTNERMAXDEVICES 0xBEAD0E0Au
+#define SVC_LOGINREQUIRED 0xBEAD1101u
+#define SVC_LOGINFAILED 0xBEAD1104u
+#define SVC_VERSIONNOTSUPPORTED 0xBEAD1114u
+#define SVC_PROMPT_SECONDS 600
 
 #define HTTP_RESPONSE_TYPE "ZAP.Network.ZHTTPResponse"
 #define SERVICE_RESPONSE_TYPE "ZAP.Service.ZServiceResponse"
@@ -248,6 +258,31 @@ static char *resolve_uri(const char *uri, int *rc)
 	if (!b.p)
 		*rc = R_OUTOFMEMORY;
 	return b.p;
+}
+
+/* the realm of a svc:// URI (malloc'd), NULL for another URI */
+static char *uri_realm(const char *uri)
+{
+	if (strncasecmp(uri, "svc://", 6) != 0)
+		return NULL;
+	size_t n = strcspn(uri + 6, "/?#");
+	return n ? strndup(uri + 6, n) : strdup(DEFAULT_REALM);
+}
+
+/* the user's sign-in of one realm, the last one given at a service's prompt */
+static pthread_mutex_t login_mu = PTHREAD_MUTEX_INITIALIZER;
+static char *login_realm, *login_user, *login_password;
+
+/* sends the saved sign-in of the realm (HTTP Basic), if any */
+static void login_apply(CURL *c, const char *realm)
+{
+	pthread_mutex_lock(&login_mu);
+	if (c && login_realm && strcmp(login_realm, realm) == 0) {
+		curl_easy_setopt(c, CURLOPT_HTTPAUTH, (long)CURLAUTH_BASIC);
+		curl_easy_setopt(c, CURLOPT_USERNAME, login_user);
+		curl_easy_setopt(c, CURLOPT_PASSWORD, login_password);
+	}
+	pthread_mutex_unlock(&login_mu);
 }
 
 /* ------------------------------------------------------------------------------------------ */
@@ -634,6 +669,12 @@ static void transfer_setup(Transfer *t, HttpReq *r)
 	/* a service request told to confirm with the service asks past any cache */
 	if (r->force && !headers_find(&r->headers, "Cache-Control"))
 		t->hdrs = curl_slist_append(t->hdrs, "Cache-Control: no-cache");
+	if (t->service) {
+		char *realm = uri_realm(r->uri);
+		if (realm)
+			login_apply(c, realm);
+		free(realm);
+	}
 	t->hdrs = curl_slist_append(t->hdrs, "Expect:");
 	curl_easy_setopt(c, CURLOPT_HTTPHEADER, t->hdrs);
 
@@ -812,6 +853,8 @@ static ZObj *transfer_run(Transfer *t, int *rc)
 /* ------------------------------------------------------------------------------------------ */
 /* sending                                                                                     */
 
+static int service_ask(Transfer *t, ZObj *resp, int wait);
+
 /* a transfer failure gives no response: ZHTTPRequest.SendSync throws with the code */
 int NZHTTPRequest_SendSync(ZObj *o, ZObj **out)
 {
@@ -822,6 +865,11 @@ int NZHTTPRequest_SendSync(ZObj *o, ZObj **out)
 	if (!t)
 		return rc;
 	ZObj *resp = transfer_run(t, &rc);
+	/* a sync send on a context's thread does not wait for the prompt its thread shows */
+	while (resp && !rc && service_ask(t, resp, !zcontext_current())) {
+		zderef(resp);
+		resp = transfer_run(t, &rc);
+	}
 	transfer_end(t);
 	if (!resp && !rc)
 		rc = R_OUTOFMEMORY;
@@ -838,6 +886,10 @@ static void *async_main(void *arg)
 	Transfer *t = arg;
 	int rc;
 	ZObj *resp = transfer_run(t, &rc);
+	while (resp && !rc && service_ask(t, resp, 1)) {
+		zderef(resp);
+		resp = transfer_run(t, &rc);
+	}
 	/* the request is free again before its response is handled (a handler may send it anew) */
 	transfer_end(t);
 	if (rc == R_CANCELLED)
@@ -1048,4 +1100,76 @@ int NZResponseEvent_WaitComplete(ZObj *o)
 	pthread_mutex_unlock(&respev_mu);
 	zderef(o);
 	return result;
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* the service's questions to the user                                                         */
+
+/* An answer whose service error needs the user posts its event (realm: the svc realm): sign-in
+ * needed or refused a ZLoginEvent (username: the saved one, failed: 1 after a refusal), the
+ * partner service unavailable a ZPartnerServiceUnavailableEvent, too many devices a
+ * ZMaxDevicesEvent, an old version a ZServiceVersionNotSupportedEvent. With wait, the first two
+ * are waited for (at most SVC_PROMPT_SECONDS): a Complete gives 1, to send again (with the
+ * sign-in given, which is kept for the realm); anything else 0, the answer stands. */
+static int service_ask(Transfer *t, ZObj *resp, int wait)
+{
+	HttpResp *d = resp_of(resp);
+	uint32_t e = t->service && d ? d->service_error : 0;
+	int login = e == SVC_LOGINREQUIRED || e == SVC_LOGINFAILED;
+	const char *type = login ? "ZAP.Service.ZLoginEvent"
+		: e == SVC_PARTNERSERVICEERROR ? "ZAP.Service.ZPartnerServiceUnavailableEvent"
+		: e == SVC_PARTNERMAXDEVICES ? "ZAP.Service.ZMaxDevicesEvent"
+		: e == SVC_VERSIONNOTSUPPORTED ? "ZAP.Service.ZServiceVersionNotSupportedEvent" : NULL;
+	pthread_mutex_lock(&t->req->mu);
+	char *realm = type && !(login && !t->req->allow_auth) ? uri_realm(t->req->uri) : NULL;
+	pthread_mutex_unlock(&t->req->mu);
+	ZObj *ev = realm ? zevent_new(type) : NULL;
+	if (!ev) {
+		free(realm);
+		return 0;
+	}
+	zset_str(ev, "realm", zstr(realm));
+	if (login) {
+		pthread_mutex_lock(&login_mu);
+		int saved = login_user && login_realm && strcmp(login_realm, realm) == 0;
+		zset_str(ev, "username", zstr(saved ? login_user : ""));
+		pthread_mutex_unlock(&login_mu);
+		zset_i32(ev, "verified", 0);
+		zset_i32(ev, "failed", e == SVC_LOGINFAILED);
+	}
+	wait = wait && (login || e == SVC_PARTNERSERVICEERROR);
+	zlog("http: %s: service error 0x%08X, %s%s", t->url, e, type + 12, wait ? ", waiting" : "");
+	zqueue_post(zref(ev));
+
+	int32_t done = 0, result = R_CANCELLED;
+	if (wait) {
+		struct timespec until;
+		clock_gettime(CLOCK_REALTIME, &until);
+		until.tv_sec += SVC_PROMPT_SECONDS;
+		pthread_mutex_lock(&respev_mu);
+		while ((!zget_i32(ev, "response.done", &done) || !done)
+			&& pthread_cond_timedwait(&respev_cv, &respev_mu, &until) != ETIMEDOUT)
+			;
+		if (done)
+			zget_i32(ev, "response.result", &result);
+		pthread_mutex_unlock(&respev_mu);
+	}
+	if (login && result == Z_OK) {
+		ZObj *user = NULL, *password = NULL;
+		NZObject_GetStringField(ev, zstr("username"), &user);
+		NZObject_GetStringField(ev, zstr("password"), &password);
+		pthread_mutex_lock(&login_mu);
+		free(login_realm);
+		free(login_user);
+		free(login_password);
+		login_realm = strdup(realm);
+		login_user = strdup(zstr_c(user));
+		login_password = strdup(zstr_c(password));
+		pthread_mutex_unlock(&login_mu);
+		login_apply(t->curl, realm);
+	}
+	zlog("http: %s: %s", t->url, result == Z_OK ? "sent again" : "not sent again");
+	zderef(ev);
+	free(realm);
+	return result == Z_OK;
 }

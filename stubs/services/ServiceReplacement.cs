@@ -1,8 +1,8 @@
 // The stand-in for the outside services the code calls, NOT the real services: the routing
 // service of ServiceAccessHelper (RouteUserPortal.ashx and the portals it routes to), the
 // update service of ObbeNia (Updates/Polling.aspx, Updates/Recovery.aspx) and the services
-// that only need a plain answer (the WiFi network check, the service login, the location
-// lookup). Every answer comes
+// login (Auth/Login, for the data's account) and the services that only need a plain answer
+// (the WiFi network check, the location lookup). Every answer comes
 // from its data file; it listens on http://127.0.0.1:<port>/ only and logs each request.
 //   Usage: ServiceReplacement <port> [data file, default services.xml beside the program]
 using System;
@@ -76,6 +76,7 @@ namespace ServiceReplacement
 			if (service!=null && service.Name=="route") return Route(service,ParseZInfo(zinfo),response);
 			if (service!=null && service.Name=="update") return Update(service,ParseZInfo(zinfo),response);
 			if (service!=null && service.Name=="ok") return Ok(service,request);
+			if (service!=null && service.Name=="login") return Login(service,request,response);
 			if (IsPortal(request.Url.AbsolutePath)) return Body(response,"text/html","<html><body>User portal " + path + "</body></html>");
 			response.StatusCode=404;
 			return null;
@@ -161,6 +162,20 @@ namespace ServiceReplacement
 			if (request.HasEntityBody) Console.WriteLine("{0} {1} body: {2}",request.HttpMethod,request.RawUrl,new StreamReader(request.InputStream).ReadToEnd());
 			XmlElement answer=service.SelectSingleNode("*") as XmlElement;
 			return answer!=null ? answer.OuterXml : service.InnerText;
+		}
+		// HTTP Basic "user:password" of the account answers the text; none or another a 401 with its code.
+		private static string Login(XmlElement service,HttpListenerRequest request,HttpListenerResponse response)
+		{
+			string auth=request.Headers["Authorization"];
+			if (auth!=null && auth.StartsWith("Basic "))
+			{
+				string[] given=Encoding.UTF8.GetString(Convert.FromBase64String(auth.Substring(6))).Split(':',2);
+				XmlElement account=service.SelectSingleNode("account") as XmlElement;
+				if (account!=null && given.Length==2 && given[0]==account.GetAttribute("user") && given[1]==account.GetAttribute("password")) return service.InnerText;
+			}
+			response.StatusCode=401;
+			response.Headers.Add("X-ZSI-Result",service.GetAttribute(auth==null ? "required" : "failed"));
+			return null;
 		}
 		private static string Body(HttpListenerResponse response,string contentType,string body)
 		{
