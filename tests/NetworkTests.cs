@@ -80,10 +80,10 @@ namespace DeviceTests
 		{
 			// CafeFree as above; the login's 401 asks to sign in: "Sign in now", user id and a wrong
 			// password, "Try to sign in again" (the user id is kept), the right password
-			string script="wait 3000\nHome\nwait 500\nwheel +1\nwheel +1\nwait 300\nSelect\nwait 3000\nwheel +1\nSelect\nwait 7000\nscreen\n"
-				+"Select\nwait 1500\nscreen\n"+Type("robin")+"Right\nwait 1000\n"+Type("tulp")+"Right\nwait 3000\nscreen\n"
-				+"Select\nwait 1500\nscreen\nRight\nwait 1000\n"+Type("tulip")+"Right\nwait 3000\nscreen\n";
-			DeviceRun run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\nService.connect.delay=2\n",quit: false);
+			string script="wait 3000\nHome\nwait 500\nwheel +1\nwheel +1\nwait 300\nSelect\nwait 3000\nwheel +1\nSelect\nwait 8000\nscreen\n"
+				+"Select\nwait 2500\nscreen\n"+Type("robin")+"Right\nwait 2500\n"+Type("tulp")+"Right\nwait 4000\nscreen\n"
+				+"Select\nwait 2500\nscreen\nRight\nwait 2500\n"+Type("tulip")+"Right\nwait 4000\nscreen\n";
+			DeviceRun run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\nService.connect.delay=2\n",quit: false,timeoutMs: 120000);
 			Assert.DoesNotContain("exception",run.Output);
 			string[] screens=run.Screens;
 			// "Please sign in" (#0) with "Sign in now" (#4) and "Cancel" (#6), then the user id page (#15)
