@@ -515,6 +515,19 @@ const char *zroot(void)
 	return (r && *r) ? r : "..";
 }
 
+int ztab_split(char *line, char **col, int max)
+{
+	int n = 0;
+	line[strcspn(line, "\r\n")] = 0;
+	for (char *p = line; p && n < max; n++) {
+		col[n] = p;
+		p = strchr(p, '\t');
+		if (p)
+			*p++ = 0;
+	}
+	return n;
+}
+
 char *zuri_path(const char *uri)
 {
 	if (!uri) return NULL;

@@ -1546,14 +1546,7 @@ static void wifi_load(void)
 		return;
 	while (fgets(line, sizeof line, f) && g_nnets < (int)(sizeof g_nets / sizeof g_nets[0])) {
 		char *col[6] = { 0 };
-		int n = 0;
-		line[strcspn(line, "\r\n")] = 0;
-		for (char *p = line; p && n < 6; n++) {
-			col[n] = p;
-			p = strchr(p, '\t');
-			if (p)
-				*p++ = 0;
-		}
+		int n = ztab_split(line, col, 6);
 		if (n < 5 || strcmp(col[0], "network"))
 			continue;
 		SampleNet *w = &g_nets[g_nnets];

@@ -132,16 +132,9 @@ static void load_sample(void)
 	sqlite3_exec(g_db, "BEGIN", NULL, NULL, NULL);
 	while (fgets(line, sizeof line, f)) {
 		char *col[9] = { 0 };
-		int n = 0;
-		line[strcspn(line, "\r\n")] = 0;
-		if (!line[0] || line[0] == '#')
+		int n = ztab_split(line, col, 9);
+		if (!col[0][0] || col[0][0] == '#')
 			continue;
-		for (char *p = line; p && n < 9; n++) {
-			col[n] = p;
-			p = strchr(p, '\t');
-			if (p)
-				*p++ = 0;
-		}
 		if (!strcmp(col[0], "song") && n >= 7) {
 			int mix = n >= 8 && col[7][0];
 			int64_t id = insert_media(col[1], col[2], col[3], col[4], atoi(col[5]), atoi(col[6]),

@@ -70,6 +70,8 @@ void zqueue_post(ZObj *event);              /* takes over the caller's reference
 const char *zroot(void);                    /* device root: $MEDIAROOT, else ".." */
 /* maps asset:/X, zsm:/X, file:///X to a file path (malloc'd), NULL if not mappable */
 char *zuri_path(const char *uri);
+/* cuts a line of a sample data file at its end and at tabs: up to max columns, their count */
+int ztab_split(char *line, char **col, int max);
 
 /* the calling thread's context (borrowed; events.c) and the display's view tree dump (render.c) */
 ZObj *zcontext_current(void);
