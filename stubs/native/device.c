@@ -1905,10 +1905,65 @@ void *NZDataListProxy_GetItemType(void *list)
 	return NULL;
 }
 
+/* the changes of a data list not read yet (GetUpdate): update, position, count each */
+typedef struct { int32_t (*u)[3]; int n; } ZListUpdates;
+static pthread_mutex_t g_upd_lock = PTHREAD_MUTEX_INITIALIZER;
+
+static void updates_free(ZObj *o)
+{
+	ZListUpdates *d = o->data;
+	if (d)
+		free(d->u);
+	free(d);
+	o->data = NULL;
+}
+
+/* the managed list reads its count when it is made: the context that made it hears its changes */
 int32_t NZDataListProxy_Count(void *list)
 {
 	ZList *l = zlist_of(list);
+	if (l && zcontext_current())
+		zset_obj(list, "_reader", zcontext_current());
 	return l ? l->n : 0;
+}
+
+/* a change of a data list (update Insert 0, Delete 1, Replace 2): kept for GetUpdate, and a
+ * ChangedEvent to the context that reads the list */
+void zdatalist_changed(ZObj *list, int update, int pos, int n)
+{
+	ZField *f;
+	ZObj *ctx = NULL, *u = NULL;
+	pthread_mutex_lock(&list->lock);
+	if ((f = zget(list, zstr("_reader"))) && f->type == ZF_OBJ)
+		ctx = zref(f->v.o);
+	if ((f = zget(list, zstr("_updates"))) && f->type == ZF_OBJ)
+		u = zref(f->v.o);
+	pthread_mutex_unlock(&list->lock);
+	if (!ctx)
+		return;
+	if (!u) {
+		u = zobj_new(ZK_OTHER, NULL, calloc(1, sizeof(ZListUpdates)), updates_free);
+		zset_obj(list, "_updates", u);
+	}
+	pthread_mutex_lock(&g_upd_lock);
+	ZListUpdates *d = u->data;
+	d->u = realloc(d->u, (size_t)(d->n + 1) * sizeof *d->u);
+	d->u[d->n][0] = update;
+	d->u[d->n][1] = pos;
+	d->u[d->n++][2] = n;
+	pthread_mutex_unlock(&g_upd_lock);
+	ZObj *ev = zevent_new("ZAP.Core.ZDataListProxy+ChangedEvent");
+	zset_obj(ev, "target", list);
+	zset_obj(ev, "context", ctx);
+	zqueue_post(ev);
+	zderef(ctx);
+	zderef(u);
+}
+
+void *NZDataListProxy_ChangedEvent_GetTarget(void *event)
+{
+	ZField *f = zvalid(event) ? zget(event, zstr("target")) : NULL;
+	return f && f->type == ZF_OBJ ? zref(f->v.o) : NULL;
 }
 
 void *NZDataListProxy_Item(void *list, int32_t index)
@@ -1930,13 +1985,22 @@ void *NZDataListProxy_ItemByName(void *list, void *name)
 	return NULL;
 }
 
+/* the oldest change not read yet: 1, or 0 when there is none */
 int32_t NZDataListProxy_GetUpdate(void *list, int32_t *update, int32_t *pos, int32_t *nitems)
 {
-	(void)list;
-	*update = 0;
-	*pos = 0;
-	*nitems = 0;
-	return 0;
+	ZField *f = zvalid(list) ? zget(list, zstr("_updates")) : NULL;
+	ZListUpdates *d = f && f->type == ZF_OBJ ? f->v.o->data : NULL;
+	int found = 0;
+	pthread_mutex_lock(&g_upd_lock);
+	if (d && d->n) {
+		*update = d->u[0][0];
+		*pos = d->u[0][1];
+		*nitems = d->u[0][2];
+		memmove(d->u, d->u + 1, (size_t)--d->n * sizeof *d->u);
+		found = 1;
+	}
+	pthread_mutex_unlock(&g_upd_lock);
+	return found;
 }
 
 int32_t NZDataListProxy_GetDataStatus(void *list)

@@ -20,6 +20,9 @@
  * Playlists, Mixlists, MixAndPlayLists, Recent, Recommendations}, each a playlist-like media
  * object whose "list" is a media list (artists, albums and genres are media objects with their
  * own lists). Every list is Ready when read.
+ *
+ * Changes (a deleted object, a mix song kept, a mix saved as a playlist) go to the database and
+ * then into the lists already handed out, in place, so the pages that hold them see the change.
  */
 #define _GNU_SOURCE
 #include "zobj.h"
@@ -36,6 +39,7 @@
 /* medialist.c and sqlite.c (declared by the managed code with these signatures) */
 void *NZMediaList_New(void);
 int32_t NZMediaList_Add(void *list, void *item);
+int32_t NZMediaList_Clear(void *list);
 int32_t SQLite_open_uri(void *uri, int32_t safe, int32_t check, int32_t delete_old, void **db);
 int32_t SQLite_prepare(void *db, void *sql, void **st);
 
@@ -230,7 +234,7 @@ static const char *type_of(const char *impl)
 	if (!strcmp(impl, "mixlist"))
 		return "ZAP.MixMaster.ZMixMediaObject";
 	if (!strcmp(impl, "playlist"))
-		return "ZAP.MediaUtils.ZPlaylistMediaObject";
+		return "ZAP.Playlist.ZLibraryPlaylistMediaObject";
 	if (!strcmp(impl, "mixplaylist"))
 		return "ZAP.MixMaster.ZMixlistMediaObject";
 	return "ZAP.MediaUtils.ZMediaObject";
@@ -565,6 +569,258 @@ static ZObj *tree_build(void)
 	return root;
 }
 
+/* ------------------------------------------------------------------------------------------ */
+/* changes                                                                                      */
+
+/* a field's object (+1), NULL if there is none */
+static ZObj *field_obj(ZObj *o, const char *name)
+{
+	ZObj *v = NULL;
+	pthread_mutex_lock(&o->lock);
+	ZField *f = zget(o, zstr(name));
+	if (f && f->type == ZF_OBJ)
+		v = zref(f->v.o);
+	pthread_mutex_unlock(&o->lock);
+	return v;
+}
+
+/* the item of a list at i (+1) */
+static ZObj *item_at(ZObj *list, int i)
+{
+	ZObj *v = NULL;
+	ZList *l = zlist_of(list);
+	pthread_mutex_lock(&list->lock);
+	if (l && i < l->n)
+		v = zref(l->items[i]);
+	pthread_mutex_unlock(&list->lock);
+	return v;
+}
+
+/* dst's "list" and "content" get the items of the media list items, in place */
+static void refill(ZObj *dst, ZObj *items)
+{
+	const char *names[] = { "list", "content" };
+	ZList *l = zlist_of(items);
+	for (int k = 0; k < 2; k++) {
+		ZObj *list = field_obj(dst, names[k]);
+		if (!list)
+			continue;
+		int before = zlist_of(list) ? zlist_of(list)->n : 0;
+		NZMediaList_Clear(list);
+		for (int i = 0; l && i < l->n; i++)
+			NZMediaList_Add(list, l->items[i]);
+		if (k) {
+			zdatalist_changed(list, 1, 0, before);
+			zdatalist_changed(list, 0, 0, l ? l->n : 0);
+		}
+		zderef(list);
+	}
+	zset_i32(dst, "TrackCount", l ? l->n : 0);
+	ZObj *ctx = field_obj(dst, "_observer");
+	if (ctx) {
+		ZObj *ev = zevent_new("ZAP.Core.ZDataChangedEvent");
+		zset_obj(ev, "target", dst);
+		zset_obj(ev, "context", ctx);
+		zqueue_post(ev);
+		zderef(ctx);
+	}
+}
+
+/* after a change: the kept objects of rows that are gone are marked deleted and dropped, those
+ * of the given rows dropped (made again with their new kind when next read), the collections
+ * and the tree's music lists read again; caller holds m_lock */
+static void changed(int64_t drop_list)
+{
+	sqlite3_stmt *st, *in;
+	sqlite3_prepare_v2(g_db, "SELECT rowid FROM media WHERE rowid = ?", -1, &st, NULL);
+	sqlite3_prepare_v2(g_db, "SELECT 1 FROM collections WHERE list_rowid = ? AND item_rowid = ?",
+		-1, &in, NULL);
+	for (int64_t i = 1; i < g_nrows; i++) {
+		if (!g_rows[i])
+			continue;
+		sqlite3_reset(st);
+		sqlite3_bind_int64(st, 1, i);
+		int gone = sqlite3_step(st) != SQLITE_ROW;
+		sqlite3_reset(in);
+		sqlite3_bind_int64(in, 1, drop_list);
+		sqlite3_bind_int64(in, 2, i);
+		int moved = sqlite3_step(in) == SQLITE_ROW;
+		if (gone)
+			zset_i32(g_rows[i], "deleted", 1);
+		if (gone || moved) {
+			zderef(g_rows[i]);
+			g_rows[i] = NULL;
+		}
+	}
+	sqlite3_finalize(st);
+	sqlite3_finalize(in);
+	for (int64_t i = 1; i < g_nrows; i++) {
+		if (g_rows[i] && zget_i32(g_rows[i], "isCollection", &(int32_t){ 0 })) {
+			ZObj *items = collection_list(i);
+			refill(g_rows[i], items);
+			zderef(items);
+		}
+	}
+	if (!g_root)
+		return;
+	ZObj *fresh = tree_build();
+	ZObj *a = item_at(g_root, 0), *b = item_at(fresh, 0);
+	if (a && b) {                                           /* Library, then Music */
+		ZObj *ac = field_obj(a, "content"), *bc = field_obj(b, "content");
+		zderef(a);
+		zderef(b);
+		a = item_at(ac, 0);
+		b = item_at(bc, 0);
+		zderef(ac);
+		zderef(bc);
+	}
+	ZObj *old_music = a ? field_obj(a, "content") : NULL, *new_music = b ? field_obj(b, "content") : NULL;
+	for (int i = 0; old_music && new_music; i++) {
+		ZObj *o = item_at(old_music, i), *n = item_at(new_music, i);
+		ZObj *items = n ? field_obj(n, "list") : NULL;
+		if (o && items)
+			refill(o, items);
+		zderef(items);
+		zderef(n);
+		if (!o)
+			break;
+		zderef(o);
+	}
+	zderef(old_music);
+	zderef(new_music);
+	zderef(a);
+	zderef(b);
+	zderef(fresh);
+}
+
+static void exec_row(const char *sql, int64_t a, int64_t b)
+{
+	sqlite3_stmt *st;
+	sqlite3_prepare_v2(g_db, sql, -1, &st, NULL);
+	sqlite3_bind_int64(st, 1, a);
+	if (b)
+		sqlite3_bind_int64(st, 2, b);
+	sqlite3_step(st);
+	sqlite3_finalize(st);
+}
+
+/* a row and what it holds: a mix takes its own songs with it, a collection its entries, a song
+ * leaves the collections it was in */
+static int delete_row(int64_t id)
+{
+	exec_row("DELETE FROM media WHERE implementationName = 'mixlist' AND rowid IN (SELECT"
+		" item_rowid FROM collections WHERE list_rowid = ?1) AND (SELECT implementationName"
+		" FROM media WHERE rowid = ?1) = 'mixplaylist'", id, 0);
+	exec_row("DELETE FROM media WHERE rowid = ?", id, 0);
+	int n = sqlite3_changes(g_db);
+	exec_row("DELETE FROM collections WHERE list_rowid = ?1 OR item_rowid = ?1 OR item_rowid NOT IN"
+		" (SELECT rowid FROM media)", id, 0);
+	return n;
+}
+
+/* a media object's row; an artist, album or genre (no row of its own) deletes its songs */
+int32_t NZMediaObject_Delete(void *obj)
+{
+	ZObj *o = obj;
+	int32_t id = 0;
+	int n = 0;
+	if (!zvalid(o))
+		return Z_FAIL;
+	media();
+	pthread_mutex_lock(&m_lock);
+	if (zget_i32(o, "libraryID", &id) && id > 0) {
+		n = delete_row(id);
+	} else {
+		ZObj *list = field_obj(o, "list");
+		for (int i = 0; list; i++) {
+			ZObj *item = item_at(list, i);
+			if (!item)
+				break;
+			if (zget_i32(item, "libraryID", &id) && id > 0)
+				n += delete_row(id);
+			zderef(item);
+		}
+		zderef(list);
+	}
+	zset_i32(o, "deleted", 1);
+	if (n)
+		changed(0);
+	pthread_mutex_unlock(&m_lock);
+	return n ? Z_OK : Z_ENOENT;
+}
+
+/* a mix song kept: it leaves its mix and becomes a song of the library */
+int32_t NZMixMasterObject_Promote(void *obj)
+{
+	int32_t id = 0;
+	if (!zvalid(obj) || !zget_i32(obj, "libraryID", &id) || id <= 0)
+		return Z_FAIL;
+	media();
+	pthread_mutex_lock(&m_lock);
+	exec_row("UPDATE media SET implementationName = 'file', visibleAudioPolicy = 1 WHERE"
+		" rowid = ? AND implementationName = 'mixlist'", id, 0);
+	int n = sqlite3_changes(g_db);
+	if (n) {
+		exec_row("DELETE FROM collections WHERE item_rowid = ?", id, 0);
+		zset_str(obj, "implementationName", zstr("file"));
+		if (id < g_nrows && g_rows[id] == obj) {
+			g_rows[id] = NULL;
+			zderef(obj);
+		}
+		changed(0);
+	}
+	pthread_mutex_unlock(&m_lock);
+	return n ? Z_OK : Z_ENOENT;
+}
+
+/* a playlist of a mix's songs, which become songs of the library (+1) */
+void *NZMixMediaObject_CreatePlaylist(void *mix, void *name)
+{
+	int32_t id = 0;
+	if (!zvalid(mix) || !zget_i32(mix, "libraryID", &id) || id <= 0)
+		return NULL;
+	media();
+	pthread_mutex_lock(&m_lock);
+	int64_t list = insert_media(zstr_c(name), NULL, NULL, NULL, 0, 0, "playlist", 0);
+	exec_row("UPDATE media SET implementationName = 'file', visibleAudioPolicy = 1 WHERE"
+		" implementationName = 'mixlist' AND rowid IN (SELECT item_rowid FROM collections"
+		" WHERE list_rowid = ?)", id, 0);
+	exec_row("INSERT INTO collections (list_rowid, item_rowid, position) SELECT ?2, item_rowid,"
+		" position FROM collections WHERE list_rowid = ?1", id, list);
+	changed(list);
+	ZObj *o = zref(row_object(list));
+	pthread_mutex_unlock(&m_lock);
+	return o;
+}
+
+void *NZPlaylistMediaImpl_Instance(void)
+{
+	static ZObj *impl;
+	media();
+	pthread_mutex_lock(&m_lock);
+	if (!impl)
+		impl = zobj_new(ZK_OTHER, "ZAP.Playlist.ZPlaylistMediaImpl", NULL, NULL);
+	pthread_mutex_unlock(&m_lock);
+	return zref(impl);
+}
+
+/* the library's playlist of that name, made if asked (+1) */
+void *NZPlaylistMediaImpl_GetPlaylist(void *impl, void *name, int32_t create)
+{
+	(void)impl;
+	media();
+	pthread_mutex_lock(&m_lock);
+	int64_t id = find_row("SELECT rowid FROM media WHERE implementationName = 'playlist' AND"
+		" title = ?", zstr_c(name), NULL);
+	if (!id && create) {
+		id = insert_media(zstr_c(name), NULL, NULL, NULL, 0, 0, "playlist", 0);
+		changed(0);
+	}
+	ZObj *o = zref(row_object(id));
+	pthread_mutex_unlock(&m_lock);
+	return o;
+}
+
 void *NZData_GetRoot(void)
 {
 	media();
@@ -590,6 +846,31 @@ void *NZDataItem_GetContent(void *item)
 		c = zref(f->v.o);
 	pthread_mutex_unlock(&o->lock);
 	return c;
+}
+
+/* the context that follows an item's changes (one: the last to ask) */
+int32_t NZDataItem_AddObserver(void *item, void *context)
+{
+	if (!zvalid(item))
+		return Z_FAIL;
+	zset_obj(item, "_observer", context);
+	return Z_OK;
+}
+
+int32_t NZDataItem_RemoveObserver(void *item, void *context)
+{
+	(void)context;
+	if (!zvalid(item))
+		return Z_FAIL;
+	zset_obj(item, "_observer", NULL);
+	return Z_OK;
+}
+
+/* the changed item (borrowed: the managed event keeps the pointer only to compare it) */
+void *NZDataChangedEvent_GetTarget(void *event)
+{
+	ZField *f = zvalid(event) ? zget(event, zstr("target")) : NULL;
+	return f && f->type == ZF_OBJ ? f->v.o : NULL;
 }
 
 int32_t NZDataItem_GetDataState(void *item)

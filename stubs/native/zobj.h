@@ -121,5 +121,7 @@ ZObj *zxml_parse_mem(const char *buf, size_t len, int *rc);
 void zdevice_event(const char *what, int on, int value);
 /* 0 while the display is off or asleep */
 int zdevice_display_on(void);
+/* a data list changed (update: Insert 0, Delete 1, Replace 2, at pos, n items): its reader hears it */
+void zdatalist_changed(ZObj *list, int update, int pos, int n);
 
 #endif
