@@ -1,8 +1,9 @@
 // The stand-in for the outside services the code calls, NOT the real services: the routing
 // service of ServiceAccessHelper (RouteUserPortal.ashx and the portals it routes to), the
 // update service of ObbeNia (Updates/Polling.aspx, Updates/Recovery.aspx) and the services
-// login (Auth/Login, for the data's account) and the services that only need a plain answer
-// (the WiFi network check, the location lookup). Every answer comes
+// login (Auth/Login, for the data's account), the ratings service (Music/SetRatings keeps the
+// ratings posted to it, Music/GetRatings answers them) and the services that only need a plain
+// answer (the WiFi network check, the location lookup). Every answer comes
 // from its data file; it listens on http://127.0.0.1:<port>/ only and logs each request.
 //   Usage: ServiceReplacement <port> [data file, default services.xml beside the program]
 using System;
@@ -73,6 +74,7 @@ namespace ServiceReplacement
 			string path=request.Url.AbsolutePath.Substring(1);
 			string zinfo=request.QueryString["_zinfo"];
 			XmlElement service=_data.DocumentElement.SelectSingleNode("*[@path='" + path.Replace("'","") + "']") as XmlElement;
+			if (service!=null && service.Name=="ratings") return Ratings(service,request,response);
 			if (service!=null && service.Name=="route") return Route(service,ParseZInfo(zinfo),response);
 			if (service!=null && service.Name=="update") return Update(service,ParseZInfo(zinfo),response);
 			if (service!=null && service.Name=="ok") return Ok(service,request);
@@ -177,6 +179,35 @@ namespace ServiceReplacement
 			response.Headers.Add("X-ZSI-Result",service.GetAttribute(auth==null ? "required" : "failed"));
 			return null;
 		}
+		// --- the ratings service ---
+		// The ratings kept: the data's, then those posted (zsi:Track, zsi:Artist, zsi:Album with
+		// their ID), a later one replacing the one of the same kind and ID.
+		private XmlDocument _ratings;
+
+		// SetRatings (a POST, its body logged) keeps the posted ratings; both answer every rating kept.
+		private string Ratings(XmlElement service,HttpListenerRequest request,HttpListenerResponse response)
+		{
+			if (_ratings==null)
+			{
+				_ratings=new XmlDocument();
+				_ratings.LoadXml(_data.SelectSingleNode("/services/ratings/*").OuterXml);
+			}
+			if (request.HasEntityBody)
+			{
+				string body=new StreamReader(request.InputStream).ReadToEnd();
+				Console.WriteLine("{0} {1} body: {2}",request.HttpMethod,request.RawUrl,body);
+				XmlDocument posted=new XmlDocument();
+				posted.LoadXml(body);
+				foreach(XmlElement rating in posted.DocumentElement.SelectNodes("*"))
+				{
+					XmlNode same=_ratings.DocumentElement.SelectSingleNode("*[name()='" + rating.Name + "' and @ID='" + rating.GetAttribute("ID").Replace("'","") + "']");
+					if (same!=null) _ratings.DocumentElement.RemoveChild(same);
+					_ratings.DocumentElement.AppendChild(_ratings.ImportNode(rating,true));
+				}
+			}
+			return Body(response,"text/xml",_ratings.DocumentElement.OuterXml);
+		}
+
 		private static string Body(HttpListenerResponse response,string contentType,string body)
 		{
 			response.ContentType=contentType;

@@ -374,11 +374,11 @@ namespace Valrolio.Toolbox
 				DateTime now = System.DateTime.UtcNow;
 				uint nowUnix = ZTime.Unix( now );
 
-                // Seconds since the last download, compared below with hours * 3,600,000; e.g. 1
-                // hour gives 3,600,000.
+                // Seconds since the last download, compared below with hours * 3,600; e.g. 1
+                // hour gives 3,600.
                 uint msElapsedSinceLast = nowUnix - lastSuccessfulRatingsDownload;
 
-				if (msElapsedSinceLast > kHoursBetweenRatingsDownload * 60 * 60 * 1000)
+				if (msElapsedSinceLast > kHoursBetweenRatingsDownload * 60 * 60)
 				{
 					ratingsNeeded = RatingsDownloadType.IncrementalNeeded;
 				}
