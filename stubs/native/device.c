@@ -6,7 +6,7 @@
  *   NZTemperature_*, NZFMTransmitter_*, NZBatteryChangeHandler_*, NZGraphics_*, NZ_CardFormat,
  *   ValrolioStorageCard_*; NZStorageManager_*, NZStorageSection_*, NZStorageFile_*,
  *   NZStorageAllocation_*, ValrolioAutoDelete_*; NZMediaManager_*; NZSoundManager_*,
- *   NZVolume_*, NZAudioIOManager_*; NZMixMaster_Instance, NZLicenseManager_InitClockSet,
+ *   NZVolume_*, NZAudioIOManager_*; NZLicenseManager_InitClockSet,
  *   NZDownloadManager_Instance; NZWiFi_*,
  *   NZWiFiAccessPoint_*, NZWiFiNetwork_*, NZWiFiNetworkList_*; NZMediaRecorder_*,
  *   NZCardMediaImpl_*.
@@ -1432,7 +1432,7 @@ void NZAudioIOManager_SetPreset(int32_t id)
 /* singletons asked for at start-up                                                            */
 /* ------------------------------------------------------------------------------------------ */
 
-static ZObj *g_mixmaster, *g_downloads, *g_recorder, *g_cardmedia;
+static ZObj *g_downloads, *g_recorder, *g_cardmedia;
 static int g_clock_set;
 
 /* +1 reference to a lazily made singleton */
@@ -1444,11 +1444,6 @@ static ZObj *singleton(ZObj **slot, const char *type)
 	ZObj *r = zref(*slot);
 	pthread_mutex_unlock(&g_lock);
 	return r;
-}
-
-ZObj *NZMixMaster_Instance(void)
-{
-	return singleton(&g_mixmaster, NULL);   /* wrapped by ZMixMaster's base constructor */
 }
 
 ZObj *NZDownloadManager_Instance(void)

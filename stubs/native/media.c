@@ -38,6 +38,8 @@ void *NZMediaList_New(void);
 int32_t NZMediaList_Add(void *list, void *item);
 int32_t SQLite_open_uri(void *uri, int32_t safe, int32_t check, int32_t delete_old, void **db);
 int32_t SQLite_prepare(void *db, void *sql, void **st);
+/* mixmaster.c */
+ZObj *zmixmaster_tree(void);
 
 #define ZDATA_READY 3
 
@@ -562,6 +564,9 @@ static ZObj *tree_build(void)
 	ZObj *root = zlist_new("ZAP.Core.ZDataListProxy");
 	zlist_add(root, top[0]);
 	zderef(top[0]);
+	ZObj *mixmaster = zmixmaster_tree();    /* mixmaster.c: MixMaster/... */
+	zlist_add(root, mixmaster);
+	zderef(mixmaster);
 	return root;
 }
 
@@ -596,4 +601,18 @@ int32_t NZDataItem_GetDataState(void *item)
 {
 	(void)item;
 	return ZDATA_READY;
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* for mixmaster.c                                                                              */
+
+/* a downloaded song's row in the library (its uri as load_sample's songs have it): the rowid */
+int64_t zmedia_add_song(const char *title, const char *artist, const char *album, int track,
+	int seconds)
+{
+	media();
+	pthread_mutex_lock(&m_lock);
+	int64_t id = g_db ? insert_media(title, artist, album, NULL, track, seconds, "file", 1) : 0;
+	pthread_mutex_unlock(&m_lock);
+	return id;
 }

@@ -748,6 +748,9 @@ uint8_t NZUri_Exists(ZObj *uri)
 {
 	if (!uri)
 		return 0;
+	/* a service URI names an answer of the service (http.c sends it): it exists */
+	if (strncasecmp(zstr_c(uri), "svc://", 6) == 0)
+		return 1;
 	char *path = zuri_path(zstr_c(uri));
 	if (!path)
 		return 0;
