@@ -40,7 +40,9 @@ namespace DeviceTests
 		/// <param name="newDevice">a new device shows its welcome tour; else it was shown, as on a used one</param>
 		/// <param name="quit">with quitzap the program ends itself after 10 s; without, it is ended
 		/// once every `screen` of the script has printed</param>
-		public static DeviceRun Start(string script,string registry=null,bool quit=true,int timeoutMs=60000,bool newDevice=false)
+		/// <param name="prepare">called with the device root before the start</param>
+		/// <param name="inspect">called with the device root after the end</param>
+		public static DeviceRun Start(string script,string registry=null,bool quit=true,int timeoutMs=60000,bool newDevice=false,Action<string> prepare=null,Action<string> inspect=null)
 		{
 			string root=Directory.CreateTempSubdirectory("device").FullName;
 			Copy(Path.Combine(RepoRoot(),"out","device"),root);
@@ -49,6 +51,7 @@ namespace DeviceTests
 			Directory.CreateDirectory(Path.Combine(root,"zsm"));
 			if (!newDevice) registry="OBLAVAN.WelcomeShown=true\n"+registry;
 			File.WriteAllText(Path.Combine(root,"zsm","registry.txt"),registry ?? "");
+			prepare?.Invoke(root);
 			ProcessStartInfo start=new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet","ZAPLauncher.dll");
 			start.WorkingDirectory=Path.Combine(root,"bin");
 			start.Environment["MEDIAROOT"]=root;
@@ -74,6 +77,7 @@ namespace DeviceTests
 			}
 			if (!process.WaitForExit(quit ? timeoutMs : 0)) process.Kill(true);
 			process.WaitForExit();
+			inspect?.Invoke(root);
 			Directory.Delete(root,true);
 			lock(output) return new DeviceRun { ExitCode=process.HasExited ? process.ExitCode : -1, Output=output.ToString() };
 		}
