@@ -20,6 +20,7 @@ namespace DeviceTests
 	{
 		// the stand-in in this process finds the device root through the C environment
 		[DllImport("libc")] static extern int setenv(string name,string value,int overwrite);
+		[DllImport("libc")] static extern int unsetenv(string name);
 
 		private ServiceReplacementFixture _services;
 
@@ -48,9 +49,18 @@ namespace DeviceTests
 			// joins the open network CafeFree; the worker syncs a minute after the connect
 			string script="wait 3000\nHome\nwait 500\nwheel +1\nwheel +1\nwait 300\nSelect\nwait 3000\nwheel +1\nSelect\nwait 6000\nscreen\nwait 90000\nscreen\n";
 			int albumRating=-1;
-			DeviceRun run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\n",quit: false,timeoutMs: 180000,
-				prepare: root => RateTrack(root,"NeonAvenue-1"),
-				inspect: root => albumRating=ZRatingStore.GetRating("albumID","City Sleep"));
+			string mediaRoot=Environment.GetEnvironmentVariable("MEDIAROOT");
+			DeviceRun run;
+			try
+			{
+				run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\n",quit: false,timeoutMs: 180000,
+					prepare: root => RateTrack(root,"NeonAvenue-1"),
+					inspect: root => albumRating=ZRatingStore.GetRating("albumID","City Sleep"));
+			}
+			finally
+			{
+				if (mediaRoot!=null) setenv("MEDIAROOT",mediaRoot,1); else unsetenv("MEDIAROOT");
+			}
 			Assert.DoesNotContain("exception",run.Output);
 			Assert.Contains("wifi: joined CafeFree",run.Output);
 			string log=_services.Log;
