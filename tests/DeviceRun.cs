@@ -42,7 +42,8 @@ namespace DeviceTests
 		/// once every `screen` of the script has printed</param>
 		/// <param name="prepare">called with the device root before the start</param>
 		/// <param name="inspect">called with the device root after the end</param>
-		public static DeviceRun Start(string script,string registry=null,bool quit=true,int timeoutMs=60000,bool newDevice=false,Action<string> prepare=null,Action<string> inspect=null)
+		/// <param name="restart">a script for a second start, on the state the first one left</param>
+		public static DeviceRun Start(string script,string registry=null,bool quit=true,int timeoutMs=60000,bool newDevice=false,Action<string> prepare=null,Action<string> inspect=null,string restart=null)
 		{
 			string root=Directory.CreateTempSubdirectory("device").FullName;
 			Copy(Path.Combine(RepoRoot(),"out","device"),root);
@@ -52,31 +53,36 @@ namespace DeviceTests
 			if (!newDevice) registry="OBLAVAN.WelcomeShown=true\n"+registry;
 			File.WriteAllText(Path.Combine(root,"zsm","registry.txt"),registry ?? "");
 			prepare?.Invoke(root);
-			ProcessStartInfo start=new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet","ZAPLauncher.dll");
-			start.WorkingDirectory=Path.Combine(root,"bin");
-			start.Environment["MEDIAROOT"]=root;
-			if (quit) start.Environment["quitzap"]="1";
-			start.RedirectStandardInput=true;
-			start.RedirectStandardOutput=true;
-			start.RedirectStandardError=true;
 			StringBuilder output=new StringBuilder();
-			Process process=new Process { StartInfo=start };
-			process.OutputDataReceived+=(s,e) => { if (e.Data!=null) lock(output) output.AppendLine(e.Data); };
-			process.ErrorDataReceived+=(s,e) => { if (e.Data!=null) lock(output) output.AppendLine(e.Data); };
-			process.Start();
-			process.BeginOutputReadLine();
-			process.BeginErrorReadLine();
-			process.StandardInput.Write(script);
-			process.StandardInput.Close();
-			int screens=script.Split('\n').Count(line => line=="screen");
-			Stopwatch clock=Stopwatch.StartNew();
-			while (!quit && clock.ElapsedMilliseconds<timeoutMs && !process.HasExited)
+			Process process=null;
+			int screens=0;
+			foreach (string part in restart==null ? new[] { script } : new[] { script,restart })
 			{
-				lock(output) if (Regex.Matches(output.ToString(),"^--- end$",RegexOptions.Multiline).Count>=screens) break;
-				Thread.Sleep(100);
+				ProcessStartInfo start=new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet","ZAPLauncher.dll");
+				start.WorkingDirectory=Path.Combine(root,"bin");
+				start.Environment["MEDIAROOT"]=root;
+				if (quit) start.Environment["quitzap"]="1";
+				start.RedirectStandardInput=true;
+				start.RedirectStandardOutput=true;
+				start.RedirectStandardError=true;
+				process=new Process { StartInfo=start };
+				process.OutputDataReceived+=(s,e) => { if (e.Data!=null) lock(output) output.AppendLine(e.Data); };
+				process.ErrorDataReceived+=(s,e) => { if (e.Data!=null) lock(output) output.AppendLine(e.Data); };
+				process.Start();
+				process.BeginOutputReadLine();
+				process.BeginErrorReadLine();
+				process.StandardInput.Write(part);
+				process.StandardInput.Close();
+				screens+=part.Split('\n').Count(line => line=="screen");
+				Stopwatch clock=Stopwatch.StartNew();
+				while (!quit && clock.ElapsedMilliseconds<timeoutMs && !process.HasExited)
+				{
+					lock(output) if (Regex.Matches(output.ToString(),"^--- end$",RegexOptions.Multiline).Count>=screens) break;
+					Thread.Sleep(100);
+				}
+				if (!process.WaitForExit(quit ? timeoutMs : 0)) process.Kill(true);
+				process.WaitForExit();
 			}
-			if (!process.WaitForExit(quit ? timeoutMs : 0)) process.Kill(true);
-			process.WaitForExit();
 			inspect?.Invoke(root);
 			Directory.Delete(root,true);
 			lock(output) return new DeviceRun { ExitCode=process.HasExited ? process.ExitCode : -1, Output=output.ToString() };

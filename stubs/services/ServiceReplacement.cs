@@ -75,6 +75,7 @@ namespace ServiceReplacement
 			string zinfo=request.QueryString["_zinfo"];
 			XmlElement service=_data.DocumentElement.SelectSingleNode("*[@path='" + path.Replace("'","") + "']") as XmlElement;
 			if (service!=null && service.Name=="ratings") return Ratings(service,request,response);
+			if (service!=null && service.Name=="playlists") return MakePlaylist(request,response);
 			if (service!=null && service.Name=="route") return Route(service,ParseZInfo(zinfo),response);
 			if (service!=null && service.Name=="update") return Update(service,ParseZInfo(zinfo),response);
 			if (service!=null && service.Name=="ok") return Ok(service,request);
@@ -206,6 +207,21 @@ namespace ServiceReplacement
 				}
 			}
 			return Body(response,"text/xml",_ratings.DocumentElement.OuterXml);
+		}
+
+		// --- the playlist service ---
+		private int _playlists;
+
+		// MakePlaylist (a POST, its body logged) answers the posted zsi:Playlist with its ID: the one
+		// it carries, else a new one.
+		private string MakePlaylist(HttpListenerRequest request,HttpListenerResponse response)
+		{
+			string body=new StreamReader(request.InputStream).ReadToEnd();
+			Console.WriteLine("{0} {1} body: {2}",request.HttpMethod,request.RawUrl,body);
+			XmlDocument posted=new XmlDocument();
+			posted.LoadXml(body);
+			if (!posted.DocumentElement.HasAttribute("ID")) posted.DocumentElement.SetAttribute("ID","PL" + System.Threading.Interlocked.Increment(ref _playlists));
+			return Body(response,"text/xml",posted.DocumentElement.OuterXml);
 		}
 
 		private static string Body(HttpListenerResponse response,string contentType,string body)
