@@ -27,5 +27,5 @@ for applet in 009_UIManager:ZenraNix 015_ValrolioZwitcher:Zwitcher 007_Valrolio:
 done
 # the sample content the firmware stand-in loads at its first start
 mkdir -p "$D/sample"
-cp stubs/device/* "$D/sample/"
+cp -r stubs/device/* "$D/sample/"
 echo "device root: $D"

@@ -11,7 +11,8 @@
  *   collections (list_rowid, item_rowid, position): the items of a playlist or mix
  * Library songs are implementationName 'file' with visibleAudioPolicy 1; a mix ('mixplaylist')
  * holds its own songs ('mixlist', visibleAudioPolicy NULL, not in the library); a playlist is
- * 'playlist'. At the first start (no database yet) it is filled from the sample content
+ * 'playlist'. Photos have visibleImagesPolicy 1 (implementationName 'card' on the SD card), videos
+ * videoPolicy 1. At the first start (no database yet) it is filled from the sample content
  * <root>/sample/music.txt (stubs/device/music.txt; its format is told there).
  *
  * A row is one media object (kept for the run, so the same row is the same handle), of the
@@ -19,7 +20,8 @@
  * The data tree is built from the database: Library/Music/{Songs, Artists, Albums, Genres,
  * Playlists, Mixlists, MixAndPlayLists, Recent, Recommendations}, each a playlist-like media
  * object whose "list" is a media list (artists, albums and genres are media objects with their
- * own lists). Every list is Ready when read.
+ * own lists); Photos/{All, SDCard} (the photo stores: every photo, those on the SD card) and
+ * Videos. Every list is Ready when read.
  *
  * Changes (a deleted object, a mix song kept, a mix saved as a playlist) go to the database and
  * then into the lists already handed out, in place, so the pages that hold them see the change.
@@ -122,8 +124,33 @@ static void add_to_collection(int64_t list, int64_t item)
 	sqlite3_finalize(st);
 }
 
+/* a photo (in an album, on the SD card or not) or a video (seconds long) of the sample content,
+ * its file in <root>/sample/media/ */
+static void insert_visual(int photo, const char *title, const char *file, const char *album,
+	int seconds, int card)
+{
+	sqlite3_stmt *st;
+	char uri[PATH_MAX + 16];
+	snprintf(uri, sizeof uri, "file://%s/sample/media/%s", zroot(), file);
+	sqlite3_prepare_v2(g_db, "INSERT INTO media (uri, title, album, duration, implementationName,"
+		" visibleImagesPolicy, videoPolicy) VALUES (?, ?, ?, ?, ?, ?, ?)", -1, &st, NULL);
+	sqlite3_bind_text(st, 1, uri, -1, SQLITE_TRANSIENT);
+	sqlite3_bind_text(st, 2, title, -1, SQLITE_TRANSIENT);
+	sqlite3_bind_text(st, 3, album, -1, SQLITE_TRANSIENT);
+	sqlite3_bind_int(st, 4, seconds * 1000);
+	sqlite3_bind_text(st, 5, card ? "card" : "file", -1, SQLITE_STATIC);
+	if (photo)
+		sqlite3_bind_int(st, 6, 1);
+	else
+		sqlite3_bind_int(st, 7, 1);
+	sqlite3_step(st);
+	sqlite3_finalize(st);
+}
+
 /* the sample content: tab-separated lines
  *   song <title> <artist> <album> <genre> <track> <seconds> [<mix name>]
+ *   photo <title> <file> <album> [card]
+ *   video <title> <file> <seconds>
  *   playlist <name> <title>|<title>|...  */
 static void load_sample(void)
 {
@@ -153,6 +180,10 @@ static void load_sample(void)
 				add_to_collection(list, id);
 			}
 			songs++;
+		} else if ((!strcmp(col[0], "photo") || !strcmp(col[0], "video")) && n >= 4) {
+			int photo = col[0][1] == 'h';
+			insert_visual(photo, col[1], col[2], photo ? col[3] : NULL, photo ? 0 : atoi(col[3]),
+				n >= 5 && !strcmp(col[4], "card"));
 		} else if (!strcmp(col[0], "playlist") && n >= 3) {
 			int64_t list = insert_media(col[1], NULL, NULL, NULL, 0, 0, "playlist", 0);
 			for (char *t = strtok(col[2], "|"); t; t = strtok(NULL, "|")) {
@@ -268,7 +299,8 @@ static ZObj *row_object(int64_t rowid)
 	if (rowid < g_nrows && g_rows[rowid])
 		return g_rows[rowid];
 	sqlite3_prepare_v2(g_db, "SELECT uri, title, artist, album, genre, trackNumber, duration,"
-		" implementationName, playcount FROM media WHERE rowid = ?", -1, &st, NULL);
+		" implementationName, playcount, visibleImagesPolicy, videoPolicy FROM media"
+		" WHERE rowid = ?", -1, &st, NULL);
 	sqlite3_bind_int64(st, 1, rowid);
 	if (sqlite3_step(st) == SQLITE_ROW) {
 		const char *impl = (const char *)sqlite3_column_text(st, 7);
@@ -290,7 +322,8 @@ static ZObj *row_object(int64_t rowid)
 		if (strstr(impl, "playlist")) {
 			zset_i32(o, "isCollection", 1);
 		} else {
-			zset_str(o, "mimeType", zstr("audio/mpeg"));
+			zset_str(o, "mimeType", zstr(sqlite3_column_type(st, 9) != SQLITE_NULL ? "image/png" :
+				sqlite3_column_type(st, 10) != SQLITE_NULL ? "video/mp4" : "audio/mpeg"));
 		}
 		if (rowid >= g_nrows) {
 			int64_t n = rowid + 64;
@@ -450,14 +483,14 @@ static ZObj *tree_item(const char *type, const char *name, ZObj *list)
 }
 
 /* a folder of the tree: a data item whose content is a data list of the given items */
-static ZObj *tree_folder(const char *name, ZObj **items, int n)
+static ZObj *tree_folder(const char *type, const char *name, ZObj **items, int n)
 {
 	ZObj *list = zlist_new("ZAP.Core.ZDataListProxy");
 	for (int i = 0; i < n; i++) {
 		zlist_add(list, items[i]);
 		zderef(items[i]);
 	}
-	ZObj *o = tree_item("ZAP.Core.ZDataItem", name, NULL);
+	ZObj *o = tree_item(type, name, NULL);
 	zset_obj(o, "content", list);
 	zderef(list);
 	return o;
@@ -536,7 +569,8 @@ static ZObj *group_list(const char *column, const char *type)
 	return list;
 }
 
-static ZObj *tree_build(void)
+/* the media library's items of the tree's root: Library, Photos, Videos (+1 list) */
+static ZObj *media_tree(void)
 {
 	const char *P = "ZAP.MediaUtils.ZPlaylistMediaObject";
 	ZObj *songs = select_list("SELECT rowid FROM media WHERE visibleAudioPolicy NOT NULL"
@@ -563,11 +597,35 @@ static ZObj *tree_build(void)
 	ZObj *lists[] = { songs, artists, albums, genres, playlists, mixlists, both, recent, none };
 	for (size_t i = 0; i < sizeof lists / sizeof lists[0]; i++)
 		zderef(lists[i]);
-	ZObj *library[] = { tree_folder("Music", music, sizeof music / sizeof music[0]) };
-	ZObj *top[] = { tree_folder("Library", library, 1) };
+	ZObj *library[] = {
+		tree_folder("ZAP.Core.ZDataItem", "Music", music, sizeof music / sizeof music[0])
+	};
+	ZObj *all = select_list("SELECT rowid FROM media WHERE visibleImagesPolicy NOT NULL"
+		" ORDER BY album, title");
+	ZObj *card = select_list("SELECT rowid FROM media WHERE visibleImagesPolicy NOT NULL AND"
+		" implementationName = 'card' ORDER BY album, title");
+	ZObj *videos = select_list("SELECT rowid FROM media WHERE videoPolicy NOT NULL ORDER BY title");
+	ZObj *stores[] = { tree_item(P, "All", all), tree_item(P, "SDCard", card) };
+	ZObj *photos = tree_folder(P, "Photos", stores, 2);
+	zset_i32(photos, "TrackCount", zlist_of(all)->n);
+	ZObj *top[] = {
+		tree_folder("ZAP.Core.ZDataItem", "Library", library, 1), photos,
+		tree_item(P, "Videos", videos)
+	};
+	zderef(all);
+	zderef(card);
+	zderef(videos);
 	ZObj *root = zlist_new("ZAP.Core.ZDataListProxy");
-	zlist_add(root, top[0]);
-	zderef(top[0]);
+	for (size_t i = 0; i < sizeof top / sizeof top[0]; i++) {
+		zlist_add(root, top[i]);
+		zderef(top[i]);
+	}
+	return root;
+}
+
+static ZObj *tree_build(void)
+{
+	ZObj *root = media_tree();
 	ZObj *mixmaster = zmixmaster_tree();    /* mixmaster.c: MixMaster/... */
 	zlist_add(root, mixmaster);
 	zderef(mixmaster);
@@ -601,6 +659,19 @@ static ZObj *item_at(ZObj *list, int i)
 	return v;
 }
 
+/* an item changed: the context that follows it hears it */
+static void item_changed(ZObj *o)
+{
+	ZObj *ctx = field_obj(o, "_observer");
+	if (ctx) {
+		ZObj *ev = zevent_new("ZAP.Core.ZDataChangedEvent");
+		zset_obj(ev, "target", o);
+		zset_obj(ev, "context", ctx);
+		zqueue_post(ev);
+		zderef(ctx);
+	}
+}
+
 /* dst's "list" and "content" get the items of the media list items, in place */
 static void refill(ZObj *dst, ZObj *items)
 {
@@ -621,13 +692,58 @@ static void refill(ZObj *dst, ZObj *items)
 		zderef(list);
 	}
 	zset_i32(dst, "TrackCount", l ? l->n : 0);
-	ZObj *ctx = field_obj(dst, "_observer");
-	if (ctx) {
-		ZObj *ev = zevent_new("ZAP.Core.ZDataChangedEvent");
-		zset_obj(ev, "target", dst);
-		zset_obj(ev, "context", ctx);
-		zqueue_post(ev);
-		zderef(ctx);
+	item_changed(dst);
+}
+
+/* an item's name (a string atom), NULL if it has none */
+static ZObj *name_of(ZObj *o)
+{
+	pthread_mutex_lock(&o->lock);
+	ZField *f = zget(o, zstr("name"));
+	ZObj *name = f && f->type == ZF_STR ? f->v.s : NULL;
+	pthread_mutex_unlock(&o->lock);
+	return name;
+}
+
+/* the item of a list with that name (+1), NULL if there is none */
+static ZObj *item_named(ZObj *list, ZObj *name)
+{
+	for (int i = 0; name; i++) {
+		ZObj *o = item_at(list, i);
+		if (!o || name_of(o) == name)
+			return o;
+		zderef(o);
+	}
+	return NULL;
+}
+
+/* the old tree's lists (of a data list old) get the items of the fresh tree's lists by name, in
+ * place: a collection its items, a folder its items' lists and its count */
+static void refresh(ZObj *old, ZObj *fresh)
+{
+	for (int i = 0; ; i++) {
+		ZObj *n = item_at(fresh, i);
+		if (!n)
+			break;
+		ZObj *o = item_named(old, name_of(n));
+		ZObj *items = field_obj(n, "list"), *content = field_obj(n, "content");
+		int32_t count;
+		if (o && items) {
+			refill(o, items);
+		} else if (o && content) {
+			ZObj *oc = field_obj(o, "content");
+			if (oc)
+				refresh(oc, content);
+			zderef(oc);
+			if (zget_i32(n, "TrackCount", &count)) {
+				zset_i32(o, "TrackCount", count);
+				item_changed(o);
+			}
+		}
+		zderef(items);
+		zderef(content);
+		zderef(o);
+		zderef(n);
 	}
 }
 
@@ -668,33 +784,8 @@ static void changed(int64_t drop_list)
 	}
 	if (!g_root)
 		return;
-	ZObj *fresh = tree_build();
-	ZObj *a = item_at(g_root, 0), *b = item_at(fresh, 0);
-	if (a && b) {                                           /* Library, then Music */
-		ZObj *ac = field_obj(a, "content"), *bc = field_obj(b, "content");
-		zderef(a);
-		zderef(b);
-		a = item_at(ac, 0);
-		b = item_at(bc, 0);
-		zderef(ac);
-		zderef(bc);
-	}
-	ZObj *old_music = a ? field_obj(a, "content") : NULL, *new_music = b ? field_obj(b, "content") : NULL;
-	for (int i = 0; old_music && new_music; i++) {
-		ZObj *o = item_at(old_music, i), *n = item_at(new_music, i);
-		ZObj *items = n ? field_obj(n, "list") : NULL;
-		if (o && items)
-			refill(o, items);
-		zderef(items);
-		zderef(n);
-		if (!o)
-			break;
-		zderef(o);
-	}
-	zderef(old_music);
-	zderef(new_music);
-	zderef(a);
-	zderef(b);
+	ZObj *fresh = media_tree();
+	refresh(g_root, fresh);
 	zderef(fresh);
 }
 
@@ -735,6 +826,7 @@ int32_t NZMediaObject_Delete(void *obj)
 	pthread_mutex_lock(&m_lock);
 	if (zget_i32(o, "libraryID", &id) && id > 0) {
 		n = delete_row(id);
+		zset_i32(o, "deleted", 1);
 	} else {
 		ZObj *list = field_obj(o, "list");
 		for (int i = 0; list; i++) {
@@ -747,7 +839,6 @@ int32_t NZMediaObject_Delete(void *obj)
 		}
 		zderef(list);
 	}
-	zset_i32(o, "deleted", 1);
 	if (n)
 		changed(0);
 	pthread_mutex_unlock(&m_lock);

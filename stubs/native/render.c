@@ -704,6 +704,12 @@ static void image_probe(ZObj *uri, int *valid, int *w, int *h)
 	FILE *f;
 
 	*valid = *w = *h = 0;
+	/* "<set>:<name>" (such as ms-gray:Loading01): an image built into the firmware */
+	const char *u = uri ? zstr_c(uri) : "", *colon = strchr(u, ':');
+	if (!path && colon && colon > u && colon[1] && colon[1] != '/') {
+		*valid = 1;
+		return;
+	}
 	if (!path || stat(path, &st) != 0 || !S_ISREG(st.st_mode)) {
 		free(path);
 		return;

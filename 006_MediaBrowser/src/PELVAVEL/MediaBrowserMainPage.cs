@@ -32,6 +32,25 @@ namespace MediaBrowser.PELVAVEL
         static readonly ZRectangle TitleBounds;
         static readonly ZRectangle StatusBounds;
 
+        static MediaBrowserMainPage()
+        {
+            PhotoLibraryImage = MediaBrowserApp.AlbumArt("photolibrary");
+            PhotoLibraryPath = "Photos";
+            VideoLibraryImage = MediaBrowserApp.AlbumArt("videolibrary");
+            VideoLibraryPath = "Videos";
+
+            HighlightName = "Highlight";
+            ImageName = "Image";
+
+            // the rows of the photo albums page
+            BackgroundBounds = new ZRectangle(1, 1, 178, 118);
+            HighlightBounds = new ZRectangle(1, 1, 178, 118);
+            ImageBounds = new ZRectangle(1, 1, 60, 93);
+            TextBounds = new ZRectangle(67, 33, 112, 57);
+            TitleBounds = new ZRectangle(0, 5, 112, 26);
+            StatusBounds = new ZRectangle(0, 25, 112, 30);
+        }
+
         internal MediaBrowserMainPage()
         {
             DataList = new ValrolioDataListGizmo();

@@ -35,7 +35,7 @@ internal class MediaBrowserPhotoAlbumsPage : MediaBrowserPhotoAlbumsPageGizmo {
 		all.Name = MediaBrowserStrings.AllPhotos;
 		all.Description = MediaBrowserStrings.Photo;
 		all.PluralDescription = MediaBrowserStrings.Photos;
-		all.ContentPath = "zone://store/photos.xml";
+		all.ContentPath = "Photos/All";
 		// Both entries open the same photos page and differ only in ContentPath.
 		all.NextPage = typeof(MediaBrowserPhotosPage);
 		model.Add(all);
@@ -46,14 +46,14 @@ internal class MediaBrowserPhotoAlbumsPage : MediaBrowserPhotoAlbumsPageGizmo {
 		sd.Name = MediaBrowserStrings.SDCardPhotos;
 		sd.Description = MediaBrowserStrings.Photo;
 		sd.PluralDescription = MediaBrowserStrings.Photos;
-		sd.ContentPath = "zone://store/sd-photos.xml";
+		sd.ContentPath = "Photos/SDCard";
 		sd.NextPage = typeof(MediaBrowserPhotosPage);
 		model.Add(sd);
 
 		this.DataList.Model = model;
 
-		this.AttachTo(this.DataList);
-		this.AttachTo(this.Scroller);
+		this.DataList.AttachTo(this);
+		this.Scroller.AttachTo(this);
 	}
 
 	/// <summary>

@@ -123,7 +123,7 @@ namespace Valrolio.Gizmos
 		/// because they don't contain very many graphics (or many with a large scale like Album Art).
 		/// </summary>
 		public static readonly ZString sAlbumArt = FileStructure.pathForAlbumArtImage;
-		public static readonly ZString sThumbnails = @"";
+		public static readonly ZString sThumbnails = @"thumbnails";
 		public static readonly ZString sLogos = FileStructure.pathForLogoImage;
 		public static readonly ZString sPhotos = FileStructure.pathForPhotoImage;
 		public static readonly ZString sAvatars = FileStructure.pathForAvatarImage;

@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace DeviceTests
+{
+	/// <summary>
+	/// Pictures and Videos: the photo library's albums and slideshow (J17), the video library (J18),
+	/// over the stand-in's sample photos and videos.
+	/// </summary>
+	[Collection("device")]
+	public class PicturesTests
+	{
+		/// <value>Pictures and Videos in the launcher, its main page</value>
+		const string ToPictures="wait 3000\nHome\nwait 500\nwheel +3\nSelect\nwait 3000\n";
+
+		[Fact]
+		public void AlbumsCountTheirPhotosAndTheSlideshowMovesOnAndKeepsItsDelay()
+		{
+			// Photo library -> All photos -> the first photo's slideshow; then the drawer's slideshow
+			// options: show each photo 10 s
+			string script=ToPictures+"screen\nSelect\nwait 2000\nscreen\nSelect\nwait 2000\nSelect\nwait 1500\nscreen\nwait 4500\nscreen\n"
+				+"Left\nwait 1000\nwheel +1\nSelect\nwait 1000\nSelect\nwait 1000\nwheel +2\nSelect\nwait 1500\nscreen\n";
+			string registry="";
+			DeviceRun run=DeviceRun.Start(script,quit: false,timeoutMs: 90000,inspect: root => registry=File.ReadAllText(Path.Combine(root,"zsm","registry.txt")));
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			// 4 photos (#10), 2 videos (#12); All photos 4, SD card photos 2
+			Assert.Contains("text \"4 [MediaBrowser.zsb #10]\"",screens[0]);
+			Assert.Contains("text \"2 [MediaBrowser.zsb #12]\"",screens[0]);
+			Assert.Contains("text \"4 [MediaBrowser.zsb #10]\" [70,",screens[1]);
+			Assert.Contains("text \"2 [MediaBrowser.zsb #10]\" [70,",screens[1]);
+			// the slideshow's title: the first photo, then another after the 3 s delay
+			Assert.Contains("text \"Harbour at Dawn\" [0,40",screens[2]);
+			Assert.DoesNotContain("text \"Harbour at Dawn\" [0,40",screens[3]);
+			Assert.Matches("text \"(The Old Pier|Beach)\" \\[0,40",screens[3]);
+			Assert.Contains("MediaBrowser.Slideshow.Delay=10",registry);
+		}
+
+		[Fact]
+		public void TheVideosAreListedAndARemovedVideoIsGone()
+		{
+			// Video library; the drawer's Remove video on the first (Boat Trip)
+			string script=ToPictures+"wheel +1\nSelect\nwait 2000\nscreen\nLeft\nwait 1000\nSelect\nwait 2000\nscreen\n";
+			DeviceRun run=DeviceRun.Start(script,quit: false,timeoutMs: 90000);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			Assert.Contains("text \"Boat Trip\"",screens[0]);
+			Assert.Contains("text \"City Lights\"",screens[0]);
+			Assert.DoesNotContain("text \"Boat Trip\"",screens[1]);
+			Assert.Contains("text \"City Lights\"",screens[1]);
+		}
+	}
+}
