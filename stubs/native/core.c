@@ -533,6 +533,8 @@ char *zuri_path(const char *uri)
 	if (!uri) return NULL;
 	const char *rest;
 	const char *sub;
+	/* an applet's folder put before a full asset URI ("asset:/A/asset:/B/x.png") names that one */
+	if (strncmp(uri, "asset:", 6) == 0 && strstr(uri + 6, "asset:/")) uri = strstr(uri + 6, "asset:/");
 	if (strncmp(uri, "asset:", 6) == 0) { rest = uri + 6; sub = "assets/"; }
 	else if (strncmp(uri, "zsm:", 4) == 0) { rest = uri + 4; sub = "zsm/"; }
 	else if (strncmp(uri, "file:", 5) == 0) { rest = uri + 5; sub = ""; }

@@ -1998,14 +1998,18 @@ int32_t NZDataListProxy_GetUpdate(void *list, int32_t *update, int32_t *pos, int
 	return found;
 }
 
+/* a list that loads its items (zobj.h) has its status in "dataStatus"; the others are Ready */
 int32_t NZDataListProxy_GetDataStatus(void *list)
 {
-	(void)list;
-	return 3; /* ZDataStatus.Ready */
+	int32_t status;
+	return zget_i32(list, "dataStatus", &status) ? status : 3; /* ZDataStatus.Ready */
 }
 
+/* a list that loads starts loading; the status after the refresh */
 int32_t NZDataListProxy_Refresh(void *list)
 {
-	(void)list;
-	return 0;
+	ZField *f = zvalid(list) ? zget(list, zstr("_refresh")) : NULL;
+	if (f && f->type == ZF_OBJ && f->v.o && f->v.o->data)
+		return ((int32_t (*)(ZObj *))f->v.o->data)(list);
+	return NZDataListProxy_GetDataStatus(list);
 }

@@ -571,6 +571,9 @@ static ZObj *tree_build(void)
 	ZObj *mixmaster = zmixmaster_tree();    /* mixmaster.c: MixMaster/... */
 	zlist_add(root, mixmaster);
 	zderef(mixmaster);
+	ZObj *catalog = zcatalog_tree();        /* catalog.c: Catalog/Music */
+	zlist_add(root, catalog);
+	zderef(catalog);
 	return root;
 }
 

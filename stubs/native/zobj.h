@@ -123,5 +123,12 @@ void zdevice_event(const char *what, int on, int value);
 int zdevice_display_on(void);
 /* a data list changed (update: Insert 0, Delete 1, Replace 2, at pos, n items): its reader hears it */
 void zdatalist_changed(ZObj *list, int update, int pos, int n);
+/* a data list that loads its items keeps its ZDataStatus in the i32 field "dataStatus" (Ready
+ * when absent); its Refresh calls the function that is the data of the object in its field
+ * "_refresh" (int32_t fn(ZObj *list), giving the new status) */
+
+/* --- added by catalog (catalog.c) --- */
+/* the data tree's Catalog folder: Catalog/Music, the music catalog (+1) */
+ZObj *zcatalog_tree(void);
 
 #endif

@@ -3,12 +3,14 @@
 // update service of ObbeNia (Updates/Polling.aspx, Updates/Recovery.aspx) and the services
 // login (Auth/Login, for the data's account), the ratings service (Music/SetRatings keeps the
 // ratings posted to it, Music/GetRatings answers them) and the services that only need a plain
-// answer (the WiFi network check, the location lookup). Every answer comes
+// answer (the WiFi network check, the location lookup), and the music catalog of Get More Music
+// (its categories, albums by artist, the tracks' files). Every answer comes
 // from its data file; it listens on http://127.0.0.1:<port>/ only and logs each request.
 //   Usage: ServiceReplacement <port> [data file, default services.xml beside the program]
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Xml;
@@ -76,6 +78,7 @@ namespace ServiceReplacement
 			XmlElement service=_data.DocumentElement.SelectSingleNode("*[@path='" + path.Replace("'","") + "']") as XmlElement;
 			if (service!=null && service.Name=="ratings") return Ratings(service,request,response);
 			if (service!=null && service.Name=="playlists") return MakePlaylist(request,response);
+			if (service!=null && service.Name=="catalog") return Catalog(path,request,response);
 			if (service!=null && service.Name=="route") return Route(service,ParseZInfo(zinfo),response);
 			if (service!=null && service.Name=="update") return Update(service,ParseZInfo(zinfo),response);
 			if (service!=null && service.Name=="ok") return Ok(service,request);
@@ -222,6 +225,54 @@ namespace ServiceReplacement
 			posted.LoadXml(body);
 			if (!posted.DocumentElement.HasAttribute("ID")) posted.DocumentElement.SetAttribute("ID","PL" + System.Threading.Interlocked.Increment(ref _playlists));
 			return Body(response,"text/xml",posted.DocumentElement.OuterXml);
+		}
+
+		// --- the music catalog ---
+		// GetCategory?id= answers the category with its items, a category among them without its
+		// own; SearchAlbums?artist=&exact= the album categories of that artist (exact=1 the whole
+		// name, else a part, any case) with their tracks; GetMedia?id= a track's tiny file. A track
+		// ref is the track of that id; every track answered gets its file as its uri.
+		private string Catalog(string path,HttpListenerRequest request,HttpListenerResponse response)
+		{
+			XmlElement catalog=(XmlElement)_data.SelectSingleNode("/services/catalog[category]");
+			string id=request.QueryString["id"] ?? "";
+			XmlElement answer=null;
+			foreach(XmlElement e in catalog.SelectNodes(".//*[@id]"))
+			{
+				if (e.GetAttribute("id")==id) answer=e;
+			}
+			if (path.EndsWith("/GetMedia") && answer!=null && answer.Name=="track") return Body(response,"audio/mpeg","ID3 " + id);
+			if (path.EndsWith("/SearchAlbums"))
+			{
+				string artist=(request.QueryString["artist"] ?? "").ToLowerInvariant();
+				bool exact=request.QueryString["exact"]=="1";
+				answer=_data.CreateElement("albums");
+				foreach(XmlElement album in catalog.SelectNodes(".//category[@album='1']"))
+				{
+					string by=album.GetAttribute("description").ToLowerInvariant();
+					if (artist.Length>0 && (exact ? by==artist : by.Contains(artist))) answer.AppendChild(album.CloneNode(true));
+				}
+			}
+			else if (path.EndsWith("/GetCategory") && answer!=null && answer.Name=="category")
+			{
+				answer=(XmlElement)answer.CloneNode(true);
+				foreach(XmlElement item in answer.SelectNodes("category")) item.InnerXml="";
+			}
+			else
+			{
+				response.StatusCode=404;
+				return null;
+			}
+			foreach(XmlElement track in new System.Collections.Generic.List<XmlNode>(answer.SelectNodes(".//track[@ref]").Cast<XmlNode>()))
+			{
+				string trackID=track.GetAttribute("ref");
+				foreach(XmlElement e in catalog.SelectNodes(".//track[@id]"))
+				{
+					if (trackID.Length>0 && e.GetAttribute("id")==trackID) track.ParentNode.ReplaceChild(e.CloneNode(true),track);
+				}
+			}
+			foreach(XmlElement track in answer.SelectNodes(".//track")) track.SetAttribute("uri",_base + "Yahoo/Music/GetMedia?id=" + Uri.EscapeDataString(track.GetAttribute("id")));
+			return Body(response,"text/xml",answer.OuterXml);
 		}
 
 		private static string Body(HttpListenerResponse response,string contentType,string body)

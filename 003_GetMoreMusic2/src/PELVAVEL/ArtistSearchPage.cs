@@ -19,7 +19,7 @@ namespace GetMoreMusic2.PELVAVEL {
 
 		internal readonly DataListGizmo MatchList = new DataListGizmo();
 
-		private static readonly ZString _k5 = GetMoreMusicStrings.SearchArtists;
+		private static readonly ZString _k5 = "selection.png";
 
 		internal readonly ValrolioScrollbarGizmo ScrollerBar = new ValrolioScrollbarGizmo();
 
