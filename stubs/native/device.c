@@ -6,8 +6,7 @@
  *   NZTemperature_*, NZFMTransmitter_*, NZBatteryChangeHandler_*, NZGraphics_*, NZ_CardFormat,
  *   ValrolioStorageCard_*; NZStorageManager_*, NZStorageSection_*, NZStorageFile_*,
  *   NZStorageAllocation_*, ValrolioAutoDelete_*; NZMediaManager_*; NZSoundManager_*,
- *   NZVolume_*, NZAudioIOManager_*; NZLicenseManager_InitClockSet,
- *   NZDownloadManager_Instance; NZWiFi_*,
+ *   NZVolume_*, NZAudioIOManager_*; NZLicenseManager_InitClockSet; NZWiFi_*,
  *   NZWiFiAccessPoint_*, NZWiFiNetwork_*, NZWiFiNetworkList_*; NZMediaRecorder_*,
  *   NZCardMediaImpl_*.
  *
@@ -1432,7 +1431,7 @@ void NZAudioIOManager_SetPreset(int32_t id)
 /* singletons asked for at start-up                                                            */
 /* ------------------------------------------------------------------------------------------ */
 
-static ZObj *g_downloads, *g_recorder, *g_cardmedia;
+static ZObj *g_recorder, *g_cardmedia;
 static int g_clock_set;
 
 /* +1 reference to a lazily made singleton */
@@ -1444,11 +1443,6 @@ static ZObj *singleton(ZObj **slot, const char *type)
 	ZObj *r = zref(*slot);
 	pthread_mutex_unlock(&g_lock);
 	return r;
-}
-
-ZObj *NZDownloadManager_Instance(void)
-{
-	return singleton(&g_downloads, "ZAP.Download.ZDownloadManager");
 }
 
 /* the licence clock is set from the system clock */

@@ -78,10 +78,10 @@ static ZObj *g_mm;                              /* the NZMixMaster_Instance hand
 static ZObj *g_db;                              /* SQLiteDatabase of mixmaster.db */
 static ZObj **g_tracks;                         /* the mix media objects of the run */
 static int g_ntracks;
-/* the tree's lists: Download Explicit, Recommendation, MixList, Pending the same, Failures */
+/* the tree's items of the lists: Download Explicit, Recommendation, MixList, Pending the same,
+ * Failures (a ZMixMasterFailuresItem) */
 enum { L_DOWNLOAD = 0, L_PENDING = 3, L_FAILURES = 6, L_COUNT = 7 };
-static ZObj *g_lists[L_COUNT];
-static ZObj *g_failures_item;
+static ZObj *g_leaf[L_COUNT];
 
 static const char SCHEMA[] =
 	"CREATE TABLE IF NOT EXISTS request (type TEXT, obj TEXT, value TEXT, title TEXT,"
@@ -137,30 +137,38 @@ static int64_t now_s(void)
 }
 
 /* the sample content: tab-separated lines
- *   request <type> <obj> <value> <title> <artist> <album> <source> <realm>  */
+ *   request <type> <obj> <value> <title> <artist> <album> <source> <realm>
+ *   failure <requestType> <errorType> <resultCode> <title> <artist> <album> <type> <obj> <value>
+ *           <realm>  */
 static void load_sample(void)
 {
 	char path[PATH_MAX], line[1024];
-	int n = 0;
+	int n = 0, failed = 0;
 	snprintf(path, sizeof path, "%s/sample/downloads.txt", zroot());
 	FILE *f = fopen(path, "r");
 	if (!f)
 		return;
 	while (fgets(line, sizeof line, f)) {
-		char *col[9] = { 0 };
-		int k = ztab_split(line, col, 9);
-		if (!col[0][0] || col[0][0] == '#' || strcmp(col[0], "request") || k < 9)
-			continue;
-		const char *v[9];
-		for (int i = 1; i < 9; i++)
+		char *col[11] = { 0 };
+		int k = ztab_split(line, col, 11);
+		const char *v[11];
+		for (int i = 1; i < k; i++)
 			v[i] = col[i][0] ? col[i] : NULL;
-		mm_done(mm_prepare("INSERT INTO request (type, obj, value, title, artist, album, source,"
-			" realm, touched) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?)", "ccccccccl", v[1], v[2], v[3],
-			v[4], v[5], v[6], v[7], v[8], now_s()));
-		n++;
+		if (!strcmp(col[0], "request") && k >= 9) {
+			mm_done(mm_prepare("INSERT INTO request (type, obj, value, title, artist, album,"
+				" source, realm, touched) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?)", "ccccccccl", v[1],
+				v[2], v[3], v[4], v[5], v[6], v[7], v[8], now_s()));
+			n++;
+		} else if (!strcmp(col[0], "failure") && k >= 11) {
+			mm_done(mm_prepare("INSERT INTO failure (requestType, errorType, resultCode, title,"
+				" artist, album, savedType, savedObj, savedValue, realm)"
+				" VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?)", "iiiccccccc", atoi(col[1]), atoi(col[2]),
+				atoi(col[3]), v[4], v[5], v[6], v[7], v[8], v[9], v[10]));
+			failed++;
+		}
 	}
 	fclose(f);
-	zlog("mixmaster: %d pending requests from %s", n, path);
+	zlog("mixmaster: %d pending requests, %d failures from %s", n, failed, path);
 }
 
 static void mm_init(void)
@@ -207,19 +215,18 @@ static ZObj *metadata(ZObj *title, ZObj *artist, ZObj *album, int recommend, ZOb
 	return md;
 }
 
-/* a list's items replaced by the given ones (taken over) */
-static void list_set(ZObj *list, ZObj **items, int n)
+/* a tree item's content: a new list of the given items (taken over); a list read before keeps
+ * its items, as its proxy keeps its count */
+static void list_set(ZObj *leaf, ZObj **items, int n)
 {
-	ZList *l = zlist_of(list);
-	pthread_mutex_lock(&list->lock);
-	ZObj **old = l->items;
-	int nold = l->n;
-	l->items = items;
-	l->n = l->cap = n;
-	pthread_mutex_unlock(&list->lock);
-	for (int i = 0; i < nold; i++)
-		zderef(old[i]);
-	free(old);
+	ZObj *list = zlist_new("ZAP.Core.ZDataListProxy");
+	for (int i = 0; i < n; i++) {
+		zlist_add(list, items[i]);
+		zderef(items[i]);
+	}
+	free(items);
+	zset_obj(leaf, "content", list);
+	zderef(list);
 }
 
 typedef struct Items { ZObj **v; int n; } Items;
@@ -299,7 +306,7 @@ static void refresh(void)
 		"ZAP.MixMaster.ZMixMasterFailedAlbumItem", "ZAP.MixMaster.ZMixMasterFailedMixListItem",
 		"ZAP.MixMaster.ZMixMasterFailedPlaylistItem" };
 	Items lists[L_COUNT] = { { 0 } };
-	if (!g_lists[0])
+	if (!g_leaf[0])
 		return;
 	pthread_mutex_lock(&mm_lock);
 	ZObj *st = mm_prepare("SELECT rowid, type, recommendationType FROM request ORDER BY touched",
@@ -324,7 +331,6 @@ static void refresh(void)
 		zderef(r);
 	}
 	zderef(st);
-	pthread_mutex_unlock(&mm_lock);
 	ZObj *downloads = NZDownloadManager_GetTasksByType(NULL, zstr("MixMaster"));
 	ZList *dl = zlist_of(downloads);
 	for (int i = 0; dl && i < dl->n; i++) {
@@ -355,9 +361,10 @@ static void refresh(void)
 		zderef(mo);
 	}
 	zderef(downloads);
+	zset_i32(g_leaf[L_FAILURES], "FailureCount", lists[L_FAILURES].n);
 	for (int i = 0; i < L_COUNT; i++)
-		list_set(g_lists[i], lists[i].v, lists[i].n);
-	zset_i32(g_failures_item, "FailureCount", lists[L_FAILURES].n);
+		list_set(g_leaf[i], lists[i].v, lists[i].n);
+	pthread_mutex_unlock(&mm_lock);
 }
 
 /* download.c: the downloads changed */
@@ -371,17 +378,18 @@ static ZObj *tree_item(const char *type, const char *name, ZObj *content)
 	ZObj *o = zobj_new(ZK_OTHER, type, NULL, NULL);
 	zset_str(o, "name", zstr(name));
 	zset_str(o, "label", zstr(name));
-	zset_obj(o, "content", content);
+	if (content)
+		zset_obj(o, "content", content);
 	return o;
 }
 
-static ZObj *folder(const char *name, ZObj **lists, const char **names, int n)
+static ZObj *folder(const char *name, ZObj **leaves)
 {
+	static const char *kinds[] = { "Explicit", "Recommendation", "MixList" };
 	ZObj *content = zlist_new("ZAP.Core.ZDataListProxy");
-	for (int i = 0; i < n; i++) {
-		ZObj *item = tree_item("ZAP.Core.ZDataItem", names[i], lists[i]);
-		zlist_add(content, item);
-		zderef(item);
+	for (int i = 0; i < 3; i++) {
+		leaves[i] = tree_item("ZAP.Core.ZDataItem", kinds[i], NULL);
+		zlist_add(content, leaves[i]);
 	}
 	ZObj *o = tree_item("ZAP.Core.ZDataItem", name, content);
 	zderef(content);
@@ -391,27 +399,29 @@ static ZObj *folder(const char *name, ZObj **lists, const char **names, int n)
 /* the data tree's MixMaster folder (+1), for media.c's tree */
 ZObj *zmixmaster_tree(void)
 {
-	static const char *kinds[] = { "Explicit", "Recommendation", "MixList" };
+	static ZObj *tree;
 	mm();
 	pthread_mutex_lock(&mm_lock);
-	for (int i = 0; i < L_COUNT; i++)
-		if (!g_lists[i])
-			g_lists[i] = zlist_new("ZAP.Core.ZDataListProxy");
-	if (!g_failures_item)
-		g_failures_item = tree_item("ZAP.MixMaster.ZMixMasterFailuresItem", "Failures",
-			g_lists[L_FAILURES]);
+	if (tree) {
+		pthread_mutex_unlock(&mm_lock);
+		return zref(tree);
+	}
+	ZObj *items[] = { folder("Download", g_leaf + L_DOWNLOAD),
+		folder("Pending", g_leaf + L_PENDING),
+		g_leaf[L_FAILURES] = tree_item("ZAP.MixMaster.ZMixMasterFailuresItem", "Failures", NULL) };
+	zref(items[2]);
 	pthread_mutex_unlock(&mm_lock);
 	refresh();
-	ZObj *items[] = { folder("Download", g_lists + L_DOWNLOAD, kinds, 3),
-		folder("Pending", g_lists + L_PENDING, kinds, 3), zref(g_failures_item) };
 	ZObj *content = zlist_new("ZAP.Core.ZDataListProxy");
 	for (int i = 0; i < 3; i++) {
 		zlist_add(content, items[i]);
 		zderef(items[i]);
 	}
-	ZObj *o = tree_item("ZAP.Core.ZDataItem", "MixMaster", content);
+	pthread_mutex_lock(&mm_lock);
+	tree = tree_item("ZAP.Core.ZDataItem", "MixMaster", content);
+	pthread_mutex_unlock(&mm_lock);
 	zderef(content);
-	return o;
+	return zref(tree);
 }
 
 /* ------------------------------------------------------------------------------------------ */
@@ -823,7 +833,13 @@ void zmixmaster_download_done(ZObj *download)
 	ZField *f = zget(download, zstr("MediaObject"));
 	if (f && f->type == ZF_OBJ)
 		o = zref(f->v.o);
+	f = zget(download, zstr("name"));
+	const char *name = f && f->type == ZF_STR ? zstr_c(f->v.s) : "";
 	pthread_mutex_unlock(&download->lock);
+	/* the worker links a download to its object when it sees it added, which may come later:
+	 * MixMaster names its downloads "MixMaster:<track ID>" */
+	if (!o && !strncmp(name, "MixMaster:", 10) && (o = lookup("trackID", 1, zstr(name + 10))))
+		zset_obj(download, "MediaObject", o);
 	if (!o || !(md = md_of(o))) {
 		zderef(o);
 		return;
@@ -845,4 +861,14 @@ void zmixmaster_download_done(ZObj *download)
 			(long long)row);
 	}
 	zderef(o);
+}
+
+/* the licence ID a downloaded song's file carries: the stand-in's files carry none (Z_ENOENT),
+ * so a download keeps the licence ID its track had */
+int32_t NZMimeTypes_GetLicenseIdFromSong(void *uri, void **licenseID)
+{
+	(void)uri;
+	if (licenseID)
+		*licenseID = NULL;
+	return Z_ENOENT;
 }

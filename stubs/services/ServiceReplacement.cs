@@ -77,6 +77,7 @@ namespace ServiceReplacement
 			if (service!=null && service.Name=="update") return Update(service,ParseZInfo(zinfo),response);
 			if (service!=null && service.Name=="ok") return Ok(service,request);
 			if (service!=null && service.Name=="login") return Login(service,request,response);
+			if (IsTracks(path)) return Tracks(path,request,response);
 			if (IsPortal(request.Url.AbsolutePath)) return Body(response,"text/html","<html><body>User portal " + path + "</body></html>");
 			response.StatusCode=404;
 			return null;
@@ -177,6 +178,33 @@ namespace ServiceReplacement
 			response.Headers.Add("X-ZSI-Result",service.GetAttribute(auth==null ? "required" : "failed"));
 			return null;
 		}
+		// ---- The music downloads (J9): the downloadable tracks and their files ----
+
+		private XmlElement TracksService(string path)
+		{
+			return _data.DocumentElement.SelectSingleNode("tracks[@path='" + path.Replace("'","") + "' or @file='" + path.Replace("'","") + "']") as XmlElement;
+		}
+		private bool IsTracks(string path)
+		{
+			return TracksService(path)!=null;
+		}
+		// A known trackId answers its zsi:Track (at the track service's path) or its file (at the
+		// file path); an unknown one a 404 whose X-ZSI-Result is the notFound code.
+		private string Tracks(string path,HttpListenerRequest request,HttpListenerResponse response)
+		{
+			XmlElement service=TracksService(path);
+			string id=request.QueryString["trackId"] ?? "";
+			XmlElement track=service.SelectSingleNode("track[@id='" + id.Replace("'","") + "']") as XmlElement;
+			if (track==null)
+			{
+				response.StatusCode=404;
+				response.Headers.Add("X-ZSI-Result",service.GetAttribute("notFound"));
+				return null;
+			}
+			if (path==service.GetAttribute("file")) return Body(response,"audio/mpeg",track.GetAttribute("file"));
+			return Body(response,"text/xml",((XmlElement)track.SelectSingleNode("*")).OuterXml);
+		}
+
 		private static string Body(HttpListenerResponse response,string contentType,string body)
 		{
 			response.ContentType=contentType;

@@ -121,6 +121,9 @@ namespace LibraryBrowser2.PELVAVEL
             genres.IsCollection = true;
             genres.MediaListName = LibraryBrowserStrings.AllGenres;
             mainList.Add(genres);
+            ValrolioDownloadManagerLibraryDataItem downloads = new ValrolioDownloadManagerLibraryDataItem();
+            downloads.IsCollection = true;
+            mainList.Add(downloads);
             // The model is set after all six entries are added, so the list is built complete
             // before it is attached to the page.
             DataList.Model = mainList;

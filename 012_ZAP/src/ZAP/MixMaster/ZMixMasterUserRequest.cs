@@ -940,7 +940,7 @@ namespace ZAP.MixMaster
                                                        errorType,
                                                        resultCode,
                                                        titleResult, artistResult, albumResult,
-                                                       objResult, value, typeResult, realm);
+                                                       typeResult, objResult, value, realm);
                 }
             }
             else {

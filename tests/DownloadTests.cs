@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace DeviceTests
+{
+	/// <summary>
+	/// The download queue (J9): the sample content's pending requests (Glass Garden, known to the
+	/// service replacement; Static Rain, unknown to it) and past failure (Copper Sky, the device was
+	/// full), in Music's download manager; the failure retried; the requests done by the MixMaster
+	/// worker once a network is joined, the downloads in the library, the unknown track a failure.
+	/// </summary>
+	[Collection("device")]
+	public class DownloadTests : IClassFixture<ServiceReplacementFixture>
+	{
+		private ServiceReplacementFixture _services;
+
+		public DownloadTests(ServiceReplacementFixture services)
+		{
+			_services=services;
+		}
+
+		/// <returns>the script lines that type a word on the network key's wheel keyboard (it starts on "a")</returns>
+		private static string Type(string word)
+		{
+			string script="";
+			char at='a';
+			foreach (char c in word)
+			{
+				script+="wheel "+(c-at>0 ? "+" : "")+(c-at)+"\nSelect\n";
+				at=c;
+			}
+			return script.Replace("wheel 0\n","");
+		}
+
+		[Fact]
+		public void QueuedDownloadsCompleteIntoTheLibraryAndAFailureIsRetried()
+		{
+			// Music, its download manager (the last row), "Unable to download" (after the two
+			// pending songs), the failure's drawer, Retry
+			string script="wait 3000\nHome\nwait 800\nSelect\nwait 4000\nwheel +6\nwait 500\nSelect\nwait 4000\nscreen\n"
+				+"wheel +2\nwait 500\nSelect\nwait 4000\nscreen\nLeft\nwait 3000\nscreen\nSelect\nwait 3000\n"
+				// Get More Music asks for a network: HomeNet with its key; the worker's first sync
+				// comes a minute after the connect
+				+"Home\nwait 800\nwheel +2\nwait 300\nSelect\nwait 3000\nSelect\nwait 2000\n"+Type("sunflower")+"Right\nwait 4000\nscreen\nwait 85000\n"
+				// Music again (on the download manager's row): Songs, then the download manager's
+				// "Unable to download"
+				+"Home\nwait 800\nwheel -2\nwait 500\nSelect\nwait 4000\nwheel -2\nwait 500\nSelect\nwait 4000\nscreen\n"
+				+"Back\nwait 2000\nwheel +2\nwait 500\nSelect\nwait 4000\nwheel +2\nwait 500\nSelect\nwait 4000\nscreen\n";
+			DeviceRun run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\nService.connect.delay=100000\n",quit: false,timeoutMs: 300000);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			string log=_services.Log;
+			// the queue before a network: the two pending songs and one failure
+			Assert.Contains("mixmaster: 2 pending requests, 1 failures",run.Output);
+			Assert.Contains("text \"Glass Garden\"",screens[0]);
+			Assert.Contains("text \"Static Rain\"",screens[0]);
+			Assert.Contains("text \"1 [LibraryBrowser2.zsb #33]\"",screens[0]);
+			// the failure with its reason (the device was full), its drawer's Retry, retried
+			Assert.Contains("text \"Copper Sky\"",screens[1]);
+			Assert.Contains("text \"[LibraryBrowser2.zsb #93]\"",screens[1]);
+			Assert.Contains("text \"[LibraryBrowser2.zsb #75]\"",screens[2]);
+			Assert.Contains("mixmaster: retry of failure 1 queued",run.Output);
+			Assert.Contains("wifi: joined HomeNet",run.Output);
+			// the worker asks the service for each queued track and downloads the known ones
+			Assert.Contains("GET /Yahoo/Music/GetDownloadableTrack?trackId=T1001&src=gmd -> 200",log);
+			Assert.Contains("GET /Yahoo/Music/GetTrackFile?trackId=T1001&src=gmd -> 200",log);
+			Assert.Contains("download: MixMaster:T1001 done",run.Output);
+			Assert.Contains("mixmaster: \"Glass Garden\" is in the library",run.Output);
+			Assert.Contains("GET /Yahoo/Music/GetTrackFile?trackId=T1003 -> 200",log);
+			Assert.Contains("download: MixMaster:T1003 done",run.Output);
+			Assert.Contains("mixmaster: \"Copper Sky\" is in the library",run.Output);
+			// the unknown track is a failure
+			Assert.Contains("GET /Yahoo/Music/GetDownloadableTrack?trackId=T1002&src=gmd -> 404",log);
+			Assert.Contains("mixmaster: failed TrackRequest T1002",run.Output);
+			// the downloads are songs of the library; the failures list has the new failure only
+			Assert.Contains("text \"Glass Garden\"",screens[4]);
+			Assert.Contains("text \"Copper Sky\"",screens[4]);
+			Assert.Contains("text \"Neon Avenue\"",screens[4]);
+			Assert.Contains("text \"Static Rain\"",screens[5]);
+			Assert.Contains("text \"[LibraryBrowser2.zsb #88]\"",screens[5]);
+			Assert.DoesNotContain("Copper Sky",screens[5]);
+		}
+	}
+}
