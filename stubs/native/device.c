@@ -6,8 +6,7 @@
  *   NZTemperature_*, NZFMTransmitter_*, NZBatteryChangeHandler_*, NZGraphics_*, NZ_CardFormat,
  *   ValrolioStorageCard_*; NZStorageManager_*, NZStorageSection_*, NZStorageFile_*,
  *   NZStorageAllocation_*, ValrolioAutoDelete_*; NZMediaManager_*; NZSoundManager_*,
- *   NZVolume_*, NZAudioIOManager_*; NZLicenseManager_InitClockSet,
- *   NZDownloadManager_Instance; NZWiFi_*,
+ *   NZVolume_*, NZAudioIOManager_*; NZLicenseManager_InitClockSet; NZWiFi_*,
  *   NZWiFiAccessPoint_*, NZWiFiNetwork_*, NZWiFiNetworkList_*; NZMediaRecorder_*,
  *   NZCardMediaImpl_*.
  *
@@ -1432,7 +1431,7 @@ void NZAudioIOManager_SetPreset(int32_t id)
 /* singletons asked for at start-up                                                            */
 /* ------------------------------------------------------------------------------------------ */
 
-static ZObj *g_downloads, *g_recorder, *g_cardmedia;
+static ZObj *g_recorder, *g_cardmedia;
 static int g_clock_set;
 
 /* +1 reference to a lazily made singleton */
@@ -1444,11 +1443,6 @@ static ZObj *singleton(ZObj **slot, const char *type)
 	ZObj *r = zref(*slot);
 	pthread_mutex_unlock(&g_lock);
 	return r;
-}
-
-ZObj *NZDownloadManager_Instance(void)
-{
-	return singleton(&g_downloads, "ZAP.Download.ZDownloadManager");
 }
 
 /* the licence clock is set from the system clock */
@@ -1998,14 +1992,18 @@ int32_t NZDataListProxy_GetUpdate(void *list, int32_t *update, int32_t *pos, int
 	return found;
 }
 
+/* a list that loads its items (zobj.h) has its status in "dataStatus"; the others are Ready */
 int32_t NZDataListProxy_GetDataStatus(void *list)
 {
-	(void)list;
-	return 3; /* ZDataStatus.Ready */
+	int32_t status;
+	return zget_i32(list, "dataStatus", &status) ? status : 3; /* ZDataStatus.Ready */
 }
 
+/* a list that loads starts loading; the status after the refresh */
 int32_t NZDataListProxy_Refresh(void *list)
 {
-	(void)list;
-	return 0;
+	ZField *f = zvalid(list) ? zget(list, zstr("_refresh")) : NULL;
+	if (f && f->type == ZF_OBJ && f->v.o && f->v.o->data)
+		return ((int32_t (*)(ZObj *))f->v.o->data)(list);
+	return NZDataListProxy_GetDataStatus(list);
 }
