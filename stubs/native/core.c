@@ -21,6 +21,7 @@
 #define Z_INVALIDARG (-4)
 
 void (*zfield_changed_hook)(ZObj *o, ZObj *name) = NULL;
+void (*zlog_upload_hook)(ZObj *log, ZObj *line) = NULL;
 void (*zreset_defaults_hook)(void) = NULL;
 
 /* ------------------------------------------------------------------------------------------ */
@@ -639,6 +640,16 @@ static void field_changed(ZObj *o, ZObj *name)
 {
 	if (o->kind == ZK_REGISTRY && zfield_changed_hook)
 		zfield_changed_hook(o, name);
+	ZField *f = o->kind == ZK_OTHER ? zget(o, zstr("_onset")) : NULL;
+	if (f && f->type == ZF_OBJ && f->v.o && f->v.o->data)
+		((ZFieldSetFn)f->v.o->data)(o, name);
+}
+
+void zwatch_fields(ZObj *o, ZFieldSetFn fn)
+{
+	ZObj *w = zobj_new(ZK_OTHER, NULL, (void *)fn, NULL);
+	zset_obj(o, "_onset", w);
+	zderef(w);
 }
 
 void NZObject_Ref(ZObj *o)
@@ -2057,6 +2068,9 @@ void NZLog_Post(ZObj *log, int32_t id, ZObj *message)
 	ZObj *name = NULL;
 	if (zvalid(log)) NZObject_GetStringField(log, zstr("name"), &name);
 	zlog("log %s [%s] %s", zstr_c(name), idn, zstr_c(message));
+	int32_t upload = 0;
+	if (zlog_upload_hook && zget_i32(log, "upload", &upload) && upload)
+		zlog_upload_hook(log, message);
 }
 
 void NZLog_Log(int32_t id, ZObj *message)

@@ -1691,6 +1691,7 @@ int32_t NZWiFi_Connect(ZObj *w, ZObj *ap)
 	}
 	zlog("wifi: joined %s", n->essid);
 	zset_i32(ap, "auth", n->auth);
+	zset_str(ap, "ipAddress", zstr("192.168.1.23"));       /* the device's address there */
 	zset_i32(w, "connected", 1);
 	zset_i32(w, "configured", 1);
 	zset_i32(w, "signal", n->signal);
@@ -1998,14 +1999,35 @@ int32_t NZDataListProxy_GetUpdate(void *list, int32_t *update, int32_t *pos, int
 	return found;
 }
 
+/* ZDataStatus: Ready, or the "_status" of a list that loads */
 int32_t NZDataListProxy_GetDataStatus(void *list)
 {
-	(void)list;
-	return 3; /* ZDataStatus.Ready */
+	int32_t status = 3; /* ZDataStatus.Ready */
+	if (zvalid(list) && !zget_i32(list, "_status", &status))
+		status = 3;
+	return status;
 }
 
+void zdatalist_loads(ZObj *list, ZDataRefreshFn fn)
+{
+	ZObj *r = zobj_new(ZK_OTHER, NULL, (void *)fn, NULL);
+	zset_obj(list, "_refresh", r);
+	zderef(r);
+}
+
+/* a list that loads loads again; the status after the call */
 int32_t NZDataListProxy_Refresh(void *list)
 {
-	(void)list;
-	return 0;
+	ZObj *r = NULL;
+	if (!zvalid(list))
+		return 0;
+	pthread_mutex_lock(&((ZObj *)list)->lock);
+	ZField *f = zget(list, zstr("_refresh"));
+	if (f && f->type == ZF_OBJ)
+		r = zref(f->v.o);
+	pthread_mutex_unlock(&((ZObj *)list)->lock);
+	if (r && r->data)
+		((ZDataRefreshFn)r->data)(list);
+	zderef(r);
+	return NZDataListProxy_GetDataStatus(list);
 }

@@ -571,6 +571,7 @@ static ZObj *tree_build(void)
 	ZObj *mixmaster = zmixmaster_tree();    /* mixmaster.c: MixMaster/... */
 	zlist_add(root, mixmaster);
 	zderef(mixmaster);
+	zlist_add(root, zradio_tree());         /* radio.c: Radio/... */
 	return root;
 }
 

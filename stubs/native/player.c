@@ -52,6 +52,21 @@ static int32_t duration_of_current_locked(void)
 	return d;
 }
 
+/* a live tune list (radio.c) is played from its live point: an iterator parked after the last
+ * item plays that item when it is live (its field "live"); caller holds p_lock */
+static void live_point_locked(void)
+{
+	int32_t live = 0;
+	ZObj *o = NZNestedListIter_Current(p_iter);
+	if (!o && NZNestedListIter_Seek(p_iter, -1, ORIGIN_END)) {
+		ZObj *last = NZNestedListIter_Current(p_iter);
+		if (!zget_i32(last, "live", &live) || !live)
+			NZNestedListIter_Seek(p_iter, 0, ORIGIN_END);
+		zderef(last);
+	}
+	zderef(o);
+}
+
 /* posts the state with the fields that changed; caller holds p_lock */
 static void post_state_locked(int changed)
 {
@@ -170,6 +185,7 @@ int32_t NZMediaPlayer_PlayConfig(void *player, uint32_t mode, int32_t ratio, voi
 	if (iter) {
 		zderef(p_iter);
 		p_iter = NZNestedListIter_Clone(iter, 0);
+		live_point_locked();
 		p_dur = duration_of_current_locked();
 		pos = 0;
 		p_at_end = 0;

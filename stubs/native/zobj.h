@@ -86,6 +86,13 @@ void zlog(const char *fmt, ...);
 extern void (*zfield_changed_hook)(ZObj *o, ZObj *name);
 /* Called by NZAP_ResetAllDefaults (set by the registry area; NULL by default). */
 extern void (*zreset_defaults_hook)(void);
+/* an object (kind ZK_OTHER) whose fields the managed code sets (NZObject_Set*Field) is told of
+ * each change through fn, kept in its field "_onset" */
+typedef void (*ZFieldSetFn)(ZObj *o, ZObj *name);
+void zwatch_fields(ZObj *o, ZFieldSetFn fn);
+/* Called by NZLog_Post for a log made with upload on, with its line (set by the area that uploads
+ * logs, radio.c; NULL by default). */
+extern void (*zlog_upload_hook)(ZObj *log, ZObj *line);
 
 /* enumerator (kind ZK_ENUM): items are taken over (+1 each, the array is copied), item_type is
  * the managed type name of the items (e.g. "ZAP.Core.ZString") */
@@ -123,5 +130,13 @@ void zdevice_event(const char *what, int on, int value);
 int zdevice_display_on(void);
 /* a data list changed (update: Insert 0, Delete 1, Replace 2, at pos, n items): its reader hears it */
 void zdatalist_changed(ZObj *list, int update, int pos, int n);
+/* a data list that loads: its ZDataStatus is its field "_status" (Ready without one), and its
+ * Refresh calls fn (kept in its field "_refresh"), which loads it again */
+typedef void (*ZDataRefreshFn)(ZObj *list);
+void zdatalist_loads(ZObj *list, ZDataRefreshFn fn);
+
+/* --- added by radio (radio.c) --- */
+/* the data tree's folder Radio (borrowed: kept by radio.c for the run) */
+ZObj *zradio_tree(void);
 
 #endif

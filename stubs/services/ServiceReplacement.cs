@@ -2,7 +2,8 @@
 // service of ServiceAccessHelper (RouteUserPortal.ashx and the portals it routes to), the
 // update service of ObbeNia (Updates/Polling.aspx, Updates/Recovery.aspx) and the services
 // login (Auth/Login, for the data's account), the ratings service (Music/SetRatings keeps the
-// ratings posted to it, Music/GetRatings answers them) and the services that only need a plain
+// ratings posted to it, Music/GetRatings answers them), the radio service (Radio/GetStations, the
+// stations' streams, Logging/UploadLog for the play logs) and the services that only need a plain
 // answer (the WiFi network check, the location lookup). Every answer comes
 // from its data file; it listens on http://127.0.0.1:<port>/ only and logs each request.
 //   Usage: ServiceReplacement <port> [data file, default services.xml beside the program]
@@ -78,6 +79,9 @@ namespace ServiceReplacement
 			if (service!=null && service.Name=="playlists") return MakePlaylist(request,response);
 			if (service!=null && service.Name=="route") return Route(service,ParseZInfo(zinfo),response);
 			if (service!=null && service.Name=="update") return Update(service,ParseZInfo(zinfo),response);
+			if (service!=null && service.Name=="radio") return Radio(service,response);
+			if (service!=null && service.Name=="playlog") return UploadLog(request,response);
+			if (IsRadioStream(path)) return Body(response,"audio/mpeg","ID3");
 			if (service!=null && service.Name=="ok") return Ok(service,request);
 			if (service!=null && service.Name=="login") return Login(service,request,response);
 			if (IsPortal(request.Url.AbsolutePath)) return Body(response,"text/html","<html><body>User portal " + path + "</body></html>");
@@ -222,6 +226,30 @@ namespace ServiceReplacement
 			posted.LoadXml(body);
 			if (!posted.DocumentElement.HasAttribute("ID")) posted.DocumentElement.SetAttribute("ID","PL" + System.Threading.Interlocked.Increment(ref _playlists));
 			return Body(response,"text/xml",posted.DocumentElement.OuterXml);
+		}
+
+		// --- the radio service ---
+		// GetStations answers the lineup, its stream URLs pointing back here.
+		private string Radio(XmlElement service,HttpListenerResponse response)
+		{
+			return Body(response,"text/xml",service.SelectSingleNode("stations").OuterXml.Replace("{base}",_base));
+		}
+
+		// A station's stream (Stream/<station id>): a tiny file.
+		private bool IsRadioStream(string path)
+		{
+			XmlElement radio=_data.DocumentElement.SelectSingleNode("radio") as XmlElement;
+			if (radio==null || !path.StartsWith(radio.GetAttribute("streams"))) return false;
+			string id=path.Substring(radio.GetAttribute("streams").Length).Replace("'","");
+			return radio.SelectSingleNode("stations/category/station[@id='" + id + "']")!=null;
+		}
+
+		// UploadLog (a POST) keeps the posted log in the replacement's log: its lines joined by " | ".
+		private static string UploadLog(HttpListenerRequest request,HttpListenerResponse response)
+		{
+			string body=new StreamReader(request.InputStream).ReadToEnd();
+			Console.WriteLine("{0} {1} body: {2}",request.HttpMethod,request.RawUrl,body.TrimEnd('\n').Replace("\n"," | "));
+			return Body(response,"text/plain","ok");
 		}
 
 		private static string Body(HttpListenerResponse response,string contentType,string body)
