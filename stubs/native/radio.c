@@ -217,6 +217,8 @@ static ZObj *new_category(const char *id)
 	return cat;
 }
 
+static void load(ZObj *list);
+
 /* a <category> of the lineup: the kept category of its ID, filled anew (borrowed) */
 static ZObj *read_category(ZObj *node)
 {
@@ -232,7 +234,16 @@ static ZObj *read_category(ZObj *node)
 	set_attr(cat, "ShortName", node, "name");
 	set_attr(cat, "LongName", node, "name");
 	set_attr(cat, "Description", node, "description");
-	ZObj *chans = new_list();
+	/* its channel list is filled again in place: the pages that read it hear it */
+	ZField *f = zget(cat, zstr("content"));
+	ZObj *chans = f && f->type == ZF_OBJ ? zref(f->v.o) : NULL;
+	if (chans) {
+		list_cut(chans, 0);
+	} else {
+		chans = new_list();
+		zdatalist_loads(chans, load);
+		zset_obj(cat, "content", chans);
+	}
 	int n = 0;
 	for (ZObj *s = NZXMLNode_Child(node), *next; s; s = next) {
 		next = NZXMLNode_Next(s);
@@ -270,11 +281,10 @@ static ZObj *read_category(ZObj *node)
 		zset_i32(chan, "Number", atoi(attr_c(s, "number")));
 		zset_i32(chan, "_featured", atoi(attr_c(s, "featured")));
 		zset_obj(chan, "Category", cat);
-		zlist_add(chans, chan);
+		list_append(chans, chan);
 		n++;
 		zderef(s);
 	}
-	zset_obj(cat, "content", chans);
 	zset_i32(cat, "Number", n);
 	zderef(chans);
 	return cat;
