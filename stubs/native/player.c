@@ -4,7 +4,8 @@
  * real time from the item's duration; the player posts ZMediaPlayerStateInternalEvent with the
  * fields of ZMediaPlayerState that changed (mode, the item's iterator and metadata, position,
  * duration, at start / at end); at the end of an item it moves its nested-list iterator to the
- * next item (auto advance) or, after the last one, stops at the end.
+ * next item (auto advance) or, after the last one, stops at the end. A live item (radio.c) has no
+ * duration: it plays on, from the live point of its tune list.
  */
 #define _GNU_SOURCE
 #include "zobj.h"

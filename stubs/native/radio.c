@@ -9,7 +9,8 @@
  *   <stations><category id= name= description=><station id= number= name= description=
  *   title= artist= featured="1" stream=/>...</category>...</stations>
  * (title and artist: what is on air). It is asked for when the data tree is first read and on
- * each Refresh of a radio list (Refresh all) or RefreshLineup; while it is asked the radio lists
+ * each Refresh of a radio list (the lineup, Featured, a category's channels: Refresh all) or
+ * RefreshLineup; lists are filled again in place. While it is asked the radio lists
  * are Loading, then Ready, or Expired when the service gave no lineup (no Service.Primary, no
  * answer), which the app refreshes once the network is up.
  *
