@@ -164,11 +164,11 @@ static ZObj *answer_list(ZObj *node, int albums)
 /* ------------------------------------------------------------------------------------------ */
 /* lists loaded from the service                                                               */
 
-/* a list's ZDataStatus (device.c reads the field "dataStatus") */
+/* a list's ZDataStatus (its field "_status", which device.c reads) */
 static int status_of(ZObj *list)
 {
 	int32_t s;
-	return zget_i32(list, "dataStatus", &s) ? s : DS_READY;
+	return zget_i32(list, "_status", &s) ? s : DS_READY;
 }
 
 /* the worker: GETs the list's URI, then its items replace the list's, and its reader hears it */
@@ -201,7 +201,7 @@ static void *load_main(void *arg)
 	*n = old;
 	pthread_mutex_unlock(&list->lock);
 	zderef(fresh);                  /* the old items */
-	zset_i32(list, "dataStatus", ok ? DS_READY : DS_ERROR);
+	zset_i32(list, "_status", ok ? DS_READY : DS_ERROR);
 	zlog("catalog: %s: %d items%s", zstr_c(uri), l->n, ok ? "" : ", no answer");
 	if (old.n)
 		zdatalist_changed(list, 1, 0, old.n);
@@ -210,36 +210,33 @@ static void *load_main(void *arg)
 	return NULL;
 }
 
-/* NZDataListProxy_Refresh of a catalog list: loads it unless it is loading: the new status */
-static int32_t load(ZObj *list)
+/* NZDataListProxy_Refresh of a catalog list: loads it unless it is loading */
+static void load(ZObj *list)
 {
 	pthread_mutex_lock(&list->lock);
 	int busy = status_of(list) == DS_LOADING;
 	pthread_mutex_unlock(&list->lock);
 	if (busy)
-		return DS_LOADING;
-	zset_i32(list, "dataStatus", DS_LOADING);
+		return;
+	zset_i32(list, "_status", DS_LOADING);
 	pthread_attr_t a;
 	pthread_t th;
 	pthread_attr_init(&a);
 	pthread_attr_setdetachstate(&a, PTHREAD_CREATE_DETACHED);
 	if (pthread_create(&th, &a, load_main, zref(list))) {
 		zderef(list);
-		zset_i32(list, "dataStatus", DS_ERROR);
+		zset_i32(list, "_status", DS_ERROR);
 	}
 	pthread_attr_destroy(&a);
-	return status_of(list);
 }
 
 /* an empty Expired list that loads from a svc:// URI (+1) */
 static ZObj *loading_list(const char *uri)
 {
 	ZObj *list = zlist_new(LIST_TYPE);
-	ZObj *loader = zobj_new(ZK_OTHER, NULL, (void *)load, NULL);
 	zset_str(list, "_uri", zstr(uri));
-	zset_i32(list, "dataStatus", DS_EXPIRED);
-	zset_obj(list, "_refresh", loader);  /* device.c calls it on Refresh */
-	zderef(loader);
+	zset_i32(list, "_status", DS_EXPIRED);
+	zdatalist_loads(list, load);            /* device.c calls it on Refresh */
 	return list;
 }
 

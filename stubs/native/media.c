@@ -632,6 +632,7 @@ static ZObj *tree_build(void)
 	ZObj *catalog = zcatalog_tree();        /* catalog.c: Catalog/Music */
 	zlist_add(root, catalog);
 	zderef(catalog);
+	zlist_add(root, zradio_tree());         /* radio.c: Radio/... */
 	return root;
 }
 

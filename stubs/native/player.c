@@ -4,7 +4,8 @@
  * real time from the item's duration; the player posts ZMediaPlayerStateInternalEvent with the
  * fields of ZMediaPlayerState that changed (mode, the item's iterator and metadata, position,
  * duration, at start / at end); at the end of an item it moves its nested-list iterator to the
- * next item (auto advance) or, after the last one, stops at the end.
+ * next item (auto advance) or, after the last one, stops at the end. A live item (radio.c) has no
+ * duration: it plays on, from the live point of its tune list.
  */
 #define _GNU_SOURCE
 #include "zobj.h"
@@ -50,6 +51,21 @@ static int32_t duration_of_current_locked(void)
 	zget_i32(o, "duration", &d);
 	zderef(o);
 	return d;
+}
+
+/* a live tune list (radio.c) is played from its live point: an iterator parked after the last
+ * item plays that item when it is live (its field "live"); caller holds p_lock */
+static void live_point_locked(void)
+{
+	int32_t live = 0;
+	ZObj *o = NZNestedListIter_Current(p_iter);
+	if (!o && NZNestedListIter_Seek(p_iter, -1, ORIGIN_END)) {
+		ZObj *last = NZNestedListIter_Current(p_iter);
+		if (!zget_i32(last, "live", &live) || !live)
+			NZNestedListIter_Seek(p_iter, 0, ORIGIN_END);
+		zderef(last);
+	}
+	zderef(o);
 }
 
 /* posts the state with the fields that changed; caller holds p_lock */
@@ -170,6 +186,7 @@ int32_t NZMediaPlayer_PlayConfig(void *player, uint32_t mode, int32_t ratio, voi
 	if (iter) {
 		zderef(p_iter);
 		p_iter = NZNestedListIter_Clone(iter, 0);
+		live_point_locked();
 		p_dur = duration_of_current_locked();
 		pos = 0;
 		p_at_end = 0;
