@@ -20,19 +20,6 @@ namespace DeviceTests
 			_services=services;
 		}
 
-		/// <returns>the script lines that type a word on the network key's wheel keyboard (it starts on "a")</returns>
-		private static string Type(string word)
-		{
-			string script="";
-			char at='a';
-			foreach (char c in word)
-			{
-				script+="wheel "+(c-at>0 ? "+" : "")+(c-at)+"\nSelect\n";
-				at=c;
-			}
-			return script.Replace("wheel 0\n","");
-		}
-
 		[Fact]
 		public void QueuedDownloadsCompleteIntoTheLibraryAndAFailureIsRetried()
 		{
@@ -42,7 +29,7 @@ namespace DeviceTests
 				+"wheel +2\nwait 500\nSelect\nwait 4000\nscreen\nLeft\nwait 3000\nscreen\nSelect\nwait 3000\n"
 				// Get More Music asks for a network: HomeNet with its key; the worker's first sync
 				// comes a minute after the connect
-				+"Home\nwait 800\nwheel +2\nwait 300\nSelect\nwait 3000\nSelect\nwait 2000\n"+Type("sunflower")+"Right\nwait 4000\nscreen\nwait 85000\n"
+				+"Home\nwait 800\nwheel +2\nwait 300\nSelect\nwait 3000\nSelect\nwait 2000\n"+NetworkTests.Type("sunflower")+"Right\nwait 4000\nscreen\nwait 85000\n"
 				// Music again (on the download manager's row): Songs, then the download manager's
 				// "Unable to download"
 				+"Home\nwait 800\nwheel -2\nwait 500\nSelect\nwait 4000\nwheel -2\nwait 500\nSelect\nwait 4000\nscreen\n"

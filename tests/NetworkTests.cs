@@ -20,7 +20,7 @@ namespace DeviceTests
 		}
 
 		/// <returns>the script lines that type a word on the network key's wheel keyboard (it starts on "a")</returns>
-		private static string Type(string word)
+		internal static string Type(string word)
 		{
 			string script="";
 			char at='a';
