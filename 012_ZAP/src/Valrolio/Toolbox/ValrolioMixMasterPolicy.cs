@@ -251,8 +251,8 @@ namespace Valrolio.Toolbox
 					needNewRootLicense = true;
 				}
 
-                // Compared against hours * 3,600,000; e.g. 24 hours gives 86,400,000.
-                if (msElapsedSinceLastFetch > kHoursBetweenRootLicenseRefreshes * 60 * 60 * 1000)
+                // Compared against hours * 3,600 (seconds); e.g. 24 hours gives 86,400.
+                if (msElapsedSinceLastFetch > kHoursBetweenRootLicenseRefreshes * 60 * 60)
                 {
                     needNewRootLicense = true;
                 }
@@ -294,7 +294,7 @@ namespace Valrolio.Toolbox
 				needRefresh = true;
 			}
 
-			if (msElapsedSinceLastFetch > kHoursBetweenGetMoreMusicRefreshes * 60 * 60 * 1000)
+			if (msElapsedSinceLastFetch > kHoursBetweenGetMoreMusicRefreshes * 60 * 60)
 			{
 				needRefresh = true;
 			}
@@ -337,7 +337,7 @@ namespace Valrolio.Toolbox
                 needRefresh = true;
             }
 
-            if (msElapsedSinceLastFetch > kHoursBetweenCapabilitiesRefetch * 60 * 60 * 1000)
+            if (msElapsedSinceLastFetch > kHoursBetweenCapabilitiesRefetch * 60 * 60)
             {
                 needRefresh = true;
             }
