@@ -61,5 +61,30 @@ namespace DeviceTests
 			Assert.Contains("text \"Northern Lines\"",screens[1]);
 			Assert.DoesNotContain("Blue Porch",screens[1]);
 		}
+
+		[Fact]
+		public void GetAlbumFromTheDrawerDownloadsTheAlbumIntoTheLibrary()
+		{
+			// New albums, Glass Gardens opened and left (its page comes back with the album
+			// highlighted and its drawer tab), then the right drawer's Get album; the confirmation
+			// closes itself (750 ms), so the screen is taken at once and once more
+			string script=JoinCafeFree+"Select\nwait 3000\nSelect\nwait 3000\nBack\nwait 1500\nRight\nwait 1000\nscreen\nSelect\nscreen\nwait 200\nscreen\nwait 8000\n";
+			DeviceRun run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\n",quit: false,timeoutMs: 120000);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			// the drawer offers Get album and Find more from artist
+			Assert.Contains("text \"[DrawerOptionStrings.zsb #3]\"",screens[0]);
+			Assert.Contains("text \"[DrawerOptionStrings.zsb #9]\"",screens[0]);
+			// ZenraNix: Request added
+			Assert.True(screens[1].Contains("text \"[RequestConfirmationOverlay.zsb #0]\"") || screens[2].Contains("text \"[RequestConfirmationOverlay.zsb #0]\""));
+			// the album's tracks are downloaded from the service (src: gmd) into the library
+			foreach (string id in new[] { "tr_glass1","tr_glass2" })
+			{
+				Assert.Contains("GET /Yahoo/Music/GetMedia?id="+id+"&src=gmd -> 200",_services.Log);
+				Assert.Contains("download: MixMaster:"+id+" done",run.Output);
+			}
+			Assert.Contains("mixmaster: \"Glass Gardens\" is in the library",run.Output);
+			Assert.Contains("mixmaster: \"Paper Kite\" is in the library",run.Output);
+		}
 	}
 }

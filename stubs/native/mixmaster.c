@@ -748,6 +748,47 @@ int32_t NZMixMasterObject_ParseXML(void *object, void *xml, void *albumArt)
 	return Z_OK;
 }
 
+static void copy_str(ZObj *to, ZObj *from, const char *field)
+{
+	ZField *f = zget(from, zstr(field));
+	if (f && f->type == ZF_STR)
+		zset_str(to, field, f->v.s);
+}
+
+static void copy_i32(ZObj *to, ZObj *from, const char *field)
+{
+	int32_t v;
+	if (zget_i32(from, field, &v))
+		zset_i32(to, field, v);
+}
+
+/* another provider's media object (a catalog track) as a mix object: its uri (the file is
+ * downloaded from it), label, duration, mime type and file name (the given one first), and its
+ * metaData's title, artist, album, albumID, trackID (else the file name), trackNumber, year */
+int32_t NZMixMasterObject_Import(void *object, void *mediaObject, void *fileName)
+{
+	ZObj *o = object, *item = mediaObject, *md = zvalid(o) ? md_of(o) : NULL;
+	ZObj *from = zvalid(item) ? md_of(item) : NULL;
+	if (!md || !from || !text_of(item, "uri"))
+		return Z_FAIL;
+	copy_str(o, item, "uri");
+	copy_str(o, item, "label");
+	copy_str(o, item, "mimeType");
+	copy_i32(o, item, "duration");
+	if (fileName)
+		zset_str(o, "fileName", fileName);
+	else
+		copy_str(o, item, "fileName");
+	static const char *strs[] = { "title", "artist", "album", "albumID", "trackID" };
+	for (size_t i = 0; i < sizeof strs / sizeof *strs; i++)
+		copy_str(md, from, strs[i]);
+	copy_i32(md, from, "trackNumber");
+	copy_i32(md, from, "year");
+	if (!text_of(md, "trackID") && text_of(o, "fileName"))
+		zset_str(md, "trackID", zstr(text_of(o, "fileName")));
+	return text_of(md, "trackID") ? Z_OK : Z_FAIL;
+}
+
 /* where the library keeps the song: zsm:/media/<artist>/<album>/<track> <title>.mp3, as media.c
  * names its songs */
 void *NZMixMasterObject_GenerateLocalURI(void *object)
