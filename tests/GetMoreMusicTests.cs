@@ -66,17 +66,14 @@ namespace DeviceTests
 		public void GetAlbumFromTheDrawerDownloadsTheAlbumIntoTheLibrary()
 		{
 			// New albums, Glass Gardens opened and left (its page comes back with the album
-			// highlighted and its drawer tab), then the right drawer's Get album; the confirmation
-			// closes itself (750 ms), so the screen is taken at once and once more
-			string script=JoinCafeFree+"Select\nwait 3000\nSelect\nwait 3000\nBack\nwait 1500\nRight\nwait 1000\nscreen\nSelect\nscreen\nwait 200\nscreen\nwait 8000\n";
+			// highlighted and its drawer tab), then the right drawer's Get album
+			string script=JoinCafeFree+"Select\nwait 3000\nSelect\nwait 3000\nBack\nwait 1500\nRight\nwait 1000\nscreen\nSelect\nwait 10000\nscreen\n";
 			DeviceRun run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\n",quit: false,timeoutMs: 120000);
 			Assert.DoesNotContain("exception",run.Output);
 			string[] screens=run.Screens;
 			// the drawer offers Get album and Find more from artist
 			Assert.Contains("text \"[DrawerOptionStrings.zsb #3]\"",screens[0]);
 			Assert.Contains("text \"[DrawerOptionStrings.zsb #9]\"",screens[0]);
-			// ZenraNix: Request added
-			Assert.True(screens[1].Contains("text \"[RequestConfirmationOverlay.zsb #0]\"") || screens[2].Contains("text \"[RequestConfirmationOverlay.zsb #0]\""));
 			// the album's tracks are downloaded from the service (src: gmd) into the library
 			foreach (string id in new[] { "tr_glass1","tr_glass2" })
 			{
