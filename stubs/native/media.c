@@ -983,32 +983,15 @@ int32_t NZDataItem_GetDataState(void *item)
 /* for mixmaster.c                                                                              */
 
 /* a downloaded song's row in the library (its uri as load_sample's songs have it): the rowid;
- * the tree's Songs, once built, gets the song */
+ * the lists already handed out get the song, as after any change */
 int64_t zmedia_add_song(const char *title, const char *artist, const char *album, int track,
 	int seconds)
 {
 	media();
 	pthread_mutex_lock(&m_lock);
 	int64_t id = g_db ? insert_media(title, artist, album, NULL, track, seconds, "file", 1) : 0;
-	ZObj *item = g_root;
-	const char *path[] = { "Library", "Music", "Songs" };
-	for (int i = 0; i < 3 && item; i++) {
-		ZObj *content = i ? NZDataItem_GetContent(item) : zref(g_root), *next = NULL;
-		ZList *l = zlist_of(content);
-		for (int k = 0; l && k < l->n && !next; k++) {
-			ZField *f = zget(l->items[k], zstr("name"));
-			if (f && f->type == ZF_STR && !strcmp(zstr_c(f->v.s), path[i]))
-				next = l->items[k];
-		}
-		zderef(content);
-		item = next;
-	}
-	if (id && item) {
-		ZObj *songs = select_list("SELECT rowid FROM media WHERE visibleAudioPolicy NOT NULL"
-			" ORDER BY title");
-		set_items(item, songs);
-		zderef(songs);
-	}
+	if (id)
+		changed(0);
 	pthread_mutex_unlock(&m_lock);
 	return id;
 }

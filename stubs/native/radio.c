@@ -86,14 +86,19 @@ static int list_count(ZObj *list)
 	return n;
 }
 
+/* the index of an item in a list's items, -1 if absent; caller holds the list's lock */
+static int index_locked(ZList *l, ZObj *item)
+{
+	for (int i = 0; l && i < l->n; i++)
+		if (l->items[i] == item)
+			return i;
+	return -1;
+}
+
 static int list_index(ZObj *list, ZObj *item)
 {
-	ZList *l = zlist_of(list);
-	int at = -1;
 	pthread_mutex_lock(&list->lock);
-	for (int i = 0; l && i < l->n && at < 0; i++)
-		if (l->items[i] == item)
-			at = i;
+	int at = index_locked(zlist_of(list), item);
 	pthread_mutex_unlock(&list->lock);
 	return at;
 }
@@ -122,11 +127,8 @@ static void list_cut(ZObj *list, int from)
 static void list_remove(ZObj *list, ZObj *item)
 {
 	ZList *l = zlist_of(list);
-	int at = -1;
 	pthread_mutex_lock(&list->lock);
-	for (int i = 0; l && i < l->n && at < 0; i++)
-		if (l->items[i] == item)
-			at = i;
+	int at = index_locked(l, item);
 	if (at >= 0)
 		memmove(l->items + at, l->items + at + 1, (size_t)(l->n-- - at - 1) * sizeof *l->items);
 	pthread_mutex_unlock(&list->lock);
