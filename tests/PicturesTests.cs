@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace DeviceTests
@@ -35,6 +36,24 @@ namespace DeviceTests
 			Assert.DoesNotContain("text \"Harbour at Dawn\" [0,40",screens[3]);
 			Assert.Matches("text \"(The Old Pier|Beach)\" \\[0,40",screens[3]);
 			Assert.Contains("MediaBrowser.Slideshow.Delay=10",registry);
+		}
+
+		[Fact]
+		public void ASelectedVideoPlaysInNowPlaying()
+		{
+			// Video library -> Boat Trip: Now Playing shows the player's video; paused, the skin's clock
+			string script=ToPictures+"wheel +1\nSelect\nwait 2500\nSelect\nwait 4000\nscreen\nPlayPause\nwait 2000\nscreen\n";
+			DeviceRun run=DeviceRun.Start(script,quit: false,timeoutMs: 90000);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			Assert.Contains("player: playing",run.Output);
+			Assert.Contains("screen Valrolio.NowPlaying",screens[0]);
+			Assert.Contains("resource ZAP.Graphics.ZVideo",screens[0]);
+			Assert.Contains("PlayPointPause.png",screens[1]);
+			// the position's digits, one text each: past 00:00
+			string clock=string.Concat(System.Text.RegularExpressions.Regex.Matches(screens[1],"text \"([0-9:])\" \\[").Select(m => m.Groups[1].Value));
+			Assert.Matches("^[0-9]{2}:[0-9]{2}$",clock);
+			Assert.NotEqual("00:00",clock);
 		}
 
 		[Fact]

@@ -54,6 +54,8 @@ namespace MediaBrowser
                 switch (be.Button)
                 {
                     case ZButton.PlayPause:
+                        if (be.State == ZButtonState.Pressed)
+                            RequestButtonDetails(be, 0, 0);
                         if (be.State == ZButtonState.Released)
                         {
                             MediaBrowserMenuItem item = List.Current as MediaBrowserMenuItem;

@@ -232,20 +232,32 @@ namespace MediaBrowser
 				switch( buttonEvent.Button )
 				{
 					// Button presses are swallowed on both press and release, but only the release
-					// acts. Without this, one click would count twice.
+					// acts; the press asks for its release. Without this, one click would count twice.
 					case ZButton.Right:
+						if( buttonEvent.State == ZButtonState.Pressed )
+						{
+							this.RequestButtonDetails( buttonEvent, 0, 0 ) ;
+						}
 						if( buttonEvent.State == ZButtonState.Released )
 						{
 							this.MoveToNextPhoto() ;
 						}
 						return true ;
 					case ZButton.Left:
+						if( buttonEvent.State == ZButtonState.Pressed )
+						{
+							this.RequestButtonDetails( buttonEvent, 0, 0 ) ;
+						}
 						if( buttonEvent.State == ZButtonState.Released )
 						{
 							this.MoveToPreviousPhoto() ;
 						}
 						return true ;
 					case ZButton.Select:
+						if( buttonEvent.State == ZButtonState.Pressed )
+						{
+							this.RequestButtonDetails( buttonEvent, 0, 0 ) ;
+						}
 						if( buttonEvent.State == ZButtonState.Released )
 						{
 							this.TogglePlayPause() ;

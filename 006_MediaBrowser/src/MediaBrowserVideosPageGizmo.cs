@@ -44,7 +44,11 @@ namespace MediaBrowser
 				{
 					case ZButton.Select:
 						// Select with an empty list is still consumed, so the base handler never
-						// sees it.
+						// sees it. The press asks for its release, which plays.
+						if( buttonEvent.State == ZButtonState.Pressed )
+						{
+							this.RequestButtonDetails( buttonEvent, 0, 0 ) ;
+						}
 						if( buttonEvent.State == ZButtonState.Released && ( this.List.Current != null ) )
 						{
 							this.HandleSelect( this.List, this.List.Current ) ;

@@ -68,6 +68,16 @@ static void live_point_locked(void)
 	zderef(o);
 }
 
+/* the player's one video surface, a ZVideo kept for the program's life (the screen dump shows it
+ * as the resource of the view that holds it) */
+static ZObj *video_out_locked(void)
+{
+	static ZObj *video;
+	if (!video)
+		video = zobj_new(ZK_OTHER, "ZAP.Graphics.ZVideo", NULL, NULL);
+	return video;
+}
+
 /* posts the state with the fields that changed; caller holds p_lock */
 static void post_state_locked(int changed)
 {
@@ -87,6 +97,7 @@ static void post_state_locked(int changed)
 	zset_i32(st, "atStart", pos == 0);
 	zset_i32(st, "atEnd", p_at_end);
 	zset_str(st, "audioMimeType", zstr("audio/mpeg"));
+	zset_obj(st, "videoOut", video_out_locked());
 	if (changed & F_ITER) {
 		/* a copy, so the managed state does not move with the player */
 		ZObj *copy = p_iter ? NZNestedListIter_Clone(p_iter, 0) : NULL;

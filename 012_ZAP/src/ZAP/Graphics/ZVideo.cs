@@ -37,6 +37,9 @@ namespace ZAP.Graphics
 		/// Constructor taking an IntPtr, for creating a wrapper around an existing native object.
 		/// </summary>
 		public static readonly ConstructorInfo CtorInfo = typeof(ZVideo).GetConstructor(ZObject.flagsInternal, null, ZObject.signatureIntPtr, null);
+		public ZVideo(IntPtr nativeObj) : base(nativeObj)
+		{
+		}
 
 		
 		///////////////////////////////////////////////////////////////////////
