@@ -8,7 +8,8 @@ namespace DeviceTests
 	/// The download queue (J9): the sample content's pending requests (Glass Garden, known to the
 	/// service replacement; Static Rain, unknown to it) and past failure (Copper Sky, the device was
 	/// full), in Music's download manager; the failure retried; the requests done by the MixMaster
-	/// worker once a network is joined, the downloads in the library, the unknown track a failure.
+	/// worker once a network is joined, the downloads in the library until the licence service
+	/// refuses their licences, which makes them failures, as the unknown track is.
 	/// </summary>
 	[Collection("device")]
 	public class DownloadTests : IClassFixture<ServiceReplacementFixture>
@@ -21,7 +22,7 @@ namespace DeviceTests
 		}
 
 		[Fact]
-		public void QueuedDownloadsCompleteIntoTheLibraryAndAFailureIsRetried()
+		public void QueuedDownloadsCompleteAndFailOnTheirRefusedLicencesAndAFailureIsRetried()
 		{
 			// Music, its download manager (the last row), "Unable to download" (after the two
 			// pending songs), the failure's drawer, Retry
@@ -60,13 +61,15 @@ namespace DeviceTests
 			// the unknown track is a failure
 			Assert.Contains("GET /Yahoo/Music/GetDownloadableTrack?trackId=T1002&src=gmd -> 404",log);
 			Assert.Contains("mixmaster: failed TrackRequest T1002",run.Output);
-			// the downloads are songs of the library; the failures list has the new failure only
-			Assert.Contains("text \"Glass Garden\"",screens[4]);
-			Assert.Contains("text \"Copper Sky\"",screens[4]);
+			// their licences are refused (DRM_FAILURE): the worker takes them out of the library
+			// and lists them as failures, beside the unknown track
+			Assert.Contains("GET /Yahoo/License/Track?trackId=T1001 -> 403",log);
+			Assert.Contains("mixmaster: failed TrackRequest T1001 \"Glass Garden\" (error 1, result -10)",run.Output);
+			Assert.DoesNotContain("Glass Garden",screens[4]);
+			Assert.DoesNotContain("Copper Sky",screens[4]);
 			Assert.Contains("text \"Neon Avenue\"",screens[4]);
-			Assert.Contains("text \"Static Rain\"",screens[5]);
-			Assert.Contains("text \"[LibraryBrowser2.zsb #88]\"",screens[5]);
-			Assert.DoesNotContain("Copper Sky",screens[5]);
+			Assert.Matches("text \"Static Rain\" \\[74,[^\n]*\n[^\n]*\n[^\n]*text \"\\[LibraryBrowser2.zsb #88\\]\"",screens[5]);
+			Assert.Matches("text \"Copper Sky\" \\[74,[^\n]*\n[^\n]*\n[^\n]*text \"\\[LibraryBrowser2.zsb #87\\]\"",screens[5]);
 		}
 	}
 }

@@ -40,7 +40,9 @@
  * NZResponseEvent_Complete / _WaitComplete work on any event object: the first completion wins
  * and is kept in the fields "response.done" / "response.result"; WaitComplete blocks until then.
  * A service login (svc://Auth/Login) that succeeds records its time in the registry's
- * Service.connect.last, as the device's service manager does.
+ * Service.connect.last, as the device's service manager does; the account's capabilities that a
+ * service's GetInfo answers (svc://<realm>/<app>/GetInfo: <Capabilities><Name>n</Name>...) are
+ * kept as Service.Capabilities.<app>.<Name>, which MixMaster reads.
  */
 #define _GNU_SOURCE
 #include "zobj.h"
@@ -81,6 +83,11 @@
 /* the registry (store.c, core.c) */
 ZObj *NZRegistry_GetRegistry(void);
 int NZObject_SetTimeField(ZObj *o, ZObj *name, uint32_t v);
+int NZRegistry_SetLongField(ZObj *o, ZObj *field, int32_t value, int lazy);
+ZObj *NZXMLNode_GetName(ZObj *node);
+ZObj *NZXMLNode_Child(ZObj *node);
+ZObj *NZXMLNode_Next(ZObj *node);
+ZObj *NZXMLNode_GetValue(ZObj *node);
 uint8_t NZObject_GetStringField(ZObj *o, ZObj *name, ZObj **out);
 
 /* ------------------------------------------------------------------------------------------ */
@@ -786,6 +793,32 @@ static uint32_t parse_service_error(const char *v)
 
 /* runs the transfer; *rc is OK when an answer arrived, else the failure. Gives the response
  * (+1, an event) in every case but running out of memory. */
+
+/* keeps each <Capabilities> child of a GetInfo answer as Service.Capabilities.<app>.<name>, where
+ * <app> is the path segment before /GetInfo */
+static void store_capabilities(const char *url, const char *body, size_t len)
+{
+	const char *end = strstr(url, "/GetInfo"), *app = end;
+	while (app > url && app[-1] != '/')
+		app--;
+	int rc;
+	ZObj *root = zxml_parse_mem(body, len, &rc), *reg = NZRegistry_GetRegistry();
+	for (ZObj *c = root ? NZXMLNode_Child(root) : NULL, *next; c; c = next) {
+		ZObj *name = NZXMLNode_GetName(c), *value = NZXMLNode_GetValue(c);
+		char key[160];
+		snprintf(key, sizeof key, "Service.Capabilities.%.*s.%s", (int)(end - app), app,
+			zstr_c(name));
+		NZRegistry_SetLongField(reg, zstr(key), atoi(zstr_c(value)), 0);
+		zlog("http: %s=%s", key, zstr_c(value));
+		zderef(name);
+		zderef(value);
+		next = NZXMLNode_Next(c);
+		zderef(c);
+	}
+	zderef(root);
+	zderef(reg);
+}
+
 static ZObj *transfer_run(Transfer *t, int *rc)
 {
 	long status = 0;
@@ -843,6 +876,8 @@ static ZObj *transfer_run(Transfer *t, int *rc)
 		NZObject_SetTimeField(reg, zstr("Service.connect.last"), (uint32_t)time(NULL));
 		zderef(reg);
 	}
+	if (t->service && !*rc && !d->error && d->body && strstr(t->url, "/GetInfo"))
+		store_capabilities(t->url, d->body, d->len);
 	ZObj *o = zobj_new(ZK_EVENT, t->service ? SERVICE_RESPONSE_TYPE : HTTP_RESPONSE_TYPE, d,
 		resp_free);
 	if (o)

@@ -89,7 +89,9 @@ namespace ServiceReplacement
 			if (service!=null && service.Name=="login") return Login(service,request,response);
 			if (IsTracks(path)) return Tracks(path,request,response);
 			if (IsPortal(request.Url.AbsolutePath)) return Body(response,"text/html","<html><body>User portal " + path + "</body></html>");
-			response.StatusCode=404;
+			// the licence service refuses every request under its path
+			XmlElement licence=_data.DocumentElement.SelectSingleNode("licence") as XmlElement;
+			response.StatusCode=licence!=null && path.StartsWith(licence.GetAttribute("path")) ? 403 : 404;
 			return null;
 		}
 

@@ -187,6 +187,8 @@ namespace Valrolio.Toolbox {
 
 			ZContext.Context.RegisterEventHandler(this, typeof (ZUIEvent));
 
+			// At boot with demo mode on this runs before ZenraNix starts power management.
+			PowerManagement.Start();
 			PowerManagement.Instance.DisablePowerManagement = true;
 		}
 

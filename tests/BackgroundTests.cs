@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace DeviceTests
+{
+	/// <summary>
+	/// What the player does by itself: the MixMaster worker's sync and licence upkeep (J34) against
+	/// the service replacement, whose licence service refuses every request; the store demo (J40).
+	/// </summary>
+	[Collection("device")]
+	public class BackgroundTests : IClassFixture<ServiceReplacementFixture>
+	{
+		private ServiceReplacementFixture _services;
+
+		public BackgroundTests(ServiceReplacementFixture services)
+		{
+			_services=services;
+		}
+
+		/// <returns>the value of a registry key in the device's persisted registry, or null</returns>
+		private static string Key(string registry,string key)
+		{
+			Match m=Regex.Match(registry,"^"+Regex.Escape(key)+"=(.*)$",RegexOptions.Multiline);
+			return m.Success ? m.Groups[1].Value : null;
+		}
+
+		[Fact]
+		public void TheWorkersSyncRefreshesWhatIsOlderThanADayAndTheRefusedRootLicenceIsNotKept()
+		{
+			// capabilities and the root licence last fetched 25 hours ago; a DRM device
+			uint dayAgo=(uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds()-25*3600;
+			string registry="Service.Primary="+_services.BaseURL+"\nService.connect.delay=100000\nService.Capabilities.Music.DownloadMusic=1\n"
+				+"ZAP.MixMaster.LastSuccessfulCapabilitiesRefetch="+dayAgo+"\nZAP.MixMaster.LastSuccessfulRootLicenseFetchYahoo="+dayAgo+"\n";
+			// join CafeFree through Get More Music; the worker's sync comes a minute after the connect
+			string script="wait 3000\nHome\nwait 500\nwheel +1\nwheel +1\nwait 300\nSelect\nwait 3000\nwheel +1\nSelect\nwait 6000\nwait 80000\nscreen\n";
+			string state="";
+			DeviceRun run=DeviceRun.Start(script,registry,quit: false,timeoutMs: 150000,inspect: root => state=File.ReadAllText(Path.Combine(root,"zsm","registry.txt")));
+			Assert.DoesNotContain("exception",run.Output);
+			string log=_services.Log;
+			Assert.Contains("GET /Yahoo/Music/GetInfo -> 200",log);
+			Assert.Contains("GET /Yahoo/Radio/GetInfo -> 200",log);
+			Assert.Contains("GET /Yahoo/License/SecureClock -> 403",log);
+			Assert.Contains("GET /Yahoo/License/Root -> 403",log);
+			Assert.Contains("GET /Yahoo/License/Usage -> 403",log);
+			Assert.Contains("MixMaster got RootLicenseFetchComplete FAILURE",run.Output);
+			// the capabilities' time moves on, the refused root licence's stays
+			Assert.True(uint.Parse(Key(state,"ZAP.MixMaster.LastSuccessfulCapabilitiesRefetch"))>dayAgo);
+			Assert.Equal(dayAgo.ToString(),Key(state,"ZAP.MixMaster.LastSuccessfulRootLicenseFetchYahoo"));
+			Assert.Equal("1",Key(state,"Service.Capabilities.Radio.StreamDrmRadio"));
+		}
+	
+		[Fact]
+		public void TheDemoPlaysWhenIdleAndAKeyEndsIt()
+		{
+			// idle 8 s: the demo opens the menu and turns it to Radio; the user's turn back to Music
+			// ends it, so its next turn (3 s after its first) never comes
+			string script="wait 11000\nscreen\nwheel -1\nwait 4500\nscreen\n";
+			DeviceRun run=DeviceRun.Start(script,"DemonstrationManager.Enabled=1\nDemonstrationManager.Timeout=8000\n",quit: false,timeoutMs: 60000);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			Assert.Contains("wheel_top.png",screens[0]);
+			Assert.Contains("text \"Radio\"",screens[0]);
+			Assert.Contains("wheel_top.png",screens[1]);
+			Assert.Contains("text \"Music\"",screens[1]);
+		}
+	}
+}
