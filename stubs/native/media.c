@@ -477,6 +477,11 @@ static ZObj *tree_item(const char *type, const char *name, ZObj *list)
 	ZObj *o = zobj_new(ZK_OTHER, type, NULL, NULL);
 	zset_str(o, "name", zstr(name));
 	zset_str(o, "label", zstr(name));
+	if (strcmp(type, "ZAP.Core.ZDataItem")) {     /* a media object: titled by its name */
+		ZObj *md = metadata(name, NULL, NULL, NULL, 0);
+		zset_obj(o, "metaData", md);
+		zderef(md);
+	}
 	if (list)
 		set_items(o, list);
 	return o;

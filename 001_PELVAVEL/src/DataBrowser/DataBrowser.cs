@@ -395,21 +395,19 @@ public class DataBrowserApp : ZApplet, IZEventHandler {
 				}
 				return true;
 			case ZButton.Select:
-				// Play selected media or selected media in collection.
+				// Play selected media in its list. This handler sees Select before the list does,
+				// so any other row (a collection too; Play plays one) is left to the list, which
+				// opens it.
 				item = top.List.Current;
 				media = item as ZMediaObject;
-				if (media != null) {
-					if (media.IsCollection) {
-						ZMediaConductorModel.Instance.PlayMedia(media);
-					} else {
-						// A single item plays within its list, starting at the focused index, so
-						// play can carry on through the items that follow it.
-						ZMediaListIterator iter = ZMediaList.IteratorFor(top.List.Model,top.List.Index);
-						ZMediaConductorModel.Instance.PlayMedia(iter);
-					}
+				if (media != null && !media.IsCollection) {
+					// A single item plays within its list, starting at the focused index, so
+					// play can carry on through the items that follow it.
+					ZMediaListIterator iter = ZMediaList.IteratorFor(top.List.Model,top.List.Index);
+					ZMediaConductorModel.Instance.PlayMedia(iter);
 					return true;
 				}
-				return true;
+				return false;
 			case ZButton.Left:
 			case ZButton.Back:
 				// Close window

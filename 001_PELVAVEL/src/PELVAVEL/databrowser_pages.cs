@@ -43,7 +43,7 @@ namespace PELVAVEL
 			// 30 matches the height of every row gizmo below. With 361 pixels of list height,
 			// about 12 rows are visible at once.
 			LineHeight = 30;
-			Selection = "Black";
+			Selection = "Black.png";
 			Scrollbar = ScrollerBar;
 			StatusGizmo = EmptyText;
 		}
@@ -344,10 +344,10 @@ namespace PELVAVEL
 		EmptyText.EmptyText = DataBrowserStrings.EmptyListMessage;
 		EmptyText.Bounds = new ZRectangle(8, 64, 624, 361);
 		EmptyText.Style = DataBrowserStyles.EmptyTextStyle;
-		ScrollerBar.BackgroundName = "Black";
+		ScrollerBar.BackgroundName = "Black.png";
 		// The 8-pixel bar sits just right of the list: 8 + 624 = 632.
 		ScrollerBar.Bounds = new ZRectangle(632, 64, 8, 361);
-		ScrollerBar.CarName = "White";
+		ScrollerBar.CarName = "White.png";
 		Type.Bounds = new ZRectangle(8, 414, 72, 18);
 		Type.Style = DataBrowserStyles.TypeTextStyle;
 		Status.Bounds = new ZRectangle(80, 414, 350, 18);
