@@ -1746,6 +1746,9 @@ namespace ZAP.MediaConductor
 				privateProviderState = ZMediaProviderState.StateCreator(null, SPTuneStatus.Successful, ZResultCode.OK);	// only "no tune" for known reasons during tune.
 				publicProviderState = privateProviderState;
 				lastState = GetStateInternal();
+				// Shuffle and repeat start as their setters kept them in the registry.
+				shuffleMedia = ZRegistry.Instance.GetBoolean(regkeyShuffleMedia);
+				repeatMedia = ZRegistry.Instance.GetBoolean(regkeyRepeatMedia);
 			}
 			ZContext.Context.RegisterEventHandler(this, typeof(ZMediaConductorRetuneChannelEvent));
 			ZEventDistributor.Instance.RequestEvent(typeof(ZMediaConductorRetuneChannelEvent));
