@@ -1289,10 +1289,13 @@ static int remove_tree(const char *path, int depth)
 	return rc;
 }
 
-/* erases the files of the sections that hold media */
+void zmedia_erase_all(void);         /* media.c */
+
+/* erases the files of the sections that hold media, and the media library */
 int32_t NZMediaManager_DeleteAllMedia(ZObj *mm)
 {
 	(void)mm;
+	zmedia_erase_all();
 	storage();
 	int rc = Z_OK;
 	for (int i = 0; i < NSECTIONS; i++) {

@@ -1000,3 +1000,16 @@ int64_t zmedia_add_song(const char *title, const char *artist, const char *album
 	pthread_mutex_unlock(&m_lock);
 	return id;
 }
+
+/* all media erased (NZMediaManager_DeleteAllMedia, device.c): the library emptied but for the
+ * SD card's photos, the lists already handed out told */
+void zmedia_erase_all(void)
+{
+	media();
+	pthread_mutex_lock(&m_lock);
+	sqlite3_exec(g_db, "DELETE FROM media WHERE implementationName IS NOT 'card';"
+		" DELETE FROM collections;", NULL, NULL, NULL);
+	changed(0);
+	pthread_mutex_unlock(&m_lock);
+	zlog("media: library erased");
+}

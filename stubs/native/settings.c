@@ -13,10 +13,16 @@
  *
  * The USB link is in MTP mode (0) until IP mode (1) is set. The mirror server only keeps whether
  * it runs and logs its start and stop: no screen is sent anywhere.
+ *
+ * Factory reset (NZAP_ResetAllDefaults, through zreset_defaults_hook): the device's state, the
+ * folder <root>/zsm (the registry's changes, the media library, ratings, downloads, the PIN), is
+ * erased, and the program ends as the device restarts; the next start is a new device's, which
+ * loads the sample content again.
  */
 #define _GNU_SOURCE
 #include "zobj.h"
 
+#include <ftw.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -239,4 +245,31 @@ void NZMirrorServer_Stop(void)
 	pthread_mutex_unlock(&s_lock);
 	if (was)
 		zlog("mirror: server stopped");
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* factory reset                                                                                */
+
+static int remove_entry(const char *path, const struct stat *st, int flag, struct FTW *ftw)
+{
+	(void)st;
+	(void)flag;
+	if (ftw->level > 0)
+		remove(path);
+	return 0;
+}
+
+static void factory_reset(void)
+{
+	char dir[4096];
+	snprintf(dir, sizeof dir, "%s/zsm", zroot());
+	nftw(dir, remove_entry, 16, FTW_DEPTH | FTW_PHYS);
+	zlog("factory reset: device state erased; restarting");
+	fflush(NULL);
+	_exit(0);
+}
+
+__attribute__((constructor)) static void settings_start(void)
+{
+	zreset_defaults_hook = factory_reset;
 }
