@@ -26,10 +26,10 @@ namespace Valrolio.Settings {
 
             //Check for a path-argument ("--path=...") and navigate to the node if found.
             if(args != null) {
-                foreach(string arg in args) {
+                foreach(object arg in args) {
                     // An argument holding more than one '=' splits into three or more parts and is
-                    // skipped.
-                    string[] argParts = arg.Split('=');
+                    // skipped. The registry's start arguments come as a ZString.
+                    string[] argParts = Convert.ToString(arg).Split('=');
                     if(argParts.Length == 2 && argParts[0] == "--path") {
                         string path = argParts[1];
                         string[] pathParts = path.Split('/');
