@@ -131,15 +131,16 @@ namespace DeviceTests
 		[Fact]
 		public void DataBrowserBrowsesToASongShowsItsPropertiesAndSkipDeletesOne()
 		{
-			// Debug › Data Browser, then Library, Music, Songs; Right on Blue Hour; Back, then Skip
-			// (Next) on Lanterns
-			string browse="wheel +5\nSelect\nwait 1500\nwheel +3\nSelect\nwait 3000\nSelect\nwait 1500\nSelect\nwait 1500\nSelect\nwait 1500\nRight\nwait 1500\nscreen\nBack\nwait 1000\nwheel +1\nNext\nwait 2000\nscreen\n";
+			// Debug › Data Browser, then Library, Music, Songs; Right on Blue Hour; Back, Play, then
+			// Skip (Next) on Lanterns
+			string browse="wheel +5\nSelect\nwait 1500\nwheel +3\nSelect\nwait 3000\nSelect\nwait 1500\nSelect\nwait 1500\nSelect\nwait 1500\nRight\nwait 1500\nscreen\nBack\nwait 1000\nPlayPause\nwait 1500\nwheel +1\nNext\nwait 2000\nscreen\n";
 			DeviceRun run=DeviceRun.Start(ToSettings+browse,"OBLAVAN.DebugMenu=1\n",quit: false,timeoutMs: 90000);
 			Assert.DoesNotContain("exception",run.Output);
 			string[] screens=run.Screens;
 			Assert.Contains("text \"MetaData.Title=Blue Hour\"",screens[0]);
 			Assert.Contains("text \"MetaData.Artist=Otto Brandt Trio\"",screens[0]);
 			Assert.Contains("text \"/Library/Music/Songs/Blue%20Hour\" [534,414 ",screens[0]);
+			Assert.Contains("player: playing",run.Output);
 			Assert.DoesNotContain("text \"Lanterns\"",screens[1]);
 			Assert.Contains("text \"7\" [432,414 ",screens[1]);
 		}
