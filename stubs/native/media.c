@@ -23,8 +23,9 @@
  * own lists); Photos/{All, SDCard} (the photo stores: every photo, those on the SD card) and
  * Videos. Every list is Ready when read.
  *
- * Changes (a deleted object, a mix song kept, a mix saved as a playlist) go to the database and
- * then into the lists already handed out, in place, so the pages that hold them see the change.
+ * Changes (a deleted object, a mix song kept, a mix saved as a playlist, all media erased) go to
+ * the database and then into the lists already handed out, in place, so the pages that hold them
+ * see the change. The tree's folders that are media objects have metadata titled by their name.
  */
 #define _GNU_SOURCE
 #include "zobj.h"
