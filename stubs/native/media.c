@@ -23,8 +23,9 @@
  * own lists); Photos/{All, SDCard} (the photo stores: every photo, those on the SD card) and
  * Videos. Every list is Ready when read.
  *
- * Changes (a deleted object, a mix song kept, a mix saved as a playlist) go to the database and
- * then into the lists already handed out, in place, so the pages that hold them see the change.
+ * Changes (a deleted object, a mix song kept, a mix saved as a playlist, all media erased) go to
+ * the database and then into the lists already handed out, in place, so the pages that hold them
+ * see the change. The tree's folders that are media objects have metadata titled by their name.
  */
 #define _GNU_SOURCE
 #include "zobj.h"
@@ -477,6 +478,11 @@ static ZObj *tree_item(const char *type, const char *name, ZObj *list)
 	ZObj *o = zobj_new(ZK_OTHER, type, NULL, NULL);
 	zset_str(o, "name", zstr(name));
 	zset_str(o, "label", zstr(name));
+	if (strcmp(type, "ZAP.Core.ZDataItem")) {     /* a media object: titled by its name */
+		ZObj *md = metadata(name, NULL, NULL, NULL, 0);
+		zset_obj(o, "metaData", md);
+		zderef(md);
+	}
 	if (list)
 		set_items(o, list);
 	return o;
@@ -994,4 +1000,17 @@ int64_t zmedia_add_song(const char *title, const char *artist, const char *album
 		changed(0);
 	pthread_mutex_unlock(&m_lock);
 	return id;
+}
+
+/* all media erased (NZMediaManager_DeleteAllMedia, device.c): the library emptied but for the
+ * SD card's photos, the lists already handed out told */
+void zmedia_erase_all(void)
+{
+	media();
+	pthread_mutex_lock(&m_lock);
+	sqlite3_exec(g_db, "DELETE FROM media WHERE implementationName IS NOT 'card';"
+		" DELETE FROM collections;", NULL, NULL, NULL);
+	changed(0);
+	pthread_mutex_unlock(&m_lock);
+	zlog("media: library erased");
 }
