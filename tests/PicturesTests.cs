@@ -19,7 +19,8 @@ namespace DeviceTests
 		{
 			// Photo library -> All photos -> the first photo's slideshow; then the drawer's slideshow
 			// options: show each photo 10 s
-			string script=ToPictures+"screen\nSelect\nwait 2000\nscreen\nSelect\nwait 2000\nSelect\nwait 1500\nscreen\nwait 4500\nscreen\n"
+			// the SD card's photos are in the library while it is in
+			string script="wait 3000\ncard in\nwait 2000\n"+ToPictures+"screen\nSelect\nwait 2000\nscreen\nSelect\nwait 2000\nSelect\nwait 1500\nscreen\nwait 4500\nscreen\n"
 				+"Left\nwait 1000\nwheel +1\nSelect\nwait 1000\nSelect\nwait 1000\nwheel +2\nSelect\nwait 1500\nscreen\n";
 			string registry="";
 			DeviceRun run=DeviceRun.Start(script,quit: false,timeoutMs: 90000,inspect: root => registry=File.ReadAllText(Path.Combine(root,"zsm","registry.txt")));

@@ -50,6 +50,8 @@
 
 /* from store.c (declared by the managed code with these signatures) */
 int NZUri_Open(ZObj **out, ZObj *uri, int mode);
+/* notices.c */
+void zcardmedia_detect(ZObj *card, int mounted);
 
 static pthread_mutex_t g_lock = PTHREAD_MUTEX_INITIALIZER;
 static int64_t g_start_ms;
@@ -272,6 +274,7 @@ void ValrolioStorageCard_KernelCardDetect(ZObj *card, ZObj *path, int32_t mounte
 		return;
 	zset_i32(card, "cardPresent", mounted != 0);
 	zset_str(card, "path", mounted ? path : NULL);
+	zcardmedia_detect(card, mounted != 0);  /* notices.c: the card media service scans it */
 }
 
 ZObj *NZDock_GetDock(void)
@@ -1493,7 +1496,7 @@ ZObj *NZCardMediaImpl_Instance(void)
 	return singleton(&g_cardmedia, "ZAP.CardMediaImpl.ZCardMediaImpl");
 }
 
-/* watched cards are kept; no card is ever inserted here, so no scan event follows */
+/* the watched card is kept; its mount or removal is scanned (zcardmedia_detect, notices.c) */
 int32_t NZCardMediaImpl_WatchCard(ZObj *impl, ZObj *card)
 {
 	if (!zvalid(impl) || !zvalid(card))

@@ -11,9 +11,11 @@
  *   collections (list_rowid, item_rowid, position): the items of a playlist or mix
  * Library songs are implementationName 'file' with visibleAudioPolicy 1; a mix ('mixplaylist')
  * holds its own songs ('mixlist', visibleAudioPolicy NULL, not in the library); a playlist is
- * 'playlist'. Photos have visibleImagesPolicy 1 (implementationName 'card' on the SD card), videos
- * videoPolicy 1. At the first start (no database yet) it is filled from the sample content
- * <root>/sample/music.txt (stubs/device/music.txt; its format is told there).
+ * 'playlist'. Photos have visibleImagesPolicy 1, videos videoPolicy 1. At the first start (no
+ * database yet) it is filled from the sample content <root>/sample/music.txt
+ * (stubs/device/music.txt; its format is told there). The songs and photos it marks as on the SD
+ * card (implementationName 'card') are in the library only while the card is in: a scan of the
+ * card (zmedia_card, for notices.c) adds them, its removal takes them out.
  *
  * A row is one media object (kept for the run, so the same row is the same handle), of the
  * managed type its implementationName names, with the fields ZMediaObject and ZMetaData read.
@@ -148,11 +150,13 @@ static void insert_visual(int photo, const char *title, const char *file, const 
 }
 
 /* the sample content: tab-separated lines
- *   song <title> <artist> <album> <genre> <track> <seconds> [<mix name>]
+ *   song <title> <artist> <album> <genre> <track> <seconds> [<mix name>] [card]
  *   photo <title> <file> <album> [card]
  *   video <title> <file> <seconds>
- *   playlist <name> <title>|<title>|...  */
-static void load_sample(void)
+ *   playlist <name> <title>|<title>|...
+ * card 0: the library's lines; card 1: those marked card, the SD card's media, as a scan of the
+ * card finds them (implementationName 'card') */
+static void load_sample(int card)
 {
 	char path[PATH_MAX], line[1024];
 	int songs = 0, lists = 0;
@@ -168,10 +172,14 @@ static void load_sample(void)
 		int n = ztab_split(line, col, 9);
 		if (!col[0][0] || col[0][0] == '#')
 			continue;
+		int oncard = !strcmp(col[0], "song") ? n >= 9 && !strcmp(col[8], "card")
+			: !strcmp(col[0], "photo") && n >= 5 && !strcmp(col[4], "card");
+		if (oncard != card)
+			continue;
 		if (!strcmp(col[0], "song") && n >= 7) {
-			int mix = n >= 8 && col[7][0];
+			int mix = !card && n >= 8 && col[7][0];
 			int64_t id = insert_media(col[1], col[2], col[3], col[4], atoi(col[5]), atoi(col[6]),
-				mix ? "mixlist" : "file", !mix);
+				card ? "card" : mix ? "mixlist" : "file", !mix);
 			if (mix) {
 				int64_t list = find_row("SELECT rowid FROM media WHERE implementationName ="
 					" 'mixplaylist' AND title = ?", col[7], NULL);
@@ -183,7 +191,7 @@ static void load_sample(void)
 		} else if ((!strcmp(col[0], "photo") || !strcmp(col[0], "video")) && n >= 4) {
 			int photo = col[0][1] == 'h';
 			insert_visual(photo, col[1], col[2], photo ? col[3] : NULL, photo ? 0 : atoi(col[3]),
-				n >= 5 && !strcmp(col[4], "card"));
+				card);
 		} else if (!strcmp(col[0], "playlist") && n >= 3) {
 			int64_t list = insert_media(col[1], NULL, NULL, NULL, 0, 0, "playlist", 0);
 			for (char *t = strtok(col[2], "|"); t; t = strtok(NULL, "|")) {
@@ -197,7 +205,18 @@ static void load_sample(void)
 	}
 	fclose(f);
 	sqlite3_exec(g_db, "COMMIT", NULL, NULL, NULL);
-	zlog("media: library filled from %s: %d songs, %d playlists", path, songs, lists);
+	if (card)
+		zlog("media: card scanned: %d songs", songs);
+	else
+		zlog("media: library filled from %s: %d songs, %d playlists", path, songs, lists);
+}
+
+/* the SD card's media leave the library (and the collections they were put in) */
+static void card_out(void)
+{
+	sqlite3_exec(g_db, "DELETE FROM collections WHERE item_rowid IN (SELECT rowid FROM media"
+		" WHERE implementationName = 'card'); DELETE FROM media WHERE implementationName ="
+		" 'card';", NULL, NULL, NULL);
 }
 
 static void media_init(void)
@@ -214,7 +233,8 @@ static void media_init(void)
 	}
 	sqlite3_exec(g_db, SCHEMA, NULL, NULL, NULL);
 	if (fresh)
-		load_sample();
+		load_sample(0);
+	card_out();             /* no card is in the slot at the start */
 	g_library = zobj_new(ZK_OTHER, "ZAP.MediaLibrary.ZMediaLibrary", NULL, NULL);
 }
 
@@ -994,4 +1014,19 @@ int64_t zmedia_add_song(const char *title, const char *artist, const char *album
 		changed(0);
 	pthread_mutex_unlock(&m_lock);
 	return id;
+}
+
+/* for notices.c: a scan of the SD card, in or out: its media come into the library or leave it;
+ * the lists already handed out follow, as after any change */
+void zmedia_card(int present)
+{
+	media();
+	pthread_mutex_lock(&m_lock);
+	if (g_db) {
+		card_out();
+		if (present)
+			load_sample(1);
+		changed(0);
+	}
+	pthread_mutex_unlock(&m_lock);
 }

@@ -1,0 +1,35 @@
+using System;
+using Xunit;
+
+namespace DeviceTests
+{
+	/// <summary>
+	/// The system notices of ZenraNix's listeners: the SD card (J31).
+	/// </summary>
+	[Collection("device")]
+	public class NoticesTests
+	{
+		/// <value>Music in the launcher, its main page</value>
+		const string ToMusic="wait 3000\nHome\nwait 500\nSelect\nwait 2000\n";
+
+		[Fact]
+		public void ACardsSongsAreListedWhileItIsIn()
+		{
+			// card in (the overlay), then Music's Songs; card out: Music returns to its main page,
+			// then Songs again
+			string script=ToMusic+"card in\nscreen\nwait 2500\nwheel +4\nSelect\nwait 1500\nscreen\ncard out\nwait 2500\nscreen\nSelect\nwait 1500\nscreen\n";
+			DeviceRun run=DeviceRun.Start(script,quit: false,timeoutMs: 90000);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			Assert.Contains("text \"[SDCardOverlay.zsb #0]\"",screens[0]);
+			Assert.Contains("text \"10 [LibraryBrowser2.zsb #21]\"",screens[0]);
+			Assert.Contains("text \"Amber Skies\"",screens[1]);
+			Assert.Contains("text \"Juno Park\"",screens[1]);
+			Assert.DoesNotContain("SDCardOverlay",screens[1]);
+			Assert.Contains("text \"[LibraryBrowser2.zsb #0]\" [0,0",screens[2]);
+			Assert.Contains("text \"8 [LibraryBrowser2.zsb #21]\"",screens[2]);
+			Assert.DoesNotContain("text \"Amber Skies\"",screens[3]);
+			Assert.Contains("text \"Blue Hour\"",screens[3]);
+		}
+	}
+}
