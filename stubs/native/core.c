@@ -1426,9 +1426,12 @@ void NZAP_Sleep(int32_t *wakeReason)
 	if (wakeReason) *wakeReason = 4;   /* WakeReason.PowerButtonWokeFromSleep */
 }
 
+/* coma: the device powers down; here the program ends */
 void NZAP_EnterComaMode(void)
 {
-	zlog("coma mode requested (ignored by the stand-in)");
+	zlog("coma mode: powering down, ending the process");
+	fflush(NULL);
+	exit(0);
 }
 
 void NZAP_Reboot(void)

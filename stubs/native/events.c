@@ -14,6 +14,7 @@
  *                    disconnected
  *   card in | out    a microSD card inserted / removed
  *   battery N [charging]  the battery at N %, on a charger or not
+ *   upgrade <kind>[+<kind>...]  the firmware runs an upgrade of those components (notices.c)
  *   wheel +1 | -1    a ZWheelEvent turning the wheel by that many steps (+ is clockwise)
  *   volume +1 | -1   a ZVolumeWheelEvent
  *   wait N           sleeps N ms
@@ -34,6 +35,9 @@
 #include <unistd.h>
 
 /* render.c */
+
+/* notices.c */
+void zupgrade_start(char *kinds);
 
 /* ------------------------------------------------------------------------------------------ */
 /* queue                                                                                      */
@@ -442,6 +446,10 @@ static void run_command(char *line)
 		for (b = 0; cmd[b]; b++)
 			cmd[b] = (char)tolower((unsigned char)cmd[b]);
 		zdevice_event(cmd, on, 0);
+		return;
+	}
+	if (!strcasecmp(cmd, "upgrade")) {
+		zupgrade_start(arg);
 		return;
 	}
 	if ((b = button_value(cmd)) >= 0) {

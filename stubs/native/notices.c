@@ -4,12 +4,18 @@
  *   - the card media service: a mount or removal of the card it watches (NZCardMediaImpl_WatchCard,
  *     device.c) is scanned: a ZCardMediaImpl+ScanEvent (complete 0), the card's media into or out
  *     of the library (media.c), then the ScanEvent with complete 1.
+ *   - upgrades: the line "upgrade <kind>[+<kind>...]" of standard input (events.c) runs a forced
+ *     upgrade of those components (OS, RootFS, ZAP, BBFW, DockFW, Asset, Blob, OTABBFW) as the
+ *     firmware does: ZUpgradeEvent Downloading, Extracting, Transferring and Verifying, each at
+ *     0, 50 and 100 % a second apart, then Successful (NZUpgradeEvent_Last gives the last one).
  */
 #define _GNU_SOURCE
 #include "zobj.h"
 
 #include <stdlib.h>
 #include <string.h>
+#include <strings.h>
+#include <unistd.h>
 
 /* device.c, media.c */
 ZObj *NZCardMediaImpl_Instance(void);
@@ -67,4 +73,82 @@ void zcardmedia_detect(ZObj *card, int mounted)
 	}
 	zderef(watched);
 	zderef(impl);
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* upgrades                                                                                     */
+
+/* ZUpgradeEvent's component bits and states (012_ZAP/src/ZAP/Upgrade/ZUpgradeManager.cs) */
+static const struct { const char *name; int bit; } up_kinds[] = {
+	{ "OS", 1 << 0 }, { "RootFS", 1 << 1 }, { "ZAP", 1 << 2 }, { "BBFW", 1 << 3 },
+	{ "DockFW", 1 << 4 }, { "Asset", 1 << 5 }, { "Blob", 1 << 6 }, { "OTABBFW", 1 << 11 },
+};
+static const struct { const char *name; int state; } up_steps[] = {
+	{ "Downloading", 3 }, { "Extracting", 4 }, { "Transferring", 8 }, { "Verifying", 7 },
+};
+#define UP_SUCCESSFUL 1
+#define UP_STEP_MS 1000
+
+static pthread_mutex_t up_lock = PTHREAD_MUTEX_INITIALIZER;
+static ZObj *g_last_upgrade;
+
+static void post_upgrade(const char *name, int state, int type, int progress)
+{
+	ZObj *e = zevent_new("ZAP.Upgrade.ZUpgradeEvent");
+	zset_i32(e, "state", state);
+	zset_i32(e, "swInstalled", type);
+	zset_i32(e, "progress", progress);
+	zset_i32(e, "forced", 1);
+	pthread_mutex_lock(&up_lock);
+	zderef(g_last_upgrade);
+	g_last_upgrade = zref(e);
+	pthread_mutex_unlock(&up_lock);
+	zlog("upgrade: %s %d%%", name, progress);
+	zqueue_post(e);
+}
+
+static void *upgrade_main(void *arg)
+{
+	int type = (int)(intptr_t)arg;
+	for (size_t i = 0; i < sizeof up_steps / sizeof up_steps[0]; i++) {
+		for (int progress = 0; progress <= 100; progress += 50) {
+			post_upgrade(up_steps[i].name, up_steps[i].state, type, progress);
+			usleep(UP_STEP_MS * 1000);
+		}
+	}
+	post_upgrade("Successful", UP_SUCCESSFUL, type, 100);
+	return NULL;
+}
+
+/* "upgrade ZAP", "upgrade Blob+OS+ZAP": runs the upgrade on a thread of its own */
+void zupgrade_start(char *kinds)
+{
+	int type = 0;
+	for (char *k = kinds ? strtok(kinds, "+") : NULL; k; k = strtok(NULL, "+")) {
+		size_t i;
+		for (i = 0; i < sizeof up_kinds / sizeof up_kinds[0]; i++)
+			if (!strcasecmp(k, up_kinds[i].name))
+				break;
+		if (i == sizeof up_kinds / sizeof up_kinds[0]) {
+			zlog("input: upgrade: unknown component '%s'", k);
+			return;
+		}
+		type |= up_kinds[i].bit;
+	}
+	if (!type) {
+		zlog("input: upgrade needs a component such as ZAP or Blob+OS+ZAP");
+		return;
+	}
+	pthread_t t;
+	if (pthread_create(&t, NULL, upgrade_main, (void *)(intptr_t)type) == 0)
+		pthread_detach(t);
+}
+
+/* the last upgrade event posted (+1), NULL before any */
+void *NZUpgradeEvent_Last(void)
+{
+	pthread_mutex_lock(&up_lock);
+	ZObj *e = zref(g_last_upgrade);
+	pthread_mutex_unlock(&up_lock);
+	return e;
 }
