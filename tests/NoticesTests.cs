@@ -1,16 +1,41 @@
 using System;
+using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace DeviceTests
 {
 	/// <summary>
-	/// The system notices of ZenraNix's listeners: the SD card (J31), a firmware upgrade (J33).
+	/// The system notices of ZenraNix's listeners: the USB cable and a WiFi profile from the PC
+	/// (J30), the SD card (J31), a firmware upgrade (J33).
 	/// </summary>
 	[Collection("device")]
 	public class NoticesTests
 	{
 		/// <value>Music in the launcher, its main page</value>
 		const string ToMusic="wait 3000\nHome\nwait 500\nSelect\nwait 2000\n";
+
+		[Fact]
+		public void TheCableShowsTheSyncAndAWiFiProfileFromThePCIsJoined()
+		{
+			// cable in (MTPPolicy claims USB again, the overlay while the PC connects); the PC copies
+			// HomeNet's profile; then Get More Music, which needs a network
+			string profile=Path.GetTempFileName();
+			File.WriteAllText(profile,"<network>\n\t<name>HomeNet</name>\n\t<cipher>aes</cipher>\n\t<key>sunflower</key>\n</network>\n");
+			string script="wait 3000\nusb on\nwait 700\nscreen\nwait 3000\nscreen\nusb wifi "+profile+"\nwait 1000\nHome\nwait 500\nwheel +2\nSelect\nwait 4000\nscreen\n";
+			DeviceRun run=DeviceRun.Start(script,quit: false,timeoutMs: 90000);
+			File.Delete(profile);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			// the USB resource claimed at the start and on the connect
+			Assert.Equal(2,Regex.Matches(run.Output,"Why=RequestResource usb").Count);
+			Assert.Matches("text \"\\[MtpStatusListener.zsb #[1-5]\\]\"",screens[0]);
+			Assert.DoesNotContain("MtpStatusListener",screens[1]);
+			// the profile's network is preferred: joined with its key, no list of networks
+			Assert.Contains("wifi: network HomeNet from a configuration file",run.Output);
+			Assert.Contains("wifi: joined HomeNet",run.Output);
+			Assert.DoesNotContain("text \"CafeFree\"",screens[2]);
+		}
 
 		[Fact]
 		public void ACardsSongsAreListedWhileItIsIn()

@@ -52,6 +52,10 @@
 int NZUri_Open(ZObj **out, ZObj *uri, int mode);
 /* notices.c */
 void zcardmedia_detect(ZObj *card, int mounted);
+void zmtp_cable(int on);
+/* xml.c */
+ZObj *NZXMLNode_FindChild(ZObj *node, ZObj *name);
+ZObj *NZXMLNode_GetValue(ZObj *node);
 
 static pthread_mutex_t g_lock = PTHREAD_MUTEX_INITIALIZER;
 static int64_t g_start_ms;
@@ -359,6 +363,7 @@ void zdevice_event(const char *what, int on, int value)
 		e = zevent_new("ZAP.Network.ZUSBEvent");
 		zset_str(e, "connected", zstr(on ? "true" : "false"));
 		zqueue_post(e);
+		zmtp_cable(on);                 /* notices.c: the PC's MTP session */
 	} else if (!strcmp(what, "card")) {
 		/* the card's files are the folder sdcard of the device root */
 		snprintf(path, sizeof path, "%s/sdcard", zroot());
@@ -1758,11 +1763,33 @@ ZObj *NZWiFiNetwork_Create(ZObj *ap)
 	return n;
 }
 
-/* An MTP configuration is an XML tree the XML area owns; none is read here: no network. */
+/* the trimmed text of a child element of a node (an atom), NULL if there is no such child */
+static ZObj *child_text(ZObj *node, const char *name)
+{
+	ZObj *c = NZXMLNode_FindChild(node, zstr(name));
+	ZObj *v = c ? NZXMLNode_GetValue(c) : NULL;
+	zderef(c);
+	return v;
+}
+
+/* A WiFi configuration file copied over MTP (notices.c), the network to remember:
+ *   <network><name>HomeNet</name><cipher>aes</cipher><key>sunflower</key></network>
+ * cipher clear, wep, tkip or aes as in wifi.txt (none: clear), key none for a clear one; NULL
+ * without a name. */
 ZObj *NZWiFiNetwork_CreateFromMtpConfig(ZObj *root)
 {
-	(void)root;
-	return NULL;
+	ZObj *name = child_text(root, "name"), *cipher = child_text(root, "cipher");
+	if (!name || !*zstr_c(name))
+		return NULL;
+	ZObj *n = zobj_new(ZK_OTHER, WIFI_NETWORK, NULL, NULL);
+	zset_str(n, "name", name);
+	zset_i32(n, "auth", 0);
+	for (size_t i = 0; cipher && i < sizeof ciphers / sizeof ciphers[0]; i++)
+		if (!strcmp(zstr_c(cipher), ciphers[i].name))
+			zset_i32(n, "auth", ciphers[i].auth);
+	zset_str(n, "key", child_text(root, "key"));
+	zlog("wifi: network %s from a configuration file", zstr_c(name));
+	return n;
 }
 
 int32_t NZWiFiNetwork_Match(ZObj *network, ZObj *ap)

@@ -15,6 +15,7 @@
  *   card in | out    a microSD card inserted / removed
  *   battery N [charging]  the battery at N %, on a charger or not
  *   upgrade <kind>[+<kind>...]  the firmware runs an upgrade of those components (notices.c)
+ *   usb wifi <file>  over the connected cable, the PC copies a WiFi configuration file (notices.c)
  *   wheel +1 | -1    a ZWheelEvent turning the wheel by that many steps (+ is clockwise)
  *   volume +1 | -1   a ZVolumeWheelEvent
  *   wait N           sleeps N ms
@@ -38,6 +39,7 @@
 
 /* notices.c */
 void zupgrade_start(char *kinds);
+void zmtp_wifi_file(const char *file);
 
 /* ------------------------------------------------------------------------------------------ */
 /* queue                                                                                      */
@@ -434,6 +436,10 @@ static void run_command(char *line)
 			return;
 		}
 		zdevice_event("battery", arg2 && !strcasecmp(arg2, "charging"), (int)pct);
+		return;
+	}
+	if (!strcasecmp(cmd, "usb") && arg && !strcasecmp(arg, "wifi")) {
+		zmtp_wifi_file(arg2);
 		return;
 	}
 	if (!strcasecmp(cmd, "dock") || !strcasecmp(cmd, "headphones") || !strcasecmp(cmd, "usb") ||

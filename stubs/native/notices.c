@@ -8,13 +8,22 @@
  *     upgrade of those components (OS, RootFS, ZAP, BBFW, DockFW, Asset, Blob, OTABBFW) as the
  *     firmware does: ZUpgradeEvent Downloading, Extracting, Transferring and Verifying, each at
  *     0, 50 and 100 % a second apart, then Successful (NZUpgradeEvent_Last gives the last one).
+ *   - MTP, the PC at the other end of the USB cable: connecting it ("usb on", device.c) starts an
+ *     MTP session, a ZMtpConnectionEvent for each state (Started, LoadingSongs, LoadingAlbums,
+ *     LoadingFolders, LoadingPlaylists, 0.6 s apart), then DoneConnecting (also when the cable is
+ *     pulled before). "usb wifi <file>" has the PC copy a WiFi configuration file (format: see
+ *     NZWiFiNetwork_CreateFromMtpConfig, device.c) into zsm/data of the device root: a
+ *     ZMtpTransferEvent as it starts and as it completes, then a ZMtpNewWiFiConfigFileEvent.
  */
 #define _GNU_SOURCE
 #include "zobj.h"
 
+#include <limits.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
+#include <sys/stat.h>
 #include <unistd.h>
 
 /* device.c, media.c */
@@ -151,4 +160,107 @@ void *NZUpgradeEvent_Last(void)
 	ZObj *e = zref(g_last_upgrade);
 	pthread_mutex_unlock(&up_lock);
 	return e;
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* MTP                                                                                          */
+
+/* ZMtpConnectionEvent.ConnectionState: Started 1 ... LoadingPlaylists 5, DoneConnecting 100 */
+#define MTP_STARTED 1
+#define MTP_LOADING_PLAYLISTS 5
+#define MTP_DONE 100
+#define MTP_STEP_MS 600
+
+static pthread_mutex_t mtp_lock = PTHREAD_MUTEX_INITIALIZER;
+static int g_cable;                     /* the USB cable connected */
+static unsigned g_cable_gen;            /* counts connects and disconnects */
+
+static void post_mtp_state(int state)
+{
+	ZObj *e = zevent_new("ZAP.MediaTransfer.ZMtpConnectionEvent");
+	zset_i64(e, "state", state);
+	zlog("mtp: connection state %d", state);
+	zqueue_post(e);
+}
+
+/* the session of one connect: its states while the cable stays in, then DoneConnecting */
+static void *mtp_session(void *arg)
+{
+	unsigned gen = (unsigned)(uintptr_t)arg;
+	for (int state = MTP_STARTED; state <= MTP_LOADING_PLAYLISTS; state++) {
+		pthread_mutex_lock(&mtp_lock);
+		int live = g_cable && g_cable_gen == gen;
+		pthread_mutex_unlock(&mtp_lock);
+		if (!live)
+			break;
+		post_mtp_state(state);
+		usleep(MTP_STEP_MS * 1000);
+	}
+	post_mtp_state(MTP_DONE);
+	return NULL;
+}
+
+/* the USB cable connected (1) or pulled (0), after its ZUSBEvent (device.c) */
+void zmtp_cable(int on)
+{
+	pthread_mutex_lock(&mtp_lock);
+	int was = g_cable;
+	g_cable = on;
+	unsigned gen = ++g_cable_gen;
+	pthread_mutex_unlock(&mtp_lock);
+	pthread_t t;
+	if (on && !was && pthread_create(&t, NULL, mtp_session, (void *)(uintptr_t)gen) == 0)
+		pthread_detach(t);
+}
+
+static void post_transfer(ZObj *uri, int64_t pos, int64_t size, int complete)
+{
+	ZObj *e = zevent_new("ZAP.MediaTransfer.ZMtpTransferEvent");
+	zset_str(e, "uri", uri);
+	zset_i64(e, "pos", pos);
+	zset_i64(e, "size", size);
+	zset_i32(e, "complete", complete);
+	zqueue_post(e);
+}
+
+/* "usb wifi <file>": the PC copies a WiFi configuration file into zsm/data of the device */
+void zmtp_wifi_file(const char *file)
+{
+	pthread_mutex_lock(&mtp_lock);
+	int cable = g_cable;
+	pthread_mutex_unlock(&mtp_lock);
+	if (!cable || !file) {
+		zlog("input: usb wifi needs a file and the cable connected (usb on)");
+		return;
+	}
+	FILE *in = fopen(file, "rb");
+	if (!in) {
+		zlog("input: usb wifi: cannot read %s", file);
+		return;
+	}
+	const char *base = strrchr(file, '/') ? strrchr(file, '/') + 1 : file;
+	char path[PATH_MAX], uri[PATH_MAX];
+	snprintf(path, sizeof path, "%s/zsm/data", zroot());
+	mkdir(path, 0755);
+	snprintf(path, sizeof path, "%s/zsm/data/%s", zroot(), base);
+	snprintf(uri, sizeof uri, "zsm:/data/%s", base);
+	FILE *out = fopen(path, "wb");
+	if (!out) {
+		fclose(in);
+		zlog("mtp: cannot write %s", path);
+		return;
+	}
+	char buf[4096];
+	size_t n;
+	int64_t size = 0;
+	post_transfer(zstr(uri), 0, 0, 0);
+	while ((n = fread(buf, 1, sizeof buf, in)) > 0)
+		size += (int64_t)fwrite(buf, 1, n, out);
+	fclose(in);
+	fclose(out);
+	post_transfer(zstr(uri), size, size, 1);
+	zlog("mtp: copied %s (%lld bytes)", uri, (long long)size);
+	ZObj *e = zevent_new("ZAP.MediaTransfer.ZMtpNewWiFiConfigFileEvent");
+	zset_str(e, "uri", zstr(uri));
+	zqueue_post(e);
 }

@@ -20,6 +20,7 @@ namespace ZAP.MediaTransfer
         {
             // The single instance registers itself for new config-file events on creation.
             ZContext.Context.RegisterEventHandler(this, typeof(ZMtpNewWiFiConfigFileEvent));
+            ZEventDistributor.Instance.RequestEvent(typeof(ZMtpNewWiFiConfigFileEvent));
         }
 
         public ZString Name { get { return sWiFiConfigManager; } }
