@@ -7,7 +7,7 @@ namespace DeviceTests
 {
 	/// <summary>
 	/// The system notices of ZenraNix's listeners: the USB cable and a WiFi profile from the PC
-	/// (J30), the SD card (J31), a firmware upgrade (J33).
+	/// (J30), the SD card (J31), sleep and the screen's power (J32), a firmware upgrade (J33).
 	/// </summary>
 	[Collection("device")]
 	public class NoticesTests
@@ -55,6 +55,40 @@ namespace DeviceTests
 			Assert.Contains("text \"8 [LibraryBrowser2.zsb #21]\"",screens[2]);
 			Assert.DoesNotContain("text \"Amber Skies\"",screens[3]);
 			Assert.Contains("text \"Blue Hour\"",screens[3]);
+		}
+
+		[Fact]
+		public void TheScreenDimsAndGoesOffAfterItsTimeoutAndComesOnAtAKey()
+		{
+			// the user's dim timeout 1 s: dimmed after 1 s, off 29 s later (on battery); then a key
+			string script="wait 3000\nHome\nwait 500\nwheel +1\nwait 1500\nscreen\nwait 34000\nscreen\nLeft\nwait 1000\nscreen\n";
+			DeviceRun run=DeviceRun.Start(script,"Timeout.Backlight.UserSelected=1000\n",quit: false,timeoutMs: 120000);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			Assert.Contains("text \"Radio\"",screens[0]);
+			Assert.Contains("BacklightLevel=8, GraphicsPower=On",run.Output);
+			Assert.Contains("display off",screens[1]);
+			Assert.Contains("BacklightLevel=0, GraphicsPower=Off",run.Output);
+			Assert.Contains("text \"Radio\"",screens[2]);
+		}
+
+		[Fact]
+		public void PowerSleepsUntilItIsPressedAgainAndHeldItShutsDown()
+		{
+			// Power: asleep (a key is not seen) until Power; then Power held 5 s: the shutdown overlay,
+			// and the device powers down
+			string script="wait 3000\nPower\nwait 1500\nscreen\nSelect\nwait 500\nPower\nwait 2000\nscreen\npress Power\nwait 4800\nscreen\nscreen\nscreen\nscreen\n";
+			DeviceRun run=DeviceRun.Start(script,quit: false,timeoutMs: 90000);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			Assert.Contains("display off",screens[0]);
+			Assert.Contains("sleep: asleep until the power button is pressed",run.Output);
+			Assert.Contains("sleep: woken by the power button",run.Output);
+			Assert.DoesNotContain("display off",screens[1]);
+			Assert.DoesNotContain("GoingToSleep.png",screens[1]);
+			Assert.Contains(screens,screen => screen.Contains("image asset:/System/ShuttingDown.png"));
+			Assert.Contains("Entering Coma Mode",run.Output);
+			Assert.Equal(0,run.ExitCode);
 		}
 
 		[Fact]

@@ -1419,10 +1419,15 @@ void NZAP_Sync(void)
 	fflush(NULL);
 }
 
+/* notices.c */
+void zsleep_until_power(void);
+
 void NZAP_Sleep(int32_t *wakeReason)
 {
-	/* the host does not sleep: the device wakes at once, as by the power button */
-	zlog("sleep requested; waking at once");
+	/* the device sleeps until the power button is pressed */
+	zlog("sleep: asleep until the power button is pressed");
+	zsleep_until_power();
+	zlog("sleep: woken by the power button");
 	if (wakeReason) *wakeReason = 4;   /* WakeReason.PowerButtonWokeFromSleep */
 }
 

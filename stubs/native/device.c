@@ -1570,6 +1570,27 @@ static SampleNet *sample_net(ZObj *essid)
 	return NULL;
 }
 
+static int32_t wifi_status(ZObj *w);
+static void post_link(int up);
+
+/* the managed side powers the radio down or up (its "power" or "flightMode" field): the status
+ * follows and is posted, as the firmware reports it; a connection does not outlive the radio */
+static void wifi_field_set(ZObj *w, ZObj *name)
+{
+	if (name != zstr("power") && name != zstr("flightMode"))
+		return;
+	int32_t before = fi32(w, "status");
+	int32_t now = wifi_status(w);
+	if (now == before)
+		return;
+	if (now == WIFI_DISABLED && fi32(w, "connected")) {
+		zset_i32(w, "connected", 0);
+		zset_obj(w, "accessPoint", NULL);
+		post_link(0);
+	}
+	post_i32(WIFI_STATUS_EVENT, "status", now);
+}
+
 static void wifi_init(void)
 {
 	char id[33];
@@ -1591,6 +1612,7 @@ static void wifi_init(void)
 	zset_str(g_wifi, "macAddress", zstr(mac));
 	zset_obj(g_wifi, "accessPoint", NULL);
 	g_preferred = zlist_new("ZAP.Network.ZWiFiNetworkList");
+	zwatch_fields(g_wifi, wifi_field_set);
 	wifi_load();
 }
 

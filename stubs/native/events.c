@@ -40,6 +40,7 @@
 /* notices.c */
 void zupgrade_start(char *kinds);
 void zmtp_wifi_file(const char *file);
+int zsleep_input(int button, int pressed);
 
 /* ------------------------------------------------------------------------------------------ */
 /* queue                                                                                      */
@@ -267,6 +268,9 @@ void NZEventQueue_PostButton(int32_t source, int32_t button, int32_t state)
 	int32_t data = (int32_t)(((uint32_t)source << 16) | ((uint32_t)(state & 0xF) << 12) |
 		((uint32_t)button & 0xFFF));
 
+	/* asleep, the device sees no button; the power button's press wakes it (notices.c) */
+	if (zsleep_input(button, state != 0))
+		return;
 	/* A release posts no event of its own: as the device does, it ends the held press (its "down"
 	 * field) and posts the CheckEvent on which ZButtonWatcher delivers Released. */
 	if (state == 0) {

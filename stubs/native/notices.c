@@ -14,6 +14,7 @@
  *     pulled before). "usb wifi <file>" has the PC copy a WiFi configuration file (format: see
  *     NZWiFiNetwork_CreateFromMtpConfig, device.c) into zsm/data of the device root: a
  *     ZMtpTransferEvent as it starts and as it completes, then a ZMtpNewWiFiConfigFileEvent.
+ *   - sleep: the device sleeps (NZAP_Sleep, core.c) until the power button is pressed.
  */
 #define _GNU_SOURCE
 #include "zobj.h"
@@ -263,4 +264,37 @@ void zmtp_wifi_file(const char *file)
 	ZObj *e = zevent_new("ZAP.MediaTransfer.ZMtpNewWiFiConfigFileEvent");
 	zset_str(e, "uri", zstr(uri));
 	zqueue_post(e);
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* sleep                                                                                        */
+
+static pthread_mutex_t sleep_lock = PTHREAD_MUTEX_INITIALIZER;
+static pthread_cond_t sleep_cond = PTHREAD_COND_INITIALIZER;
+static int g_asleep;
+
+#define BUTTON_POWER 0x0f               /* ZButton.Power */
+
+/* blocks until a press of the power button wakes the device */
+void zsleep_until_power(void)
+{
+	pthread_mutex_lock(&sleep_lock);
+	g_asleep = 1;
+	while (g_asleep)
+		pthread_cond_wait(&sleep_cond, &sleep_lock);
+	pthread_mutex_unlock(&sleep_lock);
+}
+
+/* a button's press or release (events.c): 1 if the sleeping device takes it, a press of the
+ * power button waking it; the others are not seen */
+int zsleep_input(int button, int pressed)
+{
+	pthread_mutex_lock(&sleep_lock);
+	int taken = g_asleep;
+	if (g_asleep && pressed && button == BUTTON_POWER) {
+		g_asleep = 0;
+		pthread_cond_broadcast(&sleep_cond);
+	}
+	pthread_mutex_unlock(&sleep_lock);
+	return taken;
 }

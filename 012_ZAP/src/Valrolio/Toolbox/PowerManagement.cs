@@ -1547,8 +1547,8 @@ namespace Valrolio.Toolbox {
 		private PowerSettings CurrentSetting(ZDock dock, ZBattery.BatteryStatus status)
 		{
 			// Charging or conditioning chooses the powered settings even when ExternalPower reads
-			// false.
-			bool batteryCharging = ((status & ZBattery.BatteryStatus.Charging) != 0) || ((status & ZBattery.BatteryStatus.Conditioning) != 0);
+			// false. Charging (20) shares its bit 4 with Normal, so all of its bits must be set.
+			bool batteryCharging = ((status & ZBattery.BatteryStatus.Charging) == ZBattery.BatteryStatus.Charging) || ((status & ZBattery.BatteryStatus.Conditioning) != 0);
 			bool currentHasPower = ZDevice.Device.ExternalPower;
 			PowerSettings result;
 			if (batteryCharging || currentHasPower)
