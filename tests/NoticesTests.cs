@@ -73,6 +73,16 @@ namespace DeviceTests
 		}
 
 		[Fact]
+		public void PowerManagementHearsTheBatteryAndItsCharger()
+		{
+			// the battery nearly empty, then on a charger
+			DeviceRun run=DeviceRun.Start("wait 3000\nbattery 3\nwait 1500\nbattery 60 charging\nwait 1500\n");
+			Assert.DoesNotContain("exception",run.Output);
+			Assert.Matches("BatteryStatus=Critical, [^\n]*BatteryLevel=3, [^\n]*ExternalPower=False, Why=BatteryChange",run.Output);
+			Assert.Matches("BatteryStatus=Charging, [^\n]*BatteryLevel=60, [^\n]*ExternalPower=True, Why=BatteryChange",run.Output);
+		}
+
+		[Fact]
 		public void PowerSleepsUntilItIsPressedAgainAndHeldItShutsDown()
 		{
 			// Power: asleep (a key is not seen) until Power; then Power held 5 s: the shutdown overlay,

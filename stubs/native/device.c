@@ -325,6 +325,18 @@ static void post_card_detect(const char *path, const char *action)
 	zqueue_post(e);
 }
 
+/* a ZBatteryChangeEvent with the battery's values */
+static void post_battery(void)
+{
+	ZObj *e = zevent_new("ZAP.Device.ZBatteryChangeEvent");
+	zset_i32(e, "percent", fi32(g_battery, "percent"));
+	zset_i64(e, "timeRemaining", (int64_t)BATTERY_FULL_SECONDS * fi32(g_battery, "percent") / 100);
+	zset_i32(e, "status", fi32(g_battery, "status"));
+	zset_i32(e, "temperature", fi32(g_battery, "temperature"));
+	zset_i32(e, "overTemp", fi32(g_battery, "overTemp"));
+	zqueue_post(e);
+}
+
 void zdevice_event(const char *what, int on, int value)
 {
 	ZObj *e;
@@ -381,8 +393,8 @@ void zdevice_event(const char *what, int on, int value)
 		zset_str(e, "cardID", fstr(g_card, "cardID"));
 		zqueue_post(e);
 	}
-	/* "battery": ZBatteryChangeEvent has no native form (no IntPtr constructor); the code reads
-	 * the new values from the battery object */
+	if (!strcmp(what, "battery") || !strcmp(what, "dock") || !strcmp(what, "usb"))
+		post_battery();
 }
 
 int32_t NZSpeaker_SetPower(ZObj *speaker, int32_t power)
@@ -510,8 +522,7 @@ int32_t NZTemperature_GetSatelliteMaxTemperature(int32_t *temp)
 	return temp ? Z_OK : Z_INVALIDARG;
 }
 
-/* a battery reading handed in by the managed side: kept on the battery object (the managed
- * ZBatteryChangeEvent has no native form, so no event is posted) */
+/* a battery reading handed in by the managed side: kept on the battery object and posted */
 void NZBatteryChangeHandler_PostChange(int32_t present, int32_t over_temp, int32_t life)
 {
 	dev();
@@ -524,6 +535,7 @@ void NZBatteryChangeHandler_PostChange(int32_t present, int32_t over_temp, int32
 	zset_i32(g_battery, "overTemp", over_temp != 0);
 	battery_status_locked(life);
 	pthread_mutex_unlock(&g_lock);
+	post_battery();
 }
 
 /* graphics: backlight percent and power state (PowerState: On 0, SleepMode 1, Off 2, ...) */

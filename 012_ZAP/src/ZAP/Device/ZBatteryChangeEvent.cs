@@ -10,8 +10,8 @@ namespace ZAP.Device
 		#region static data
 
 		/// <summary>
-		/// These field names are not read anywhere in this class. All values come through the
-		/// constructor.
+		/// The firmware's event carries its values in these fields; the other constructor takes
+		/// them as arguments.
 		/// </summary>
 		private static readonly ZString percentField = "percent";
 		private static readonly ZString timeRemainingField = "timeRemaining";
@@ -49,6 +49,22 @@ namespace ZAP.Device
 			OverTemperature = over;
 		}
 		 
+
+		/// <summary>
+		/// The firmware's event: its fields are copied, then the native handle is released.
+		/// </summary>
+		public ZBatteryChangeEvent(IntPtr obj)
+			: base(obj)
+		{
+			Percent = GetIntField(percentField);
+			// whole seconds, as ZBattery.TimeRemaining reads them
+			TimeRemaining = new TimeSpan(GetLongField(timeRemainingField) * 10000000L);
+			Status = (ZBattery.BatteryStatus)GetIntField(statusField);
+			Temperature = GetIntField(temperatureField);
+			OverTemperature = GetIntField(overTempField) != 0;
+			Dispose();
+		}
+
 		#endregion
 	}
 }
