@@ -330,6 +330,8 @@ void NZEventQueue_ResetKeyDownEvents(void)
 
 void NZEventQueue_PostWheel(int32_t source, int32_t delta)
 {
+	if (zsleep_input(-1, 0))        /* asleep: not seen */
+		return;
 	ZObj *ev = zevent_new("ZAP.Core.ZWheelEvent");
 	if (!ev)
 		return;
@@ -342,6 +344,8 @@ void NZEventQueue_PostWheel(int32_t source, int32_t delta)
 
 void NZEventQueue_PostVolumeWheel(int32_t source, int32_t delta)
 {
+	if (zsleep_input(-1, 0))        /* asleep: not seen */
+		return;
 	ZObj *ev = zevent_new("ZAP.Core.ZVolumeWheelEvent");
 	if (!ev)
 		return;

@@ -285,8 +285,8 @@ void zsleep_until_power(void)
 	pthread_mutex_unlock(&sleep_lock);
 }
 
-/* a button's press or release (events.c): 1 if the sleeping device takes it, a press of the
- * power button waking it; the others are not seen */
+/* a button's press or release, or a wheel turn (button -1; events.c): 1 if the sleeping device
+ * takes it, a press of the power button waking it; the others are not seen */
 int zsleep_input(int button, int pressed)
 {
 	pthread_mutex_lock(&sleep_lock);

@@ -49,7 +49,6 @@ namespace ZAP.Device
 			OverTemperature = over;
 		}
 		 
-
 		/// <summary>
 		/// The firmware's event: its fields are copied, then the native handle is released.
 		/// </summary>
