@@ -1419,16 +1419,24 @@ void NZAP_Sync(void)
 	fflush(NULL);
 }
 
+/* notices.c */
+void zsleep_until_power(void);
+
 void NZAP_Sleep(int32_t *wakeReason)
 {
-	/* the host does not sleep: the device wakes at once, as by the power button */
-	zlog("sleep requested; waking at once");
+	/* the device sleeps until the power button is pressed */
+	zlog("sleep: asleep until the power button is pressed");
+	zsleep_until_power();
+	zlog("sleep: woken by the power button");
 	if (wakeReason) *wakeReason = 4;   /* WakeReason.PowerButtonWokeFromSleep */
 }
 
+/* coma: the device powers down; here the program ends */
 void NZAP_EnterComaMode(void)
 {
-	zlog("coma mode requested (ignored by the stand-in)");
+	zlog("coma mode: powering down, ending the process");
+	fflush(NULL);
+	exit(0);
 }
 
 void NZAP_Reboot(void)

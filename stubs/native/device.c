@@ -50,6 +50,12 @@
 
 /* from store.c (declared by the managed code with these signatures) */
 int NZUri_Open(ZObj **out, ZObj *uri, int mode);
+/* notices.c */
+void zcardmedia_detect(ZObj *card, int mounted);
+void zmtp_cable(int on);
+/* xml.c */
+ZObj *NZXMLNode_FindChild(ZObj *node, ZObj *name);
+ZObj *NZXMLNode_GetValue(ZObj *node);
 
 static pthread_mutex_t g_lock = PTHREAD_MUTEX_INITIALIZER;
 static int64_t g_start_ms;
@@ -272,6 +278,7 @@ void ValrolioStorageCard_KernelCardDetect(ZObj *card, ZObj *path, int32_t mounte
 		return;
 	zset_i32(card, "cardPresent", mounted != 0);
 	zset_str(card, "path", mounted ? path : NULL);
+	zcardmedia_detect(card, mounted != 0);  /* notices.c: the card media service scans it */
 }
 
 ZObj *NZDock_GetDock(void)
@@ -318,6 +325,18 @@ static void post_card_detect(const char *path, const char *action)
 	zqueue_post(e);
 }
 
+/* a ZBatteryChangeEvent with the battery's values */
+static void post_battery(void)
+{
+	ZObj *e = zevent_new("ZAP.Device.ZBatteryChangeEvent");
+	zset_i32(e, "percent", fi32(g_battery, "percent"));
+	zset_i64(e, "timeRemaining", (int64_t)BATTERY_FULL_SECONDS * fi32(g_battery, "percent") / 100);
+	zset_i32(e, "status", fi32(g_battery, "status"));
+	zset_i32(e, "temperature", fi32(g_battery, "temperature"));
+	zset_i32(e, "overTemp", fi32(g_battery, "overTemp"));
+	zqueue_post(e);
+}
+
 void zdevice_event(const char *what, int on, int value)
 {
 	ZObj *e;
@@ -356,6 +375,7 @@ void zdevice_event(const char *what, int on, int value)
 		e = zevent_new("ZAP.Network.ZUSBEvent");
 		zset_str(e, "connected", zstr(on ? "true" : "false"));
 		zqueue_post(e);
+		zmtp_cable(on);                 /* notices.c: the PC's MTP session */
 	} else if (!strcmp(what, "card")) {
 		/* the card's files are the folder sdcard of the device root */
 		snprintf(path, sizeof path, "%s/sdcard", zroot());
@@ -373,8 +393,8 @@ void zdevice_event(const char *what, int on, int value)
 		zset_str(e, "cardID", fstr(g_card, "cardID"));
 		zqueue_post(e);
 	}
-	/* "battery": ZBatteryChangeEvent has no native form (no IntPtr constructor); the code reads
-	 * the new values from the battery object */
+	if (!strcmp(what, "battery") || !strcmp(what, "dock") || !strcmp(what, "usb"))
+		post_battery();
 }
 
 int32_t NZSpeaker_SetPower(ZObj *speaker, int32_t power)
@@ -502,8 +522,7 @@ int32_t NZTemperature_GetSatelliteMaxTemperature(int32_t *temp)
 	return temp ? Z_OK : Z_INVALIDARG;
 }
 
-/* a battery reading handed in by the managed side: kept on the battery object (the managed
- * ZBatteryChangeEvent has no native form, so no event is posted) */
+/* a battery reading handed in by the managed side: kept on the battery object and posted */
 void NZBatteryChangeHandler_PostChange(int32_t present, int32_t over_temp, int32_t life)
 {
 	dev();
@@ -516,6 +535,7 @@ void NZBatteryChangeHandler_PostChange(int32_t present, int32_t over_temp, int32
 	zset_i32(g_battery, "overTemp", over_temp != 0);
 	battery_status_locked(life);
 	pthread_mutex_unlock(&g_lock);
+	post_battery();
 }
 
 /* graphics: backlight percent and power state (PowerState: On 0, SleepMode 1, Off 2, ...) */
@@ -1496,7 +1516,7 @@ ZObj *NZCardMediaImpl_Instance(void)
 	return singleton(&g_cardmedia, "ZAP.CardMediaImpl.ZCardMediaImpl");
 }
 
-/* watched cards are kept; no card is ever inserted here, so no scan event follows */
+/* the watched card is kept; its mount or removal is scanned (zcardmedia_detect, notices.c) */
 int32_t NZCardMediaImpl_WatchCard(ZObj *impl, ZObj *card)
 {
 	if (!zvalid(impl) || !zvalid(card))
@@ -1565,6 +1585,27 @@ static SampleNet *sample_net(ZObj *essid)
 	return NULL;
 }
 
+static int32_t wifi_status(ZObj *w);
+static void post_link(int up);
+
+/* the managed side powers the radio down or up (its "power" or "flightMode" field): the status
+ * follows and is posted, as the firmware reports it; a connection does not outlive the radio */
+static void wifi_field_set(ZObj *w, ZObj *name)
+{
+	if (name != zstr("power") && name != zstr("flightMode"))
+		return;
+	int32_t before = fi32(w, "status");
+	int32_t now = wifi_status(w);
+	if (now == before)
+		return;
+	if (now == WIFI_DISABLED && fi32(w, "connected")) {
+		zset_i32(w, "connected", 0);
+		zset_obj(w, "accessPoint", NULL);
+		post_link(0);
+	}
+	post_i32(WIFI_STATUS_EVENT, "status", now);
+}
+
 static void wifi_init(void)
 {
 	char id[33];
@@ -1586,6 +1627,7 @@ static void wifi_init(void)
 	zset_str(g_wifi, "macAddress", zstr(mac));
 	zset_obj(g_wifi, "accessPoint", NULL);
 	g_preferred = zlist_new("ZAP.Network.ZWiFiNetworkList");
+	zwatch_fields(g_wifi, wifi_field_set);
 	wifi_load();
 }
 
@@ -1758,11 +1800,33 @@ ZObj *NZWiFiNetwork_Create(ZObj *ap)
 	return n;
 }
 
-/* An MTP configuration is an XML tree the XML area owns; none is read here: no network. */
+/* the trimmed text of a child element of a node (an atom), NULL if there is no such child */
+static ZObj *child_text(ZObj *node, const char *name)
+{
+	ZObj *c = NZXMLNode_FindChild(node, zstr(name));
+	ZObj *v = c ? NZXMLNode_GetValue(c) : NULL;
+	zderef(c);
+	return v;
+}
+
+/* A WiFi configuration file copied over MTP (notices.c), the network to remember:
+ *   <network><name>HomeNet</name><cipher>aes</cipher><key>sunflower</key></network>
+ * cipher clear, wep, tkip or aes as in wifi.txt (none: clear), key none for a clear one; NULL
+ * without a name. */
 ZObj *NZWiFiNetwork_CreateFromMtpConfig(ZObj *root)
 {
-	(void)root;
-	return NULL;
+	ZObj *name = child_text(root, "name"), *cipher = child_text(root, "cipher");
+	if (!name || !*zstr_c(name))
+		return NULL;
+	ZObj *n = zobj_new(ZK_OTHER, WIFI_NETWORK, NULL, NULL);
+	zset_str(n, "name", name);
+	zset_i32(n, "auth", 0);
+	for (size_t i = 0; cipher && i < sizeof ciphers / sizeof ciphers[0]; i++)
+		if (!strcmp(zstr_c(cipher), ciphers[i].name))
+			zset_i32(n, "auth", ciphers[i].auth);
+	zset_str(n, "key", child_text(root, "key"));
+	zlog("wifi: network %s from a configuration file", zstr_c(name));
+	return n;
 }
 
 int32_t NZWiFiNetwork_Match(ZObj *network, ZObj *ap)

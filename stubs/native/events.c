@@ -14,6 +14,8 @@
  *                    disconnected
  *   card in | out    a microSD card inserted / removed
  *   battery N [charging]  the battery at N %, on a charger or not
+ *   upgrade <kind>[+<kind>...]  the firmware runs an upgrade of those components (notices.c)
+ *   usb wifi <file>  over the connected cable, the PC copies a WiFi configuration file (notices.c)
  *   wheel +1 | -1    a ZWheelEvent turning the wheel by that many steps (+ is clockwise)
  *   volume +1 | -1   a ZVolumeWheelEvent
  *   wait N           sleeps N ms
@@ -34,6 +36,11 @@
 #include <unistd.h>
 
 /* render.c */
+
+/* notices.c */
+void zupgrade_start(char *kinds);
+void zmtp_wifi_file(const char *file);
+int zsleep_input(int button, int pressed);
 
 /* ------------------------------------------------------------------------------------------ */
 /* queue                                                                                      */
@@ -261,6 +268,9 @@ void NZEventQueue_PostButton(int32_t source, int32_t button, int32_t state)
 	int32_t data = (int32_t)(((uint32_t)source << 16) | ((uint32_t)(state & 0xF) << 12) |
 		((uint32_t)button & 0xFFF));
 
+	/* asleep, the device sees no button; the power button's press wakes it (notices.c) */
+	if (zsleep_input(button, state != 0))
+		return;
 	/* A release posts no event of its own: as the device does, it ends the held press (its "down"
 	 * field) and posts the CheckEvent on which ZButtonWatcher delivers Released. */
 	if (state == 0) {
@@ -320,6 +330,8 @@ void NZEventQueue_ResetKeyDownEvents(void)
 
 void NZEventQueue_PostWheel(int32_t source, int32_t delta)
 {
+	if (zsleep_input(-1, 0))        /* asleep: not seen */
+		return;
 	ZObj *ev = zevent_new("ZAP.Core.ZWheelEvent");
 	if (!ev)
 		return;
@@ -332,6 +344,8 @@ void NZEventQueue_PostWheel(int32_t source, int32_t delta)
 
 void NZEventQueue_PostVolumeWheel(int32_t source, int32_t delta)
 {
+	if (zsleep_input(-1, 0))        /* asleep: not seen */
+		return;
 	ZObj *ev = zevent_new("ZAP.Core.ZVolumeWheelEvent");
 	if (!ev)
 		return;
@@ -432,6 +446,10 @@ static void run_command(char *line)
 		zdevice_event("battery", arg2 && !strcasecmp(arg2, "charging"), (int)pct);
 		return;
 	}
+	if (!strcasecmp(cmd, "usb") && arg && !strcasecmp(arg, "wifi")) {
+		zmtp_wifi_file(arg2);
+		return;
+	}
 	if (!strcasecmp(cmd, "dock") || !strcasecmp(cmd, "headphones") || !strcasecmp(cmd, "usb") ||
 	    !strcasecmp(cmd, "card")) {
 		int on = arg && (!strcasecmp(arg, "on") || !strcasecmp(arg, "in"));
@@ -442,6 +460,10 @@ static void run_command(char *line)
 		for (b = 0; cmd[b]; b++)
 			cmd[b] = (char)tolower((unsigned char)cmd[b]);
 		zdevice_event(cmd, on, 0);
+		return;
+	}
+	if (!strcasecmp(cmd, "upgrade")) {
+		zupgrade_start(arg);
 		return;
 	}
 	if ((b = button_value(cmd)) >= 0) {
