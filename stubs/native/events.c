@@ -18,6 +18,8 @@
  *   volume +1 | -1   a ZVolumeWheelEvent
  *   wait N           sleeps N ms
  *   screen           prints the visible view tree (see render.c) to standard output
+ *   invite <id>, online <id>, offline <id>, recommend <id> <track id>   what another user of
+ *                    the messenger does (community.c)
  * Empty lines and lines starting with '#' are skipped. At the end of input the thread ends and
  * the program keeps running.
  */
@@ -451,6 +453,8 @@ static void run_command(char *line)
 		NZEventQueue_PostButton(SOURCE_UNIT, b, 0);
 		return;
 	}
+	if (zcommunity_line(cmd, arg, arg2))
+		return;
 	zlog("input: unknown command '%s'", cmd);
 }
 

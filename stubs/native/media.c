@@ -633,6 +633,9 @@ static ZObj *tree_build(void)
 	zlist_add(root, catalog);
 	zderef(catalog);
 	zlist_add(root, zradio_tree());         /* radio.c: Radio/... */
+	ZObj *community = zcommunity_tree();    /* community.c: Community/... */
+	zlist_add(root, community);
+	zderef(community);
 	return root;
 }
 

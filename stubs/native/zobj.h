@@ -143,4 +143,11 @@ ZObj *zradio_tree(void);
 /* the data tree's Catalog folder: Catalog/Music, the music catalog (+1) */
 ZObj *zcatalog_tree(void);
 
+/* --- added by community (community.c) --- */
+/* the data tree's Community folder (+1) */
+ZObj *zcommunity_tree(void);
+/* a line of standard input telling what another user does (invite, online, offline,
+ * recommend): 1 if it is one */
+int zcommunity_line(const char *cmd, const char *id, const char *arg);
+
 #endif
