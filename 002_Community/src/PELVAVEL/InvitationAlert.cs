@@ -16,21 +16,21 @@ namespace Community.PELVAVEL
         internal readonly DataListGizmo List;
         internal readonly ValrolioScrollbarGizmo Scroller;
 
-        private static readonly ZString _iconName;
-        private static readonly ZString _titleName;
-        private static readonly ZString _fromLabelName;
-        private static readonly ZString _buddyTextName;
-        private static readonly ZString _listSelection;
-        private static readonly ZString _scrollerBackgroundName;
-        private static readonly ZString _scrollerCarName;
-        private static readonly ZRectangle _backgroundBounds;
-        private static readonly ZRectangle _iconBounds;
-        private static readonly ZRectangle _titleBounds;
-        private static readonly ZRectangle _fromLabelBounds;
-        private static readonly ZRectangle _buddyTextBounds;
-        private static readonly ZRectangle _listBounds;
-        private static readonly ZRectangle _scrollerBounds;
-        private static readonly ZRectangle _itemLabelBounds;
+        private static readonly ZString _iconName = "icon";
+        private static readonly ZString _titleName = "title";
+        private static readonly ZString _fromLabelName = "fromLabel";
+        private static readonly ZString _buddyTextName = "buddyText";
+        private static readonly ZString _listSelection = "valrolio/highlight_alert.png";
+        private static readonly ZString _scrollerBackgroundName = "Community/scrollbg.png";
+        private static readonly ZString _scrollerCarName = "Community/scroll_car.png";
+        private static readonly ZRectangle _backgroundBounds = new ZRectangle(0, 0, 240, 320);
+        private static readonly ZRectangle _iconBounds = new ZRectangle(10, 40, 30, 30);
+        private static readonly ZRectangle _titleBounds = new ZRectangle(50, 40, 180, 30);
+        private static readonly ZRectangle _fromLabelBounds = new ZRectangle(10, 80, 60, 20);
+        private static readonly ZRectangle _buddyTextBounds = new ZRectangle(70, 80, 160, 20);
+        private static readonly ZRectangle _listBounds = new ZRectangle(10, 110, 215, 200);
+        private static readonly ZRectangle _scrollerBounds = new ZRectangle(228, 110, 7, 200);
+        private static readonly ZRectangle _itemLabelBounds = new ZRectangle(5, 0, 205, 23);
 
         public InvitationAlert()
         {
