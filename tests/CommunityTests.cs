@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace DeviceTests
+{
+	/// <summary>
+	/// Community with the messenger stand-in's people (stubs/device/community.txt): signing in and
+	/// the friends (J19), the users nearby (J20), invitations (J21) and recommendations (J22).
+	/// </summary>
+	[Collection("device")]
+	public class CommunityTests : IClassFixture<ServiceReplacementFixture>
+	{
+		/// <value>Community from the launcher; it asks for a network: CafeFree joined (Nearby signs in)</value>
+		const string ToCommunity="wait 3000\nHome\nwait 500\nwheel +4\nSelect\nwait 3000\nwheel +1\nSelect\nwait 6000\n";
+		/// <value>Messenger: it signs in, then lists the groups</value>
+		const string SignIn="Select\nwait 3000\n";
+
+		private ServiceReplacementFixture _services;
+
+		public CommunityTests(ServiceReplacementFixture services)
+		{
+			_services=services;
+		}
+
+		private DeviceRun Run(string script,Action<string> prepare=null)
+		{
+			return DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\n",quit: false,timeoutMs: 120000,prepare: prepare);
+		}
+
+		[Fact]
+		public void MessengerSignsInAndListsTheGroupsAndTheFriendsWithTheirSongs()
+		{
+			DeviceRun run=Run(ToCommunity+SignIn+"screen\nSelect\nwait 3000\nscreen\n");
+			Assert.DoesNotContain("exception",run.Output);
+			Assert.Contains("community: Messenger signed in as robin, 5 buddies",run.Output);
+			string[] screens=run.Screens;
+			// the groups with their friends online and in all; the account's name
+			Assert.Contains("text \"Robin Hale\"",screens[0]);
+			Assert.Contains("text \"Friends\"",screens[0]);
+			Assert.Contains("text \"2 [Community.zsb #12]\"",screens[0]);
+			Assert.Contains("text \"3 [Community.zsb #13]\"",screens[0]);
+			Assert.Contains("text \"Family\"",screens[0]);
+			// Friends: Dana plays a song, Lee is online, Sam offline
+			Assert.Contains("text \"Dana Reyes\"",screens[1]);
+			Assert.Contains("text \"Glass Garden\"",screens[1]);
+			Assert.Contains("text \"Mira Vale\"",screens[1]);
+			Assert.Contains("text \"Lee Park\"",screens[1]);
+			Assert.Contains("text \"Sam Ortiz\"",screens[1]);
+			Assert.True(screens[1].IndexOf("Dana Reyes")<screens[1].IndexOf("Lee Park")
+				&& screens[1].IndexOf("Lee Park")<screens[1].IndexOf("Sam Ortiz"));
+			Assert.DoesNotContain("Ruth Hale",screens[1]);
+		}
+
+		[Fact]
+		public void AWrongPasswordIsRefusedAndNoGroupsOpen()
+		{
+			DeviceRun run=Run(ToCommunity+SignIn+"screen\n",prepare: root => {
+				string people=Path.Combine(root,"sample","community.txt");
+				File.WriteAllText(people,File.ReadAllText(people).Replace("login\trobin\ttulip","login\trobin\ttulips"));
+			});
+			Assert.DoesNotContain("exception",run.Output);
+			Assert.Contains("community: Messenger refused the sign-in of robin: wrong ID or password",run.Output);
+			Assert.DoesNotContain("Messenger signed in",run.Output);
+			// still the main page, not signed in
+			string screen=run.Screens[0];
+			Assert.Contains("text \"[Community.zsb #7]\"",screen);
+			Assert.DoesNotContain("text \"Friends\"",screen);
+		}
+
+		[Fact]
+		public void AnInvitationIsAcceptedIntoAGroupOrDeclined()
+		{
+			// pat's invitation: Add to Friends; jo's: Decline (after the two groups)
+			DeviceRun run=Run(ToCommunity+SignIn+"invite pat\nwait 2000\nscreen\nSelect\nwait 2000\nscreen\n"
+				+"invite jo\nwait 2000\nwheel +2\nSelect\nwait 2000\nscreen\n");
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			// the alert: from pat, one option a group and Decline
+			Assert.Contains("text \"pat\"",screens[0]);
+			Assert.Contains("text \"[Community.zsb #26] Friends\"",screens[0]);
+			Assert.Contains("text \"[Community.zsb #26] Family\"",screens[0]);
+			Assert.Contains("text \"[Community.zsb #27]\"",screens[0]);
+			// accepted into Friends: 3 online of 4
+			Assert.Contains("community: Messenger accepted pat into Friends",run.Output);
+			Assert.Contains("text \"3 [Community.zsb #12]\"",screens[1]);
+			Assert.Contains("text \"4 [Community.zsb #13]\"",screens[1]);
+			Assert.DoesNotContain("text \"pat\"",screens[1]);
+			Assert.Contains("community: Messenger declined jo",run.Output);
+			Assert.DoesNotContain("accepted jo",run.Output);
+			Assert.Contains("text \"4 [Community.zsb #13]\"",screens[2]);
+		}
+	}
+}
