@@ -23,9 +23,9 @@ namespace DeviceTests
 			_services=services;
 		}
 
-		private DeviceRun Run(string script,Action<string> prepare=null)
+		private DeviceRun Run(string script,Action<string> prepare=null,string registry="")
 		{
-			return DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\n",quit: false,timeoutMs: 120000,prepare: prepare);
+			return DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\n"+registry,quit: false,timeoutMs: 120000,prepare: prepare);
 		}
 
 		[Fact]
@@ -89,6 +89,42 @@ namespace DeviceTests
 			Assert.Contains("community: Messenger declined jo",run.Output);
 			Assert.DoesNotContain("accepted jo",run.Output);
 			Assert.Contains("text \"4 [Community.zsb #13]\"",screens[2]);
+		}
+
+		[Fact]
+		public void ANearbyUserIsAddedToTheMessengerList()
+		{
+			// signed in; Others nearby; on Kim the right drawer's Add to Messenger list, Add to
+			// Friends; then Messenger's Friends
+			string add="Back\nwait 1500\nwheel +1\nSelect\nwait 3000\nscreen\nRight\nwait 1500\nSelect\nwait 2000\nscreen\nSelect\nwait 3000\n";
+			string friends="Back\nwait 1500\nwheel -1\nSelect\nwait 2500\nSelect\nwait 2500\nscreen\n";
+			DeviceRun run=Run(ToCommunity+SignIn+add+friends);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			// the nearby users, Kim with his song
+			Assert.Contains("community: Nearby signed in, 2 buddies",run.Output);
+			Assert.Contains("text \"Kim Novak\"",screens[0]);
+			Assert.Contains("text \"Porch Light\"",screens[0]);
+			Assert.Contains("text \"Ari Lund\"",screens[0]);
+			// the alert: Kim, to one group or the other, or not
+			Assert.Contains("text \"[Community.zsb #44]Kim Novak\"",screens[1]);
+			Assert.Contains("text \"[Community.zsb #26] Friends\"",screens[1]);
+			Assert.Contains("text \"[Community.zsb #46]\"",screens[1]);
+			// added by his messenger id, listed among the Friends
+			Assert.Contains("community: Messenger added kim.novak to Friends",run.Output);
+			Assert.Contains("text \"Kim Novak\"",screens[2]);
+			Assert.Contains("text \"Dana Reyes\"",screens[2]);
+		}
+
+		[Fact]
+		public void NoOneNearbyIsSeenWhileAnonymous()
+		{
+			// anonymous to non-friends: no sign-in to the local network, Others nearby refused
+			DeviceRun run=Run(ToCommunity+"wheel +1\nSelect\nwait 3000\nscreen\n",registry: "OBLAVAN.VisibleToNonFriends=anon\n");
+			Assert.DoesNotContain("exception",run.Output);
+			Assert.DoesNotContain("community: Nearby signed in",run.Output);
+			Assert.DoesNotContain("Kim Novak",run.Screens[0]);
+			Assert.Contains("text \"[Community.zsb #2]\"",run.Screens[0]);
 		}
 	}
 }

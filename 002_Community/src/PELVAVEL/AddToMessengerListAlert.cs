@@ -15,15 +15,15 @@ namespace Community.PELVAVEL
         private readonly TextGizmo _buddyText;
         internal readonly DataListGizmo List;
 
-        private static readonly ZString _iconName;
-        private static readonly ZString _iconAssetName;
-        private static readonly ZString _listSelection;
-        private static readonly ZRectangle _alertBounds;
-        private static readonly ZRectangle _iconBounds;
-        private static readonly ZRectangle _titleBounds;
-        private static readonly ZRectangle _buddyTextBounds;
-        private static readonly ZRectangle _listBounds;
-        private static readonly ZRectangle _itemLabelBounds;
+        private static readonly ZString _iconName = "icon";
+        private static readonly ZString _iconAssetName = "online.png";
+        private static readonly ZString _listSelection = "highlight.png";
+        private static readonly ZRectangle _alertBounds = new ZRectangle(0, 0, 240, 320);
+        private static readonly ZRectangle _iconBounds = new ZRectangle(10, 40, 30, 30);
+        private static readonly ZRectangle _titleBounds = new ZRectangle(50, 40, 180, 30);
+        private static readonly ZRectangle _buddyTextBounds = new ZRectangle(10, 80, 220, 20);
+        private static readonly ZRectangle _listBounds = new ZRectangle(10, 110, 220, 200);
+        private static readonly ZRectangle _itemLabelBounds = new ZRectangle(5, 0, 210, 23);
 
         public AddToMessengerListAlert()
         {
