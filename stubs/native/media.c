@@ -57,6 +57,7 @@ static ZObj *g_sqldb;                           /* the same database as a SQLite
 static ZObj **g_rows;                           /* media objects by rowid */
 static int64_t g_nrows;
 static ZObj *g_root;                            /* the data tree */
+static ZObj *g_recs;                            /* the friends' recommendations downloaded */
 static char g_errmsg[256];
 
 static const char SCHEMA[] =
@@ -594,6 +595,16 @@ static ZObj *media_tree(void)
 		tree_item(P, "MixAndPlayLists", both), tree_item(P, "Recent", recent),
 		tree_item(P, "Recommendations", none),
 	};
+	/* Recommendations: the mix objects of the friends' recommendations downloaded this run */
+	int unplayed = 0;
+	for (int i = 0; g_recs && i < zlist_of(g_recs)->n; i++) {
+		int32_t plays = 0;
+		NZMediaList_Add(none, zlist_of(g_recs)->items[i]);
+		zget_i32(zlist_of(g_recs)->items[i], "playCount", &plays);
+		unplayed += plays == 0;
+	}
+	set_items(music[8], none);
+	zset_i32(music[8], "UnplayedTrackCount", unplayed);
 	ZObj *lists[] = { songs, artists, albums, genres, playlists, mixlists, both, recent, none };
 	for (size_t i = 0; i < sizeof lists / sizeof lists[0]; i++)
 		zderef(lists[i]);
@@ -736,6 +747,8 @@ static void refresh(ZObj *old, ZObj *fresh)
 		ZObj *items = field_obj(n, "list"), *content = field_obj(n, "content");
 		int32_t count;
 		if (o && items) {
+			if (zget_i32(n, "UnplayedTrackCount", &count))
+				zset_i32(o, "UnplayedTrackCount", count);
 			refill(o, items);
 		} else if (o && content) {
 			ZObj *oc = field_obj(o, "content");
@@ -997,4 +1010,16 @@ int64_t zmedia_add_song(const char *title, const char *artist, const char *album
 		changed(0);
 	pthread_mutex_unlock(&m_lock);
 	return id;
+}
+
+/* a friend's recommendation, downloaded (a mix object), joins Recommendations */
+void zmedia_add_recommendation(ZObj *o)
+{
+	media();
+	pthread_mutex_lock(&m_lock);
+	if (!g_recs)
+		g_recs = new_list();
+	NZMediaList_Add(g_recs, o);
+	changed(0);
+	pthread_mutex_unlock(&m_lock);
 }

@@ -65,6 +65,8 @@ void *NZDownloadManager_GetTasksByType(void *mgr, void *type);
 /* media.c: a downloaded song's row in the library */
 int64_t zmedia_add_song(const char *title, const char *artist, const char *album, int track,
 	int seconds);
+/* media.c: a friend's recommendation joins Library/Music/Recommendations */
+void zmedia_add_recommendation(ZObj *o);
 
 /* ZMixMaster.UserRequestType, ZMixMasterFailedRequest.RequestType, ZMixMasterItem.State,
  * ZMixMetaData.RecommendType */
@@ -900,6 +902,10 @@ void zmixmaster_download_done(ZObj *download)
 		pthread_mutex_unlock(&mm_lock);
 		zlog("mixmaster: \"%s\" is in the library (media row %lld)", text_of(md, "title"),
 			(long long)row);
+		int32_t recommend = 0;
+		zget_i32(md, "RecommendationType", &recommend);
+		if (recommend == RECOMMEND_FRIEND)
+			zmedia_add_recommendation(o);
 	}
 	zderef(o);
 }

@@ -49,21 +49,21 @@ namespace Community.PELVAVEL
 			return gizmo;
 		}
 
-		private static readonly ZString _listModel;
-		private static readonly ZString _scrollbarBackground;
-		private static readonly ZString _scrollbarCar;
-		private static readonly ZString _artAsset;
-		private static readonly ZString _mixlistAsset;
-		private static readonly ZString _newAsset;
-		private static readonly ZString _separatorAsset;
-		private static readonly ZRectangle _listBounds;
-		private static readonly ZRectangle _emptyTextBounds;
-		private static readonly ZRectangle _scrollbarBounds;
-		private static readonly ZRectangle _artBounds;
-		private static readonly ZRectangle _titleBounds;
-		private static readonly ZRectangle _artistBounds;
-		private static readonly ZRectangle _recommenderBounds;
-		private static readonly ZRectangle _separatorBounds;
+		private static readonly ZString _listModel = "Library/Music/Recommendations";
+		private static readonly ZString _scrollbarBackground = "browse/scrollbg.png";
+		private static readonly ZString _scrollbarCar = "browse/scroll_car.png";
+		private static readonly ZString _artAsset = "music.png";
+		private static readonly ZString _mixlistAsset = "Social/Recommendations_20x16.png";
+		private static readonly ZString _newAsset = "Social/new_recommendation.png";
+		private static readonly ZString _separatorAsset = "browse/nrowbg.png";
+		private static readonly ZRectangle _listBounds = new ZRectangle(0, 25, 240, 270);
+		private static readonly ZRectangle _emptyTextBounds = new ZRectangle(20, 110, 200, 15);
+		private static readonly ZRectangle _scrollbarBounds = new ZRectangle(233, 23, 7, 270);
+		private static readonly ZRectangle _artBounds = new ZRectangle(0, 0, 43, 43);
+		private static readonly ZRectangle _titleBounds = new ZRectangle(45, 0, 168, 20);
+		private static readonly ZRectangle _artistBounds = new ZRectangle(45, 20, 168, 12);
+		private static readonly ZRectangle _recommenderBounds = new ZRectangle(45, 32, 168, 12);
+		private static readonly ZRectangle _separatorBounds = new ZRectangle(0, 45, 240, 1);
 
 		internal sealed class RecommendationItem : DataItemGizmo
 		{
