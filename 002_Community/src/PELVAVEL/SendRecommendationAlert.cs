@@ -21,30 +21,30 @@ namespace Community.PELVAVEL
         /// </summary>
         internal readonly DataListGizmo List;
 
-        private static readonly ZString _iconName;
+        private static readonly ZString _iconName = "icon";
         /// <summary>
         /// The icon is loaded by asset name here, whereas InvitationAlert assigns a loaded image
         /// directly.
         /// </summary>
-        private static readonly ZString _iconAssetName;
-        private static readonly ZString _titleName;
-        private static readonly ZString _toLabelName;
-        private static readonly ZString _buddyTextName;
-        private static readonly ZString _songLabelName;
-        private static readonly ZString _songTextName;
-        private static readonly ZString _artistLabelName;
-        private static readonly ZString _artistTextName;
-        private static readonly ZString _listSelection;
-        private static readonly ZRectangle _iconBounds;
-        private static readonly ZRectangle _titleBounds;
-        private static readonly ZRectangle _toLabelBounds;
-        private static readonly ZRectangle _buddyTextBounds;
-        private static readonly ZRectangle _songLabelBounds;
-        private static readonly ZRectangle _songTextBounds;
-        private static readonly ZRectangle _artistLabelBounds;
-        private static readonly ZRectangle _artistTextBounds;
-        private static readonly ZRectangle _listBounds;
-        private static readonly ZRectangle _itemLabelBounds;
+        private static readonly ZString _iconAssetName = "Social/Recommendations_20x16.png";
+        private static readonly ZString _titleName = "title";
+        private static readonly ZString _toLabelName = "toLabel";
+        private static readonly ZString _buddyTextName = "buddyText";
+        private static readonly ZString _songLabelName = "songLabel";
+        private static readonly ZString _songTextName = "songText";
+        private static readonly ZString _artistLabelName = "artistLabel";
+        private static readonly ZString _artistTextName = "artistText";
+        private static readonly ZString _listSelection = "highlight.png";
+        private static readonly ZRectangle _iconBounds = new ZRectangle(10, 40, 30, 30);
+        private static readonly ZRectangle _titleBounds = new ZRectangle(50, 40, 180, 30);
+        private static readonly ZRectangle _toLabelBounds = new ZRectangle(10, 80, 60, 20);
+        private static readonly ZRectangle _buddyTextBounds = new ZRectangle(70, 80, 160, 20);
+        private static readonly ZRectangle _songLabelBounds = new ZRectangle(10, 100, 60, 20);
+        private static readonly ZRectangle _songTextBounds = new ZRectangle(70, 100, 160, 20);
+        private static readonly ZRectangle _artistLabelBounds = new ZRectangle(10, 120, 60, 20);
+        private static readonly ZRectangle _artistTextBounds = new ZRectangle(70, 120, 160, 20);
+        private static readonly ZRectangle _listBounds = new ZRectangle(10, 150, 220, 160);
+        private static readonly ZRectangle _itemLabelBounds = new ZRectangle(5, 0, 210, 23);
 
         public SendRecommendationAlert()
         {
