@@ -126,5 +126,32 @@ namespace DeviceTests
 			Assert.DoesNotContain("Kim Novak",run.Screens[0]);
 			Assert.Contains("text \"[Community.zsb #2]\"",run.Screens[0]);
 		}
+
+		[Fact]
+		public void AFriendsRecommendationIsListedAndPlaysAndTheSongIsRecommendedToAnother()
+		{
+			// Ruth recommends Copper Sky: it downloads; Recommendations lists it; selected, it plays
+			// in Now Playing; back in Messenger's Friends, Dana's right drawer sends it to her
+			string receive="recommend ruth T1003\nwait 10000\nBack\nwait 1500\nwheel +2\nSelect\nwait 3000\nscreen\nSelect\nwait 2000\nscreen\n";
+			string send="Back\nwait 1000\nBack\nwait 1000\nwheel -2\nSelect\nwait 2000\nSelect\nwait 2000\nRight\nwait 1500\nwheel +3\nSelect\nwait 2000\nscreen\nSelect\nwait 1000\nscreen\n";
+			DeviceRun run=Run(ToCommunity+SignIn+receive+send);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			// downloaded as a friend's recommendation (src frps), listed with its recommender
+			Assert.Contains("GET /Yahoo/Music/GetDownloadableTrack?trackId=T1003&src=frps -> 200",_services.Log);
+			Assert.Contains("mixmaster: \"Copper Sky\" is in the library",run.Output);
+			Assert.Contains("text \"Copper Sky\"",screens[0]);
+			Assert.Contains("text \"[Community.zsb #24] Ruth Hale\"",screens[0]);
+			// it plays, and Messenger shares it
+			Assert.Contains("player: playing",run.Output);
+			Assert.Contains("screen Valrolio.NowPlaying",screens[1]);
+			Assert.Contains("text \"Copper Sky\"",screens[1]);
+			Assert.Contains("community: Messenger shares Copper Sky / The Harbour Lights",run.Output);
+			// the alert: to Dana, the song and its artist; sent, the stand-in records it
+			Assert.Contains("text \"Dana Reyes\"",screens[2]);
+			Assert.Contains("text \"The Harbour Lights\"",screens[2]);
+			Assert.Contains("community: recommended Copper Sky (T1003) to dana",run.Output);
+			Assert.Contains("text \"[Recommendation.zsb #1]\"",screens[3]);
+		}
 	}
 }
