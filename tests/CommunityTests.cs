@@ -31,7 +31,8 @@ namespace DeviceTests
 		[Fact]
 		public void MessengerSignsInAndListsTheGroupsAndTheFriendsWithTheirSongs()
 		{
-			DeviceRun run=Run(ToCommunity+SignIn+"screen\nSelect\nwait 3000\nscreen\n");
+			// then Sam comes online
+			DeviceRun run=Run(ToCommunity+SignIn+"screen\nSelect\nwait 3000\nscreen\nonline sam\nwait 1500\nscreen\n");
 			Assert.DoesNotContain("exception",run.Output);
 			Assert.Contains("community: Messenger signed in as robin, 5 buddies",run.Output);
 			string[] screens=run.Screens;
@@ -50,6 +51,27 @@ namespace DeviceTests
 			Assert.True(screens[1].IndexOf("Dana Reyes")<screens[1].IndexOf("Lee Park")
 				&& screens[1].IndexOf("Lee Park")<screens[1].IndexOf("Sam Ortiz"));
 			Assert.DoesNotContain("Ruth Hale",screens[1]);
+			Assert.Contains("text \"[Community.zsb #16]\"",screens[1]);
+			Assert.Contains("community: sam is online",run.Output);
+			Assert.Contains("text \"Sam Ortiz\"",screens[2]);
+			Assert.DoesNotContain("text \"[Community.zsb #16]\"",screens[2]);
+		}
+
+		[Fact]
+		public void AutoSignInSignsInWithTheNetworkAndSignOutLeaves()
+		{
+			// OBLAVAN.MsgAutoSignIn: signed in as the network comes up; Messenger opens the groups;
+			// the left drawer's Sign out
+			DeviceRun run=Run(ToCommunity+"screen\nSelect\nwait 2500\nscreen\nLeft\nwait 1500\nwheel +1\nSelect\nwait 2500\nscreen\n",
+				registry: "OBLAVAN.MsgAutoSignIn=true\n");
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			Assert.Contains("community: Messenger signed in as robin",run.Output);
+			Assert.Contains("text \"[Community.zsb #5] robin\"",screens[0]);
+			Assert.Contains("text \"Friends\"",screens[1]);
+			Assert.Contains("community: Messenger signed out",run.Output);
+			Assert.Contains("text \"[Community.zsb #7]\"",screens[2]);
+			Assert.DoesNotContain("text \"Friends\"",screens[2]);
 		}
 
 		[Fact]
