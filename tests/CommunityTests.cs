@@ -175,5 +175,39 @@ namespace DeviceTests
 			Assert.Contains("community: recommended Copper Sky (T1003) to dana",run.Output);
 			Assert.Contains("text \"[Recommendation.zsb #1]\"",screens[3]);
 		}
+
+		[Fact]
+		public void ARemovedRecommendationLeavesTheList()
+		{
+			// Ruth's recommendation listed, then the left drawer's Remove (after the rating and Keep)
+			DeviceRun run=Run(ToCommunity+SignIn+"recommend ruth T1003\nwait 10000\nBack\nwait 1500\nwheel +2\nSelect\nwait 3000\nscreen\n"
+				+"Left\nwait 1500\nscreen\nwheel +2\nSelect\nwait 3000\nscreen\n");
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			Assert.Contains("text \"Copper Sky\"",screens[0]);
+			Assert.Contains("text \"[Community.zsb #48]\"",screens[1]);
+			Assert.Contains("text \"[Community.zsb #47]\"",screens[1]);
+			// gone: the page shows its empty text
+			Assert.DoesNotContain("Copper Sky",screens[2]);
+			Assert.Contains("text \"[Community.zsb #22]\"",screens[2]);
+		}
+
+		[Fact]
+		public void GetSongOnAFriendsSongAsksMixMasterUnlessTheAccountMayNotDownload()
+		{
+			// Dana's right drawer: Get song (if available), with and without the capability
+			string script=ToCommunity+SignIn+"Select\nwait 2500\nRight\nwait 1500\nSelect\nwait 6000\nscreen\n";
+			int before=_services.Log.Length;
+			DeviceRun run=Run(script);
+			Assert.DoesNotContain("exception",run.Output);
+			Assert.Contains("GET /Yahoo/Music/GetDownloadableTrack?trackId=T1001&src=frs -> 200",_services.Log.Substring(before));
+			Assert.DoesNotContain("[UIManager.zsb #4]",run.Screens[0]);
+			before=_services.Log.Length;
+			run=Run(script,registry: "Service.Capabilities.Music.DownloadMusic=0\n");
+			Assert.DoesNotContain("exception",run.Output);
+			// denied: ZenraNix's Request denied alert, nothing asked of the track service
+			Assert.DoesNotContain("src=frs",_services.Log.Substring(before));
+			Assert.Contains("text \"[UIManager.zsb #4]\"",run.Screens[0]);
+		}
 	}
 }

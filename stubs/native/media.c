@@ -595,10 +595,13 @@ static ZObj *media_tree(void)
 		tree_item(P, "MixAndPlayLists", both), tree_item(P, "Recent", recent),
 		tree_item(P, "Recommendations", none),
 	};
-	/* Recommendations: the mix objects of the friends' recommendations downloaded this run */
+	/* Recommendations: the mix objects of the friends' recommendations downloaded this run, but
+	 * those removed */
 	int unplayed = 0;
 	for (int i = 0; g_recs && i < zlist_of(g_recs)->n; i++) {
-		int32_t plays = 0;
+		int32_t plays = 0, deleted = 0;
+		if (zget_i32(zlist_of(g_recs)->items[i], "deleted", &deleted) && deleted)
+			continue;
 		NZMediaList_Add(none, zlist_of(g_recs)->items[i]);
 		zget_i32(zlist_of(g_recs)->items[i], "playCount", &plays);
 		unplayed += plays == 0;
