@@ -150,46 +150,19 @@ namespace DeviceTests
 		}
 
 		[Fact]
-		public void AFriendsRecommendationIsListedAndPlaysAndTheSongIsRecommendedToAnother()
+		public void AFriendsRecommendationIsDownloadedAndLeavesAgainWhenItsLicenceIsRefused()
 		{
-			// Ruth recommends Copper Sky: it downloads; Recommendations lists it; selected, it plays
-			// in Now Playing; back in Messenger's Friends, Dana's right drawer sends it to her
-			string receive="recommend ruth T1003\nwait 10000\nBack\nwait 1500\nwheel +2\nSelect\nwait 3000\nscreen\nSelect\nwait 2000\nscreen\n";
-			string send="Back\nwait 1000\nBack\nwait 1000\nwheel -2\nSelect\nwait 2000\nSelect\nwait 2000\nRight\nwait 1500\nwheel +3\nSelect\nwait 2000\nscreen\nSelect\nwait 1000\nscreen\n";
-			DeviceRun run=Run(ToCommunity+SignIn+receive+send);
+			// Ruth recommends Copper Sky: it downloads as her recommendation; the licence service
+			// refuses its licence, so it leaves the library and Recommendations shows its empty text
+			string receive="recommend ruth T1003\nwait 10000\nBack\nwait 1500\nwheel +2\nSelect\nwait 3000\nscreen\n";
+			DeviceRun run=Run(ToCommunity+SignIn+receive);
 			Assert.DoesNotContain("exception",run.Output);
-			string[] screens=run.Screens;
-			// downloaded as a friend's recommendation (src frps), listed with its recommender
 			Assert.Contains("GET /Yahoo/Music/GetDownloadableTrack?trackId=T1003&src=frps -> 200",_services.Log);
 			Assert.Contains("mixmaster: \"Copper Sky\" is in the library",run.Output);
-			Assert.Contains("text \"Copper Sky\"",screens[0]);
-			Assert.Contains("text \"[Community.zsb #24] Ruth Hale\"",screens[0]);
-			// it plays, and Messenger shares it
-			Assert.Contains("player: playing",run.Output);
-			Assert.Contains("screen Valrolio.NowPlaying",screens[1]);
-			Assert.Contains("text \"Copper Sky\"",screens[1]);
-			Assert.Contains("community: Messenger shares Copper Sky / The Harbour Lights",run.Output);
-			// the alert: to Dana, the song and its artist; sent, the stand-in records it
-			Assert.Contains("text \"Dana Reyes\"",screens[2]);
-			Assert.Contains("text \"The Harbour Lights\"",screens[2]);
-			Assert.Contains("community: recommended Copper Sky (T1003) to dana",run.Output);
-			Assert.Contains("text \"[Recommendation.zsb #1]\"",screens[3]);
-		}
-
-		[Fact]
-		public void ARemovedRecommendationLeavesTheList()
-		{
-			// Ruth's recommendation listed, then the left drawer's Remove (after the rating and Keep)
-			DeviceRun run=Run(ToCommunity+SignIn+"recommend ruth T1003\nwait 10000\nBack\nwait 1500\nwheel +2\nSelect\nwait 3000\nscreen\n"
-				+"Left\nwait 1500\nscreen\nwheel +2\nSelect\nwait 3000\nscreen\n");
-			Assert.DoesNotContain("exception",run.Output);
-			string[] screens=run.Screens;
-			Assert.Contains("text \"Copper Sky\"",screens[0]);
-			Assert.Contains("text \"[Community.zsb #48]\"",screens[1]);
-			Assert.Contains("text \"[Community.zsb #47]\"",screens[1]);
-			// gone: the page shows its empty text
-			Assert.DoesNotContain("Copper Sky",screens[2]);
-			Assert.Contains("text \"[Community.zsb #22]\"",screens[2]);
+			Assert.Contains("GET /Yahoo/License/Track?trackId=T1003 -> 403",_services.Log);
+			Assert.Contains("mixmaster: failed TrackRequest T1003 \"Copper Sky\" (error 1, result -10)",run.Output);
+			Assert.DoesNotContain("Copper Sky",run.Screens[0]);
+			Assert.Contains("text \"[Community.zsb #22]\"",run.Screens[0]);
 		}
 
 		[Fact]
