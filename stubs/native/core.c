@@ -492,6 +492,32 @@ int zget_i32(ZObj *o, const char *name, int32_t *out)
 	return found;
 }
 
+ZObj *zget_obj(ZObj *o, const char *name)
+{
+	ZObj *v = NULL;
+	if (zvalid(o)) {
+		pthread_mutex_lock(&o->lock);
+		ZField *f = zget(o, zstr(name));
+		if (f && f->type == ZF_OBJ)
+			v = zref(f->v.o);
+		pthread_mutex_unlock(&o->lock);
+	}
+	return v;
+}
+
+ZObj *zget_str(ZObj *o, const char *name)
+{
+	ZObj *v = NULL;
+	if (zvalid(o)) {
+		pthread_mutex_lock(&o->lock);
+		ZField *f = zget(o, zstr(name));
+		if (f && f->type == ZF_STR)
+			v = f->v.s;
+		pthread_mutex_unlock(&o->lock);
+	}
+	return v;
+}
+
 /* ------------------------------------------------------------------------------------------ */
 /* time, events, root, URIs                                                                     */
 /* ------------------------------------------------------------------------------------------ */

@@ -69,20 +69,6 @@ __attribute__((constructor)) static void device_start(void)
 /* small field helpers                                                                          */
 /* ------------------------------------------------------------------------------------------ */
 
-/* string field (atom, immortal) or NULL */
-static ZObj *fstr(ZObj *o, const char *name)
-{
-	ZObj *s = NULL;
-	if (!zvalid(o))
-		return NULL;
-	pthread_mutex_lock(&o->lock);
-	ZField *f = zget(o, zstr(name));
-	if (f && f->type == ZF_STR)
-		s = f->v.s;
-	pthread_mutex_unlock(&o->lock);
-	return s;
-}
-
 static int32_t fi32(ZObj *o, const char *name)
 {
 	int32_t v = 0;
@@ -390,7 +376,7 @@ void zdevice_event(const char *what, int on, int value)
 		e = zevent_new("ZAP.Device.ZStorageCardChangeEvent");
 		zset_obj(e, "card", g_card);
 		zset_i32(e, "cardPresent", on);
-		zset_str(e, "cardID", fstr(g_card, "cardID"));
+		zset_str(e, "cardID", zget_str(g_card, "cardID"));
 		zqueue_post(e);
 	}
 	if (!strcmp(what, "battery") || !strcmp(what, "dock") || !strcmp(what, "usb"))
@@ -1108,12 +1094,12 @@ int32_t NZStorageSection_ReserveFile(ZObj *section, ZObj **file, ZObj *path, int
 
 int32_t NZStorageFile_AdjustReservation(ZObj *file, int64_t newsize)
 {
-	ZObj *uri = fstr(file, "uri");
+	ZObj *uri = zget_str(file, "uri");
 	if (!uri || newsize < 0)
 		return Z_INVALIDARG;
 	storage();
 	Section *s = NULL;
-	ZObj *sec = fstr(file, "section");
+	ZObj *sec = zget_str(file, "section");
 	for (int i = 0; i < NSECTIONS; i++)
 		if (sec && !strcmp(sections[i].name, zstr_c(sec)))
 			s = &sections[i];
@@ -1138,7 +1124,7 @@ int32_t NZStorageSection_RenameFile(ZObj *section, ZObj **file, ZObj *path, ZObj
 	storage();
 	Section *s = section_of(section);
 	const char *rel = clean_rel(path);
-	ZObj *from_uri = fstr(original, "uri");
+	ZObj *from_uri = zget_str(original, "uri");
 	if (!s || !file || !from_uri)
 		return Z_INVALIDARG;
 	if (!rel || !*rel)
@@ -1198,7 +1184,7 @@ int32_t NZStorageFile_Open(ZObj *file, ZObj **stream, int32_t access)
 {
 	if (stream)
 		*stream = NULL;
-	ZObj *uri = fstr(file, "uri");
+	ZObj *uri = zget_str(file, "uri");
 	if (!uri || !stream)
 		return Z_INVALIDARG;
 	return NZUri_Open(stream, uri, access);
@@ -1713,8 +1699,8 @@ int32_t NZWiFi_Connect(ZObj *w, ZObj *ap)
 		post_i32(WIFI_STATUS_EVENT, "status", WIFI_DISABLED);
 		return Z_OK;
 	}
-	SampleNet *n = sample_net(fstr(ap, "essid"));
-	ZObj *key = fstr(ap, "key");
+	SampleNet *n = sample_net(zget_str(ap, "essid"));
+	ZObj *key = zget_str(ap, "key");
 	int cause = !n ? WIFI_CAUSE_OUTOFRANGE
 		: n->cipher && strcmp(zstr_c(key), n->key) ? WIFI_CAUSE_BADPASSWORD : 0;
 	zset_i32(w, "connected", 0);
@@ -1722,7 +1708,7 @@ int32_t NZWiFi_Connect(ZObj *w, ZObj *ap)
 	zset_i32(w, "status", WIFI_CONNECTING);
 	post_i32(WIFI_STATUS_EVENT, "status", WIFI_CONNECTING);
 	if (cause) {
-		zlog("wifi: cannot join %s (cause %d)", zstr_c(fstr(ap, "essid")), cause);
+		zlog("wifi: cannot join %s (cause %d)", zstr_c(zget_str(ap, "essid")), cause);
 		zset_i32(w, "disconnectCause", cause);
 		zset_i32(w, "status", WIFI_FAILED);
 		post_i32(WIFI_STATUS_EVENT, "status", WIFI_FAILED);
@@ -1770,7 +1756,7 @@ int32_t NZWiFi_SetScanParams(ZObj *w, uint32_t awake_s, uint32_t asleep_s)
 
 static void copy_str(ZObj *to, ZObj *from, const char *name)
 {
-	zset_str(to, name, fstr(from, name));
+	zset_str(to, name, zget_str(from, name));
 }
 
 /* the access point takes the settings (auth, key, credentials) remembered for the network */
@@ -1789,9 +1775,9 @@ int32_t NZWiFiAccessPoint_Configure(ZObj *ap, ZObj *network)
 ZObj *NZWiFiNetwork_Create(ZObj *ap)
 {
 	ZObj *n = zobj_new(ZK_OTHER, WIFI_NETWORK, NULL, NULL);
-	ZObj *essid = fstr(ap, "essid");
-	zset_str(n, "name", essid ? essid : fstr(ap, "name"));
-	zset_str(n, "provider", fstr(ap, "provider"));
+	ZObj *essid = zget_str(ap, "essid");
+	zset_str(n, "name", essid ? essid : zget_str(ap, "name"));
+	zset_str(n, "provider", zget_str(ap, "provider"));
 	zset_i32(n, "auth", fi32(ap, "auth"));
 	zset_i32(n, "hidden", fi32(ap, "hidden"));
 	copy_str(n, ap, "key");
@@ -1831,10 +1817,10 @@ ZObj *NZWiFiNetwork_CreateFromMtpConfig(ZObj *root)
 
 int32_t NZWiFiNetwork_Match(ZObj *network, ZObj *ap)
 {
-	ZObj *name = fstr(network, "name");
+	ZObj *name = zget_str(network, "name");
 	if (!name)
 		return 0;
-	return name == fstr(ap, "essid") || name == fstr(ap, "name");
+	return name == zget_str(ap, "essid") || name == zget_str(ap, "name");
 }
 
 int32_t NZWiFiNetworkList_Count(ZObj *list)
@@ -1867,11 +1853,11 @@ int32_t NZWiFiNetworkList_IndexOf(ZObj *list, ZObj *network)
 	ZList *l = zlist_of(list);
 	if (!l || !zvalid(network))
 		return -1;
-	ZObj *name = fstr(network, "name");
+	ZObj *name = zget_str(network, "name");
 	int idx = -1;
 	pthread_mutex_lock(&list->lock);
 	for (int i = 0; i < l->n && idx < 0; i++)
-		if (l->items[i] == network || (name && fstr(l->items[i], "name") == name))
+		if (l->items[i] == network || (name && zget_str(l->items[i], "name") == name))
 			idx = i;
 	pthread_mutex_unlock(&list->lock);
 	return idx;
@@ -1931,11 +1917,11 @@ int32_t NZWiFiNetworkList_Succeeded(ZObj *list, ZObj *ap)
 	if (!l || !zvalid(ap))
 		return Z_INVALIDARG;
 	ZObj *fresh = NZWiFiNetwork_Create(ap);
-	ZObj *name = fstr(fresh, "name");
+	ZObj *name = zget_str(fresh, "name");
 	ZObj *old = NULL;
 	pthread_mutex_lock(&list->lock);
 	for (int i = 0; i < l->n; i++) {
-		if (name && fstr(l->items[i], "name") == name) {
+		if (name && zget_str(l->items[i], "name") == name) {
 			old = l->items[i];
 			memmove(&l->items[i], &l->items[i + 1], (size_t)(l->n - i - 1) * sizeof *l->items);
 			l->n--;

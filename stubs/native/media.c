@@ -682,18 +682,6 @@ static ZObj *tree_build(void)
 /* ------------------------------------------------------------------------------------------ */
 /* changes                                                                                      */
 
-/* a field's object (+1), NULL if there is none */
-static ZObj *field_obj(ZObj *o, const char *name)
-{
-	ZObj *v = NULL;
-	pthread_mutex_lock(&o->lock);
-	ZField *f = zget(o, zstr(name));
-	if (f && f->type == ZF_OBJ)
-		v = zref(f->v.o);
-	pthread_mutex_unlock(&o->lock);
-	return v;
-}
-
 /* the item of a list at i (+1) */
 static ZObj *item_at(ZObj *list, int i)
 {
@@ -709,7 +697,7 @@ static ZObj *item_at(ZObj *list, int i)
 /* an item changed: the context that follows it hears it */
 static void item_changed(ZObj *o)
 {
-	ZObj *ctx = field_obj(o, "_observer");
+	ZObj *ctx = zget_obj(o, "_observer");
 	if (ctx) {
 		ZObj *ev = zevent_new("ZAP.Core.ZDataChangedEvent");
 		zset_obj(ev, "target", o);
@@ -725,7 +713,7 @@ static void refill(ZObj *dst, ZObj *items)
 	const char *names[] = { "list", "content" };
 	ZList *l = zlist_of(items);
 	for (int k = 0; k < 2; k++) {
-		ZObj *list = field_obj(dst, names[k]);
+		ZObj *list = zget_obj(dst, names[k]);
 		if (!list)
 			continue;
 		int before = zlist_of(list) ? zlist_of(list)->n : 0;
@@ -773,14 +761,14 @@ static void refresh(ZObj *old, ZObj *fresh)
 		if (!n)
 			break;
 		ZObj *o = item_named(old, name_of(n));
-		ZObj *items = field_obj(n, "list"), *content = field_obj(n, "content");
+		ZObj *items = zget_obj(n, "list"), *content = zget_obj(n, "content");
 		int32_t count;
 		if (o && items) {
 			if (zget_i32(n, "UnplayedTrackCount", &count))
 				zset_i32(o, "UnplayedTrackCount", count);
 			refill(o, items);
 		} else if (o && content) {
-			ZObj *oc = field_obj(o, "content");
+			ZObj *oc = zget_obj(o, "content");
 			if (oc)
 				refresh(oc, content);
 			zderef(oc);
@@ -877,7 +865,7 @@ int32_t NZMediaObject_Delete(void *obj)
 		n = delete_row(id);
 		zset_i32(o, "deleted", 1);
 	} else {
-		ZObj *list = field_obj(o, "list");
+		ZObj *list = zget_obj(o, "list");
 		for (int i = 0; list; i++) {
 			ZObj *item = item_at(list, i);
 			if (!item)

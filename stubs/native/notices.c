@@ -33,30 +33,6 @@ void zmedia_card(int present);
 
 #define SCAN_EVENT "ZAP.CardMediaImpl.ZCardMediaImpl+ScanEvent"
 
-/* a field's object (+1), NULL if there is none */
-static ZObj *field_obj(ZObj *o, const char *name)
-{
-	ZObj *v = NULL;
-	pthread_mutex_lock(&o->lock);
-	ZField *f = zget(o, zstr(name));
-	if (f && f->type == ZF_OBJ)
-		v = zref(f->v.o);
-	pthread_mutex_unlock(&o->lock);
-	return v;
-}
-
-/* a string field (an atom), NULL if there is none */
-static ZObj *field_str(ZObj *o, const char *name)
-{
-	ZObj *v = NULL;
-	pthread_mutex_lock(&o->lock);
-	ZField *f = zget(o, zstr(name));
-	if (f && f->type == ZF_STR)
-		v = f->v.s;
-	pthread_mutex_unlock(&o->lock);
-	return v;
-}
-
 /* ------------------------------------------------------------------------------------------ */
 /* card media                                                                                   */
 
@@ -64,7 +40,7 @@ static void post_scan(ZObj *card, int present, int complete)
 {
 	ZObj *e = zevent_new(SCAN_EVENT);
 	zset_obj(e, "card", card);
-	zset_str(e, "cardID", field_str(card, "cardID"));
+	zset_str(e, "cardID", zget_str(card, "cardID"));
 	zset_i32(e, "cardPresent", present);
 	zset_i32(e, "complete", complete);
 	zqueue_post(e);
@@ -75,7 +51,7 @@ static void post_scan(ZObj *card, int present, int complete)
 void zcardmedia_detect(ZObj *card, int mounted)
 {
 	ZObj *impl = NZCardMediaImpl_Instance();
-	ZObj *watched = impl ? field_obj(impl, "card") : NULL;
+	ZObj *watched = impl ? zget_obj(impl, "card") : NULL;
 	if (watched && watched == card) {
 		post_scan(card, mounted, 0);
 		zmedia_card(mounted);

@@ -62,6 +62,8 @@ void zset_i64(ZObj *o, const char *name, int64_t v);
 void zset_obj(ZObj *o, const char *name, ZObj *v);
 ZField *zget(ZObj *o, ZObj *name_atom);     /* caller holds o->lock or accepts a racy read */
 int zget_i32(ZObj *o, const char *name, int32_t *out); /* 1 if found (coerces str/i64) */
+ZObj *zget_obj(ZObj *o, const char *name);  /* an object field (+1), NULL if none */
+ZObj *zget_str(ZObj *o, const char *name);  /* a string field (an atom), NULL if none */
 
 /* time, events, root */
 int64_t znow_ms(void);                      /* monotonic-ish ms clock, same as NZTime_Now */
