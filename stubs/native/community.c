@@ -133,21 +133,11 @@ static void load(void)
 	fclose(f);
 }
 
-static ZObj *tree_item(const char *type, const char *name, ZObj *content)
-{
-	ZObj *o = zobj_new(ZK_OTHER, type, NULL, NULL);
-	zset_str(o, "name", zstr(name));
-	zset_str(o, "label", zstr(name));
-	if (content)
-		zset_obj(o, "content", content);
-	return o;
-}
-
 /* a folder whose content is a new data list: the list (borrowed) */
 static ZObj *folder(ZObj *parent_list, const char *name, ZObj **content)
 {
 	ZObj *list = zlist_new("ZAP.Core.ZDataListProxy");
-	ZObj *o = tree_item("ZAP.Core.ZDataItem", name, list);
+	ZObj *o = ztree_item("ZAP.Core.ZDataItem", name, list);
 	zlist_add(parent_list, o);
 	zderef(o);
 	zderef(list);
@@ -160,7 +150,7 @@ static void init(void)
 {
 	load();
 	ZObj *top = zlist_new("ZAP.Core.ZDataListProxy"), *messengers, *yahoo, *buddies;
-	g_tree = tree_item("ZAP.Core.ZDataItem", "Community", top);
+	g_tree = ztree_item("ZAP.Core.ZDataItem", "Community", top);
 	folder(top, "Networks", &g_networks);
 	folder(top, "Messengers", &messengers);
 	folder(messengers, "YahooMessenger", &yahoo);
@@ -181,24 +171,6 @@ ZObj *zcommunity_tree(void)
 {
 	once();
 	return zref(g_tree);
-}
-
-/* an item changed: the context that follows it hears it */
-static void item_changed(ZObj *o)
-{
-	ZObj *ctx = NULL;
-	pthread_mutex_lock(&o->lock);
-	ZField *f = zget(o, zstr("_observer"));
-	if (f && f->type == ZF_OBJ)
-		ctx = zref(f->v.o);
-	pthread_mutex_unlock(&o->lock);
-	if (ctx) {
-		ZObj *ev = zevent_new("ZAP.Core.ZDataChangedEvent");
-		zset_obj(ev, "target", o);
-		zset_obj(ev, "context", ctx);
-		zqueue_post(ev);
-		zderef(ctx);
-	}
 }
 
 /* a data list gets the items, in place; its reader hears the change */
@@ -232,7 +204,7 @@ static ZObj *new_group(const char *name)
 	zset_obj(o, "content", content);
 	for (int c = 0; c < NCAT; c++) {
 		g->cat[c] = zlist_new("ZAP.Core.ZDataListProxy");
-		ZObj *item = tree_item("ZAP.Core.ZDataItem", cat_names[c], g->cat[c]);
+		ZObj *item = ztree_item("ZAP.Core.ZDataItem", cat_names[c], g->cat[c]);
 		zlist_add(content, item);
 		zderef(item);
 	}
@@ -291,7 +263,7 @@ static void group_fill(Net *n, ZObj *group, int all)
 		list_set(g->cat[c], in[c], cnt[c]);
 		free(in[c]);
 	}
-	item_changed(group);
+	zitem_changed(group);
 }
 
 /* every list of the network from its buddies; caller holds c_lock */
@@ -390,7 +362,7 @@ static void set_status(Net *n, int status)
 	ZObj *ev = community_event("ZAP.Community.ZCommunityStatusEvent", n);
 	zset_i32(ev, "status", status);
 	zqueue_post(ev);
-	item_changed(n->conn);
+	zitem_changed(n->conn);
 }
 
 /* ------------------------------------------------------------------------------------------ */

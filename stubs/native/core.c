@@ -518,6 +518,30 @@ ZObj *zget_str(ZObj *o, const char *name)
 	return v;
 }
 
+/* a data-tree item (kind ZK_OTHER, managed type) named and labelled name, with its content */
+ZObj *ztree_item(const char *type, const char *name, ZObj *content)
+{
+	ZObj *o = zobj_new(ZK_OTHER, type, NULL, NULL);
+	zset_str(o, "name", zstr(name));
+	zset_str(o, "label", zstr(name));
+	if (content)
+		zset_obj(o, "content", content);
+	return o;
+}
+
+/* an item changed: the context that follows it (its _observer) hears a ZDataChangedEvent */
+void zitem_changed(ZObj *o)
+{
+	ZObj *ctx = zget_obj(o, "_observer");
+	if (ctx) {
+		ZObj *ev = zevent_new("ZAP.Core.ZDataChangedEvent");
+		zset_obj(ev, "target", o);
+		zset_obj(ev, "context", ctx);
+		zqueue_post(ev);
+		zderef(ctx);
+	}
+}
+
 /* ------------------------------------------------------------------------------------------ */
 /* time, events, root, URIs                                                                     */
 /* ------------------------------------------------------------------------------------------ */

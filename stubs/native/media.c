@@ -694,19 +694,6 @@ static ZObj *item_at(ZObj *list, int i)
 	return v;
 }
 
-/* an item changed: the context that follows it hears it */
-static void item_changed(ZObj *o)
-{
-	ZObj *ctx = zget_obj(o, "_observer");
-	if (ctx) {
-		ZObj *ev = zevent_new("ZAP.Core.ZDataChangedEvent");
-		zset_obj(ev, "target", o);
-		zset_obj(ev, "context", ctx);
-		zqueue_post(ev);
-		zderef(ctx);
-	}
-}
-
 /* dst's "list" and "content" get the items of the media list items, in place */
 static void refill(ZObj *dst, ZObj *items)
 {
@@ -727,7 +714,7 @@ static void refill(ZObj *dst, ZObj *items)
 		zderef(list);
 	}
 	zset_i32(dst, "TrackCount", l ? l->n : 0);
-	item_changed(dst);
+	zitem_changed(dst);
 }
 
 /* an item's name (a string atom), NULL if it has none */
@@ -774,7 +761,7 @@ static void refresh(ZObj *old, ZObj *fresh)
 			zderef(oc);
 			if (zget_i32(n, "TrackCount", &count)) {
 				zset_i32(o, "TrackCount", count);
-				item_changed(o);
+				zitem_changed(o);
 			}
 		}
 		zderef(items);

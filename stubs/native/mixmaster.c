@@ -375,25 +375,15 @@ void zmixmaster_downloads_changed(void)
 	refresh();
 }
 
-static ZObj *tree_item(const char *type, const char *name, ZObj *content)
-{
-	ZObj *o = zobj_new(ZK_OTHER, type, NULL, NULL);
-	zset_str(o, "name", zstr(name));
-	zset_str(o, "label", zstr(name));
-	if (content)
-		zset_obj(o, "content", content);
-	return o;
-}
-
 static ZObj *folder(const char *name, ZObj **leaves)
 {
 	static const char *kinds[] = { "Explicit", "Recommendation", "MixList" };
 	ZObj *content = zlist_new("ZAP.Core.ZDataListProxy");
 	for (int i = 0; i < 3; i++) {
-		leaves[i] = tree_item("ZAP.Core.ZDataItem", kinds[i], NULL);
+		leaves[i] = ztree_item("ZAP.Core.ZDataItem", kinds[i], NULL);
 		zlist_add(content, leaves[i]);
 	}
-	ZObj *o = tree_item("ZAP.Core.ZDataItem", name, content);
+	ZObj *o = ztree_item("ZAP.Core.ZDataItem", name, content);
 	zderef(content);
 	return o;
 }
@@ -410,7 +400,7 @@ ZObj *zmixmaster_tree(void)
 	}
 	ZObj *items[] = { folder("Download", g_leaf + L_DOWNLOAD),
 		folder("Pending", g_leaf + L_PENDING),
-		g_leaf[L_FAILURES] = tree_item("ZAP.MixMaster.ZMixMasterFailuresItem", "Failures", NULL) };
+		g_leaf[L_FAILURES] = ztree_item("ZAP.MixMaster.ZMixMasterFailuresItem", "Failures", NULL) };
 	zref(items[2]);
 	pthread_mutex_unlock(&mm_lock);
 	refresh();
@@ -420,7 +410,7 @@ ZObj *zmixmaster_tree(void)
 		zderef(items[i]);
 	}
 	pthread_mutex_lock(&mm_lock);
-	tree = tree_item("ZAP.Core.ZDataItem", "MixMaster", content);
+	tree = ztree_item("ZAP.Core.ZDataItem", "MixMaster", content);
 	pthread_mutex_unlock(&mm_lock);
 	zderef(content);
 	return zref(tree);

@@ -64,6 +64,8 @@ ZField *zget(ZObj *o, ZObj *name_atom);     /* caller holds o->lock or accepts a
 int zget_i32(ZObj *o, const char *name, int32_t *out); /* 1 if found (coerces str/i64) */
 ZObj *zget_obj(ZObj *o, const char *name);  /* an object field (+1), NULL if none */
 ZObj *zget_str(ZObj *o, const char *name);  /* a string field (an atom), NULL if none */
+ZObj *ztree_item(const char *type, const char *name, ZObj *content); /* a data-tree item */
+void zitem_changed(ZObj *o);                /* posts a ZDataChangedEvent to o's _observer */
 
 /* time, events, root */
 int64_t znow_ms(void);                      /* monotonic-ish ms clock, same as NZTime_Now */
