@@ -9,7 +9,8 @@ namespace DeviceTests
 	/// service replacement; Static Rain, unknown to it) and past failure (Copper Sky, the device was
 	/// full), in Music's download manager; the failure retried; the requests done by the MixMaster
 	/// worker once a network is joined, the downloads in the library until the licence service
-	/// refuses their licences, which makes them failures, as the unknown track is.
+	/// refuses their licences, which makes them failures, as the unknown track is. Downloads
+	/// paused while the network is gone and resumed when it is back (J35).
 	/// </summary>
 	[Collection("device")]
 	public class DownloadTests : IClassFixture<ServiceReplacementFixture>
@@ -70,6 +71,45 @@ namespace DeviceTests
 			Assert.Contains("text \"Neon Avenue\"",screens[4]);
 			Assert.Matches("text \"Static Rain\" \\[74,[^\n]*\n[^\n]*\n[^\n]*text \"\\[LibraryBrowser2.zsb #88\\]\"",screens[5]);
 			Assert.Matches("text \"Copper Sky\" \\[74,[^\n]*\n[^\n]*\n[^\n]*text \"\\[LibraryBrowser2.zsb #87\\]\"",screens[5]);
+		}
+
+		[Fact]
+		public void ADownloadPausesWhileTheNetworkIsGoneAndIsDoneOnceTheUserConnectsAgain()
+		{
+			// CafeFree through Get More Music; New albums, Northern Lines (its first track's file
+			// comes slowly) opened and left, the right drawer's Get album
+			string script="wait 3000\nHome\nwait 500\nwheel +2\nwait 300\nSelect\nwait 3000\nwheel +1\nSelect\nwait 6000\n"
+				+"Select\nwait 3000\nwheel +1\nSelect\nwait 3000\nBack\nwait 1500\nRight\nwait 1000\nSelect\nwait 4000\n"
+				// Power: the device sleeps, its WiFi powered off; Power again wakes it
+				+"Power\nwait 3000\nPower\nwait 3000\n"
+				// Music's download manager (the last row), its drawer's "Connect and start downloads"
+				+"Home\nwait 800\nwheel -2\nwait 500\nSelect\nwait 4000\nwheel +6\nwait 500\nSelect\nwait 4000\nscreen\n"
+				+"Left\nwait 2000\nscreen\nSelect\nwait 45000\nscreen\n";
+			DeviceRun run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\nService.connect.delay=100000\n",quit: false,timeoutMs: 180000);
+			Assert.DoesNotContain("exception",run.Output);
+			string[] screens=run.Screens;
+			string log=_services.Log;
+			// the network goes with the sleep: the download in flight is paused, its transfer
+			// broken off, and the download WiFi manager lets go of the user's request
+			Assert.Contains("sleep: asleep until the power button is pressed",run.Output);
+			Assert.Contains("download: MixMaster:tr_north1 paused",run.Output);
+			Assert.Contains("GET /Yahoo/Music/GetMedia?id=tr_north1&src=gmd broken off",log);
+			Assert.Contains("log [OppConnection] DownloadManager: WiFi has gone away.",run.Output);
+			// the download manager lists the album's tracks, not connected, and offers to connect
+			Assert.Contains("text \"Ferry Song\"",screens[0]);
+			Assert.Contains("text \"Cold Coast\"",screens[0]);
+			Assert.Contains("text \"[LibraryBrowser2.zsb #81]\"",screens[0]);
+			Assert.Contains("text \"[LibraryBrowser2.zsb #63]\"",screens[1]);
+			// the user's request joins CafeFree again; the downloads resume, the paused one from
+			// its start, and WiFi is kept up for them while they run (on battery)
+			Assert.Contains("log [OppConnection] DownloadManager: UserRequestsDownloads.",run.Output);
+			Assert.Matches("(?s)tr_north1 paused.*wifi: joined CafeFree.*tr_north1 started.*tr_north1 done 13",run.Output);
+			Assert.Contains("GET /Yahoo/Music/GetMedia?id=tr_north1&src=gmd sent",log);
+			Assert.Contains("download: MixMaster:tr_north2 done",run.Output);
+			Assert.Contains("DownloadManager: UserRequestsDownloads battery power & userAskedForDownloads.",run.Output);
+			Assert.DoesNotContain("[LibraryBrowser2.zsb #81]",screens[2]);
+			// its licence is refused as every licence is: it leaves the library as a failure
+			Assert.Contains("mixmaster: failed TrackRequest tr_north1 \"Ferry Song\" (error 1, result -10)",run.Output);
 		}
 	}
 }

@@ -62,6 +62,12 @@ namespace ServiceReplacement
 				}
 				// Logged before the answer leaves, so a caller that has its answer finds it logged.
 				Console.WriteLine("{0} {1} -> {2}",context.Request.HttpMethod,context.Request.RawUrl,context.Response.StatusCode);
+				int pause=SlowFile(context.Request);
+				if (body!=null && pause>0)
+				{
+					new System.Threading.Thread(() => SendSlowly(context,Encoding.UTF8.GetBytes(body),pause)).Start();
+					continue;
+				}
 				if (body!=null)
 				{
 					byte[] bytes=Encoding.UTF8.GetBytes(body);
@@ -69,6 +75,34 @@ namespace ServiceReplacement
 					context.Response.OutputStream.Write(bytes,0,bytes.Length);
 				}
 				context.Response.Close();
+			}
+		}
+
+		// A catalog track marked slow="<ms>" has its file (GetMedia) sent a byte at a time, <ms>
+		// apart, as over a slow link, on a thread of its own so other requests are answered meanwhile.
+		private int SlowFile(HttpListenerRequest request)
+		{
+			XmlElement track=_data.SelectSingleNode("/services/catalog//track[@id='" + (request.QueryString["id"] ?? "").Replace("'","") + "']") as XmlElement;
+			return request.Url.AbsolutePath.EndsWith("/GetMedia") && track!=null && track.HasAttribute("slow") ? int.Parse(track.GetAttribute("slow")) : 0;
+		}
+
+		private static void SendSlowly(HttpListenerContext context,byte[] bytes,int pause)
+		{
+			try
+			{
+				context.Response.ContentLength64=bytes.Length;
+				for (int i=0;i<bytes.Length;i++)
+				{
+					context.Response.OutputStream.Write(bytes,i,1);
+					System.Threading.Thread.Sleep(pause);
+				}
+				context.Response.Close();
+				Console.WriteLine("{0} {1} sent",context.Request.HttpMethod,context.Request.RawUrl);
+			}
+			catch (Exception)
+			{
+				// the caller broke the transfer off
+				Console.WriteLine("{0} {1} broken off",context.Request.HttpMethod,context.Request.RawUrl);
 			}
 		}
 
