@@ -166,6 +166,22 @@ namespace DeviceTests
 		}
 
 		[Fact]
+		public void ThePlayingSongIsRecommendedToAFriend()
+		{
+			// Music: Artists, Mira Vale, City Sleep, Neon Avenue (the store's track T2001) plays;
+			// Home: the launcher, Now Playing now before Music; Community, signed in; Friends, on
+			// Dana the right drawer's Recommend (after Get song, Get album, Get mix), Send
+			string play="wait 3000\nHome\nwait 500\nSelect\nwait 2000\nwheel +2\nSelect\nwait 1500\nSelect\nwait 1500\nwheel +1\nSelect\nwait 1500\nSelect\nwait 2500\n";
+			string community="Home\nwait 500\nwheel +5\nSelect\nwait 3000\nwheel +1\nSelect\nwait 6000\n"+SignIn;
+			string recommend="Select\nwait 2500\nRight\nwait 1500\nwheel +3\nSelect\nwait 2000\nSelect\nwait 500\nscreen\n";
+			DeviceRun run=Run(play+community+recommend);
+			Assert.DoesNotContain("exception",run.Output);
+			Assert.Contains("community: Messenger shares Neon Avenue / Mira Vale",run.Output);
+			Assert.Contains("community: recommended Neon Avenue (T2001) to dana",run.Output);
+			Assert.Contains("text \"[Recommendation.zsb #1]\"",run.Screens[0]);
+		}
+
+		[Fact]
 		public void GetSongOnAFriendsSongAsksMixMasterUnlessTheAccountMayNotDownload()
 		{
 			// Dana's right drawer: Get song (if available), with and without the capability

@@ -7,7 +7,7 @@
  * code's own SQL reads:
  *   media (rowid, uri, title, artist, album, albumID, genre, trackNumber, duration (ms),
  *          implementationName, visibleAudioPolicy, visibleImagesPolicy, videoPolicy, playcount,
- *          added)
+ *          added, trackID (the online store's, of a song bought there))
  *   collections (list_rowid, item_rowid, position): the items of a playlist or mix
  * Library songs are implementationName 'file' with visibleAudioPolicy 1; a mix ('mixplaylist')
  * holds its own songs ('mixlist', visibleAudioPolicy NULL, not in the library); a playlist is
@@ -67,7 +67,8 @@ static const char SCHEMA[] =
 	"CREATE TABLE IF NOT EXISTS media (uri TEXT, title TEXT, artist TEXT, album TEXT,"
 	" albumID TEXT, genre TEXT, trackNumber INTEGER, duration INTEGER,"
 	" implementationName TEXT, visibleAudioPolicy INTEGER, visibleImagesPolicy INTEGER,"
-	" videoPolicy INTEGER, playcount INTEGER DEFAULT 0, added TEXT DEFAULT CURRENT_TIMESTAMP);"
+	" videoPolicy INTEGER, playcount INTEGER DEFAULT 0, added TEXT DEFAULT CURRENT_TIMESTAMP,"
+	" trackID TEXT);"
 	"CREATE TABLE IF NOT EXISTS collections (list_rowid INTEGER, item_rowid INTEGER,"
 	" position INTEGER);";
 
@@ -152,7 +153,7 @@ static void insert_visual(int photo, const char *title, const char *file, const 
 }
 
 /* the sample content: tab-separated lines
- *   song <title> <artist> <album> <genre> <track> <seconds> [<mix name>] [card]
+ *   song <title> <artist> <album> <genre> <track> <seconds> [<mix name>] [card] [<track ID>]
  *   photo <title> <file> <album> [card]
  *   video <title> <file> <seconds>
  *   playlist <name> <title>|<title>|...
@@ -170,8 +171,8 @@ static void load_sample(int card)
 	}
 	sqlite3_exec(g_db, "BEGIN", NULL, NULL, NULL);
 	while (fgets(line, sizeof line, f)) {
-		char *col[9] = { 0 };
-		int n = ztab_split(line, col, 9);
+		char *col[10] = { 0 };
+		int n = ztab_split(line, col, 10);
 		if (!col[0][0] || col[0][0] == '#')
 			continue;
 		int oncard = !strcmp(col[0], "song") ? n >= 9 && !strcmp(col[8], "card")
@@ -182,6 +183,9 @@ static void load_sample(int card)
 			int mix = !card && n >= 8 && col[7][0];
 			int64_t id = insert_media(col[1], col[2], col[3], col[4], atoi(col[5]), atoi(col[6]),
 				card ? "card" : mix ? "mixlist" : "file", !mix);
+			if (n >= 10 && col[9][0])
+				find_row("UPDATE media SET trackID = ? WHERE rowid = last_insert_rowid()", col[9],
+					NULL);
 			if (mix) {
 				int64_t list = find_row("SELECT rowid FROM media WHERE implementationName ="
 					" 'mixplaylist' AND title = ?", col[7], NULL);
@@ -321,7 +325,7 @@ static ZObj *row_object(int64_t rowid)
 	if (rowid < g_nrows && g_rows[rowid])
 		return g_rows[rowid];
 	sqlite3_prepare_v2(g_db, "SELECT uri, title, artist, album, genre, trackNumber, duration,"
-		" implementationName, playcount, visibleImagesPolicy, videoPolicy FROM media"
+		" implementationName, playcount, visibleImagesPolicy, videoPolicy, trackID FROM media"
 		" WHERE rowid = ?", -1, &st, NULL);
 	sqlite3_bind_int64(st, 1, rowid);
 	if (sqlite3_step(st) == SQLITE_ROW) {
@@ -339,6 +343,7 @@ static ZObj *row_object(int64_t rowid)
 		ZObj *md = metadata((const char *)sqlite3_column_text(st, 1),
 			(const char *)sqlite3_column_text(st, 2), (const char *)sqlite3_column_text(st, 3),
 			(const char *)sqlite3_column_text(st, 4), sqlite3_column_int(st, 5));
+		set_text(md, "trackID", sqlite3_column_text(st, 11));
 		zset_obj(o, "metaData", md);
 		zderef(md);
 		if (strstr(impl, "playlist")) {
