@@ -8,6 +8,12 @@ namespace Products.Settings
 	/// </summary>
 	public abstract class SetMonkeyMode : SettingsNodeOnOffWithStatus
 	{
+		/// <summary>
+		/// The one app the monkey keeps in front (null: none); handed to the monkey when the node
+		/// is switched, since every node of the page is built when the page is shown.
+		/// </summary>
+		protected ZString singleAppName;
+
 		public abstract ZString LibraryAppName
 		{
 			get;
@@ -27,6 +33,7 @@ namespace Products.Settings
 			{
 				// The app request is posted before Live changes, for both on and off.
 				ZContext.Context.Listener.PostEvent(new ZAppletRequestEvent(LibraryAppName));
+				ZUIMonkey.Instance.SingleAppName = singleAppName;
 				ZUIMonkey.Instance.Live = value;
 			}
 		}

@@ -19,7 +19,7 @@ namespace Valrolio.Settings
 		public ValrolioSetFriendsMonkeyMode()
 		{
 			// Name must match LibraryAppName so the launched app is the one allowed.
-			ZUIMonkey.Instance.SingleAppName = "Valrolio.Community";
+			singleAppName = "Valrolio.Community";
 		}
 		
 		public override ZString LibraryAppName

@@ -20,7 +20,7 @@ namespace Valrolio.Settings
 		public ValrolioSetLibraryBrowserMonkeyMode()
 		{
 			// Limits the monkey to the same app LibraryAppName launches.
-			ZUIMonkey.Instance.SingleAppName = "Valrolio.LibraryBrowser";
+			singleAppName = "Valrolio.LibraryBrowser";
 		}
 		
 		public override ZString LibraryAppName

@@ -19,7 +19,7 @@ namespace Valrolio.Settings
 		public ValrolioSetMediaBrowserMonkeyMode()
 		{
 			// Limits the monkey to this app; the same name is launched as LibraryAppName.
-			ZUIMonkey.Instance.SingleAppName = "Valrolio.MediaBrowser";
+			singleAppName = "Valrolio.MediaBrowser";
 		}
 		
 		public override ZString LibraryAppName

@@ -20,7 +20,7 @@ namespace Valrolio.Settings
 		public ValrolioSetMonkeyMode()
 		{
 			// Null clears any single-app limit left by another monkey node.
-			ZUIMonkey.Instance.SingleAppName = null;
+			singleAppName = null;
 		}
 		
 		public override ZString LibraryAppName

@@ -525,8 +525,7 @@ namespace ZAP.Utils
 						&& asEvent.Context.Name == singleAppName)
 					{
 						Thread.Sleep(1000);
-						ZAPManager.Instance.RootContext.PostEvent(new ZAppletRequestEvent(singleAppName,
-																					null));
+						ZAPManager.Instance.RootContext.PostEvent(new ZAppletRequestEvent(singleAppName));
 						return true;
 					}
 					else if (asEvent.Status == ZAppletStatus.Running
@@ -536,8 +535,7 @@ namespace ZAP.Utils
 						&& asEvent.Context.Name != nowplayingName)
 					{
 						Thread.Sleep(1000);
-						ZAPManager.Instance.RootContext.PostEvent(new ZAppletRequestEvent(singleAppName,
-																					null));
+						ZAPManager.Instance.RootContext.PostEvent(new ZAppletRequestEvent(singleAppName));
 						return true;
 					}
 				}
