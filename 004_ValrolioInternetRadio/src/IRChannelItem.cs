@@ -12,11 +12,11 @@ namespace Valrolio.InternetRadio
 		internal readonly ImageCacheGizmo ChannelImage;
 		private readonly TwoStringGizmo channelText;
 		private static readonly ZString defaultAssetName;
-		private static readonly ZRectangle imageBounds;
-		private static readonly ZRectangle textBounds;
-		private static readonly ZRectangle line1Bounds;
-		private static readonly ZRectangle line2Bounds;
-		private static readonly ZRectangle separatorBounds;
+		private static readonly ZRectangle imageBounds = new ZRectangle(4, 4, 61, 61);
+		private static readonly ZRectangle textBounds = new ZRectangle(72, 0, 160, 68);
+		private static readonly ZRectangle line1Bounds = new ZRectangle(0, 6, 160, 24);
+		private static readonly ZRectangle line2Bounds = new ZRectangle(0, 32, 160, 30);
+		private static readonly ZRectangle separatorBounds = new ZRectangle(0, 68, 237, 1);
 
 		/// <summary>
 		/// Row layout is an image, two lines of text and a white separator, using static bounds

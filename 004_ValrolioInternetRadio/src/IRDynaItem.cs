@@ -17,10 +17,10 @@ namespace Valrolio.InternetRadio
         private readonly ZAP.Gizmos.TextGizmo _summary;
         private static readonly ZAP.Core.ZString _titleName;
         private static readonly ZAP.Core.ZString _summaryName;
-        private static readonly ZAP.Graphics.ZRectangle _logoBounds;
-        private static readonly ZAP.Graphics.ZRectangle _titleBounds;
-        private static readonly ZAP.Graphics.ZRectangle _summaryBounds;
-        private static readonly ZAP.Graphics.ZRectangle _backgroundBounds;
+        private static readonly ZAP.Graphics.ZRectangle _logoBounds = new ZAP.Graphics.ZRectangle(4, 4, 61, 61);
+        private static readonly ZAP.Graphics.ZRectangle _titleBounds = new ZAP.Graphics.ZRectangle(72, 6, 160, 22);
+        private static readonly ZAP.Graphics.ZRectangle _summaryBounds = new ZAP.Graphics.ZRectangle(72, 30, 160, 34);
+        private static readonly ZAP.Graphics.ZRectangle _backgroundBounds = new ZAP.Graphics.ZRectangle(0, 68, 237, 1);
 
         internal IRDynaItem()
         {

@@ -12,9 +12,9 @@ namespace Valrolio.InternetRadio
 		internal readonly ValrolioScrollbarGizmo ListScroller;
 		internal readonly ValrolioDataStatusTextGizmo EmptyInfo;
 		internal readonly TextGizmo StatusText;
-		private static readonly ZRectangle pageBounds;
-		private static readonly ZRectangle emptyInfoBounds;
-		private static readonly ZRectangle statusTextBounds;
+		private static readonly ZRectangle pageBounds = ValrolioStyles.FullScreen;
+		private static readonly ZRectangle emptyInfoBounds = new ZRectangle(8, 24, 224, 100);
+		private static readonly ZRectangle statusTextBounds = new ZRectangle(8, 24, 224, 100);
 
 		/// <summary>
 		/// Each page builds its own list, scrollbar and status text and wires the list to the
