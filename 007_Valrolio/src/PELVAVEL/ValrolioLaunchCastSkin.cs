@@ -22,11 +22,11 @@ namespace PELVAVEL
         /// Passed as the rating's cancel-selected name, so that name is always empty here.
         /// </summary>
         private static readonly ZString _z11 = new ZString("");
-        private static readonly ZRectangle _z07;
-        private static readonly ZRectangle _z08;
-        private static readonly ZRectangle _z09;
-        private static readonly ZRectangle _z10;
-        private static readonly ZRectangle _z13;
+        private static readonly ZRectangle _z07 = new ZRectangle(0, 0, 240, 25);
+        private static readonly ZRectangle _z08 = new ZRectangle(5, 0, 190, 25);
+        private static readonly ZRectangle _z09 = new ZRectangle(200, 0, 35, 25);
+        private static readonly ZRectangle _z10 = new ZRectangle(80, 25, 136, 40);
+        private static readonly ZRectangle _z13 = new ZRectangle(0, 116, 240, 7);
 
         /// <summary>
         /// Initializes a new instance of the ValrolioLaunchCastSkin class.
