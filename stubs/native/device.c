@@ -25,7 +25,7 @@
  *
  * WiFi: a scan finds the sample networks of <root>/sample/wifi.txt (stubs/device/wifi.txt; its
  * format is told there), each posted as a ZWiFiAccessPointEvent, then a "Scanned" status event; a
- * hidden network is found only by a scan for its name. Connecting needs the network's key (none
+ * hidden network shows no name but to a scan for its name. Connecting needs the network's key (none
  * for a clear one): the status goes Connecting, then Connected, or Failed with the cause
  * (BadPassword, OutOfRange). The preferred-network list is kept in memory.
  */
@@ -1645,8 +1645,8 @@ ZObj *NZWiFi_GetPreferredNetworks(void)
 	return zref(g_preferred);
 }
 
-/* a scan posts each sample network in range (a hidden one only to a scan for its name), then a
- * "Scanned" status event */
+/* a scan posts each sample network in range (a hidden one nameless but to a scan for its name),
+ * then a "Scanned" status event */
 int32_t NZWiFi_Scanning(ZObj *w, int32_t enable, ZObj *ssid)
 {
 	if (!zvalid(w))
@@ -1660,11 +1660,10 @@ int32_t NZWiFi_Scanning(ZObj *w, int32_t enable, ZObj *ssid)
 	}
 	for (int i = 0; i < g_nnets; i++) {
 		SampleNet *n = &g_nets[i];
-		if (n->hidden && (!ssid || strcmp(zstr_c(ssid), n->essid)))
-			continue;
+		const char *essid = n->hidden && (!ssid || strcmp(zstr_c(ssid), n->essid)) ? "" : n->essid;
 		ZObj *ap = zobj_new(ZK_OTHER, "ZAP.Network.ZWiFiAccessPoint", NULL, NULL);
-		zset_str(ap, "essid", zstr(n->essid));
-		zset_str(ap, "name", zstr(n->essid));
+		zset_str(ap, "essid", zstr(essid));
+		zset_str(ap, "name", zstr(essid));
 		zset_str(ap, "macAddress", zstr(n->mac));
 		zset_i32(ap, "signal", n->signal);
 		zset_i32(ap, "dBm", n->signal / 2 - 100);

@@ -88,17 +88,8 @@ namespace Valrolio.Gizmos.PELVAVEL
         public readonly KeyboardGizmo Keyboard;
         public readonly NetworkValueEntryGizmo Entry;
 
-        private static readonly ZString _z09 = new ZString("10,15,25");
-
-        /// <summary>
-        /// Each line is one keyboard row, and every row ends in the same symbol. The last two rows
-        /// are identical.
-        /// </summary>
-        private static readonly ZString _z11 = new ZString("ABCDEFGHIJ☺\n" +
-                                                           "KLMNOPQRST☺\n" +
-                                                           "UVWXYZ:./-☺\n" +
-                                                           "123456789☺\n" +
-                                                           "123456789☺\n");
+        private static readonly ZString _z09 = new ZString(@"/PELVAVEL/Network_RIM_Key_BUTTON_blur.png");
+        private static readonly ZString _z11 = new ZString("ValrolioLowerCase,ValrolioUpperCase,ValrolioNumberSymbol");
 
         private static readonly ZRectangle _z03 = new ZRectangle(0, 0, 240, 26);
         private static readonly ZRectangle _z05 = new ZRectangle(52, 2, 158, 22);
