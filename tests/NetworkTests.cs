@@ -41,9 +41,10 @@ namespace DeviceTests
 			DeviceRun run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\n",quit: false);
 			Assert.DoesNotContain("exception",run.Output);
 			string[] screens=run.Screens;
-			// the sample networks in range; the hidden one is not listed
+			// the sample networks in range; the hidden one listed without its name (Hidden network)
 			Assert.Contains("text \"HomeNet\"",screens[0]);
 			Assert.Contains("text \"CafeFree\"",screens[0]);
+			Assert.Contains("text \"[ValrolioGizmoStrings.zsb #6]\"",screens[0]);
 			Assert.DoesNotContain("Attic",screens[0]);
 			// a wrong key fails, and the failure is shown with its choices
 			Assert.Contains("wifi: cannot join HomeNet (cause 1)",run.Output);
@@ -60,14 +61,21 @@ namespace DeviceTests
 		[Fact]
 		public void AJoinedNetworkLogsInToTheServiceAndLooksUpItsLocation()
 		{
-			// the open network CafeFree (second in the list) needs no key
-			string script="wait 3000\nHome\nwait 500\nwheel +1\nwheel +1\nwait 300\nSelect\nwait 3000\nwheel +1\nSelect\nwait 6000\nscreen\n";
+			// the hidden network (third in the list, no name): its name Attic typed (Left: upper
+			// case, then back to lower case), then its key on the digits (Left twice, from 0)
+			string script="wait 3000\nHome\nwait 500\nwheel +1\nwheel +1\nwait 300\nSelect\nwait 3000\nwheel +2\nSelect\nwait 1500\n"
+				+"Left\nwait 500\nSelect\nLeft\nwait 500\nLeft\nwait 500\n"+Type("ttic")+"wait 500\nscreen\nRight\nwait 3000\n"
+				+"Left\nwait 500\nLeft\nwait 500\n"+string.Concat(Enumerable.Repeat("wheel +1\nSelect\n",9))+"wheel -9\nSelect\nRight\nwait 6000\nscreen\n";
 			DeviceRun run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\nService.connect.delay=2\n",quit: false);
 			Assert.DoesNotContain("exception",run.Output);
-			Assert.Contains("wifi: joined CafeFree",run.Output);
+			// the name entry (its title), five letters typed (the last one shown), the keyboard
+			Assert.Contains("text \"[ValrolioGizmoStrings.zsb #7]\"",run.Screens[0]);
+			Assert.Contains("text \"••••c|\"",run.Screens[0]);
+			Assert.Contains("Network_RIM_Key_BUTTON_blur.png",run.Screens[0]);
+			Assert.Contains("wifi: joined Attic",run.Output);
 			string log=_services.Log;
 			// J37: the access points seen, the joined one selected, posted to the location service
-			Assert.Matches("POST /WiFi/GetLocation body: .*<AccessPoint selected=\"true\"><MacAddress>[0-9a-f]{12}</MacAddress><SSID>CafeFree</SSID><SignalStrength>-?[0-9]+</SignalStrength>",log);
+			Assert.Matches("POST /WiFi/GetLocation body: .*<AccessPoint selected=\"true\"><MacAddress>[0-9a-f]{12}</MacAddress><SSID>Attic</SSID><SignalStrength>-?[0-9]+</SignalStrength>",log);
 			Assert.Contains("POST /WiFi/GetLocation -> 200",log);
 			// J36: the service login after Service.connect.delay seconds; with no sign-in given
 			// the service asks for one (J29)

@@ -17,6 +17,8 @@ namespace DeviceTests
 			+"Home\nwait 500\nwheel -1\nwait 300\nSelect\nwait 3000\n";
 		/// <value>from the sources: LaunchCast, then its category Jazz</value>
 		const string ToJazz="Select\nwait 2000\nwheel +1\nSelect\nwait 2000\n";
+		/// <value>after a view's text or image: shown on the screen at a size</value>
+		const string AtSize=" \\[\\d+,\\d+ [1-9]\\d*x[1-9]\\d*\\]";
 
 		private ServiceReplacementFixture _services;
 
@@ -38,12 +40,14 @@ namespace DeviceTests
 			DeviceRun run=Run(script,"Valrolio.InternetRadio.Featured=false\n");
 			Assert.DoesNotContain("exception",run.Output);
 			string[] screens=run.Screens;
-			Assert.Contains("text \"Favorite stations\"",screens[0]);
-			Assert.Contains("text \"Jazz\"",screens[0]);
-			Assert.Contains("text \"Rock\"",screens[0]);
+			Assert.Matches("text \"Favorite stations\""+AtSize,screens[0]);
+			Assert.Matches("text \"Jazz\""+AtSize,screens[0]);
+			Assert.Matches("text \"Rock\""+AtSize,screens[0]);
+			Assert.Matches("text \"0 \\[InternetRadio.zsb #2]\""+AtSize,screens[0]);
 			Assert.DoesNotContain("text \"Stations on air now\"",screens[0]);
-			Assert.Contains("text \"Blue Note Radio\"",screens[1]);
-			Assert.Contains("text \"Smooth Lane\"",screens[1]);
+			Assert.Matches("text \"Blue Note Radio\""+AtSize,screens[1]);
+			Assert.Matches("text \"Smooth Lane\""+AtSize,screens[1]);
+			Assert.Matches("text \"Cool jazz all night\""+AtSize,screens[1]);
 			// tuned through the conductor: the live item plays, its stream opened at the replacement
 			Assert.Contains("radio: tuned Blue Note Radio",run.Output);
 			Assert.Contains("player: playing",run.Output);
@@ -51,8 +55,11 @@ namespace DeviceTests
 			Assert.Contains("radio: stream of Blue Note Radio open",run.Output);
 			Assert.Contains("GET /Yahoo/Radio/GetStations -> 200",_services.Log);
 			Assert.Contains("GET /Yahoo/Radio/Stream/JZ1 -> 200",_services.Log);
-			// Now Playing: the station, what is on air
-			Assert.Contains("text \"Blue Note Radio\"",screens[2]);
+			// Now Playing: the station in the top panel with the service icon, what is on air, the progress
+			Assert.Matches("image asset:/Valrolio.NowPlaying/BarTopWiFi.png"+AtSize,screens[2]);
+			Assert.Matches("text \"Blue Note Radio\""+AtSize,screens[2]);
+			Assert.Matches("image asset:/Valrolio.NowPlaying/YahooIcon.png"+AtSize,screens[2]);
+			Assert.Matches("view"+AtSize+"\n\\s+colour 0xFFFFFFFF",screens[2].Replace("\r",""));
 			Assert.Contains("text \"Walking Bass\"",screens[2]);
 			Assert.Contains("text \"Mira Vale\"",screens[2]);
 		}
@@ -72,8 +79,9 @@ namespace DeviceTests
 				inspect: root => registry=File.ReadAllText(Path.Combine(root,"zsm","registry.txt")));
 			Assert.DoesNotContain("exception",run.Output);
 			string[] screens=run.Screens;
-			Assert.Contains("text \"LaunchCast\"",screens[0]);
-			Assert.Contains("text \"Featured\"",screens[0]);
+			Assert.Matches("text \"LaunchCast\""+AtSize,screens[0]);
+			Assert.Matches("text \"Featured\""+AtSize,screens[0]);
+			Assert.Matches("image asset:/Valrolio.InternetRadio/featured.png"+AtSize,screens[0]);
 			// the favourite listed, counted on its category's row
 			Assert.Contains("radio: Blue Note Radio in favourites",run.Output);
 			Assert.Contains("text \"1 [InternetRadio.zsb #1]\"",screens[1]);
