@@ -53,8 +53,8 @@ static int32_t duration_of_current_locked(void)
 	return d;
 }
 
-/* a live tune list (radio.c) is played from its live point: an iterator parked after the last
- * item plays that item when it is live (its field "live"); caller holds p_lock */
+/* a live tune list (radio.c) is played from its live point: an iterator not on an item plays the
+ * last item when it is live (its field "live"), another list from its first; caller holds p_lock */
 static void live_point_locked(void)
 {
 	int32_t live = 0;
@@ -62,7 +62,7 @@ static void live_point_locked(void)
 	if (!o && NZNestedListIter_Seek(p_iter, -1, ORIGIN_END)) {
 		ZObj *last = NZNestedListIter_Current(p_iter);
 		if (!zget_i32(last, "live", &live) || !live)
-			NZNestedListIter_Seek(p_iter, 0, ORIGIN_END);
+			NZNestedListIter_Seek(p_iter, 0, ORIGIN_BEGIN);
 		zderef(last);
 	}
 	zderef(o);
