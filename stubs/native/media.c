@@ -40,6 +40,7 @@
 #include <string.h>
 #include <strings.h>
 #include <sys/stat.h>
+#include <unistd.h>
 
 /* medialist.c and sqlite.c (declared by the managed code with these signatures) */
 void *NZMediaList_New(void);
@@ -130,13 +131,24 @@ static void add_to_collection(int64_t list, int64_t item)
 }
 
 /* a photo (in an album, on the SD card or not) or a video (seconds long) of the sample content,
- * its file in <root>/sample/media/ */
+ * its file in <root>/sample/media/; the device's own photos are linked into its state,
+ * zsm:/media/Photos/ */
 static void insert_visual(int photo, const char *title, const char *file, const char *album,
 	int seconds, int card)
 {
 	sqlite3_stmt *st;
-	char uri[PATH_MAX + 16];
-	snprintf(uri, sizeof uri, "file://%s/sample/media/%s", zroot(), file);
+	char uri[PATH_MAX + 16], from[PATH_MAX], to[PATH_MAX];
+	snprintf(uri, sizeof uri, "file:///sample/media/%s", file);
+	if (photo && !card) {
+		snprintf(to, sizeof to, "%s/zsm/media", zroot());
+		mkdir(to, 0755);
+		snprintf(to, sizeof to, "%s/zsm/media/Photos", zroot());
+		mkdir(to, 0755);
+		snprintf(from, sizeof from, "%s/sample/media/%s", zroot(), file);
+		snprintf(to, sizeof to, "%s/zsm/media/Photos/%s", zroot(), file);
+		link(from, to);
+		snprintf(uri, sizeof uri, "zsm:/media/Photos/%s", file);
+	}
 	sqlite3_prepare_v2(g_db, "INSERT INTO media (uri, title, album, duration, implementationName,"
 		" visibleImagesPolicy, videoPolicy) VALUES (?, ?, ?, ?, ?, ?, ?)", -1, &st, NULL);
 	sqlite3_bind_text(st, 1, uri, -1, SQLITE_TRANSIENT);
