@@ -95,24 +95,39 @@ namespace ZAP.MixMaster
                 // trackRatingDbKey so that GenerateServiceRequests reads it back.
                 ZString type = ZString.Format("Rating:{0}", ZRatingManager.RatingType.Track);
                 ZString value = ZString.Format("{0}", trackRating);
+                ZRatingStore.SetRating(trackIDProperty, metaData.TrackID, trackRating);
                 AddQueuedRequest(type, metaData.TrackID, value, null, null);
             }
 
             if (artistRating != 65535 && metaData.ArtistID != null) {
                 ZString type = ZString.Format("Rating:{0}", ZRatingManager.RatingType.Artist);
                 ZString value = ZString.Format("{0}", artistRating);
+                ZRatingStore.SetRating(artistIDProperty, metaData.ArtistID, artistRating);
                 AddQueuedRequest(type, metaData.ArtistID, value, null, null);
             }
 
             if (albumRating != 65535 && metaData.AlbumID != null) {
                 ZString type = ZString.Format("Rating:{0}", ZRatingManager.RatingType.Album);
                 ZString value = ZString.Format("{0}", albumRating);
+                ZRatingStore.SetRating(albumIDProperty, metaData.AlbumID, albumRating);
                 AddQueuedRequest(type, metaData.AlbumID, value, null, null);
             }
 
             // The event is posted even when nothing was queued; the worker then finds no pending
             // upload rows.
             workerContext.PostEvent(new ZMixMasterWorker.RatingsChangedEvent());
+        }
+
+
+        /// <summary>
+        /// The ratings of an item as the device's rating store keeps them (internal scale), by its
+        /// track, artist and album IDs; 0 where an ID is missing.
+        /// </summary>
+        public
+        void GetRatings(ZMetaData metaData, out int trackRating, out int artistRating, out int albumRating) {
+            trackRating = metaData.TrackID != null ? ZRatingStore.GetRating(trackIDProperty, metaData.TrackID) : 0;
+            artistRating = metaData.ArtistID != null ? ZRatingStore.GetRating(artistIDProperty, metaData.ArtistID) : 0;
+            albumRating = metaData.AlbumID != null ? ZRatingStore.GetRating(albumIDProperty, metaData.AlbumID) : 0;
         }
 
 

@@ -492,6 +492,7 @@ namespace ZAP.MixMaster
             userRequests = new ZMixMasterUserRequest(Context);
             ratingRequests = new ZMixMasterRatingRequest(Context);
             trackLicenseRequests = new ZMixMasterTrackLicenseRequest(Context);
+            ZRatingManager.OnGetRatings += new GetRatingsDelegate(ratingRequests.GetRatings);
 
             ZMixMaster.Instance.PreloadCache();
         }
