@@ -25,7 +25,8 @@
  * own lists); Photos/{All, SDCard} (the photo stores: every photo, those on the SD card) and
  * Videos. Every list is Ready when read.
  *
- * Changes (a deleted object, a mix song kept, a mix saved as a playlist, all media erased) go to
+ * Changes (a deleted object, a mix song kept, a mix saved as a playlist, a mix MixMaster made
+ * (GetMixlist, Persist: its songs not yet downloaded, their uri remote), all media erased) go to
  * the database and then into the lists already handed out, in place, so the pages that hold them
  * see the change. The tree's folders that are media objects have metadata titled by their name.
  */
@@ -344,6 +345,8 @@ static ZObj *row_object(int64_t rowid)
 			(const char *)sqlite3_column_text(st, 2), (const char *)sqlite3_column_text(st, 3),
 			(const char *)sqlite3_column_text(st, 4), sqlite3_column_int(st, 5));
 		set_text(md, "trackID", sqlite3_column_text(st, 11));
+		if (!strcmp(impl, "mixlist"))
+			md->type = zstr("ZAP.MixMaster.ZMixMetaData");
 		zset_obj(o, "metaData", md);
 		zderef(md);
 		if (strstr(impl, "playlist")) {
@@ -944,6 +947,73 @@ void *NZPlaylistMediaImpl_GetPlaylist(void *impl, void *name, int32_t create)
 	ZObj *o = zref(row_object(id));
 	pthread_mutex_unlock(&m_lock);
 	return o;
+}
+
+/* the library's mix of that name, made if asked (+1); its "fulllist" is its list of songs */
+void *NZMixlistMediaImpl_GetMixlist(void *impl, void *name, int32_t create)
+{
+	(void)impl;
+	media();
+	pthread_mutex_lock(&m_lock);
+	int64_t id = find_row("SELECT rowid FROM media WHERE implementationName = 'mixplaylist' AND"
+		" title = ?", zstr_c(name), NULL);
+	if (!id && create) {
+		id = insert_media(zstr_c(name), NULL, NULL, NULL, 0, 0, "mixplaylist", 0);
+		changed(0);
+	}
+	ZObj *o = zref(row_object(id));
+	if (o) {
+		ZObj *list = zget_obj(o, "list");
+		zset_obj(o, "fulllist", list);
+		zderef(list);
+	}
+	pthread_mutex_unlock(&m_lock);
+	return o;
+}
+
+/* a mix's full list kept as its songs: its old songs go, each item becomes a mix song of it (not
+ * in the library; its uri the file it is downloaded from); persisted: the mix (+1) */
+int32_t NZMixlistMediaObject_Persist(void *mix, void **persisted)
+{
+	int32_t id = 0;
+	if (persisted)
+		*persisted = NULL;
+	if (!zvalid(mix) || !zget_i32(mix, "libraryID", &id) || id <= 0)
+		return Z_FAIL;
+	media();
+	ZObj *full = zget_obj(mix, "fulllist");
+	pthread_mutex_lock(&m_lock);
+	exec_row("DELETE FROM media WHERE implementationName = 'mixlist' AND rowid IN (SELECT"
+		" item_rowid FROM collections WHERE list_rowid = ?)", id, 0);
+	exec_row("DELETE FROM collections WHERE list_rowid = ?", id, 0);
+	int n = 0;
+	for (int i = 0; full; i++) {
+		ZObj *item = item_at(full, i), *md = item ? zget_obj(item, "metaData") : NULL;
+		if (!item)
+			break;
+		int32_t track = 0, duration = 0;
+		if (md)
+			zget_i32(md, "trackNumber", &track);
+		zget_i32(item, "duration", &duration);
+		ZObj *title = md ? zget_str(md, "title") : NULL, *artist = md ? zget_str(md, "artist") : NULL;
+		ZObj *album = md ? zget_str(md, "album") : NULL, *uri = zget_str(item, "uri");
+		ZObj *trackID = md ? zget_str(md, "trackID") : NULL;
+		int64_t row = insert_media(zstr_c(title), artist ? zstr_c(artist) : NULL,
+			album ? zstr_c(album) : NULL, NULL, track, (duration + 999) / 1000, "mixlist", 0);
+		find_row("UPDATE media SET uri = ?, trackID = ? WHERE rowid = last_insert_rowid()",
+			zstr_c(uri), trackID ? zstr_c(trackID) : NULL);
+		add_to_collection(id, row);
+		n++;
+		zderef(md);
+		zderef(item);
+	}
+	zderef(full);
+	changed(0);
+	if (persisted)
+		*persisted = zref(row_object(id));
+	pthread_mutex_unlock(&m_lock);
+	zlog("media: mix %s of %d songs", zstr_c(zget_str(mix, "label")), n);
+	return Z_OK;
 }
 
 void *NZData_GetRoot(void)

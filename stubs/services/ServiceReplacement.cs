@@ -5,7 +5,8 @@
 // ratings posted to it, Music/GetRatings answers them), the radio service (Radio/GetStations, the
 // stations' streams, Logging/UploadLog for the play logs), the services that only need a plain
 // answer (the WiFi network check, the location lookup), and the music catalog of Get More Music
-// (its categories, albums by artist, the tracks' files). Every answer comes
+// (its categories, albums by artist, the tracks' files), the music downloads (a track, an album,
+// a mix like a track or artist). Every answer comes
 // from its data file; it listens on http://127.0.0.1:<port>/ only and logs each request.
 //   Usage: ServiceReplacement <port> [data file, default services.xml beside the program]
 using System;
@@ -122,6 +123,7 @@ namespace ServiceReplacement
 			if (service!=null && service.Name=="ok") return Ok(service,request);
 			if (service!=null && service.Name=="login") return Login(service,request,response);
 			if (IsTracks(path)) return Tracks(path,request,response);
+			if (service!=null && (service.Name=="albums" || service.Name=="mixes")) return AlbumOrMix(service,request,response);
 			if (IsPortal(request.Url.AbsolutePath)) return Body(response,"text/html","<html><body>User portal " + path + "</body></html>");
 			// the licence service refuses every request under its path
 			XmlElement licence=_data.DocumentElement.SelectSingleNode("licence") as XmlElement;
@@ -341,6 +343,37 @@ namespace ServiceReplacement
 			}
 			if (path==service.GetAttribute("file")) return Body(response,"audio/mpeg",track.GetAttribute("file"));
 			return Body(response,"text/xml",((XmlElement)track.SelectSingleNode("*")).OuterXml);
+		}
+
+		// GetAlbum?albumId=&trackId= answers the zsi:Album of that album (without one, the track's)
+		// with its downloadable tracks; GetPlaylistLikeTrack?trackId= and GetPlaylistLikeArtist?artistId=
+		// a zsi:Playlist named after the track or artist, of the tracks but that track or that
+		// artist's (artist: the zsi:Artist Name). Nothing to answer is a 404.
+		private string AlbumOrMix(XmlElement service,HttpListenerRequest request,HttpListenerResponse response)
+		{
+			const string zsi="http://services.example/webservices/";
+			string trackID=request.QueryString["trackId"], album=request.QueryString["albumId"], artist=request.QueryString["artistId"];
+			XmlElement seed=_data.SelectSingleNode("/services/tracks/track[@id='" + (trackID ?? "").Replace("'","") + "']/*") as XmlElement;
+			string name;
+			if (service.Name=="albums") name=album ?? (seed!=null ? seed["zsi:Album"].GetAttribute("Name") : null);
+			else name=artist!=null ? "Like " + artist : seed!=null ? "Like " + seed["zsi:Song"]["zsi:Title"].InnerText : null;
+			XmlDocument answer=new XmlDocument();
+			XmlElement root=answer.CreateElement("zsi",service.Name=="albums" ? "Album" : "Playlist",zsi);
+			XmlElement list=answer.CreateElement("zsi","Tracklist",zsi);
+			answer.AppendChild(root).AppendChild(list);
+			foreach(XmlElement track in _data.SelectNodes("/services/tracks/track/*"))
+			{
+				bool wanted=service.Name=="albums" ? track["zsi:Album"].GetAttribute("Name")==name
+					: artist!=null ? track["zsi:Artist"].GetAttribute("Name")!=artist : track!=seed;
+				if (name!=null && wanted) list.AppendChild(answer.ImportNode(track,true));
+			}
+			if (!list.HasChildNodes)
+			{
+				response.StatusCode=404;
+				return null;
+			}
+			root.SetAttribute("Name",name);
+			return Body(response,"text/xml",answer.OuterXml);
 		}
 
 		// --- the radio service ---
