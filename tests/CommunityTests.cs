@@ -6,7 +6,8 @@ namespace DeviceTests
 {
 	/// <summary>
 	/// Community with the messenger stand-in's people (stubs/device/community.txt): signing in and
-	/// the friends (J19), the users nearby (J20), invitations (J21) and recommendations (J22).
+	/// the friends (J19), the users nearby (J20), invitations (J21), recommendations (J22), a
+	/// friend's song got (J14) and rated (J11).
 	/// </summary>
 	[Collection("device")]
 	public class CommunityTests : IClassFixture<ServiceReplacementFixture>
@@ -23,9 +24,9 @@ namespace DeviceTests
 			_services=services;
 		}
 
-		private DeviceRun Run(string script,Action<string> prepare=null,string registry="")
+		private DeviceRun Run(string script,Action<string> prepare=null,string registry="",string restart=null)
 		{
-			return DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\n"+registry,quit: false,timeoutMs: 120000,prepare: prepare);
+			return DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\n"+registry,quit: false,timeoutMs: 120000,prepare: prepare,restart: restart);
 		}
 
 		[Fact]
@@ -182,15 +183,37 @@ namespace DeviceTests
 		}
 
 		[Fact]
-		public void GetSongOnAFriendsSongAsksMixMasterUnlessTheAccountMayNotDownload()
+		public void AFriendsSongIsGotAsSongAlbumOrMixUnlessTheAccountMayNotDownloadAndItsRatingReadsBack()
 		{
 			// Dana's right drawer: Get song (if available), with and without the capability
 			string script=ToCommunity+SignIn+"Select\nwait 2500\nRight\nwait 1500\nSelect\nwait 6000\nscreen\n";
+			// then Get album (if available) and Get mix; the left drawer's Rate: the track rated
+			// twice (two stars), the drawer closed and opened again; again after a restart
+			string album="Right\nwait 1500\nwheel +1\nSelect\nwait 6000\n";
+			string mix="Right\nwait 1500\nwheel +2\nSelect\nwait 8000\n";
+			string rate="Left\nwait 1500\nSelect\nwait 1500\nSelect\nwait 500\nSelect\nwait 1000\nBack\nwait 1000\nBack\nwait 1000\n";
+			string ratings="Left\nwait 1500\nSelect\nwait 1500\nscreen\n";
 			int before=_services.Log.Length;
-			DeviceRun run=Run(script);
+			DeviceRun run=Run(script+album+mix+rate+ratings,restart: ToCommunity+SignIn+"Select\nwait 2500\n"+ratings);
 			Assert.DoesNotContain("exception",run.Output);
-			Assert.Contains("GET /Yahoo/Music/GetDownloadableTrack?trackId=T1001&src=frs -> 200",_services.Log.Substring(before));
+			string log=_services.Log.Substring(before);
+			Assert.Contains("GET /Yahoo/Music/GetDownloadableTrack?trackId=T1001&src=frs -> 200",log);
 			Assert.DoesNotContain("[UIManager.zsb #4]",run.Screens[0]);
+			// the album's tracks (Rooftops besides Glass Garden), each refused its licence
+			Assert.Contains("GET /Yahoo/Music/GetAlbum?albumId=City%20Sleep&trackId=T1001&src=fra -> 200",log);
+			Assert.Contains("GET /Yahoo/Music/GetTrackFile?trackId=T1004&src=fra -> 200",log);
+			Assert.Contains("GET /Yahoo/License/Track?trackId=T1004 -> 403",log);
+			Assert.Contains("mixmaster: failed TrackRequest T1004 \"Rooftops\" (error 1, result -10)",run.Output);
+			// the mix like Glass Garden: the service's Copper Sky, downloaded, refused its licence
+			Assert.Contains("GET /Yahoo/Music/GetPlaylistLikeTrack?trackId=T1001&count=100&src=frm -> 200",log);
+			Assert.Contains("media: mix Like Glass Garden of 1 songs",run.Output);
+			Assert.Contains("GET /Yahoo/Music/GetTrackFile?trackId=T1003&src=frm -> 200",log);
+			Assert.Contains("mixmaster: failed TrackRequest T1003 \"Copper Sky\" (error 1, result -10)",run.Output);
+			// two stars stored, uploaded (50 on the service's scale), read back, also after the restart
+			Assert.Contains("ratings: trackID T1001 rated 3",run.Output);
+			Assert.Contains("<zsi:Track ID=\"T1001\">50</zsi:Track>",log);
+			Assert.Contains("rating_stars-off_afib.png [135,258 42x15]",run.Screens[1]);
+			Assert.Contains("rating_stars-off_afib.png [135,258 42x15]",run.Screens[2]);
 			before=_services.Log.Length;
 			run=Run(script,registry: "Service.Capabilities.Music.DownloadMusic=0\n");
 			Assert.DoesNotContain("exception",run.Output);

@@ -13,7 +13,8 @@ namespace DeviceTests
 	/// Rating a track (J11) and the MixMaster rating sync (J34), with the service replacement as
 	/// the device's service: the rating stored in zsm:/state/Ratings.db and queued for upload as a
 	/// rating change is (in this process, on the device root), uploaded by the device's MixMaster
-	/// worker once it is joined to WiFi, and the ratings the service keeps come back and are stored.
+	/// worker once it is joined to WiFi, and the ratings the service keeps come back and are stored
+	/// (and read back: Now Playing shows a song's).
 	/// </summary>
 	[Collection("device")]
 	public class RatingTests : IClassFixture<ServiceReplacementFixture>
@@ -46,8 +47,10 @@ namespace DeviceTests
 		[Fact]
 		public void ARatedTrackIsUploadedByTheMixMasterWorkerAndTheServicesRatingsAreStored()
 		{
-			// joins the open network CafeFree; the worker syncs a minute after the connect
-			string script="wait 3000\nHome\nwait 500\nwheel +1\nwheel +1\nwait 300\nSelect\nwait 3000\nwheel +1\nSelect\nwait 6000\nscreen\nwait 90000\nscreen\n";
+			// joins the open network CafeFree; the worker syncs a minute after the connect; then
+			// Music: Artists, Mira Vale, City Sleep, Neon Avenue (the store's T2001) plays
+			string script="wait 3000\nHome\nwait 500\nwheel +1\nwheel +1\nwait 300\nSelect\nwait 3000\nwheel +1\nSelect\nwait 6000\nscreen\nwait 90000\nscreen\n"
+				+"Home\nwait 1000\nwheel -2\nSelect\nwait 2000\nwheel +2\nSelect\nwait 1500\nSelect\nwait 1500\nwheel +1\nSelect\nwait 1500\nSelect\nwait 2500\nscreen\n";
 			int albumRating=-1;
 			string mediaRoot=Environment.GetEnvironmentVariable("MEDIAROOT");
 			DeviceRun run;
@@ -71,6 +74,10 @@ namespace DeviceTests
 			// the service's album rating (70: three stars) stored by the worker in Ratings.db
 			Assert.Contains("ratings: albumID City Sleep rated 7",run.Output);
 			Assert.Equal(ZRatingConverter.UiToInternal(3),albumRating);
+			// the service's four stars of Neon Avenue, shown by Now Playing (four stars wide)
+			Assert.Contains("ratings: trackID T2001 rated 10",run.Output);
+			Assert.Contains("text \"Neon Avenue\"",run.Screens[2]);
+			Assert.Matches(@"StarSelected\.png.* \[80,25 136x40\]",run.Screens[2]);
 		}
 	}
 }

@@ -347,8 +347,8 @@ namespace ServiceReplacement
 
 		// GetAlbum?albumId=&trackId= answers the zsi:Album of that album (without one, the track's)
 		// with its downloadable tracks; GetPlaylistLikeTrack?trackId= and GetPlaylistLikeArtist?artistId=
-		// a zsi:Playlist named after the track or artist, of the tracks but that track or that
-		// artist's (artist: the zsi:Artist Name). Nothing to answer is a 404.
+		// (the zsi:Artist Name) a zsi:Playlist named after the track or artist, of the other
+		// artists' tracks. Nothing to answer is a 404.
 		private string AlbumOrMix(XmlElement service,HttpListenerRequest request,HttpListenerResponse response)
 		{
 			const string zsi="http://services.example/webservices/";
@@ -361,11 +361,11 @@ namespace ServiceReplacement
 			XmlElement root=answer.CreateElement("zsi",service.Name=="albums" ? "Album" : "Playlist",zsi);
 			XmlElement list=answer.CreateElement("zsi","Tracklist",zsi);
 			answer.AppendChild(root).AppendChild(list);
-			foreach(XmlElement track in _data.SelectNodes("/services/tracks/track/*"))
+			if (name!=null) foreach(XmlElement track in _data.SelectNodes("/services/tracks/track/*"))
 			{
 				bool wanted=service.Name=="albums" ? track["zsi:Album"].GetAttribute("Name")==name
-					: artist!=null ? track["zsi:Artist"].GetAttribute("Name")!=artist : track!=seed;
-				if (name!=null && wanted) list.AppendChild(answer.ImportNode(track,true));
+					: track["zsi:Artist"].GetAttribute("Name")!=(artist ?? seed["zsi:Artist"].GetAttribute("Name"));
+				if (wanted) list.AppendChild(answer.ImportNode(track,true));
 			}
 			if (!list.HasChildNodes)
 			{
