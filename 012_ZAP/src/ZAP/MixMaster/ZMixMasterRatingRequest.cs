@@ -74,7 +74,8 @@ namespace ZAP.MixMaster
 
 
         /// <summary>
-        /// Queue items to upload new ratings for a track, artist and album.
+        /// Store new ratings for a track, artist and album in the rating store and queue items to
+        /// upload them.
         /// 
         /// @zdoc
         /// </summary>
