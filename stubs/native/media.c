@@ -555,7 +555,7 @@ static ZObj *group_list(const char *column, const char *type)
 		sqlite3_bind_text(songs, 1, value, -1, SQLITE_TRANSIENT);
 		ZObj *tracks = query_list(songs);
 		ZObj *o = tree_item(type, value, tracks);
-		ZObj *md = metadata(strcmp(column, "album") ? NULL : value,
+		ZObj *md = metadata(value,
 			strcmp(column, "genre") ? (const char *)sqlite3_column_text(st, 1) : NULL,
 			strcmp(column, "album") ? NULL : value,
 			strcmp(column, "genre") ? NULL : value, 0);
