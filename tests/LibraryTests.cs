@@ -44,13 +44,14 @@ namespace DeviceTests
 		public void AMixSavedAsAPlaylistIsListedAndUploaded()
 		{
 			// joined to CafeFree through Get More Music, then Music's Playlists & Mixes: Evening Mix
-			// opened and left (its page comes back with the mix highlighted and its drawer tab), then
-			// the drawer's Save as playlist
+			// opened, its first song played (Now Playing, then Back), and left (its page comes back
+			// with the mix highlighted and its drawer tab), then the drawer's Save as playlist
 			string join="wait 3000\nHome\nwait 500\nwheel +1\nwheel +1\nwait 300\nSelect\nwait 3000\nwheel +1\nSelect\nwait 6000\n";
-			string save="Home\nwait 500\nwheel -1\nwheel -1\nwait 300\nSelect\nwait 2000\nwheel +1\nSelect\nwait 2500\nwheel +1\nSelect\nwait 1500\nBack\nwait 1500\nLeft\nwait 1500\nSelect\nwait 8000\nscreen\n";
+			string save="Home\nwait 500\nwheel -1\nwheel -1\nwait 300\nSelect\nwait 2000\nwheel +1\nSelect\nwait 2500\nwheel +1\nSelect\nwait 1500\nSelect\nwait 2500\nBack\nwait 1500\nBack\nwait 1500\nLeft\nwait 1500\nSelect\nwait 8000\nscreen\n";
 			DeviceRun run=DeviceRun.Start(join+save,"Service.Primary="+_services.BaseURL+"\n",quit: false,timeoutMs: 120000);
 			Assert.DoesNotContain("exception",run.Output);
 			Assert.Contains("wifi: joined CafeFree",run.Output);
+			Assert.Contains("player: playing",run.Output);
 			// the mix became the playlist of the same name, with its two songs
 			Assert.Contains("text \"Evening Mix\"",run.Screens[0]);
 			Assert.Contains("text \"2 [LibraryBrowser2.zsb #21]\"",run.Screens[0]);

@@ -344,6 +344,8 @@ static ZObj *row_object(int64_t rowid)
 			(const char *)sqlite3_column_text(st, 2), (const char *)sqlite3_column_text(st, 3),
 			(const char *)sqlite3_column_text(st, 4), sqlite3_column_int(st, 5));
 		set_text(md, "trackID", sqlite3_column_text(st, 11));
+		if (!strcmp(impl, "mixlist"))
+			md->type = zstr("ZAP.MixMaster.ZMixMetaData");
 		zset_obj(o, "metaData", md);
 		zderef(md);
 		if (strstr(impl, "playlist")) {
