@@ -47,13 +47,17 @@ namespace DeviceTests
 		[Fact]
 		public void NowPlayingNextPauseShuffleAndBack()
 		{
-			DeviceRun run=DeviceRun.Start(ToArtists+PlayNeonAvenue+"Next\nwait 1500\nscreen\nPlayPause\nwait 1000\nscreen\nwait 1500\nscreen\nPlayPause\nwait 500\n"
+			DeviceRun run=DeviceRun.Start(ToArtists+PlayNeonAvenue+"Next\nwait 1500\nscreen\nPrevious\nwait 1500\nscreen\nPlayPause\nwait 1000\nscreen\nwait 1500\nscreen\nPlayPause\nwait 500\n"
 				+"Left\nwait 1000\nSelect\nwait 800\nSelect\nwait 1000\nscreen\nBack\nwait 1000\nscreen\n",quit: false);
 			Assert.DoesNotContain("exception",run.Output);
 			string[] screens=run.Screens;
 			// Next plays the album's next song
 			Assert.Contains("text \"Night Bus\"",screens[0]);
 			Assert.DoesNotContain("text \"Neon Avenue\"",screens[0]);
+			// Previous in its first seconds plays the one before
+			Assert.Contains("text \"Neon Avenue\"",screens[1]);
+			Assert.DoesNotContain("text \"Night Bus\"",screens[1]);
+			screens=screens.Skip(1).ToArray();
 			// paused, the time holds
 			Assert.Contains("player: paused",run.Output);
 			Assert.Contains("PlayPointPause.png",screens[1]);

@@ -673,6 +673,7 @@ namespace Valrolio.MediaConductor
 		private ValrolioMediaConductor(ZString name) : base(name)
 		{
 			valrolioInstance = this;
+			TrackSkipReverseThresholdInMs = 3000;
 		}
 
 		public override void Start(params object[] args)
