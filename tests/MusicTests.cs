@@ -27,11 +27,28 @@ namespace DeviceTests
 		[Fact]
 		public void BrowseAnArtistsAlbumAndPlayASong()
 		{
-			// Mira Vale (the first artist) -> City Sleep (after "all songs") -> Neon Avenue
-			DeviceRun run=DeviceRun.Start(ToArtists+"Select\nwait 1500\nwheel +1\nSelect\nwait 1500\nscreen\nSelect\nwait 2500\nscreen\nwait 2000\nscreen\n",quit: false);
+			// the Artists and Genres pages; Mira Vale (the first artist) -> City Sleep (after "all
+			// songs") -> Neon Avenue; then back on the main page, Shuffle All and Next through all
+			// eight songs
+			string names="screen\nBack\nwait 1000\nwheel +3\nSelect\nwait 1500\nscreen\nBack\nwait 1000\nwheel -3\nSelect\nwait 1500\n";
+			string shuffleAll="Back\nwait 1000\nBack\nwait 1000\nBack\nwait 1000\nBack\nwait 1000\nwheel -2\nSelect\nwait 2500\nscreen\n"+string.Concat(Enumerable.Repeat("Next\nwait 800\nscreen\n",7));
+			DeviceRun run=DeviceRun.Start(ToArtists+names+"Select\nwait 1500\nwheel +1\nSelect\nwait 1500\nscreen\nSelect\nwait 2500\nscreen\nwait 2000\nscreen\n"+shuffleAll,quit: false,timeoutMs: 90000);
 			Assert.DoesNotContain("exception",run.Output);
 			Assert.Contains("media: library filled",run.Output);
 			string[] screens=run.Screens;
+			// the artists and genres by name
+			foreach (string artist in new[] { "Mira Vale","Otto Brandt Trio","The Harbour Lights" })
+				Assert.Contains("text \""+artist+"\"",screens[0]);
+			foreach (string genre in new[] { "Electronic","Folk","Jazz" })
+				Assert.Contains("text \""+genre+"\"",screens[1]);
+			// Shuffle All: every song once, not in the list's (title) order, the shuffle icon lit
+			string[] played=screens.Skip(5).Select(s => Regex.Match(s,"text \"([^\"]*)\" \\[5,83 ").Groups[1].Value).ToArray();
+			string[] songs={ "Blue Hour","Lanterns","Morning Tide","Neon Avenue","Night Bus","Old Pier","Paper Moons","Walking Bass" };
+			Assert.Equal(songs,played.OrderBy(t => t,StringComparer.Ordinal));
+			Assert.NotEqual(songs,played);
+			Assert.Contains("Shuffle.png [5,30 40x21]\n",screens[5]);
+			Assert.DoesNotContain("Shuffle.png [5,30 40x21]\n",screens[3]);
+			screens=screens.Skip(2).ToArray();
 			Assert.Contains("text \"Neon Avenue\"",screens[0]);
 			Assert.Contains("text \"Night Bus\"",screens[0]);
 			Assert.DoesNotContain("text \"Paper Moons\" [115",screens[0]);

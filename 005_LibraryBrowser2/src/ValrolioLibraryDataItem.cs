@@ -2,6 +2,7 @@ using ZAP;
 using ZAP.Core;
 using ZAP.Gizmos;
 using ZAP.MediaConductor;
+using ZAP.MediaUtils;
 using Valrolio.MediaConductor;
 using LibraryCommon;
 using LibraryBrowser2.PELVAVEL;
@@ -27,6 +28,18 @@ namespace LibraryBrowser2
                 contentType = value;
             }
         }
+
+		/// <summary>
+		/// Plays through the Valrolio conductor, which learns the list's content type.
+		/// </summary>
+		public override bool PlayAt(ZMediaConductorModel mc, ZMediaConductorOptions mco, int index)
+		{
+			ZMediaListIterator iter = ZMediaList.IteratorFor(this.Model, index);
+			if (iter == null)
+				return false;
+			((ValrolioMediaConductor)mc).PlayMedia(iter, contentType, mco);
+			return true;
+		}
 
 		/// <summary>
 		/// Always false, and the setter ignores the value.

@@ -70,6 +70,7 @@ namespace LibraryBrowser2.PELVAVEL
             shuffleAll.IsCollection = false;
             shuffleAll.IsPlayable = true;
             shuffleAll.IsPlayableChildren = true;
+            shuffleAll.ContentType = Valrolio.MediaConductor.ValrolioMediaConductor.MedialistContentType.ShuffleAll;
             // The same ShuffleAll string serves as both the row label and the media list name.
             shuffleAll.MediaListName = LibraryBrowserStrings.ShuffleAll;
             mainList.Add(shuffleAll);

@@ -236,6 +236,12 @@ namespace Valrolio.MediaConductor
 				lastMediaObjectPlayCountUpdate = null;
 			}
 
+			// A new content type is told as a shuffle change: Shuffle All shows shuffle on.
+			if (((ZValrolioConductorState)thisState).ContentType != ((ZValrolioConductorState)previousState).ContentType)
+			{
+				ZMediaConductorShuffleRepeatEvent.PostEvent(ShuffleMedia, RepeatMedia);
+			}
+
 			// preserve our state for comparisons.
 			previousState = thisState;
 
@@ -502,8 +508,9 @@ namespace Valrolio.MediaConductor
 		/// begin the process that is necessary to play the specified one.
 		/// </summary>
 		/// <param name="iter">Media to play.</param>
+		/// <param name="playOptions">Options of the play request.</param>
 		/// <returns>SyncState of play request</returns>
-		public virtual int PlayMedia(ZMediaListIterator iter, MedialistContentType type)
+		public virtual int PlayMedia(ZMediaListIterator iter, MedialistContentType type, ZMediaConductorOptions playOptions)
 		{
 			// Reset runs before the null check, so a null iterator still stops playback before the
 			// exception. Objects needing Wi-Fi are queued while the network is down.
@@ -522,11 +529,12 @@ namespace Valrolio.MediaConductor
 				{
 					curMedialistContentType = type;
 				}
-				ZMediaConductorOptions playOptions = new ZMediaConductorOptions();
-				// ShuffleAll turns shuffle on; every other type uses default options.
+				// ShuffleAll turns shuffle on, and the user cannot turn it off; every other type
+				// keeps the options given.
 				if (MedialistContentType.ShuffleAll == type)
 				{
 					playOptions.Shuffle = true;
+					playOptions.AllowShuffling = false;
 				}
 				ZMediaObject mo = iter.Current as ZMediaObject;
 				if (null != mo && mo.NeedWiFi)

@@ -869,11 +869,11 @@ namespace ZAP.MediaConductor
 		protected virtual int PlayMediaInternal (ZMediaListIterator iter, ZMediaConductorOptions playOptions, int offsetInMs, SeekOrigin offsetOrigin, ZMediaPlayer.OffsetType offsetType)
 		{
 			ZNestedListIter nIter = new ZNestedListIter(iter);
-			// Shuffling is done here only when the options allow it and do not already request
-			// shuffle themselves. The current item is moved to the front, so the selected item
-			// still plays first.
-			if (playOptions.AllowShuffling && shuffleMedia && playOptions.Shuffle == false) 
-				nIter.Shuffle(ZShuffleMode.ShuffleAllAndCurrentToStart);
+			// Shuffling is done here when the options request it (the whole list, from a new first
+			// item), or allow it and the user turned shuffle on (the current item is moved to the
+			// front, so the selected item still plays first).
+			if (playOptions.Shuffle || (playOptions.AllowShuffling && shuffleMedia))
+				nIter.Shuffle(playOptions.Shuffle ? ZShuffleMode.ShuffleAndRewind : ZShuffleMode.ShuffleAllAndCurrentToStart);
 			lock (internalLock) {
 				this.options = playOptions;
 			}
@@ -1230,7 +1230,7 @@ namespace ZAP.MediaConductor
 			// Otherwise the player continues from the current position, which at the end of the
 			// list has no effect.
 			if (repeatMedia && options.AllowRepeating) {
-				if (options.AllowShuffling && (shuffleMedia || options.Shuffle))
+				if (options.Shuffle || (options.AllowShuffling && shuffleMedia))
 					mediaIter.Shuffle(ZShuffleMode.ShuffleAndRewind);
 				else
 					mediaIter.Reset();
