@@ -1681,11 +1681,12 @@ int32_t NZWiFi_Scanning(ZObj *w, int32_t enable, ZObj *ssid)
 	return Z_OK;
 }
 
-/* the WiFi interface up (with the device's address on it) or down: a ZNetworkEvent */
+/* the WiFi interface up (with the device's address on it) or down: a ZNetworkEvent; the code
+ * asks for it by the name of the WiFi resource (ZNetworkManager.IsUp(ZResourceManager.WiFi)) */
 static void post_link(int up)
 {
 	ZObj *e = zevent_new("ZAP.Network.ZNetworkEvent");
-	zset_str(e, "interface", zstr("wlan0"));
+	zset_str(e, "interface", zstr("WiFi"));
 	zset_str(e, "address", up ? zstr("127.0.0.1") : NULL);
 	zqueue_post(e);
 }
