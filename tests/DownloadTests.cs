@@ -25,9 +25,10 @@ namespace DeviceTests
 		[Fact]
 		public void QueuedDownloadsCompleteAndFailOnTheirRefusedLicencesAndAFailureIsRetried()
 		{
-			// Music, its download manager (the last row), "Unable to download" (after the two
-			// pending songs), the failure's drawer, Retry
+			// Music, its download manager (the last row), Static Rain's drawer: Get song now; then
+			// "Unable to download" (after the two pending songs), the failure's drawer, Retry
 			string script="wait 3000\nHome\nwait 800\nSelect\nwait 4000\nwheel +6\nwait 500\nSelect\nwait 4000\nscreen\n"
+				+"wheel +1\nwait 300\nLeft\nwait 2000\nwheel +1\nSelect\nwait 2000\n"
 				+"wheel +2\nwait 500\nSelect\nwait 4000\nscreen\nLeft\nwait 3000\nscreen\nSelect\nwait 3000\n"
 				// Get More Music asks for a network: HomeNet with its key; the worker's first sync
 				// comes a minute after the connect
@@ -43,15 +44,17 @@ namespace DeviceTests
 			// the queue before a network: the two pending songs and one failure
 			Assert.Contains("mixmaster: 2 pending requests, 1 failures",run.Output);
 			Assert.Contains("text \"Glass Garden\"",screens[0]);
-			Assert.Contains("text \"Static Rain\"",screens[0]);
-			Assert.Contains("text \"1 [LibraryBrowser2.zsb #33]\"",screens[0]);
+			Assert.Matches("text \"Static Rain\" \\[74,",screens[0]);
+			Assert.Matches("text \"1 \\[LibraryBrowser2.zsb #33\\]\" \\[74,",screens[0]);
 			// the failure with its reason (the device was full), its drawer's Retry, retried
 			Assert.Contains("text \"Copper Sky\"",screens[1]);
 			Assert.Contains("text \"[LibraryBrowser2.zsb #93]\"",screens[1]);
 			Assert.Contains("text \"[LibraryBrowser2.zsb #75]\"",screens[2]);
 			Assert.Contains("mixmaster: retry of failure 1 queued",run.Output);
 			Assert.Contains("wifi: joined HomeNet",run.Output);
-			// the worker asks the service for each queued track and downloads the known ones
+			// the worker asks the service for each queued track, Static Rain (got now) first, and
+			// downloads the known ones
+			Assert.True(log.IndexOf("GetDownloadableTrack?trackId=T1002")<log.IndexOf("GetDownloadableTrack?trackId=T1001"),log);
 			Assert.Contains("GET /Yahoo/Music/GetDownloadableTrack?trackId=T1001&src=gmd -> 200",log);
 			Assert.Contains("GET /Yahoo/Music/GetTrackFile?trackId=T1001&src=gmd -> 200",log);
 			Assert.Contains("download: MixMaster:T1001 done",run.Output);
@@ -82,8 +85,10 @@ namespace DeviceTests
 				+"Select\nwait 3000\nwheel +1\nSelect\nwait 3000\nBack\nwait 1500\nRight\nwait 1000\nSelect\nwait 4000\n"
 				// Power: the device sleeps, its WiFi powered off; Power again wakes it
 				+"Power\nwait 3000\nPower\nwait 3000\n"
-				// Music's download manager (the last row), its drawer's "Connect and start downloads"
+				// Music's download manager (the last row), Glass Garden's drawer (after the album's two
+				// downloads): Remove from list; the drawer's "Connect and start downloads"
 				+"Home\nwait 800\nwheel -2\nwait 500\nSelect\nwait 4000\nwheel +6\nwait 500\nSelect\nwait 4000\nscreen\n"
+				+"wheel +2\nwait 300\nLeft\nwait 2000\nwheel +2\nSelect\nwait 2000\nscreen\n"
 				+"Left\nwait 2000\nscreen\nSelect\nwait 45000\nscreen\n";
 			DeviceRun run=DeviceRun.Start(script,"Service.Primary="+_services.BaseURL+"\nService.connect.delay=100000\n",quit: false,timeoutMs: 180000);
 			Assert.DoesNotContain("exception",run.Output);
@@ -99,6 +104,11 @@ namespace DeviceTests
 			Assert.Contains("text \"Ferry Song\"",screens[0]);
 			Assert.Contains("text \"Cold Coast\"",screens[0]);
 			Assert.Contains("text \"[LibraryBrowser2.zsb #81]\"",screens[0]);
+			// removed from the list, Glass Garden is off the page at once
+			Assert.Contains("text \"Glass Garden\"",screens[0]);
+			Assert.DoesNotContain("text \"Glass Garden\"",screens[1]);
+			Assert.Contains("text \"Static Rain\"",screens[1]);
+			screens=screens.Skip(1).ToArray();
 			Assert.Contains("text \"[LibraryBrowser2.zsb #63]\"",screens[1]);
 			// the user's request joins CafeFree again; the downloads resume, the paused one from
 			// its start, and WiFi is kept up for them while they run (on battery)

@@ -55,14 +55,8 @@ namespace LibraryBrowser2
 
 		private void HandleOptionGetSongImmediately(object args)
 		{
-			// The option passes the pending item, not a download, so this cast gives null unless
-			// the item is also a download.
-			ZMixMasterDownload dl = args as ZMixMasterDownload;
-			if (dl != null)
-			{
-				uint maxPrio = ZDownloadManager.Instance.GetMaxPrio(false) + 1;
-				dl.PrioOrder = maxPrio;
-			}
+			// The pending item's request goes to the top of the queue.
+			((ZMixMasterPendingItem)args).PendingRequest.PrioritizeRequest();
 		}
 
 		protected void HandleOptionRemovePendingRequestFromDownloadList(object args)

@@ -62,6 +62,7 @@ ZObj *NZXMLNode_GetValue(ZObj *node);
 ZObj *NZXMLNode_GetAttrValue(ZObj *node, ZObj *name);
 /* download.c: the downloads of a type (+1 list) */
 void *NZDownloadManager_GetTasksByType(void *mgr, void *type);
+int32_t NZMediaList_Clear(void *list);
 /* media.c: a downloaded song's row in the library */
 int64_t zmedia_add_song(const char *title, const char *artist, const char *album, int track,
 	int seconds);
@@ -217,17 +218,26 @@ static ZObj *metadata(ZObj *title, ZObj *artist, ZObj *album, int recommend, ZOb
 	return md;
 }
 
-/* a tree item's content: a new list of the given items (taken over); a list read before keeps
- * its items, as its proxy keeps its count */
+/* a tree item's content: its list (made at the first call) refilled in place with the given
+ * items (taken over), and the page that reads it told */
 static void list_set(ZObj *leaf, ZObj **items, int n)
 {
-	ZObj *list = zlist_new("ZAP.Core.ZDataListProxy");
+	ZObj *list = zget_obj(leaf, "content");
+	if (!list) {
+		list = zlist_new("ZAP.Core.ZDataListProxy");
+		zset_obj(leaf, "content", list);
+	}
+	int before = zlist_of(list)->n;
+	NZMediaList_Clear(list);
 	for (int i = 0; i < n; i++) {
 		zlist_add(list, items[i]);
 		zderef(items[i]);
 	}
 	free(items);
-	zset_obj(leaf, "content", list);
+	if (before)
+		zdatalist_changed(list, 1, 0, before);
+	if (n)
+		zdatalist_changed(list, 0, 0, n);
 	zderef(list);
 }
 
@@ -344,12 +354,12 @@ static void refresh(void)
 		ZField *f = zget(dl->items[i], zstr("MediaObject"));
 		mo = f && f->type == ZF_OBJ ? zref(f->v.o) : NULL;
 		pthread_mutex_unlock(&dl->items[i]->lock);
-		if (mo) {
-			pthread_mutex_lock(&mo->lock);
-			f = zget(mo, zstr("metaData"));
-			md = f && f->type == ZF_OBJ ? zref(f->v.o) : NULL;
-			pthread_mutex_unlock(&mo->lock);
-		}
+		if (!mo)
+			continue;               /* listed once its media object is linked */
+		pthread_mutex_lock(&mo->lock);
+		f = zget(mo, zstr("metaData"));
+		md = f && f->type == ZF_OBJ ? zref(f->v.o) : NULL;
+		pthread_mutex_unlock(&mo->lock);
 		if (md) {
 			zget_i32(md, "RecommendationType", &recommend);
 			pthread_mutex_lock(&md->lock);

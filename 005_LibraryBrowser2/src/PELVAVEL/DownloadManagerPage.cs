@@ -17,17 +17,17 @@ namespace LibraryBrowser2.PELVAVEL
 		internal readonly ValrolioDataListGizmo DataList;
 		internal readonly ValrolioScrollbarGizmo Scroller;
 		internal readonly ValrolioDataStatusTextGizmo EmptyText;
-		private static readonly ZString _z13;
-		private static readonly ZString _z16;
-		private static readonly ZRectangle _z12;
-		private static readonly ZRectangle _z14;
-		private static readonly ZRectangle _z15;
-		private static readonly ZRectangle _z17;
-		private static readonly ZRectangle _z18;
-		private static readonly ZRectangle _z19;
-		private static readonly ZRectangle _z38;
-		private static readonly ZRectangle _z39;
-		private static readonly ZRectangle _z40;
+		private static readonly ZString _z13 = new ZString("HighlightBackground");
+		private static readonly ZString _z16 = new ZString("asset:/Valrolio.LibraryBrowser/unable_to_download.png");
+		private static readonly ZRectangle _z12 = new ZRectangle(0, 0, 390, 70);
+		private static readonly ZRectangle _z14 = new ZRectangle(0, 0, 390, 70);
+		private static readonly ZRectangle _z15 = new ZRectangle(14, 18, 40, 35);
+		private static readonly ZRectangle _z17 = new ZRectangle(71, 8, 212, 57);
+		private static readonly ZRectangle _z18 = new ZRectangle(0, 0, 212, 22);
+		private static readonly ZRectangle _z19 = new ZRectangle(0, 24, 212, 15);
+		private static readonly ZRectangle _z38 = new ZRectangle(71, 8, 212, 22);
+		private static readonly ZRectangle _z39 = new ZRectangle(71, 32, 212, 15);
+		private static readonly ZRectangle _z40 = new ZRectangle(71, 49, 212, 16);
 		internal DownloadManagerPage()
 		{
 			this.DataList = new ValrolioDataListGizmo();
