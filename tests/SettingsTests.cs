@@ -72,18 +72,22 @@ namespace DeviceTests
 		}
 
 		[Fact]
-		public void InfoShowsTheSampleContentsCountsAndTheVersions()
+		public void InfoShowsTheSampleContentsCountsTheCardsSizeAndTheVersions()
 		{
-			string versions="Back\nwait 1000\nwheel +2\nSelect\nwait 2000\nscreen\n";
-			DeviceRun run=DeviceRun.Start(ToSettings+ToMemory+versions,quit: false,timeoutMs: 90000);
+			// then a card in: microSD shows its size; then the versions
+			string microSd="Back\nwait 1000\ncard in\nwait 2500\nwheel +1\nSelect\nwait 2000\nscreen\n";
+			string versions="Back\nwait 1000\nwheel +1\nSelect\nwait 2000\nscreen\n";
+			DeviceRun run=DeviceRun.Start(ToSettings+ToMemory+microSd+versions,quit: false,timeoutMs: 90000);
 			Assert.DoesNotContain("exception",run.Output);
 			string[] screens=run.Screens;
 			// songs 8, photos 2, videos 2, playlists 1, artists 3, albums 4 (none on the SD card)
 			string[] counts={ "8","2","2","1","3","4" };
 			for (int i=0; i<counts.Length; i++)
 				Assert.Contains("text \""+counts[i]+"\" [385,"+(129+20*i)+" ",screens[0]);
-			Assert.Contains("text \"1.0r\" [385,89 ",screens[1]);
-			Assert.Matches("text \"[0-9A-F]{4}-[0-9A-F]{4}-[0-9A-F]{4}-[0-9A-F]{4}\" \\[385,189 ",screens[1]);
+			Assert.Contains("text \"2048 MB\" [385,88 ",screens[1]);
+			Assert.Contains("text \"100%\" [385,129 ",screens[1]);
+			Assert.Contains("text \"1.0r\" [385,89 ",screens[2]);
+			Assert.Matches("text \"[0-9A-F]{4}-[0-9A-F]{4}-[0-9A-F]{4}-[0-9A-F]{4}\" \\[385,189 ",screens[2]);
 		}
 
 		[Fact]

@@ -590,6 +590,7 @@ int32_t NZGraphics_SetGraphicsPowerState(int32_t state)
 #define MiB (1024LL * 1024)
 #define GiB (1024LL * MiB)
 #define DEVICE_CAPACITY (8 * GiB)
+#define CARD_CAPACITY (2 * GiB)
 #define SYSTEM_MAX (512 * MiB)
 #define SYSTEM_MIN (64 * MiB)
 #define MAX_FILES 100000
@@ -624,6 +625,7 @@ static pthread_mutex_t st_lock = PTHREAD_MUTEX_INITIALIZER;
 static pthread_once_t st_once = PTHREAD_ONCE_INIT;
 static ZObj *g_sm;
 static ZObj *g_alloc[AL_N];
+static ZObj *g_card_alloc;              /* "card0": the card in the slot */
 static Reservation *g_res;
 static int g_nres, g_capres;
 static ZObj *g_autodelete;
@@ -828,7 +830,27 @@ ZObj *NZStorageManager_GetAllocation(ZObj *sm, ZObj *name)
 	for (int a = 0; a < AL_N; a++)
 		if (!strcmp(alloc_names[a], n))
 			return zref(g_alloc[a]);
-	return NULL;                            /* e.g. "card0": there is no card */
+	dev();
+	ZObj *path = zget_str(g_card, "path");  /* set while the card is mounted */
+	if (strcmp(n, "card0") || !path)
+		return NULL;
+	Count c = { 0, 0 };
+	count_tree(zstr_c(path), &c, 0);
+	pthread_mutex_lock(&st_lock);
+	if (!g_card_alloc)
+		g_card_alloc = zobj_new(ZK_OTHER, "ZAP.Storage.ZStorageAllocation", NULL, NULL);
+	zset_str(g_card_alloc, "name", zstr("card0"));
+	zset_i64(g_card_alloc, "minsize", 0);
+	zset_i64(g_card_alloc, "maxsize", CARD_CAPACITY);
+	zset_i64(g_card_alloc, "maxfiles", MAX_FILES);
+	zset_i64(g_card_alloc, "used", c.bytes);
+	zset_i64(g_card_alloc, "empty", CARD_CAPACITY - c.bytes);
+	zset_i64(g_card_alloc, "available", CARD_CAPACITY - c.bytes);
+	zset_i64(g_card_alloc, "reserved", 0);
+	zset_i64(g_card_alloc, "filecount", c.files);
+	zset_i64(g_card_alloc, "opencount", 0);
+	pthread_mutex_unlock(&st_lock);
+	return zref(g_card_alloc);
 }
 
 /* The managed side casts these to IList, which no native-backed managed class implements, so
