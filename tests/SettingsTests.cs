@@ -21,20 +21,27 @@ namespace DeviceTests
 		const string ToMemory="wheel +2\nSelect\nwait 1500\nwheel +1\nSelect\nwait 2500\nscreen\n";
 
 		[Fact]
-		public void EqualizerAndRepeatChangedAreShownAfterARestart()
+		public void DeepLinkOpensTheEqualizerInFrontAtEachStartAndChangesAreShownAfterARestart()
 		{
-			// Audio › Equalizer: Bass; Music mixes › Repeat: On
-			string change="Select\nwait 1500\nSelect\nwait 1500\nwheel +1\nSelect\nwait 1500\nBack\nwait 1000\nwheel +3\nSelect\nwait 1500\nSelect\nwait 1500\nwheel -1\nSelect\nwait 1500\nscreen\n";
-			string again=ToSettings+"screen\nSelect\nwait 1500\nscreen\nBack\nwait 1000\nwheel +3\nSelect\nwait 1500\nscreen\n";
-			DeviceRun run=DeviceRun.Start(ToSettings+change,quit: false,timeoutMs: 90000,restart: again);
+			// each start opens Settings on Audio › Equalizer (the start applet's deep link), in
+			// front: Bass; Music mixes › Repeat: On
+			string deepLink="ZAP.Config.startzapplet=Valrolio.Settings\nZAP.Config.startzappletargs=--path=[ValrolioSettingsStrings.zsb #5]/[ValrolioSettingsStrings.zsb #6]\n";
+			string change="wait 3000\nscreen\nwheel +1\nSelect\nwait 1500\nBack\nwait 1000\nwheel +3\nSelect\nwait 1500\nSelect\nwait 1500\nwheel -1\nSelect\nwait 1500\nscreen\n";
+			string again="wait 3000\nscreen\nBack\nwait 1000\nscreen\nBack\nwait 1000\nscreen\nwheel +3\nSelect\nwait 1500\nscreen\n";
+			DeviceRun run=DeviceRun.Start(change,deepLink,quit: false,timeoutMs: 90000,restart: again);
 			Assert.DoesNotContain("exception",run.Output);
 			string[] screens=run.Screens;
-			Assert.Contains("text \"[ValrolioSettingsStrings.zsb #0]\" [80,42",screens[0]);
-			// after the restart: no debug menu without its key; Bass and Repeat On
-			Assert.DoesNotContain("text \"Debug\"",screens[1]);
-			Assert.Contains("Equalizer/Bass.png (missing) [19,16",screens[2]);
-			Assert.Contains("text \"[ValrolioSettingsStrings.zsb #8]\" [80,42",screens[2]);
-			Assert.Contains("text \"[ValrolioSettingsStrings.zsb #0]\" [80,42",screens[3]);
+			foreach (int start in new[] { 0,2 })
+			{
+				Assert.DoesNotContain("screen Valrolio.NowPlaying",screens[start]);
+				Assert.Contains("text \"[ValrolioSettingsStrings.zsb #6]\" [14,0 ",screens[start]);
+			}
+			Assert.Contains("text \"[ValrolioSettingsStrings.zsb #0]\" [80,42",screens[1]);
+			// after the restart: Bass; no debug menu without its key; Repeat On
+			Assert.Contains("Equalizer/Bass.png (missing) [19,16",screens[3]);
+			Assert.Contains("text \"[ValrolioSettingsStrings.zsb #8]\" [80,42",screens[3]);
+			Assert.DoesNotContain("text \"Debug\"",screens[4]);
+			Assert.Contains("text \"[ValrolioSettingsStrings.zsb #0]\" [80,42",screens[5]);
 		}
 
 		/// <summary>The first commit's own fixture of the parental control, with its SetUp and

@@ -266,9 +266,14 @@ namespace UIManager
 
             if (hasLauncher)
             {
+                // The start applet is asked for once the launcher has started (its status), so
+                // that it comes after the launcher's first applet.
                 launcherApp = new ZSublaunch(Context, launcher, sLauncher);
             }
-            LaunchAppInArgs(appArgs);
+            else
+            {
+                LaunchAppInArgs(appArgs);
+            }
         }
 
         private void LaunchAppInArgs(params object[] args)
@@ -520,6 +525,10 @@ namespace UIManager
                 case ZAppletStatus.Disposed:
                     break;
                 case ZAppletStatus.Started:
+                    if (launcherApp != null && launcherApp.Name == status.Context.Name)
+                    {
+                        LaunchAppInArgs(appArgs);
+                    }
                     break;
                 case ZAppletStatus.Running:
                     if (firstAppRunning == false)
