@@ -54,16 +54,17 @@ namespace DeviceTests
 		[Fact]
 		public void TheDemoPlaysWhenIdleAndAKeyEndsIt()
 		{
-			// idle 8 s: the demo opens the menu and turns it to Radio; the user's turn back to Music
-			// ends it, so its next turn (3 s after its first) never comes
-			string script="wait 11000\nscreen\nwheel -1\nwait 4500\nscreen\n";
+			// idle 8 s: the demo opens the menu, turns it to Radio and shows its image (2 s); the
+			// user's turn back to Music ends it, so its next turn (3 s after its image) never comes
+			string script="wait 11000\nscreen\nwait 1000\nscreen\nwheel -1\nwait 4500\nscreen\n";
 			DeviceRun run=DeviceRun.Start(script,"DemonstrationManager.Enabled=1\nDemonstrationManager.Timeout=8000\n",quit: false,timeoutMs: 60000);
 			Assert.DoesNotContain("exception",run.Output);
 			string[] screens=run.Screens;
 			Assert.Contains("wheel_top.png",screens[0]);
 			Assert.Contains("text \"Radio\"",screens[0]);
-			Assert.Contains("wheel_top.png",screens[1]);
-			Assert.Contains("text \"Music\"",screens[1]);
+			Assert.Contains("image asset:/System/Goodbye.png [0,0 240x320]",screens[0]+screens[1]);
+			Assert.Contains("wheel_top.png",screens[2]);
+			Assert.Contains("text \"Music\"",screens[2]);
 		}
 	}
 }

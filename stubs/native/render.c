@@ -5,7 +5,8 @@
  *
  * Nothing is drawn. The renderer keeps the view tree (parents, children back to front, bounds,
  * translation, scale, transparency, visibility, resource), the texts with plausible metrics, and
- * the images with their URIs. Animations only carry timing: every end value applies at once.
+ * the images with their URIs. Animations only carry timing: a detach or transparency given one
+ * takes effect at its end, every other end value at once.
  * zrender_dump prints what the display shows (the "screen" input command, see events.c).
  */
 #define _GNU_SOURCE
@@ -212,11 +213,57 @@ void NZView_AttachTo(void *view, void *parent)
 	RUNLOCK();
 }
 
+/* a detach (transp -1) or transparency given an animation, due at the animation's end */
+typedef struct Pending { ZObj *view; int64_t at; int transp; } Pending;
+static Pending *pending;
+static int npending, cappending;
+
+/* applies the changes due by now, in the order of their ends; caller holds rlock */
+static void apply_due(void)
+{
+	int64_t now = znow_ms();
+	for (;;) {
+		int i, first = -1;
+		for (i = 0; i < npending; i++)
+			if (pending[i].at <= now && (first < 0 || pending[i].at < pending[first].at))
+				first = i;
+		if (first < 0)
+			return;
+		Pending p = pending[first];
+		memmove(pending + first, pending + first + 1, (size_t)(npending - first - 1) * sizeof *pending);
+		npending--;
+		if (p.transp < 0)
+			zderef(unlink_kid(p.view));
+		else if (AS_VIEW(p.view))
+			AS_VIEW(p.view)->transp = p.transp;
+		zderef(p.view);
+	}
+}
+
+/* 1 if the change waits for the end of anim (kept in pending); caller holds rlock */
+static int put_off(void *view, void *anim, int transp)
+{
+	RAnim *a = anim && ((ZObj *)anim)->kind == ZK_ANIM ? ((ZObj *)anim)->data : NULL;
+	apply_due();
+	if (!a || !AS_VIEW(view) || a->time + a->duration <= znow_ms())
+		return 0;
+	if (npending == cappending) {
+		int cap = cappending ? cappending * 2 : 16;
+		Pending *n = realloc(pending, (size_t)cap * sizeof *n);
+		if (!n)
+			return 0;
+		pending = n;
+		cappending = cap;
+	}
+	pending[npending++] = (Pending){ zref(view), a->time + a->duration, transp };
+	return 1;
+}
+
 void NZView_Detach(void *view, void *anim)
 {
-	(void)anim;
 	RLOCK();
-	zderef(unlink_kid(view));
+	if (!put_off(view, anim, -1))
+		zderef(unlink_kid(view));
 	RUNLOCK();
 }
 
@@ -298,9 +345,8 @@ void NZView_SetScale(void *view, int32_t sx, int32_t sy, void *anim)
 void NZView_SetTransparency(void *view, uint8_t transparency, void *anim)
 {
 	RView *v;
-	(void)anim;
 	RLOCK();
-	if ((v = AS_VIEW(view)) != NULL)
+	if ((v = AS_VIEW(view)) != NULL && !put_off(view, anim, transparency))
 		v->transp = transparency;
 	RUNLOCK();
 }
@@ -1058,6 +1104,7 @@ void zrender_dump(FILE *out)
 {
 	RScreen *s;
 	RLOCK();
+	apply_due();
 	fputs("--- screen\n", out);
 	if (!zdevice_display_on()) {
 		fputs("display off\n", out);
