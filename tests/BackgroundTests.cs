@@ -7,7 +7,8 @@ namespace DeviceTests
 {
 	/// <summary>
 	/// What the player does by itself: the MixMaster worker's sync and licence upkeep (J34) against
-	/// the service replacement, whose licence service refuses every request; the store demo (J40).
+	/// the service replacement, whose licence service refuses every request, on the network the
+	/// opportunistic connection joins (J35); the store demo (J40).
 	/// </summary>
 	[Collection("device")]
 	public class BackgroundTests : IClassFixture<ServiceReplacementFixture>
@@ -33,12 +34,23 @@ namespace DeviceTests
 			uint dayAgo=(uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds()-25*3600;
 			string registry="Service.Primary="+_services.BaseURL+"\nService.connect.delay=100000\nService.Capabilities.Music.DownloadMusic=1\n"
 				+"ZAP.MixMaster.LastSuccessfulCapabilitiesRefetch="+dayAgo+"\nZAP.MixMaster.LastSuccessfulRootLicenseFetchYahoo="+dayAgo+"\n";
-			// join CafeFree through Get More Music; the worker's sync comes a minute after the connect
-			string script="wait 3000\nHome\nwait 500\nwheel +1\nwheel +1\nwait 300\nSelect\nwait 3000\nwheel +1\nSelect\nwait 6000\nwait 80000\nscreen\n";
+			// HomeNet preferred (its profile copied over the cable), not joined; asleep, the WiFi scan
+			// finds it: the device wakes and the opportunistic connection joins it for the pending
+			// work; the worker's sync comes a minute after the connect
+			string profile=Path.GetTempFileName();
+			File.WriteAllText(profile,"<network>\n\t<name>HomeNet</name>\n\t<cipher>aes</cipher>\n\t<key>sunflower</key>\n</network>\n");
+			string script="wait 3000\nusb on\nwait 4000\nusb wifi "+profile+"\nwait 1000\nusb off\nwait 1000\nPower\nwait 3000\nwifi scan\nwait 85000\nscreen\n";
 			string state="";
 			DeviceRun run=DeviceRun.Start(script,registry,quit: false,timeoutMs: 150000,inspect: root => state=File.ReadAllText(Path.Combine(root,"zsm","registry.txt")));
+			File.Delete(profile);
 			Assert.DoesNotContain("exception",run.Output);
+			Assert.Contains("wifi: scan found preferred network HomeNet",run.Output);
+			Assert.Contains("sleep: woken by WiFi",run.Output);
+			Assert.Contains("OppCon::NetworkConnectionChanged The connection we asked for has appeared.",run.Output);
+			Assert.Contains("wifi: joined HomeNet",run.Output);
 			string log=_services.Log;
+			// the pending requests go on
+			Assert.Contains("GET /Yahoo/Music/GetDownloadableTrack?trackId=T1001&src=gmd -> 200",log);
 			Assert.Contains("GET /Yahoo/Music/GetInfo -> 200",log);
 			Assert.Contains("GET /Yahoo/Radio/GetInfo -> 200",log);
 			Assert.Contains("GET /Yahoo/License/SecureClock -> 403",log);

@@ -1470,15 +1470,15 @@ void NZAP_Sync(void)
 }
 
 /* notices.c */
-void zsleep_until_power(void);
+int zsleep_until_power(void);
 
 void NZAP_Sleep(int32_t *wakeReason)
 {
-	/* the device sleeps until the power button is pressed */
+	/* the device sleeps until the power button is pressed (or a WiFi scan wakes it) */
 	zlog("sleep: asleep until the power button is pressed");
-	zsleep_until_power();
-	zlog("sleep: woken by the power button");
-	if (wakeReason) *wakeReason = 4;   /* WakeReason.PowerButtonWokeFromSleep */
+	int reason = zsleep_until_power();
+	zlog("sleep: woken by %s", reason == 10 ? "WiFi" : "the power button");
+	if (wakeReason) *wakeReason = reason;   /* WakeReason: 4 power button, 10 WiFi */
 }
 
 /* coma: the device powers down; here the program ends */

@@ -53,6 +53,8 @@ int NZUri_Open(ZObj **out, ZObj *uri, int mode);
 /* notices.c */
 void zcardmedia_detect(ZObj *card, int mounted);
 void zmtp_cable(int on);
+int zsleeping(void);
+void zsleep_wake(int reason);
 /* xml.c */
 ZObj *NZXMLNode_FindChild(ZObj *node, ZObj *name);
 ZObj *NZXMLNode_GetValue(ZObj *node);
@@ -1767,12 +1769,99 @@ int32_t NZWiFi_Disconnect(ZObj *w)
 	return Z_OK;
 }
 
+#define WAKE_REASON_WIFI 10                 /* WakeReason.WiFiWake */
+
+static pthread_mutex_t scan_lock = PTHREAD_MUTEX_INITIALIZER;
+static pthread_once_t scan_once = PTHREAD_ONCE_INIT;
+static int64_t g_last_scan;                     /* when the last periodic scan ran (ms) */
+
+/* the periodic scan, at the rate of the device's state (asleep or awake; 0: none): while not
+ * connected, a preferred network in range is posted (ZWiFiPrefNetworkEvent), asleep the device
+ * is woken for it; caller holds scan_lock */
+static void wifi_periodic_scan(void)
+{
+	g_last_scan = znow_ms();
+	if (fi32(g_wifi, "connected"))
+		return;
+	SampleNet *n = NULL;
+	ZList *l = zlist_of(g_preferred);
+	pthread_mutex_lock(&g_preferred->lock);
+	for (int i = 0; i < l->n && !n; i++)
+		n = sample_net(zget_str(l->items[i], "name"));
+	pthread_mutex_unlock(&g_preferred->lock);
+	if (!n) {
+		zlog("wifi: scan found no preferred network");
+		return;
+	}
+	zlog("wifi: scan found preferred network %s", n->essid);
+	ZObj *ap = zobj_new(ZK_OTHER, "ZAP.Network.ZWiFiAccessPoint", NULL, NULL);
+	zset_str(ap, "essid", zstr(n->essid));
+	zset_str(ap, "name", zstr(n->essid));
+	zset_str(ap, "macAddress", zstr(n->mac));
+	zset_i32(ap, "signal", n->signal);
+	zset_i32(ap, "cipher", n->cipher);
+	zset_i32(ap, "auth", n->auth);
+	ZObj *e = zevent_new("ZAP.Network.ZWiFiPrefNetworkEvent");
+	zset_obj(e, "accessPoint", ap);
+	zderef(ap);
+	zqueue_post(e);
+	zsleep_wake(WAKE_REASON_WIFI);
+}
+
+static int32_t scan_period(void)
+{
+	int32_t s = 0;
+	zget_i32(g_wifi, zsleeping() ? "scanAsleep" : "scanAwake", &s);
+	return s;
+}
+
+static void *wifi_scanner(void *arg)
+{
+	(void)arg;
+	for (;;) {
+		sleep(1);
+		pthread_mutex_lock(&scan_lock);
+		int32_t period = scan_period();
+		if (period > 0 && znow_ms() - g_last_scan >= period * 1000LL)
+			wifi_periodic_scan();
+		pthread_mutex_unlock(&scan_lock);
+	}
+	return NULL;
+}
+
+static void scanner_start(void)
+{
+	pthread_t t;
+	pthread_attr_t a;
+	pthread_attr_init(&a);
+	pthread_attr_setdetachstate(&a, PTHREAD_CREATE_DETACHED);
+	if (pthread_create(&t, &a, wifi_scanner, NULL) != 0)
+		zlog("wifi: no scan thread");
+	pthread_attr_destroy(&a);
+}
+
+/* the line `wifi scan`: the periodic scan at once */
+void zwifi_scan(void)
+{
+	wifi();
+	pthread_mutex_lock(&scan_lock);
+	if (scan_period() > 0)
+		wifi_periodic_scan();
+	else
+		zlog("wifi: no periodic scan %s", zsleeping() ? "asleep" : "awake");
+	pthread_mutex_unlock(&scan_lock);
+}
+
 int32_t NZWiFi_SetScanParams(ZObj *w, uint32_t awake_s, uint32_t asleep_s)
 {
 	if (!zvalid(w))
 		return Z_INVALIDARG;
+	pthread_mutex_lock(&scan_lock);
 	zset_i64(w, "scanAwake", awake_s);
 	zset_i64(w, "scanAsleep", asleep_s);
+	g_last_scan = znow_ms();
+	pthread_mutex_unlock(&scan_lock);
+	pthread_once(&scan_once, scanner_start);
 	return Z_OK;
 }
 

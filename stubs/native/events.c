@@ -16,6 +16,7 @@
  *   battery N [charging]  the battery at N %, on a charger or not
  *   upgrade <kind>[+<kind>...]  the firmware runs an upgrade of those components (notices.c)
  *   usb wifi <file>  over the connected cable, the PC copies a WiFi configuration file (notices.c)
+ *   wifi scan        the periodic WiFi scan at once (device.c)
  *   wheel +1 | -1    a ZWheelEvent turning the wheel by that many steps (+ is clockwise)
  *   volume +1 | -1   a ZVolumeWheelEvent
  *   wait N           sleeps N ms
@@ -43,6 +44,8 @@
 void zupgrade_start(char *kinds);
 void zmtp_wifi_file(const char *file);
 int zsleep_input(int button, int pressed);
+/* device.c */
+void zwifi_scan(void);
 
 /* ------------------------------------------------------------------------------------------ */
 /* queue                                                                                      */
@@ -462,6 +465,10 @@ static void run_command(char *line)
 		for (b = 0; cmd[b]; b++)
 			cmd[b] = (char)tolower((unsigned char)cmd[b]);
 		zdevice_event(cmd, on, 0);
+		return;
+	}
+	if (!strcasecmp(cmd, "wifi") && arg && !strcasecmp(arg, "scan")) {
+		zwifi_scan();
 		return;
 	}
 	if (!strcasecmp(cmd, "upgrade")) {

@@ -14,7 +14,8 @@
  *     pulled before). "usb wifi <file>" has the PC copy a WiFi configuration file (format: see
  *     NZWiFiNetwork_CreateFromMtpConfig, device.c) into zsm/data of the device root: a
  *     ZMtpTransferEvent as it starts and as it completes, then a ZMtpNewWiFiConfigFileEvent.
- *   - sleep: the device sleeps (NZAP_Sleep, core.c) until the power button is pressed.
+ *   - sleep: the device sleeps (NZAP_Sleep, core.c) until the power button is pressed or a WiFi
+ *     scan finds a preferred network (device.c).
  */
 #define _GNU_SOURCE
 #include "zobj.h"
@@ -247,17 +248,40 @@ void zmtp_wifi_file(const char *file)
 
 static pthread_mutex_t sleep_lock = PTHREAD_MUTEX_INITIALIZER;
 static pthread_cond_t sleep_cond = PTHREAD_COND_INITIALIZER;
-static int g_asleep;
+static int g_asleep, g_wake_reason;
 
 #define BUTTON_POWER 0x0f               /* ZButton.Power */
+#define WAKE_REASON_POWER 4             /* WakeReason.PowerButtonWokeFromSleep */
 
-/* blocks until a press of the power button wakes the device */
-void zsleep_until_power(void)
+/* blocks until a press of the power button (or WiFi, zsleep_wake) wakes the device: the reason */
+int zsleep_until_power(void)
 {
 	pthread_mutex_lock(&sleep_lock);
 	g_asleep = 1;
 	while (g_asleep)
 		pthread_cond_wait(&sleep_cond, &sleep_lock);
+	int reason = g_wake_reason;
+	pthread_mutex_unlock(&sleep_lock);
+	return reason;
+}
+
+int zsleeping(void)
+{
+	pthread_mutex_lock(&sleep_lock);
+	int asleep = g_asleep;
+	pthread_mutex_unlock(&sleep_lock);
+	return asleep;
+}
+
+/* wakes the sleeping device for a reason (a WakeReason) */
+void zsleep_wake(int reason)
+{
+	pthread_mutex_lock(&sleep_lock);
+	if (g_asleep) {
+		g_asleep = 0;
+		g_wake_reason = reason;
+		pthread_cond_broadcast(&sleep_cond);
+	}
 	pthread_mutex_unlock(&sleep_lock);
 }
 
@@ -265,12 +289,8 @@ void zsleep_until_power(void)
  * takes it, a press of the power button waking it; the others are not seen */
 int zsleep_input(int button, int pressed)
 {
-	pthread_mutex_lock(&sleep_lock);
-	int taken = g_asleep;
-	if (g_asleep && pressed && button == BUTTON_POWER) {
-		g_asleep = 0;
-		pthread_cond_broadcast(&sleep_cond);
-	}
-	pthread_mutex_unlock(&sleep_lock);
+	int taken = zsleeping();
+	if (taken && pressed && button == BUTTON_POWER)
+		zsleep_wake(WAKE_REASON_POWER);
 	return taken;
 }
