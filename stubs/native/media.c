@@ -944,19 +944,26 @@ void *NZPlaylistMediaImpl_Instance(void)
 	return zref(impl);
 }
 
+/* the library's collection of that kind (implementationName) and name, made if asked (+1);
+ * caller holds m_lock */
+static ZObj *named_collection_locked(const char *kind, void *name, int32_t create)
+{
+	int64_t id = find_row("SELECT rowid FROM media WHERE implementationName = ? AND title = ?",
+		kind, zstr_c(name));
+	if (!id && create) {
+		id = insert_media(zstr_c(name), NULL, NULL, NULL, 0, 0, kind, 0);
+		changed(0);
+	}
+	return zref(row_object(id));
+}
+
 /* the library's playlist of that name, made if asked (+1) */
 void *NZPlaylistMediaImpl_GetPlaylist(void *impl, void *name, int32_t create)
 {
 	(void)impl;
 	media();
 	pthread_mutex_lock(&m_lock);
-	int64_t id = find_row("SELECT rowid FROM media WHERE implementationName = 'playlist' AND"
-		" title = ?", zstr_c(name), NULL);
-	if (!id && create) {
-		id = insert_media(zstr_c(name), NULL, NULL, NULL, 0, 0, "playlist", 0);
-		changed(0);
-	}
-	ZObj *o = zref(row_object(id));
+	ZObj *o = named_collection_locked("playlist", name, create);
 	pthread_mutex_unlock(&m_lock);
 	return o;
 }
@@ -967,13 +974,7 @@ void *NZMixlistMediaImpl_GetMixlist(void *impl, void *name, int32_t create)
 	(void)impl;
 	media();
 	pthread_mutex_lock(&m_lock);
-	int64_t id = find_row("SELECT rowid FROM media WHERE implementationName = 'mixplaylist' AND"
-		" title = ?", zstr_c(name), NULL);
-	if (!id && create) {
-		id = insert_media(zstr_c(name), NULL, NULL, NULL, 0, 0, "mixplaylist", 0);
-		changed(0);
-	}
-	ZObj *o = zref(row_object(id));
+	ZObj *o = named_collection_locked("mixplaylist", name, create);
 	if (o) {
 		ZObj *list = zget_obj(o, "list");
 		zset_obj(o, "fulllist", list);
