@@ -663,6 +663,22 @@ static void count_tree(const char *path, Count *c, int depth)
 	closedir(d);
 }
 
+/* an allocation's fields: its limits, what its files use (c) and what is left */
+static void set_allocation(ZObj *o, const char *name, int64_t minsize, int64_t maxsize,
+	const Count *c, int64_t empty, int64_t available, int64_t reserved)
+{
+	zset_str(o, "name", zstr(name));
+	zset_i64(o, "minsize", minsize);
+	zset_i64(o, "maxsize", maxsize);
+	zset_i64(o, "maxfiles", MAX_FILES);
+	zset_i64(o, "used", c->bytes);
+	zset_i64(o, "empty", empty);
+	zset_i64(o, "available", available);
+	zset_i64(o, "reserved", reserved);
+	zset_i64(o, "filecount", c->files);
+	zset_i64(o, "opencount", 0);
+}
+
 static char *section_dir(const Section *s)
 {
 	char uri[64];
@@ -757,17 +773,8 @@ static void storage_refresh_locked(void)
 			av = avail;
 		if (av < 0)
 			av = 0;
-		ZObj *o = g_alloc[a];
-		zset_str(o, "name", zstr(alloc_names[a]));
-		zset_i64(o, "minsize", minsize[a]);
-		zset_i64(o, "maxsize", maxsize[a]);
-		zset_i64(o, "maxfiles", MAX_FILES);
-		zset_i64(o, "used", per[a].bytes);
-		zset_i64(o, "empty", empty);
-		zset_i64(o, "available", av);
-		zset_i64(o, "reserved", reserved[a]);
-		zset_i64(o, "filecount", per[a].files);
-		zset_i64(o, "opencount", 0);
+		set_allocation(g_alloc[a], alloc_names[a], minsize[a], maxsize[a], &per[a], empty, av,
+			reserved[a]);
 	}
 }
 
@@ -841,16 +848,8 @@ ZObj *NZStorageManager_GetAllocation(ZObj *sm, ZObj *name)
 	pthread_mutex_lock(&st_lock);
 	if (!g_card_alloc)
 		g_card_alloc = zobj_new(ZK_OTHER, "ZAP.Storage.ZStorageAllocation", NULL, NULL);
-	zset_str(g_card_alloc, "name", zstr("card0"));
-	zset_i64(g_card_alloc, "minsize", 0);
-	zset_i64(g_card_alloc, "maxsize", CARD_CAPACITY);
-	zset_i64(g_card_alloc, "maxfiles", MAX_FILES);
-	zset_i64(g_card_alloc, "used", c.bytes);
-	zset_i64(g_card_alloc, "empty", CARD_CAPACITY - c.bytes);
-	zset_i64(g_card_alloc, "available", CARD_CAPACITY - c.bytes);
-	zset_i64(g_card_alloc, "reserved", 0);
-	zset_i64(g_card_alloc, "filecount", c.files);
-	zset_i64(g_card_alloc, "opencount", 0);
+	set_allocation(g_card_alloc, "card0", 0, CARD_CAPACITY, &c, CARD_CAPACITY - c.bytes,
+		CARD_CAPACITY - c.bytes, 0);
 	pthread_mutex_unlock(&st_lock);
 	return zref(g_card_alloc);
 }
@@ -1669,6 +1668,22 @@ ZObj *NZWiFi_GetPreferredNetworks(void)
 	return zref(g_preferred);
 }
 
+/* a sample network as a scan finds it, under that name (+1) */
+static ZObj *access_point(SampleNet *n, const char *essid)
+{
+	ZObj *ap = zobj_new(ZK_OTHER, "ZAP.Network.ZWiFiAccessPoint", NULL, NULL);
+	zset_str(ap, "essid", zstr(essid));
+	zset_str(ap, "name", zstr(essid));
+	zset_str(ap, "macAddress", zstr(n->mac));
+	zset_i32(ap, "signal", n->signal);
+	zset_i32(ap, "dBm", n->signal / 2 - 100);
+	zset_i32(ap, "cipher", n->cipher);
+	zset_i32(ap, "auth", n->auth);
+	zset_i32(ap, "canConnect", 1);
+	zset_i32(ap, "hidden", n->hidden);
+	return ap;
+}
+
 /* a scan posts each sample network in range (a hidden one nameless but to a scan for its name),
  * then a "Scanned" status event */
 int32_t NZWiFi_Scanning(ZObj *w, int32_t enable, ZObj *ssid)
@@ -1684,17 +1699,8 @@ int32_t NZWiFi_Scanning(ZObj *w, int32_t enable, ZObj *ssid)
 	}
 	for (int i = 0; i < g_nnets; i++) {
 		SampleNet *n = &g_nets[i];
-		const char *essid = n->hidden && (!ssid || strcmp(zstr_c(ssid), n->essid)) ? "" : n->essid;
-		ZObj *ap = zobj_new(ZK_OTHER, "ZAP.Network.ZWiFiAccessPoint", NULL, NULL);
-		zset_str(ap, "essid", zstr(essid));
-		zset_str(ap, "name", zstr(essid));
-		zset_str(ap, "macAddress", zstr(n->mac));
-		zset_i32(ap, "signal", n->signal);
-		zset_i32(ap, "dBm", n->signal / 2 - 100);
-		zset_i32(ap, "cipher", n->cipher);
-		zset_i32(ap, "auth", n->auth);
-		zset_i32(ap, "canConnect", 1);
-		zset_i32(ap, "hidden", n->hidden);
+		ZObj *ap = access_point(n, n->hidden && (!ssid || strcmp(zstr_c(ssid), n->essid)) ? "" :
+			n->essid);
 		ZObj *e = zevent_new("ZAP.Network.ZWiFiAccessPointEvent");
 		zset_obj(e, "accessPoint", ap);
 		zderef(ap);
@@ -1794,13 +1800,7 @@ static void wifi_periodic_scan(void)
 		return;
 	}
 	zlog("wifi: scan found preferred network %s", n->essid);
-	ZObj *ap = zobj_new(ZK_OTHER, "ZAP.Network.ZWiFiAccessPoint", NULL, NULL);
-	zset_str(ap, "essid", zstr(n->essid));
-	zset_str(ap, "name", zstr(n->essid));
-	zset_str(ap, "macAddress", zstr(n->mac));
-	zset_i32(ap, "signal", n->signal);
-	zset_i32(ap, "cipher", n->cipher);
-	zset_i32(ap, "auth", n->auth);
+	ZObj *ap = access_point(n, n->essid);
 	ZObj *e = zevent_new("ZAP.Network.ZWiFiPrefNetworkEvent");
 	zset_obj(e, "accessPoint", ap);
 	zderef(ap);
