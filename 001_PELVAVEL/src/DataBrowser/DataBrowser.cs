@@ -253,7 +253,7 @@ public class DataBrowserApp : ZApplet, IZEventHandler {
 			// DataLoaded unwinds pages until the page whose model raised the event is on top, then
 			// pops that page as well. Because the loop stops at one page, the root page is never
 			// removed; if the loading page was the root, the final Pop does nothing.
-			while (pageStack.Count > 1 && (IZDataState)top.List.Model != data) {
+			while (pageStack.Count > 1 && (top.List.Model as IZDataState) != data) {
 				Pop();
 			}
 			Pop();
