@@ -73,7 +73,8 @@ namespace Community
 		{
 			int count = PageStack.Count;
 			// A stack of three or fewer means no library page is left above the base pages.
-			// Popping then leaves the browser without touching LibraryPage or the state handler.
+			// Popping then leaves the browser without touching LibraryPage, but still detaches the
+			// state handler from the last list.
 			if(count > 3) {
 				IZDataState state = this.top.List.Model as IZDataState;
 				if(state != null) {
@@ -85,6 +86,12 @@ namespace Community
 				// Push.
 				LibraryPage = (RemoteLibraryPage) PageStack.Peek();
 			} else {
+				if(this.top != null) {
+					IZDataState state = this.top.List.Model as IZDataState;
+					if(state != null) {
+						state.OnStateChange -= myStateDelegate;
+					}
+				}
 				PageStack.Pop();
 			}
 		}
@@ -109,7 +116,7 @@ namespace Community
 				
 				// Pop down to the page whose list failed, then pop that page too. At three pages
 				// or fewer, the final pop leaves the browser.
-				while(PageStack.Count > 3 && (IZDataState) this.top.List.Model != data) {
+				while(PageStack.Count > 3 && (this.top.List.Model as IZDataState) != data) {
 					PopPage();
 				}
 				PopPage();
