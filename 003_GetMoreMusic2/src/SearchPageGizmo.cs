@@ -115,7 +115,7 @@ namespace GetMoreMusic2
 			switch ( key )
 			{
 			// Backspace drops the newest narrowing. When the stack empties with two or more
-			// characters left, as after PrimeResults, the box is cleared and re-primed.
+			// characters left, as after PrimeResults, the shortened text is re-primed.
 			case '\b':
 				if ( text.Length > 0 )
 				{
@@ -126,8 +126,7 @@ namespace GetMoreMusic2
 					}
 					if ( matches.Count == 0 && text.Length >= 2 )
 					{
-						SearchText.Text = ZStrings.Empty;
-						text = SearchText.Text.ToString();
+						SearchText.Text = text;
 						PrimeResults();
 					}
 				}
