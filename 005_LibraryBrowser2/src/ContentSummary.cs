@@ -33,7 +33,7 @@ namespace LibraryBrowser2
         {
             ZString albums = GetSummaryForAlbumCount(albumCount);
             ZString songs = GetSummaryForSongCount(songCount);
-            // An empty album part means the album count was negative, so only the song part is
+            // An empty album part means the album count was zero or negative, so only the song part is
             // returned, with no leading separator.
             if (albums == ZStrings.Empty)
                 return songs;
@@ -46,7 +46,7 @@ namespace LibraryBrowser2
         public static ZString GetSummaryForSongAndNewCounts(int songCount, int newSongCount)
         {
             ZString summary = GetSummaryForSongCount(songCount);
-            // A negative song count gives an empty summary, and the new count is then dropped as
+            // A zero or negative song count gives an empty summary, and the new count is then dropped as
             // well.
             if (summary == ZStrings.Empty)
                 return summary;
@@ -99,12 +99,11 @@ namespace LibraryBrowser2
         /// </summary>
         public static ZString GetTextForSingleOrPlural(int number, ZString single, ZString plural)
         {
-            // A negative count yields an empty string, which callers treat as "nothing to show";
-            // zero still prints, e.g. "0 " plus the plural word.
-            if (number < 0)
+            // A zero or negative count yields an empty string, which callers treat as "nothing to show".
+            if (number <= 0)
                 return ZStrings.Empty;
             ZString ret = new ZString(number) + " " ;
-            // Only exactly 1 takes the singular form; 0 and 2 both take the plural.
+            // Only exactly 1 takes the singular form; 2 and more take the plural.
             if (number == 1)
                 ret += single;
             else
