@@ -42,11 +42,11 @@ namespace LibraryBrowser2.PELVAVEL
 			TextGizmo1.Align = (ZAlign)(ZAlign.Left | ZAlign.Center);
 			TextGizmo1.Size = 15;
 
-			TextGizmo2.Bounds = new ZRectangle(70 + 2 + 7, 35 + 2, 237 - 70 - 4 - 7, 30);
+			TextGizmo2.Bounds = new ZRectangle(70 + 2 + 7, 35 + 2, 237 - 70 - 4 - 7, 30 / 2);
 			TextGizmo2.Size = 12;
 
-			// Same bounds as TextGizmo2, so the two lines draw over each other on the second row.
-			TextGizmo3.Bounds = new ZRectangle(70 + 2 + 7, 35 + 2, 237 - 70 - 4 - 7, 30);
+			// Lower half of the second row, directly beneath TextGizmo2.
+			TextGizmo3.Bounds = new ZRectangle(70 + 2 + 7, 35 + 2 + 30 / 2, 237 - 70 - 4 - 7, 30 / 2);
 			TextGizmo3.Size = 10;
 
 			// Attach order sets the drawing order: backgrounds first, then the image, then the
