@@ -168,7 +168,11 @@ namespace LibraryBrowser2
 		public static ZImage GetImage(ZMixMasterFailedItem item)
 		{
 			var icon = LibraryStyles.UnableToDownloadIcon;
-			// FailedRequest is read without a null check, unlike in the reason lookup.
+			// A failed item without a request keeps the generic icon.
+			if (item.FailedRequest == null)
+			{
+				return icon;
+			}
 			var errorType = item.FailedRequest.ErrorType;
 
 			// Specific icons are used only for items not available; other errors keep the generic
