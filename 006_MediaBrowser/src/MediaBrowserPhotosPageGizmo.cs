@@ -263,6 +263,8 @@ namespace MediaBrowser
                 {
                     // Same deferred refresh as on the albums page; repeated calls while offline
                     // replace the tracked delegate.
+                    if (networkConnectedDelegate != null)
+                        ZNetworkManager.OnNetworkConnected -= networkConnectedDelegate;
                     networkConnectedDelegate = new ZNetworkManager.NetworkConnectedDelegate(OnNetworkConnected);
                     ZNetworkManager.OnNetworkConnected += networkConnectedDelegate;
                 }
