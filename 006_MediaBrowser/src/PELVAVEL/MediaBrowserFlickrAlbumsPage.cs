@@ -45,9 +45,9 @@ internal class MediaBrowserFlickrAlbumsPage : MediaBrowserPhotoAlbumsPageGizmo {
 		this.EmptyText.Ellipsis = ZAlign.Right;
 		this.EmptyText.EmptyText = MediaBrowserStrings.NoPhotos;
 
-		this.AttachTo(this.DataList);
-		this.AttachTo(this.Scroller);
-		this.AttachTo(this.EmptyText);
+		this.DataList.AttachTo(this);
+		this.Scroller.AttachTo(this);
+		this.EmptyText.AttachTo(this);
 	}
 
 	private DataItemGizmo CreateItemHandler(IZDataItem item) {
