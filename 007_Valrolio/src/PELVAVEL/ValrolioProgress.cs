@@ -36,9 +36,9 @@ namespace PELVAVEL
         /// The error icon is loaded by asset path, not from a shared style.
         /// </summary>
         private static readonly ZString _z31 = new ZString("Skins/Valrolio/Error.png");
+        private static readonly ZRectangle _z01 = new ZRectangle(0,0,480,225);
         /// <summary>
-        /// _z02 is used both as the panel bounds and as the bounds of the Play and PlaySimple
-        /// children. Skins that set their own Bounds replace it only on the panel itself.
+        /// _z02 is the panel bounds; skins that set their own Bounds replace it.
         /// </summary>
         private static readonly ZRectangle _z02 = new ZRectangle(0,545,480,225);
         private static readonly ZRectangle _z03 = new ZRectangle(20,20,450,100);
@@ -124,7 +124,7 @@ namespace PELVAVEL
                 this.ProgressRightSongTime = new LargeTimeGizmo();
                 this.ProgressPlayPoint = new SliderGizmo();
                 this.Visible = false;
-                this.Bounds = ValrolioProgress._z02;
+                this.Bounds = ValrolioProgress._z01;
                 this.ProgressLeftSongTime.SmallSize = 9;
                 this.ProgressLeftSongTime.LargeSize = 12;
                 this.ProgressLeftSongTime.Align = ZAlign.Left | ZAlign.Bottom;
@@ -169,7 +169,7 @@ namespace PELVAVEL
                 this.ProgressSimpleTime = new LargeTimeGizmo();
                 this.ProgressSimplePlayMeter = new ImageGizmo();
                 this.Visible = false;
-                this.Bounds = ValrolioProgress._z02;
+                this.Bounds = ValrolioProgress._z01;
                 this.ProgressSimplePlayText.Size = 9;
                 this.ProgressSimplePlayText.Color = (uint)(4278203238/*MAGIC NUMBER*/);
                 this.ProgressSimplePlayText.TextEffect = ZAP.Gizmos.TextStyle.Effect.Plain;
