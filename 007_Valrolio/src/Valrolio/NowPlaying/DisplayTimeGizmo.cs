@@ -290,6 +290,7 @@ namespace Valrolio.NowPlaying
 		/// </summary>
 		public void SetSeparator(ZString separator)
 		{
+			this.separator = separator;
 			hoursSeparator.Text = separator;
 			minutesSeparator.Text = separator;
 		}
