@@ -130,6 +130,7 @@ namespace UIManager
                 {
                     // A repeat event while the show delay is still running shows the overlay at
                     // once instead of waiting out the delay.
+                    overlayState.ShowTimer.Cancel();
                     ShowOverlay(overlayState.ShowTimer, 0, overlayState);
                 }
             }
@@ -189,6 +190,7 @@ namespace UIManager
             }
             else if (overlayState.ShowTimer.Running)
             {
+                overlayState.ShowTimer.Cancel();
                 ShowOverlay(overlayState.ShowTimer, 0, overlayState);
             }
         }
