@@ -232,8 +232,8 @@ namespace UIManager
                 }
             }
 
-            // If the phase has no estimate, an existing timer is not reset, so it fires once more
-            // with its old delay. It then keeps estimating using the new, reset counters.
+            // If the phase has no estimate, an existing timer is cancelled and released, so no
+            // estimate runs during that phase.
             if (progressTime != 0)
             {
                 if (progressTimer == null)
@@ -246,6 +246,12 @@ namespace UIManager
                 {
                     progressTimer.Reset(progressTime);
                 }
+            }
+            else if (progressTimer != null)
+            {
+                progressTimer.Cancel();
+                progressTimer.OnTimerExpire -= timerDelegate;
+                progressTimer = null;
             }
         }
 
