@@ -435,7 +435,7 @@ public class SatView: PlayerView {
 
         // The large logo wins over the small one; the logo and text are toggled by transparency so
         // exactly one shows.
-        if (largeUri != null) ChannelLogo.URL = largeUri;
+        if ((largeUri != null) && (largeUri.Length > 0)) ChannelLogo.URL = largeUri;
         else if (smallUri != null) ChannelLogo.URL = smallUri;
         
         ChannelLogo.SetTransparency(255);
