@@ -36,7 +36,7 @@ public class WiFiView: PlayerView, IWiFiSkin {
     public virtual void DisplayChannelInfo(ZChannel c) {
         // The logo branch is taken only when ChannelLogo exists, and it requires ChannelText too
         // since that is used unchecked; c itself must not be null.
-        if (c.SmallLogoURI != null && ChannelLogo != null) {
+        if (!ZString.IsNullOrEmpty(c.LargeLogoURI) && ChannelLogo != null) {
             ChannelLogo.URL = c.LargeLogoURI;
             ChannelLogo.SetTransparency(255);
             ChannelText.SetTransparency(0);
