@@ -193,7 +193,7 @@ namespace Products.Gizmos
 							theMaximum -= 1;
 						}
 
-						int delta = theTotalPercent / theMaximum - 1;
+						int delta = theMaximum > 0 ? theTotalPercent / theMaximum - 1 : 0;
 						intervalCount = ((thePercent + delta) * theMaximum)
 							/ theTotalPercent + level.NumberMin;
 					}
