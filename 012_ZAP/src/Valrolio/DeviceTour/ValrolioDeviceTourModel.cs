@@ -65,8 +65,8 @@ namespace Valrolio.DeviceTour
 		/// </summary>
 		public readonly Gizmo_0                 theLeftTab  = new Gizmo_0();
 		public readonly Gizmo_1                 theRightTab = new Gizmo_1();
-		private static readonly ZString       _z06 = new ZString(@"ValrolioDeviceTourNextButton");
-		private static readonly ZString       _z13 = new ZString(@"ValrolioDeviceTourBackButton");
+		private static readonly ZString       _z06 = new ZString(@"ValrolioDeviceTourBackButton");
+		private static readonly ZString       _z13 = new ZString(@"ValrolioDeviceTourNextButton");
 		/// <summary>
 		/// The two tabs sit at y 546; the left one is at x 0 and the right one at x 1080, which is
 		/// 1280 - 200, so it ends at the right edge.
