@@ -19,10 +19,10 @@ namespace Valrolio.Gizmos.PELVAVEL
         {
             _g00 = new TextGizmo();
             _g01 = new ImageGizmo();
-            _g00.Bounds = _z02;
+            _g00.Bounds = _z03;
             _g00.Align = ZAlign.Left;
             _g00.Size = 12;
-            _g01.Bounds = _z03;
+            _g01.Bounds = _z02;
             _g01.AssetName = _z04;
             _g01.Align = ZAlign.Center | ZAlign.Right;
             _g00.AttachTo(this);
