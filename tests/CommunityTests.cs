@@ -212,8 +212,8 @@ namespace DeviceTests
 			// two stars stored, uploaded (50 on the service's scale), read back, also after the restart
 			Assert.Contains("ratings: trackID T1001 rated 3",run.Output);
 			Assert.Contains("<zsi:Track ID=\"T1001\">50</zsi:Track>",log);
-			Assert.Contains("rating_stars-off_afib.png [135,258 42x15]",run.Screens[1]);
-			Assert.Contains("rating_stars-off_afib.png [135,258 42x15]",run.Screens[2]);
+			Assert.Contains("rating_stars-off_afib.png [1844,258 42x15]",run.Screens[1]);
+			Assert.Contains("rating_stars-off_afib.png [1844,258 42x15]",run.Screens[2]);
 			before=_services.Log.Length;
 			run=Run(script,registry: "Service.Capabilities.Music.DownloadMusic=0\n");
 			Assert.DoesNotContain("exception",run.Output);

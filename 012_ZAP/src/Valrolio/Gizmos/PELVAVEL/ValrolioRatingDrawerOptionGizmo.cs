@@ -57,8 +57,8 @@ namespace Valrolio.Gizmos.PELVAVEL
             // A rating of -1 shows the off-stars image.
             _g01.Visible = rating.Rating == -1;
             // Width grows by 21 pixels per star, so rating 3 gives 63 pixels; the box starts at x
-            // 135.
-            _g02.Bounds = new ZRectangle(135, 4, 21 * rating.Rating, 15);
+            // 1844.
+            _g02.Bounds = new ZRectangle(1844, 4, 21 * rating.Rating, 15);
             // Zero or negative ratings hide this overlay, which also prevents a negative width
             // from being drawn.
             _g02.Visible = rating.Rating > 0;
