@@ -315,6 +315,24 @@ namespace Valrolio.Gizmos
 			if (list != null)
 			{
 				list.OnListUpdate -= updateDelegate;
+				// Drop the friends listed from the previous collection, since the new one appends
+				// them again.
+				ArrayList staleList = new ArrayList();
+				for (int j = 0; j < Model.Count; j++)
+				{
+					if (Model[j] is RecommendBuddyDrawerOption)
+					{
+						staleList.Add(Model[j]);
+					}
+				}
+				foreach (RecommendBuddyDrawerOption option in staleList)
+				{
+					RemoveOption(option);
+				}
+				if (Model.Count == 0)
+				{
+					AddOption(new RecommendNoBuddiesOption());
+				}
 			}
 			list = new ZDataListCollection();
 			IZDataList msnRoster = ZData.Resolve("Community/Networks/Messenger/Connection/Roster/All/Online");
