@@ -82,11 +82,14 @@ namespace Valrolio.Gizmos
                     
                     // max == min would divide by zero, and at or below min the car stays at
                     // position 0.
-                    if (max != min && position > min)
+                    if (max != min)
                     {
                             // Integer math. Example: a usable width of 100, a range of 0 to 50 and
                             // a position of 25 give pos 50.
-                            pos  = usableWidth * (position - min) / (max - min);
+                            if (position > min)
+                            {
+                                pos  = usableWidth * (position - min) / (max - min);
+                            }
                             size = usableWidth * this.size / (max - min);
 
 							// Fix an off-by-one error which sometimes causes us to not show the scroll bar at all
@@ -108,7 +111,7 @@ namespace Valrolio.Gizmos
                         {
                             // With the right anchor the position is measured back from the far
                             // edge.
-                            left = Width - (pos + margin);
+                            left = Width - (pos + margin) - size;
                         }
                         
 						carView.SetBounds(new ZRectangle(left, (Height - carView.Height) / 2, size, carView.Height), anim);
