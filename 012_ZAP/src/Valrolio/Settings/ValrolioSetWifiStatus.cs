@@ -73,7 +73,7 @@ public class ValrolioSetWifiStatus : SettingsNodeInfoWithStatus, IDrawerProvider
 	{
 		get
 		{
-			if (!ZWiFi.Instance.Connected)
+			if (!ZWiFi.Instance.Connected || ZWiFi.Instance.AccessPoint == null)
 				return sNotConnected;
 			return ConnectedStatus();
 		}
