@@ -645,7 +645,7 @@ namespace Valrolio.Toolbox
         /// </summary>
         private bool ChangeScanRateIfNeeded(OppConnScanChangeReason reason)
         {
-            if (!mScanningAllowed)
+            if (!mScanningAllowed || mInUserBlackout)
             {
                 return false;
             }
