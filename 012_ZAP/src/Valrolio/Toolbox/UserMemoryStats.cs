@@ -28,6 +28,10 @@ namespace Valrolio.Toolbox
             ZStorageManager manager = ZStorageManager.Instance;
             ZStorageAllocation userAllocation = manager.GetAllocation(UserMediaAllocationName);
             ZStorageAllocation mixAllocation = manager.GetAllocation(MixMediaAllocationName);
+            if (userAllocation == null || mixAllocation == null)
+            {
+                return;
+            }
 
             // The percentage is based on the mix allocation's MaxSize, while used and available
             // come from the user allocation. A zero MaxSize would throw DivideByZeroException.
