@@ -420,6 +420,7 @@ namespace ZAP.Community
       ZCommunity.Instance.DeleteNetwork(network);
       network = null;
       System.GC.Collect(System.GC.MaxGeneration);
+      System.GC.WaitForPendingFinalizers();
       ZAP.Tests.Assert.IsTrue(ZDummyCommunity.Instance.NetworkInstanceCount() == 0);
       // ensure the connection is still instantiated
       ZAP.Tests.Assert.IsTrue(
@@ -460,6 +461,7 @@ namespace ZAP.Community
       roster = connection.Roster;
       connection = null;
       System.GC.Collect(System.GC.MaxGeneration);
+      System.GC.WaitForPendingFinalizers();
       ZAP.Tests.Assert.IsTrue(
           ZDummyCommunity.Instance.ConnectionInstanceCount() == 0
         );
@@ -476,6 +478,7 @@ namespace ZAP.Community
       // With the last wrapper gone, the roster, groups and buddies must all be released together.
       roster = null;
       System.GC.Collect(System.GC.MaxGeneration);
+      System.GC.WaitForPendingFinalizers();
       ZAP.Tests.Assert.IsTrue(ZDummyCommunity.Instance.RosterInstanceCount() == 0);
       ZAP.Tests.Assert.IsTrue(ZDummyCommunity.Instance.GroupInstanceCount() == 0);
       ZAP.Tests.Assert.IsTrue(ZDummyCommunity.Instance.BuddyInstanceCount() == 0);
@@ -508,6 +511,7 @@ namespace ZAP.Community
       ZCommunity.Instance.DeleteNetwork(network);
       network = null;
       System.GC.Collect(System.GC.MaxGeneration);
+      System.GC.WaitForPendingFinalizers();
       
       ZAP.Tests.Assert.IsTrue(
           ZDummyCommunity.Instance.NetworkInstanceCount() == 0,
@@ -524,6 +528,7 @@ namespace ZAP.Community
       roster = null;
 
       System.GC.Collect(System.GC.MaxGeneration);
+      System.GC.WaitForPendingFinalizers();
       ZAP.Tests.Assert.IsTrue(
           ZDummyCommunity.Instance.RosterInstanceCount() == 0,
           "RosterInstanceCount not zero"
