@@ -47,6 +47,7 @@ namespace ZAP.Core
       private static readonly ZString sAssetsStr = new ZString("/assets/");
       private static readonly ZString sSlashStr = new ZString("/");
       private static readonly ZString sZAPPrefix = new ZString("ZAP.");
+      private static readonly ZString sCommaStr = new ZString(",");
       private static readonly Assembly ZAPAssembly = typeof(ZAPManager).Assembly;
 
       private ArrayList zAppletFiles;
@@ -89,8 +90,10 @@ namespace ZAP.Core
          if (rebootOS == true) {
             ZAPManager.rebootOS = true;
          }
+         zapMonitor.Enter();
          zapRunning = false;
          zapMonitor.Pulse();
+         zapMonitor.Exit();
       }
 
       //////////////////////////////
@@ -145,6 +148,9 @@ namespace ZAP.Core
          ////////////////////////////////
          // start creating all the zapplets
          ZPerfLog.Log ("ZAPManager.RunZAP() calling RootContext.Start");
+         // Quit pulses this monitor, so it exists before the root applet can request a quit.
+         zapMonitor = new ZMonitor((ZString)"zapRunner");
+         zapRunning = true;
          RootContext.Start();
          ZEventQueue.ResetKeyDownEvents();
 
@@ -154,10 +160,7 @@ namespace ZAP.Core
 
          ////////////////////////////////
          // wait until we are asked to shutdown
-         zapMonitor = new ZMonitor((ZString)"zapRunner");
-         // Quit pulses this monitor, so it exists only from this point on.
          zapMonitor.Enter();
-         zapRunning = true;
          ZPerfLog.Log ("ZAPManager.RunZAP() calling zapMonitor.Wait()");
          // Looping on the flag means a wakeup is honoured only after Quit has cleared zapRunning.
          while (zapRunning) {
@@ -306,6 +309,10 @@ namespace ZAP.Core
       {
          ZString name = new ZString(args.Name);
          ZString dll = name;
+         int comma = dll.IndexOf(sCommaStr);
+         if (comma >= 0) {
+            dll = dll.Substring(0, comma);
+         }
          if (dll.StartsWith(sZAPPrefix)) {
             return(ZAPManager.ZAPAssembly);
          }
