@@ -148,7 +148,16 @@ namespace ZAP.Core
 				ZEventDistributor.Instance.RequestEvent(typeof(ZUIEvent), this);
 			// The assembly file is the context name plus ".dll". A load failure throws here,
 			// before any thread is created.
-			this.assembly = Assembly.Load (name + ".dll");
+			try
+			{
+				this.assembly = Assembly.Load (name + ".dll");
+			}
+			catch
+			{
+				if (parent != null)
+					parent.RemoveChild(this);
+				throw;
+			}
 			this.queue = new ZEventQueue (name);
 			this.thread = new Thread (new ThreadStart (this.ThreadProc));
 			this.thread.Priority = priority;
