@@ -221,7 +221,7 @@ namespace ZAP.Core  {
         }
         remove {
           dataStateDelegates -= value;
-          if (dataStateDelegates == null && list != null) {
+          if (path == null && dataStateDelegates == null && list != null) {
             list.OnStateChange -= myDataStateDelegate;
           }
         }
@@ -373,7 +373,9 @@ namespace ZAP.Core  {
       }
 
       public void Refresh () {
-        list.Refresh ();
+        if (list != null) {
+          list.Refresh ();
+        }
       }
     }
   }
