@@ -11,6 +11,8 @@ namespace ZAP.Core
     {
         public ZStream(IntPtr obj) : base(obj) {}
 
+        private bool _closed;
+
         [DllImport("__Internal", CharSet = CharSet.Ansi)]
         static private extern long NZStream_Length(IntPtr obj);
         [DllImport("__Internal", CharSet = CharSet.Ansi)]
@@ -76,8 +78,9 @@ namespace ZAP.Core
         {
             // Close after the handle is cleared does nothing, so Dispose can follow an explicit
             // Close.
-            if (_obj != IntPtr.Zero)
+            if (_obj != IntPtr.Zero && !_closed)
             {
+                _closed = true;
                 NZStream_Close(_obj);
             }
         }
