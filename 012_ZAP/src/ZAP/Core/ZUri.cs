@@ -205,7 +205,7 @@ namespace ZAP.Core
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return object.ReferenceEquals(uri, null) ? 0 : uri.ToString().GetHashCode();
         }
 
         public static bool operator ==(ZUri obj1, ZUri obj2)
