@@ -129,7 +129,7 @@ namespace ZAP.Core
 			}
 			catch (Exception)
 			{}
-			Assert.IsTrue(uri.Exists(), "zuri didn't remove");
+			Assert.IsFalse(uri.Exists(), "zuri didn't remove");
 		}
 
 		[Test]
