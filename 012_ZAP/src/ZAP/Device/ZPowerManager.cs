@@ -213,7 +213,11 @@ namespace ZAP.Device
                 proxy.screenPowerChangeDelegates -= value;
                 if (proxy.screenPowerChangeDelegates == null)
                 {
-                    Instance.distributor.UnrequestEvent(typeof(ZGraphicsPowerStateChangeCompleteEvent));
+                    ZPowerManager pm = ZPowerManager.Instance;
+                    if (pm != null)
+                    {
+                        pm.distributor.UnrequestEvent(typeof(ZGraphicsPowerStateChangeCompleteEvent));
+                    }
                 }
 			}
 		}
