@@ -223,7 +223,7 @@ namespace ZAP.Device
         public ZStorageCardFormatEvent(IntPtr obj)
             : base(obj)
         {
-            GetZObjectField(CardField, card);
+            card = (ZStorageCard)GetZObjectField(CardField);
             Percent = GetIntField(PercentField);
             Result = (ZResultCode)GetIntField(ResultField);
             Dispose();
