@@ -59,6 +59,8 @@ namespace ZAP.Gizmos
          go = gogo;
          if (go && Apparated)
             Start();
+         else if (!go)
+            Stop();
       }
 
       public void Bind(AnimationItem animation)
@@ -176,6 +178,8 @@ namespace ZAP.Gizmos
          // Unpause keeps the current frame unless nothing has played yet.
          if (resetFrameIndex || frameIndex == -1)
             frameIndex = 0;
+         else if (frameIndex >= currentAnimation.Frames.Count)
+            frameIndex = currentAnimation.Frames.Count - 1;
 
          FrameItem item = (FrameItem)(currentAnimation.Frames[frameIndex]);
          Image = item.Image;
