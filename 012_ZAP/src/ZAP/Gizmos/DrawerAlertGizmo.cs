@@ -223,12 +223,12 @@ namespace ZAP.Gizmos
         abstract protected void LayoutDrawerPage(DrawerPageGizmo page);
 
         /// <summary>
-        /// The check reads the timeout field, not the value passed, so Disapparate's zero only
-        /// stops the timer while the field is zero.
+        /// The check reads the value passed, not the timeout field, so Disapparate's zero
+        /// always stops the timer.
         /// </summary>
         private void UpdateTimer(int value)
         {
-            if (timeout == 0)
+            if (value == 0)
             {
                 if (timeoutTimer != null)
                 {
