@@ -303,7 +303,7 @@ namespace ZAP.Gizmos
 		/// </summary>
 		private void Get()
 		{
-			if(Apparated && this.url!=null && !(this.url == ZStrings.Empty) && !loaded)
+			if(Apparated && this.url!=null && !(this.url == ZStrings.Empty) && !loaded && this.cache != null)
 			{
 				ZString file;
 				if ( this.scale == Scale.None )
