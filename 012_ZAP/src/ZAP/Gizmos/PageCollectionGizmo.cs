@@ -305,6 +305,8 @@ namespace ZAP.Gizmos
         public virtual void Add(PageGizmo page, ZAnimation anim)
         {
             // A null page is not checked here; AttachTo and Push would be called on it.
+            // The page below is suspended or deactivated to match how Remove brings it back.
+            DeactivatePage(Peek(), page.SuspendResume, anim);
             pageList.Add(page);
             // Bring page into physical domain.
             if (!AlwaysAttached) {
