@@ -194,9 +194,8 @@ namespace ZAP.Gizmos
         {
             if (pageProvider == null) return;
 			
-            // The check allows index == Count(), so the provider is asked for one past the last
-            // page.
-            if (index < 0 || index > pageProvider.Count()) return;
+            // The check rejects any index outside the provider's pages, including index == Count().
+            if (index < 0 || index >= pageProvider.Count()) return;
 			
             currentPageIndex = index;
 			
