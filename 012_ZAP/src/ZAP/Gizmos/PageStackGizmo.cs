@@ -229,7 +229,14 @@ namespace ZAP.Gizmos
                 old_page = Peek();
                 if (old_page != null)
                 {
-                    old_page.Activate(false);
+                    if (old_page.SuspendResume)
+                    {
+                        old_page.Resume();
+                    }
+                    else
+                    {
+                        old_page.Activate(false);
+                    }
                     PostPageActivated(old_page);
                 }
             }
@@ -261,8 +268,8 @@ namespace ZAP.Gizmos
                                                  pageTransitions.Animation);
                         }
                     }
+                    PostPageDeactivated(old_page);
                 }
-                PostPageDeactivated(old_page);
                 if (!AlwaysAttached)
                 {
                     page.Visible = false;
@@ -324,7 +331,7 @@ namespace ZAP.Gizmos
                 curr_page = Peek();
                 if (curr_page != null)
                 {
-                    if (suspendResume)
+                    if (curr_page.SuspendResume)
                     {
                         curr_page.Resume();
                     }
