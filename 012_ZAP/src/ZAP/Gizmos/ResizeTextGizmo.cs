@@ -31,11 +31,12 @@ namespace ZAP.Gizmos
         }
 		
         /// <summary>
-        /// The base Apparate is not called here, only the style choice.
+        /// Chooses the style, then calls the base Apparate.
         /// </summary>
         public override void Apparate()
         {
             SelectStyle();
+            base.Apparate();
         }
 		
         private void SelectStyle()
