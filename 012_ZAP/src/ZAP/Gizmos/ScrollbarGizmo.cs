@@ -257,9 +257,9 @@ namespace ZAP.Gizmos
                 {
                     int w = Width - 2 * margin;
 
-                    // When position equals min the car gets zero thickness, so a horizontal bar at
-                    // its start shows no car.
-                    if (max != min && position > min)
+                    // When max equals min the car gets zero thickness, so a horizontal bar with an
+                    // empty range shows no car.
+                    if (max != min && position >= min)
                     {
                         // Horizontal maps over max-min units, e.g. w 90, min 0, max 3, position 1,
                         // size 1 gives offset 30 and thickness 30.
@@ -280,9 +280,8 @@ namespace ZAP.Gizmos
                         }
                         else
                         {
-                            // With End anchoring, x marks the car's far edge measured from the
-                            // right, but the rectangle still extends rightward from x.
-                            x = Width - (topMargin + margin);
+                            // With End anchoring, the car's far edge is measured from the right.
+                            x = Width - (topMargin + margin) - thickness;
                         }
                         carView.SetBounds(new ZRectangle(x, (Height - carView.Height) / 2, thickness, carView.Height), anim);
                     }
