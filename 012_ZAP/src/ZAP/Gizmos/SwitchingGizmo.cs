@@ -68,6 +68,7 @@ namespace ZAP.Gizmos
 
             // Throws if there are no children, since selection starts at 0.
             this[selection].Visible = true;
+            this[selection].SetTransparency((byte) 255, new ZAnimation(0));
         }
 
         [Conditional ( "DEBUG" )]
@@ -150,6 +151,7 @@ namespace ZAP.Gizmos
                 else
                 {
                     this[newSelection].Visible = true;
+                    this[newSelection].SetTransparency((byte) 255, new ZAnimation(0));
                     this[selection].Visible = false;
                 }
             }
