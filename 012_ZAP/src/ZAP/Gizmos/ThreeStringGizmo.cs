@@ -381,7 +381,9 @@ namespace ZAP.Gizmos
 
             // Measures the wrapped text at line 1's current width to get the height it actually
             // needs.
-            maxHeightSize1 = line1.ZText.GetBounds(line1.Bounds.Width);
+            maxHeightSize1 = line1.ZText != null
+                ? line1.ZText.GetBounds(line1.Bounds.Width)
+                : new ZRectangle(0, 0, line1.Bounds.Width, 0);
 
             // The fallback is written back into the field, so later calls keep the first height
             // rather than the shrunk one.
