@@ -249,7 +249,7 @@ namespace ZAP.ImageCache
 			ZResultCode	result = NZImageCache_Background(_obj, uri._obj);
 			// Unlike Get and Load, every non-OK result here throws, including ENOENT.
 			if (result != ZResultCode.OK)
-				throw new ZException(result, "ZImageCache.Background({0}, {1}) for image cache {5}", new object[] {uri, Name});
+				throw new ZException(result, "ZImageCache.Background({0}) for image cache {1}", new object[] {uri, Name});
 		}
 
 		public	bool		GetSize(ZString uri, out int width, out int height, out int rotation)
@@ -266,7 +266,7 @@ namespace ZAP.ImageCache
 				rotation = 0;
 				return false;
 			}
-			throw new ZException(result, "ZImageCache.GetSize({0}, ...) for image cache {4}", new object[] {uri, Name});
+			throw new ZException(result, "ZImageCache.GetSize({0}, ...) for image cache {1}", new object[] {uri, Name});
 		}
 
 		private void		Stop()
