@@ -64,8 +64,8 @@ namespace ZAP.Lua
     /// <summary>
     /// Pushes each argument onto the Lua stack in list order. The ZString and ZHashtable checks
     /// must come before the ZObject check, or those values would be pushed as plain objects instead
-    /// of strings and tables. A value of any other type, such as a long or a double, is skipped
-    /// without error, so the count passed to Call no longer matches what was pushed.
+    /// of strings and tables. A value of any other type, such as a long or a double, is pushed
+    /// as nil, so the count passed to Call still matches what was pushed.
     /// </summary>
     public void PushParameters(params object[] list)
     {
@@ -84,7 +84,7 @@ namespace ZAP.Lua
             PushTable((ZHashtable)((ZHashtable)obj));
         else if (obj is ZObject)
             PushZObject((ZObject)obj);
-        else if (obj == null)
+        else
             PushNil();
         }
     }
