@@ -634,8 +634,8 @@ namespace ZAP.MediaConductor
 				fastSeekSyncState = 0;
 				SynchronizeWithPendingChanges();
 				ZMediaConductorState zmcs = State;
-				// This iterator is the one in the player's state and is seeked in place, not a
-				// clone.
+				// This iterator is the one in the player's state. A clone of it is seeked, so the
+				// player's own iterator stays where it is if the skip is refused.
 				ZNestedListIter originalIter = zmcs.PlayerState.MediaIter;
 				if (originalIter == null)
 					throw new ZMediaPlayerException(ZResultCode.NOTINITIALIZED, "ZMediaConductor.TrackSkipReverse - No media (1)");
@@ -668,6 +668,7 @@ namespace ZAP.MediaConductor
 					ZMediaConductorUserActionEvent.PostEvent(UserAction.TrackSkipReverse, rewindable);
 					return pendingSyncState;
 				}
+				originalIter = originalIter.Clone();
 				bool seekOk = originalIter.Seek(-1);
 				if (seekOk) {
 					ZMediaObject mediaObject = originalIter.Current as ZMediaObject;
@@ -750,8 +751,8 @@ namespace ZAP.MediaConductor
 		{
 			lock (conductorLock) {
 				ZMediaConductorUserActionEvent.PostEvent(UserAction.Replay, true);
-				// ReplayTimeInMs is passed as a positive offset from the current position.
-				return SeekByTime(ReplayTimeInMs);
+				// ReplayTimeInMs is passed as a negative offset from the current position.
+				return SeekByTime(-ReplayTimeInMs);
 			}
 		}
 
@@ -949,6 +950,9 @@ namespace ZAP.MediaConductor
 		private void TuneAndPlay(ZChannel channel, ZMediaConductorOptions playOptions) {
 			ZMediaProvider mp = channel.MediaProvider;
 			if (mp == null) {
+				tuneSync.Enter();
+				tuneSync.Pulse();
+				tuneSync.Exit();
 				return;
 			}
 			ZMediaProviderStreamer	streamer = null;
@@ -977,9 +981,12 @@ namespace ZAP.MediaConductor
 				streamer.OnStateChange += mediaProviderStateChangeDelegate;
 				tuneList = streamer.Connect(channel);
 				// If the connection fails, the new streamer's handler is removed and the method
-				// returns early. The waiter is never pulsed on this path.
+				// returns early. The waiter is pulsed before returning.
 				if (tuneList == null) {
 					streamer.OnStateChange -= mediaProviderStateChangeDelegate;
+					tuneSync.Enter();
+					tuneSync.Pulse();
+					tuneSync.Exit();
 					return;
 				}
 			}
@@ -1323,7 +1330,7 @@ namespace ZAP.MediaConductor
 						// The preload target is the item after the writable candidate position:
 						// one past the current item if the current item was taken, otherwise two
 						// past it.
-						for (int i = 0; i<seekAmount+1 && seekOk != false; i++)
+						for (int i = 0; i<1 && seekOk != false; i++)
 							seekOk = tempIter.Seek(1);
 					}
 					if (seekOk)
@@ -1575,7 +1582,12 @@ namespace ZAP.MediaConductor
 			ZMediaConductorTuneStreamerEvent tuneStreamerEvt = evt as ZMediaConductorTuneStreamerEvent;
 			if (tuneStreamerEvt != null) {
 				try { TuneAndPlay(tuneStreamerEvt.Channel, tuneStreamerEvt.Options); }
-				catch (ZException) { /** If an exception was thrown, just ignore it */ }
+				catch (ZException) {
+					/** If an exception was thrown, wake the waiting caller */
+					tuneSync.Enter();
+					tuneSync.Pulse();
+					tuneSync.Exit();
+				}
 				return true;
 			}
 			#endregion
