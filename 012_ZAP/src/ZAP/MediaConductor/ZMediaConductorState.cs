@@ -40,6 +40,7 @@ namespace ZAP.MediaConductor
             providerState = copyMe.ProviderState;
             recorderState = copyMe.RecorderState;
             originator = copyMe.OriginatingMediaObject;
+            options = copyMe.Options;
             channel = copyMe.Channel;
             mediaProvider = copyMe.MediaProvider;
             channelStatus = copyMe.ChannelStatus;
