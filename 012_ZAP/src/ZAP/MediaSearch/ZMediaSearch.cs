@@ -154,16 +154,21 @@ namespace ZAP.MediaSearch {
 				IZDataState state = list as IZDataState;
 				if (state != null) {
 					// The state handler is attached only when the list is Expired and has to be
-					// refreshed; for any other status this method runs no action.
+					// refreshed; a list that is already Ready is handled at once.
 					if (state.Status == ZDataStatus.Expired) {
 						state.OnStateChange += this.MyStateDelegate;
 						state.Refresh();
+					} else if (state.Status == ZDataStatus.Ready) {
+						StateHandler(state, ZDataStatus.Ready);
 					}
 				}
 			}
 		}
 		
 		void StateHandler(IZDataState data, ZDataStatus state)  {
+			if (state == ZDataStatus.Ready || state == ZDataStatus.Error) {
+				data.OnStateChange -= this.MyStateDelegate;
+			}
 			if (state == ZDataStatus.Ready) {
 				// Only the first result is used, and only if it is a ZMediaObject; otherwise
 				// nothing happens.
