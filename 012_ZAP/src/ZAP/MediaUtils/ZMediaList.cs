@@ -286,6 +286,11 @@ namespace ZAP.MediaUtils
                 ZMediaListProxy theProxy = ZMediaListProxy.MyProxy;
                 ZMediaListChangedDelegate existDels =
                     (ZMediaListChangedDelegate)theProxy.mediaListChangeDelegates[_obj];
+                // With no listeners for this list, nothing was requested, so there is nothing to undo.
+                if (existDels == null)
+                {
+                    return;
+                }
                 // Delegate subtraction returns null once the last handler is gone. That null is
                 // the signal to turn delivery off below.
                 existDels -= value;
