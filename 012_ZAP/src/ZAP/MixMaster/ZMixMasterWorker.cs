@@ -233,6 +233,9 @@ namespace ZAP.MixMaster
 
         int numCurrentDownloads;
 
+        // track IDs of downloads whose count was already lowered when they paused
+        private ArrayList pausedDownloads = new ArrayList();
+
         private bool disableWifiCheck;
         private ZTimer netConnectSyncTimer;
         private ZTimer repairLicenseTimer;
@@ -754,7 +757,9 @@ namespace ZAP.MixMaster
 
                 case ZDownload.DownloadState.Connecting:
                     // The count rises on Connecting. Paused, Cancelled, Err, Fail and Done each
-                    // lower it, but only when the media object is found.
+                    // lower it, but only when the media object is found, and a paused download
+                    // is lowered only once.
+                    ClearPausedDownload(trackID);
                     IncrementDownloadCount();
                     break;
 
@@ -811,7 +816,11 @@ namespace ZAP.MixMaster
                     {
                         mediaObject1.Size = transferred;
                         mediaObject1.Update(ZMediaObject.SizeField);
-                        DecrementDownloadCount();
+                        if (pausedDownloads.IndexOf(trackID) == -1)
+                        {
+                            pausedDownloads.Add(trackID);
+                            DecrementDownloadCount();
+                        }
                     }
                     break;
 
@@ -834,7 +843,10 @@ namespace ZAP.MixMaster
                         mediaObject2.Size = transferred;
                         mediaObject2.IsOpenForWrite = false;
                         mediaObject2.Update(ZMediaObject.SizeField);
-                        DecrementDownloadCount();
+                        if (!ClearPausedDownload(trackID))
+                        {
+                            DecrementDownloadCount();
+                        }
                     }
                     break;
 
@@ -852,7 +864,10 @@ namespace ZAP.MixMaster
 
                         DeleteMediaObject(mediaObject3, download.Error);
 
-                        DecrementDownloadCount();
+                        if (!ClearPausedDownload(trackID))
+                        {
+                            DecrementDownloadCount();
+                        }
                     }
                     break;
 
@@ -867,7 +882,10 @@ namespace ZAP.MixMaster
                     }
                     else
                     {
-                        DecrementDownloadCount();
+                        if (!ClearPausedDownload(trackID))
+                        {
+                            DecrementDownloadCount();
+                        }
 
                         // If another library object already owns the downloaded file's local URI,
                         // that object is deleted. In that case the new object is not given the
@@ -1498,6 +1516,17 @@ namespace ZAP.MixMaster
             // The updated count is broadcast after each change so listeners see the current number
             // of active downloads.
             ZEventDistributor.Instance.DistributeEvent(new ZMixMasterDownloadCountEvent(++numCurrentDownloads));
+        }
+
+        private bool ClearPausedDownload(ZString trackID)
+        {
+            int index = pausedDownloads.IndexOf(trackID);
+            if (index == -1)
+            {
+                return false;
+            }
+            pausedDownloads.RemoveAt(index);
+            return true;
         }
 
         /// <summary>
