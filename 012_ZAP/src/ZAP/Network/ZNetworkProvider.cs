@@ -196,12 +196,13 @@ namespace ZAP.Network
         {
                 ZHTTPResponse response = evt as ZHTTPResponse;
                 if ( response != null ) {
-                        // When Wi-Fi power is off the attempt is ended here, yet the response is
-                        // still passed to the script below.
+                        // When Wi-Fi power is off the attempt is ended here and the response is
+                        // not passed to the script.
                         if ( !wifi.Power ) {
                                 // Cancelled.
                                 Done();
                                 setup.Done();
+                                return false;
                         }
 
                         // Connecting.
