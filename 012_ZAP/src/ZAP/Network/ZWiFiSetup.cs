@@ -465,6 +465,9 @@ public class ZWiFiSetup : IZEventHandler
 		if (wifiPing) {
 			// The network check can only run for a supported provider, so an unsupported one fails
 			// at once.
+			if (accesspoint == null) {
+				accesspoint = wifi.AccessPoint;
+			}
 			if (! ZNetworkProvider.Instance.IsSupported(accesspoint.Provider)) {
 				SetStatus(ZWiFiSetupStatus.Failed);
 				return;
