@@ -308,6 +308,7 @@ namespace ZAP.Tests
       {
         evRunner.instanceMaker = parent as ZTestFixture;
         evRunner.caller = this;
+        evRunner.posEvents = posEvents;
         // The runner gets its own context; its Start method does setup and posts the StartEvent
         // that triggers the test.
         evContext = new ZContext( ZContext.Context,
