@@ -139,10 +139,9 @@ namespace ZAP.Utils {
 	}
 
 	internal void OnInsert(int n) {
-	    // An insert at or before the cursor shifts it up, but an index of 0 stays put, so after an
-	    // insert at 0 it points at the new item.
+	    // An insert at or before the cursor shifts it up, so it keeps pointing at the same item.
 	    if (n <= index) {
-		if (index > 0) {
+		if (index >= 0) {
 		    index++;
 		}
 		if (changeHandlers != null) {

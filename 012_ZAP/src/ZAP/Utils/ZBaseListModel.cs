@@ -76,7 +76,7 @@ namespace ZAP.Utils {
 
 	/// <summary>
 	/// Only an ArrayList can be sorted here; for any other IList this does nothing. After a sort,
-	/// iterators get an insert at 0, which shifts any index above 0 up by one.
+	/// iterators get an insert at 0, which shifts any index of 0 or more up by one.
 	/// </summary>
 	public void Sort(IComparer comparer) {
 	    ArrayList list = items as ArrayList;
