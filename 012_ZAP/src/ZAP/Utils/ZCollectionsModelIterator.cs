@@ -232,6 +232,11 @@ public bool Seek(int offset, System.IO.SeekOrigin origin)
     //
     bool ret = false;
 
+    if (this.iterators.Count == 0)
+    {
+        return false;
+    }
+
     // The seek moves one step at a time in the direction of offset's sign until offset reaches
     // zero or a step fails.
     int increment;
@@ -307,7 +312,7 @@ public bool Seek(int offset, System.IO.SeekOrigin origin)
             if (offset > 0)
             {
                 // At the last list there is nowhere to go, so ret stays false and the loop stops.
-                if (this.index < this.iterators.Count - 1)
+                while (!ret && this.index < this.iterators.Count - 1)
                 {
                     //
                     // Goto the next model and seek to the start
@@ -315,13 +320,13 @@ public bool Seek(int offset, System.IO.SeekOrigin origin)
                     this.index++;
                     iterator = this.iterators[index] as IZListModelIterator;
                     // Landing on the first item of the next list uses up one step. If this seek
-                    // fails, the loop stops without trying the lists after it.
+                    // fails, the lists after it are tried in turn.
                     ret = iterator.Seek(0, System.IO.SeekOrigin.Begin);
                 }
             }
             else if (offset < 0)
             {
-                if (this.index > 0)
+                while (!ret && this.index > 0)
                 {
                     //
                     // Goto the previous model and seek to the last pointer
