@@ -320,7 +320,7 @@ namespace ZAPlet.Utils
       }
       set
       {
-        threshold = Math.Max(value, wheelCount);
+        threshold = Math.Min(value, wheelCount);
       }
     }
 
