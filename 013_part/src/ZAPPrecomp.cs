@@ -20,7 +20,7 @@ public class ZAPPrecomp
 
       ArrayList ordered_components = ZComponent.OrderedComponents;
 
-      System.IO.TextWriter f = Console.Out;
+      System.IO.TextWriter f = args.Length > 1 ? new System.IO.StreamWriter (args[1]) : Console.Out;
 
       f.WriteLine ("// Copyright (c) 2007 Contoso Corp. Strictly Confidential. All Rights Reserved." );
       f.WriteLine ("// Author: Alex Sample" );
@@ -46,6 +46,7 @@ public class ZAPPrecomp
       f.WriteLine ("" );
       f.WriteLine ("    public override string[] Components { get { return componentList; } }" );
       f.WriteLine ("}" );
+      if (f != Console.Out) f.Close ();
 
     } catch (Exception) {
        return 2;
