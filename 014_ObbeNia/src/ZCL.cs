@@ -166,6 +166,7 @@ namespace ObbeNia
 			
 			foreach(XmlNode zclNode in zclNodeList[0])
 			{
+				if (zclNode.NodeType!=XmlNodeType.Element) continue;
 				Statement statement=new Statement();
 				
 				statement.Name=zclNode.Name;
