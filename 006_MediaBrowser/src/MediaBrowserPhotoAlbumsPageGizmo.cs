@@ -194,8 +194,7 @@ namespace MediaBrowser
 
         /// <summary>
         /// Refreshes now if the network can be set up; otherwise it waits for the next connection
-        /// event. Calling again while waiting overwrites the stored delegate, leaving the earlier
-        /// subscription that can no longer be removed through this field.
+        /// event. Calling again while waiting replaces the tracked delegate.
         /// </summary>
         void RefreshAll(object data)
         {
@@ -207,6 +206,8 @@ namespace MediaBrowser
                 }
                 else
                 {
+                    if (networkConnectedDelegate != null)
+                        ZNetworkManager.OnNetworkConnected -= networkConnectedDelegate;
                     networkConnectedDelegate = new ZNetworkManager.NetworkConnectedDelegate(OnNetworkConnected);
                     ZNetworkManager.OnNetworkConnected += networkConnectedDelegate;
                 }
