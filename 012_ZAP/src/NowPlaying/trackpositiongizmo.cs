@@ -21,6 +21,7 @@ namespace NowPlaying {
                 positionFormat = Text;
                 Text = ZStrings.Empty;
             }
+            base.Apparate();
         }
 
         public void SetPosition(int position, int count) {
