@@ -204,8 +204,11 @@ namespace ZAP.MediaUtils
                 ZMediaListProxy _proxy = ZMediaListProxy.MyProxy;
                 IZListModelIteratorChangedDelegate handler = (IZListModelIteratorChangedDelegate)_proxy.modelIteratorChangeDelegates[_obj];
 
-                // Removing a handler that was never added leaves the chain unchanged, but if the
-                // chain is already empty this still sends a second -1 and unrequest.
+                // With no listeners for this iterator, nothing was requested, so there is nothing to undo.
+                if (handler == null)
+                {
+                    return;
+                }
                 handler -= value;
                 _proxy.modelIteratorChangeDelegates[_obj] = handler;
 
