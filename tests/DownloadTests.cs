@@ -46,6 +46,9 @@ namespace DeviceTests
 			Assert.Contains("text \"Glass Garden\"",screens[0]);
 			Assert.Matches("text \"Static Rain\" \\[74,",screens[0]);
 			Assert.Matches("text \"1 \\[LibraryBrowser2.zsb #33\\]\" \\[74,",screens[0]);
+			// Music's row for the download manager (slid off to the left): its two lower lines one below the other
+			Assert.Contains("text \"2 [LibraryBrowser2.zsb #69]\" [-158,191 156x15]\n",screens[0]);
+			Assert.Contains("text \"[LibraryBrowser2.zsb #81]\" [-158,206 156x15]\n",screens[0]);
 			// the failure with its reason (the device was full), its drawer's Retry, retried
 			Assert.Contains("text \"Copper Sky\"",screens[1]);
 			Assert.Contains("text \"[LibraryBrowser2.zsb #93]\"",screens[1]);

@@ -18,6 +18,7 @@ function Echo(i, s, b, t, o)
 	return i + 1, s .. '!', not b, { n = t.n * 2, s = t.s, nested = { x = 1 }, o = o, yes = true, no = false }
 end
 function Same(o) return o end
+function Second(a, b) return b end
 function Fails() error('boom') end
 Counter = { base = 10 }
 function Counter:Add(a, b) return self.base + a + b end
@@ -72,6 +73,9 @@ function Counter:Add(a, b) return self.base + a + b end
 		Assert.Equal(obj._obj, same._obj);
 		Assert.Equal(ZResultCode.OK, lua.Method("Counter", "Add", 2, 3).Call(1));
 		Assert.Equal(15, lua.PopInt());
+		// a double (no Lua kind of its own) takes its place as nil: the arguments after it keep theirs
+		Assert.Equal(ZResultCode.OK, lua.Function("Second", 2.5, 7).Call(1));
+		Assert.Equal(7, lua.PopInt());
 	}
 
 	[Fact]

@@ -58,6 +58,9 @@ namespace DeviceTests
 			Assert.Contains("text \"Mira Vale\"",screens[1]);
 			Assert.Contains("text \"City Sleep\"",screens[1]);
 			Assert.Matches("^00:0[0-9]$",Clock(screens[1]));
+			// the progress panel (state and time) on the screen, under the song
+			Assert.Contains("text \"Playing\" [0,151 ",screens[1]);
+			Assert.Contains("view [125,186 230x35]",screens[1]);
 			Assert.True(string.CompareOrdinal(Clock(screens[2]),Clock(screens[1]))>0,Clock(screens[1])+" then "+Clock(screens[2]));
 		}
 
