@@ -6,9 +6,9 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// What the player does by itself: the MixMaster worker's sync and licence upkeep (J34) against
+	/// What the player does by itself: the MixMaster worker's sync and licence upkeep against
 	/// the service replacement, whose licence service refuses every request, on the network the
-	/// opportunistic connection joins (J35); the store demo (J40).
+	/// opportunistic connection joins; the store demo.
 	/// </summary>
 	[Collection("device")]
 	public class BackgroundTests : IClassFixture<ServiceReplacementFixture>

@@ -6,8 +6,8 @@ namespace DeviceTests
 {
 	/// <summary>
 	/// Community with the messenger stand-in's people (stubs/device/community.txt): signing in and
-	/// the friends (J19), the users nearby (J20), invitations (J21), recommendations (J22), a
-	/// friend's song got (J14) and rated (J11).
+	/// the friends, the users nearby, invitations, recommendations, a
+	/// friend's song got and rated.
 	/// </summary>
 	[Collection("device")]
 	public class CommunityTests : IClassFixture<ServiceReplacementFixture>

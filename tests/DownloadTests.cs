@@ -5,12 +5,12 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// The download queue (J9): the sample content's pending requests (Glass Garden, known to the
+	/// The download queue: the sample content's pending requests (Glass Garden, known to the
 	/// service replacement; Static Rain, unknown to it) and past failure (Copper Sky, the device was
 	/// full), in Music's download manager; the failure retried; the requests done by the MixMaster
 	/// worker once a network is joined, the downloads in the library until the licence service
 	/// refuses their licences, which makes them failures, as the unknown track is. Downloads
-	/// paused while the network is gone and resumed when it is back (J35).
+	/// paused while the network is gone and resumed when it is back.
 	/// </summary>
 	[Collection("device")]
 	public class DownloadTests : IClassFixture<ServiceReplacementFixture>

@@ -5,7 +5,7 @@ namespace DeviceTests
 {
 	/// <summary>
 	/// Get More Music with the service replacement's catalog: browsing a category and previewing a
-	/// track (J12), the artist search (J13). Each joins the open network CafeFree from the app's
+	/// track, the artist search. Each joins the open network CafeFree from the app's
 	/// network list first; the catalog loads once the network is up.
 	/// </summary>
 	[Collection("device")]

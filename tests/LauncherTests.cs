@@ -4,7 +4,7 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// Job J3: the launcher menu lists the applets of Zwitcher.config.xml, the wheel turns it,
+	/// The launcher menu lists the applets of Zwitcher.config.xml, the wheel turns it,
 	/// Select launches the chosen applet and Home brings the menu back.
 	/// </summary>
 	[Collection("device")]

@@ -4,7 +4,7 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// Keeping the music library (J8): the library's drawer options remove songs and albums from the
+	/// Keeping the music library: the library's drawer options remove songs and albums from the
 	/// media library, and save a mix as a playlist, which MixMaster uploads to the service.
 	/// </summary>
 	[Collection("device")]

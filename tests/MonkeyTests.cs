@@ -5,7 +5,7 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// The UI monkey (J40), started from Settings › Debug › Monkey Land: its input is random (seeded
+	/// The UI monkey, started from Settings › Debug › Monkey Land: its input is random (seeded
 	/// from the clock), so the test asserts only what holds for any seed.
 	/// </summary>
 	[Collection("device")]

@@ -6,8 +6,8 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// Music on the device: the library of the stand-in's sample content browsed and played (J7),
-	/// Now Playing (J10), Play/Pause and Now Playing from anywhere (J6).
+	/// Music on the device: the library of the stand-in's sample content browsed and played,
+	/// Now Playing, Play/Pause and Now Playing from anywhere.
 	/// </summary>
 	[Collection("device")]
 	public class MusicTests

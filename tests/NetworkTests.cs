@@ -6,8 +6,8 @@ namespace DeviceTests
 {
 	/// <summary>
 	/// WiFi and the online services, with the service replacement as the device's service
-	/// (registry Service.Primary): joining a network (J28), the service login (J36), the location
-	/// lookup (J37), signing in to the service account when it asks (J29).
+	/// (registry Service.Primary): joining a network, the service login, the location
+	/// lookup, signing in to the service account when it asks.
 	/// </summary>
 	[Collection("device")]
 	public class NetworkTests : IClassFixture<ServiceReplacementFixture>
@@ -74,11 +74,11 @@ namespace DeviceTests
 			Assert.Contains("Network_RIM_Key_BUTTON_blur.png",run.Screens[0]);
 			Assert.Contains("wifi: joined Attic",run.Output);
 			string log=_services.Log;
-			// J37: the access points seen, the joined one selected, posted to the location service
+			// the access points seen, the joined one selected, posted to the location service
 			Assert.Matches("POST /WiFi/GetLocation body: .*<AccessPoint selected=\"true\"><MacAddress>[0-9a-f]{12}</MacAddress><SSID>Attic</SSID><SignalStrength>-?[0-9]+</SignalStrength>",log);
 			Assert.Contains("POST /WiFi/GetLocation -> 200",log);
-			// J36: the service login after Service.connect.delay seconds; with no sign-in given
-			// the service asks for one (J29)
+			// the service login after Service.connect.delay seconds; with no sign-in given
+			// the service asks for one
 			Assert.Contains("GET /Auth/Login -> 401",log);
 			Assert.Contains("service error 0xBEAD1101, ZLoginEvent",run.Output);
 		}

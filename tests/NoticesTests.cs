@@ -6,8 +6,8 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// The system notices of ZenraNix's listeners: the USB cable and a WiFi profile from the PC
-	/// (J30), the SD card (J31), sleep and the screen's power (J32), a firmware upgrade (J33).
+	/// The system notices of ZenraNix's listeners: the USB cable and a WiFi profile from the PC,
+	/// the SD card, sleep and the screen's power, a firmware upgrade.
 	/// </summary>
 	[Collection("device")]
 	public class NoticesTests

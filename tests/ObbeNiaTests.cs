@@ -6,7 +6,7 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// Job J43: ObbeNia update polling through the library against the service replacement, whose
+	/// ObbeNia update polling through the library against the service replacement, whose
 	/// data offers model ZDEV the desktop app 2.1.0.0 and firmware 1.4.2.
 	/// </summary>
 	public class ObbeNiaTests : IClassFixture<ServiceReplacementFixture>

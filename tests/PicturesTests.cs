@@ -6,7 +6,7 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// Pictures and Videos: the photo library's albums and slideshow (J17), the video library (J18),
+	/// Pictures and Videos: the photo library's albums and slideshow, the video library,
 	/// over the stand-in's sample photos and videos.
 	/// </summary>
 	[Collection("device")]

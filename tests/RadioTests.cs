@@ -6,8 +6,8 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// Internet radio with the service replacement's lineup: tuning a station (J15), favourites and
-	/// sources (J16) and the partner play log's upload (J38).
+	/// Internet radio with the service replacement's lineup: tuning a station, favourites and
+	/// sources and the partner play log's upload.
 	/// </summary>
 	[Collection("device")]
 	public class RadioTests : IClassFixture<ServiceReplacementFixture>

@@ -10,7 +10,7 @@ using ZAP.Ratings;
 namespace DeviceTests
 {
 	/// <summary>
-	/// Rating a track (J11) and the MixMaster rating sync (J34), with the service replacement as
+	/// Rating a track and the MixMaster rating sync, with the service replacement as
 	/// the device's service: the rating stored in zsm:/state/Ratings.db and queued for upload as a
 	/// rating change is (in this process, on the device root), uploaded by the device's MixMaster
 	/// worker once it is joined to WiFi, and the ratings the service keeps come back and are stored

@@ -4,7 +4,7 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// Job J42: ServiceAccessHelper FindUserPack, run as a process against the service replacement.
+	/// ServiceAccessHelper FindUserPack, run as a process against the service replacement.
 	/// </summary>
 	public class ServiceAccessHelperTests : IClassFixture<ServiceReplacementFixture>
 	{

@@ -6,7 +6,7 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// Settings (J23-J26) and the data browser of its debug menu (J27): a setting changed is
+	/// Settings and the data browser of its debug menu: a setting changed is
 	/// shown again after a restart, the parental-control PIN, the device's information, reset and
 	/// erase, the debug menu and browsing the data tree.
 	/// </summary>

@@ -7,7 +7,7 @@ namespace DeviceTests
 {
 	/// <summary>
 	/// The shell jobs of the root applet on device events from standard input: the first-boot
-	/// tour (J2), the volume keys and the dock (J4), the hold switch (J5).
+	/// tour, the volume keys and the dock, the hold switch.
 	/// </summary>
 	[Collection("device")]
 	public class ShellTests

@@ -4,7 +4,7 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// Job J1: the device software starts on the firmware stand-in, as the README starts it, up to
+	/// The device software starts on the firmware stand-in, as the README starts it, up to
 	/// the launcher, and quitzap ends it with 0.
 	/// </summary>
 	[Collection("device")]

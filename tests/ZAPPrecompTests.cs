@@ -8,7 +8,7 @@ using Xunit;
 namespace DeviceTests
 {
 	/// <summary>
-	/// Job J41: ZAPPrecomp writes the ZAPLoader component list for a folder of component assemblies.
+	/// ZAPPrecomp writes the ZAPLoader component list for a folder of component assemblies.
 	/// </summary>
 	public class ZAPPrecompTests
 	{

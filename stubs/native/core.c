@@ -680,7 +680,7 @@ void zlist_add(ZObj *list, ZObj *item)
 static ZObj *g_hashtable_type;  /* "ZAP.Core.ZHashtable" */
 
 /* The registry, events and hash tables answer honestly about absent fields; other objects
- * answer "found, 0/NULL" for fields they do not know (NATIVE.md 1.4). */
+ * answer "found, 0/NULL" for fields they do not know. */
 static int answers_honestly(ZObj *o)
 {
 	if (o->kind == ZK_REGISTRY || o->kind == ZK_EVENT) return 1;

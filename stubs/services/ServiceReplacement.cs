@@ -318,7 +318,7 @@ namespace ServiceReplacement
 			return Body(response,"text/xml",answer.OuterXml);
 		}
 
-		// ---- The music downloads (J9): the downloadable tracks and their files ----
+		// ---- The music downloads: the downloadable tracks and their files ----
 
 		private XmlElement TracksService(string path)
 		{
