@@ -362,7 +362,7 @@ void NZEventQueue_PostVolumeWheel(int32_t source, int32_t delta)
 /* ------------------------------------------------------------------------------------------ */
 /* input from standard input                                                                  */
 
-/* ZButton values, from 012_ZAP/src/ZAP/Core/ZButton.2.cs */
+/* ZButton values, from 012_ZAP/src/ZAP/Core/ZButton.cs */
 static const struct { const char *name; int value; } buttons[] = {
 	{ "Select", 0x01 }, { "Up", 0x02 }, { "Down", 0x03 }, { "Left", 0x04 }, { "Right", 0x05 },
 	{ "Back", 0x06 }, { "Next", 0x07 }, { "Previous", 0x08 }, { "Home", 0x09 },
