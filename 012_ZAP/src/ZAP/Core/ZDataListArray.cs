@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 namespace ZAP.Core {
 	public class ZDataListArray : IZDataList {
 		private ArrayList members;
-		private ZDataListDelegate u;
+		private ZDataListDelegate listUpdateDelegates;
 
 		public ZDataListArray() {
 			members = new ArrayList();
@@ -18,10 +18,10 @@ namespace ZAP.Core {
 		
 		public event ZDataListDelegate OnListUpdate {
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add { u += value; }
+			add { listUpdateDelegates += value; }
 			
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove { u -= value; }
+			remove { listUpdateDelegates -= value; }
 		}
 
 		public IZDataItem this[int index] {
@@ -31,22 +31,22 @@ namespace ZAP.Core {
 		public void Add(IZDataItem item) {
 			int pos = members.Count;
 			members.Add((object)item);
-			if (u != null) {
-				u(this, ZDataListUpdate.Insert, pos, 1);
+			if (listUpdateDelegates != null) {
+				listUpdateDelegates(this, ZDataListUpdate.Insert, pos, 1);
 			}
 		}
 
 		public void Insert(int index, IZDataItem item) {
 			members.Insert(index, (object)item);
-			if (u != null) {
-				u(this, ZDataListUpdate.Insert, index, 1);
+			if (listUpdateDelegates != null) {
+				listUpdateDelegates(this, ZDataListUpdate.Insert, index, 1);
 			}
 		}
 
 		public void InsertRange(int index, ICollection items) {
 			members.InsertRange(index, items);
-			if (u != null) {
-				u(this, ZDataListUpdate.Insert, index, items.Count);
+			if (listUpdateDelegates != null) {
+				listUpdateDelegates(this, ZDataListUpdate.Insert, index, items.Count);
 			}
 		}
 
@@ -54,30 +54,30 @@ namespace ZAP.Core {
 			int index = members.IndexOf((object)item);
 			if (index >= 0) {
 				members.RemoveAt(index);
-				if (u != null) {
-					u(this, ZDataListUpdate.Delete, index, 1);
+				if (listUpdateDelegates != null) {
+					listUpdateDelegates(this, ZDataListUpdate.Delete, index, 1);
 				}
 			}
 		}
 		
 		public void RemoveAt(int index) {
 			members.RemoveAt(index);
-			if (u != null) {
-				u(this, ZDataListUpdate.Delete, index, 1);
+			if (listUpdateDelegates != null) {
+				listUpdateDelegates(this, ZDataListUpdate.Delete, index, 1);
 			}
 		}
 
 		public void RemoveRange(int index, int count) {
 			members.RemoveRange(index, count);
-			if (u != null) {
-				u(this, ZDataListUpdate.Delete, index, count);
+			if (listUpdateDelegates != null) {
+				listUpdateDelegates(this, ZDataListUpdate.Delete, index, count);
 			}
 		}
 
 		public void SetItem(int index, IZDataItem item) {
 			members[index] = item;
-			if (u != null) {
-				u(this, ZDataListUpdate.Replace, index, 1);
+			if (listUpdateDelegates != null) {
+				listUpdateDelegates(this, ZDataListUpdate.Replace, index, 1);
 			}
 		}
 	}

@@ -11,7 +11,7 @@ namespace ZAP.Core {
 		private ZDataStatus status;
 		private ZDataStateDelegate myStateDelegate;
 		private ZDataStateDelegate dataStateDelegates;
-		private ZDataListDelegate q;
+		private ZDataListDelegate listUpdateDelegates;
 
 		public ZDataListCollection() {
 			members = new ArrayList();
@@ -34,10 +34,10 @@ namespace ZAP.Core {
 
 		public event ZDataListDelegate OnListUpdate {
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add { q += value; }
+			add { listUpdateDelegates += value; }
 
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove { q -= value; }
+			remove { listUpdateDelegates -= value; }
 		}
 
 		public event ZDataStateDelegate OnStateChange {
@@ -82,8 +82,8 @@ namespace ZAP.Core {
 			int position = count;
 			int nitems = list.Count;
 			count += nitems;
-			if ((nitems > 0) && (q != null)) {
-				q(this, ZDataListUpdate.Insert, position, nitems);
+			if ((nitems > 0) && (listUpdateDelegates != null)) {
+				listUpdateDelegates(this, ZDataListUpdate.Insert, position, nitems);
 			}
 			IZDataState state = (list as IZDataState);
 			if (state != null) {
@@ -107,8 +107,8 @@ namespace ZAP.Core {
 					// Count and the member list are both updated before the Delete notice is
 					// raised, so handlers already see the list without the removed block.
 					members.Remove(member);
-					if ((nitems > 0) && (q != null)) {
-						q(this, ZDataListUpdate.Delete, position, nitems);
+					if ((nitems > 0) && (listUpdateDelegates != null)) {
+						listUpdateDelegates(this, ZDataListUpdate.Delete, position, nitems);
 					}
 					IZDataState state = (member as IZDataState);
 					if (state != null) {
@@ -141,20 +141,20 @@ namespace ZAP.Core {
 							// Count must track the sum of member counts because the indexer and
 							// position offsets rely on it; a Replace leaves the count unchanged.
 							count += nitems;
-							if (q != null) {
-								q(this, update, position + pos, nitems);
+							if (listUpdateDelegates != null) {
+								listUpdateDelegates(this, update, position + pos, nitems);
 							}
 							break;
 						case ZDataListUpdate.Delete:
 							count -= nitems;
-							if (q != null) {
-								q(this, update, position + pos, nitems);
+							if (listUpdateDelegates != null) {
+								listUpdateDelegates(this, update, position + pos, nitems);
 							}
 							break;
 
 						case ZDataListUpdate.Replace:
-							if (q != null) {
-								q(this, update, position + pos, nitems);
+							if (listUpdateDelegates != null) {
+								listUpdateDelegates(this, update, position + pos, nitems);
 							}
 							break;
 					}
