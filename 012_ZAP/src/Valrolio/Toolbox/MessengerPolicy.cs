@@ -7,13 +7,13 @@ namespace Valrolio.Toolbox {
 
 	public class NonFriendVisibilityChangeEvent : ZEvent {
 
-		private MessengerPolicy.NonFriendVisibility v;
+		private MessengerPolicy.NonFriendVisibility visibility;
 
-		public NonFriendVisibilityChangeEvent(MessengerPolicy.NonFriendVisibility v) {
-			this.v = v;
+		public NonFriendVisibilityChangeEvent(MessengerPolicy.NonFriendVisibility visibility) {
+			this.visibility = visibility;
 		}
 
-		public MessengerPolicy.NonFriendVisibility Setting { get { return v; } }
+		public MessengerPolicy.NonFriendVisibility Setting { get { return visibility; } }
 	}
 
   public class MessengerPolicy {

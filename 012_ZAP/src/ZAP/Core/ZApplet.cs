@@ -15,15 +15,15 @@ public class ZAppletAttribute : Attribute
 	/// The type named here is what gets registered as an applet; the attribute is placed on the
 	/// assembly and may repeat.
 	/// </summary>
-	private Type t;
+	private Type type;
 
 	public ZAppletAttribute(Type zapplet)
 	{
-		t = zapplet;
+		type = zapplet;
 	}
 
 	public Type Type {
-		get { return t; }
+		get { return type; }
 	}
 }
 

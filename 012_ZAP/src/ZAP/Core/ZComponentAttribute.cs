@@ -12,15 +12,15 @@ public class ZComponentAttribute : Attribute
 	/// <summary>
 	/// Each attribute names one component type on the assembly; several may be applied.
 	/// </summary>
-	private Type t;
+	private Type type;
 
 	public ZComponentAttribute(Type component)
 	{
-		t = component;
+		type = component;
 	}
 
 	public Type Type {
-		get { return t; }
+		get { return type; }
 	}
 }
 
