@@ -305,7 +305,7 @@ namespace Valrolio.Gizmos
 			int newRating = SelectRating( trackRating, artistRating, albumRating );
 
 			// reject no-change notifications
-			if ( newRating == 65535 )
+			if ( newRating == ZRatingManager.kUnsetRatingValue )
 			{
 				return;
 			}
@@ -313,11 +313,11 @@ namespace Valrolio.Gizmos
 			Number = ZRatingConverter.InternalToUI( newRating );
 		}
 		/// <summary>
-		/// Picks the rating for the configured type; any other type yields 65535.
+		/// Picks the rating for the configured type; any other type yields ZRatingManager.kUnsetRatingValue.
 		/// </summary>
 		private int SelectRating( int trackRating, int artistRating, int albumRating)
 		{
-			int value = 65535;
+			int value = ZRatingManager.kUnsetRatingValue;
 			switch (this.ratingType )
 			{
 				case ZRatingManager.RatingType.Track:

@@ -104,8 +104,8 @@ namespace Valrolio.Toolbox {
                           int trackRating, 
                           int artistRating, 
                           int albumRating) {
-      // 65535 marks an unchanged track rating, so it schedules no rebuild.
-      if (trackRating == 65535) { // rating left unchanged
+      // ZRatingManager.kUnsetRatingValue marks an unchanged track rating, so it schedules no rebuild.
+      if (trackRating == ZRatingManager.kUnsetRatingValue) { // rating left unchanged
         return;
       }
 
