@@ -222,7 +222,7 @@ namespace ZAP.Gizmos
 				//
 				// Normal focus
 				//
-				if(g.FocusOrder != -1 && g.Visible && g.Transparency > 0)
+				if(g.FocusOrder != FocusNone && g.Visible && g.Transparency > 0)
 				{
 					// Distance is measured against the focused gizmo's FocusOrder, which may come
 					// from a nested page; for example, focus 3 with candidates 5 and 7 picks 5.
@@ -274,7 +274,7 @@ namespace ZAP.Gizmos
 				//
 				// Normal focus
 				//
-				if (g.FocusOrder != -1 && g.Visible && g.Transparency > 0)
+				if (g.FocusOrder != FocusNone && g.Visible && g.Transparency > 0)
 				{
 					// This mirrors the forward search: only lower orders count, and the nearest
 					// one (the largest negative distance) wins.
@@ -326,7 +326,7 @@ namespace ZAP.Gizmos
 				//
 				// Normal focus
 				//
-				if(g.FocusOrder != -1 && g.Visible && g.Transparency > 0)
+				if(g.FocusOrder != FocusNone && g.Visible && g.Transparency > 0)
 				{
 					if (best == null || (g.FocusOrder < best.FocusOrder))
 						best = g;
@@ -361,7 +361,7 @@ namespace ZAP.Gizmos
 				//
 				// Normal focus
 				//
-				if(g.FocusOrder != -1 && g.Visible && g.Transparency > 0)
+				if(g.FocusOrder != FocusNone && g.Visible && g.Transparency > 0)
 				{
 					if (best == null || (g.FocusOrder > best.FocusOrder))
 						best = g;

@@ -11,7 +11,7 @@ namespace ZAP.Gizmos
    {
       public const int FocusNone = -1;
 
-      private int focusOrder = -1;
+      private int focusOrder = FocusNone;
       protected FocusPageGizmo focusContainer;
       private Hashtable names;
 
