@@ -17,12 +17,12 @@ namespace Valrolio.NowPlaying
 		
 		public override bool ShouldShowDrawerTab(int i)
 		{
-			return (0 == i);
+			return (DrawerTabsGizmo.TAB_LEFT == i);
 		}
 		
 		protected override void ConfigureArgsForDrawer( DrawerAlertArgs args )
 		{
-			if (0 == args.WhichDrawer)
+			if (DrawerTabsGizmo.TAB_LEFT == args.WhichDrawer)
 			{
 				AddRatingDrawerOption(args);
 				

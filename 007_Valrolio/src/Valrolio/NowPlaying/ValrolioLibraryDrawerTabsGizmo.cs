@@ -21,7 +21,7 @@ namespace Valrolio.NowPlaying
 		/// </summary>
 		public override bool ShouldShowDrawerTab(int i)
 		{			
-			return (0 == i);
+			return (DrawerTabsGizmo.TAB_LEFT == i);
 		}
 		
 		/// <summary>
@@ -30,7 +30,7 @@ namespace Valrolio.NowPlaying
 		/// </summary>
 		protected override void ConfigureArgsForDrawer( DrawerAlertArgs args )
 		{
-			if (0 == args.WhichDrawer)
+			if (DrawerTabsGizmo.TAB_LEFT == args.WhichDrawer)
 			{		
 				AddRatingDrawerOption(args);
 				
