@@ -124,7 +124,7 @@ public class DataBrowserApp : ZApplet, IZEventHandler {
 		myStateDelegate = new ZDataStateDelegate(StateHandler);
 		myFocusDelegate	= new BaseDataListGizmo.FocusDelegate(FocusHandler);
 		pageStack = new DataBrowserPageStackGizmo();
-		pageStack.Bounds = new ZRectangle(0,0,240,320);
+		pageStack.Bounds = Valrolio.Gizmos.ValrolioStyles.FullScreen;
 		pageStack.AttachTo(ZView.RootView);
 		Push(ZData.Root,DataBrowserStrings.TopLevel,"/",null);
 		ZView.RootView.Resource = null;

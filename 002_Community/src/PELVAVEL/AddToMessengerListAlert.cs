@@ -18,7 +18,7 @@ namespace Community.PELVAVEL
         private static readonly ZString _iconName = "icon";
         private static readonly ZString _iconAssetName = "online.png";
         private static readonly ZString _listSelection = "highlight.png";
-        private static readonly ZRectangle _alertBounds = new ZRectangle(0, 0, 240, 320);
+        private static readonly ZRectangle _alertBounds = ValrolioStyles.FullScreen;
         private static readonly ZRectangle _iconBounds = new ZRectangle(10, 40, 30, 30);
         private static readonly ZRectangle _titleBounds = new ZRectangle(50, 40, 180, 30);
         private static readonly ZRectangle _buddyTextBounds = new ZRectangle(10, 80, 220, 20);

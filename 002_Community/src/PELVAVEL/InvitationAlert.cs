@@ -23,7 +23,7 @@ namespace Community.PELVAVEL
         private static readonly ZString _listSelection = "valrolio/highlight_alert.png";
         private static readonly ZString _scrollerBackgroundName = "Community/scrollbg.png";
         private static readonly ZString _scrollerCarName = "Community/scroll_car.png";
-        private static readonly ZRectangle _backgroundBounds = new ZRectangle(0, 0, 240, 320);
+        private static readonly ZRectangle _backgroundBounds = ValrolioStyles.FullScreen;
         private static readonly ZRectangle _iconBounds = new ZRectangle(10, 40, 30, 30);
         private static readonly ZRectangle _titleBounds = new ZRectangle(50, 40, 180, 30);
         private static readonly ZRectangle _fromLabelBounds = new ZRectangle(10, 80, 60, 20);

@@ -51,8 +51,8 @@ namespace ZAP.GZC
         private static readonly ZString _z04 = new ZString("Valrolio.Gizmos:dialog_bg.png");
         private static readonly ZString _z06 = new ZString("focus");
         private static readonly ZString _z07 = new ZString("text");
-        private static readonly ZRectangle _z03 = new ZRectangle(0, 0, 240, 320);
-        private static readonly ZRectangle _z05 = new ZRectangle(0, 0, 240, 320);
+        private static readonly ZRectangle _z03 = Valrolio.Gizmos.ValrolioStyles.FullScreen;
+        private static readonly ZRectangle _z05 = Valrolio.Gizmos.ValrolioStyles.FullScreen;
         private static readonly ZRectangle _z08 = new ZRectangle(20, 20, 200, 280);
     }
 }
