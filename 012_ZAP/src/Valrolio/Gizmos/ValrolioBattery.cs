@@ -30,22 +30,22 @@ namespace Valrolio.Gizmos
             NotChargingIndicator = ValrolioNotChargingIndicator;
             LowIndicator = ValrolioLowIndicator;
 
-            Bounds = _z00;
+            Bounds = ValrolioStyles.BatteryMeterBounds;
 
             ValrolioLevel.NumberMin = 0;
             ValrolioLevel.NumberMax = 100;
             ValrolioLevel.BelowImage = ValrolioStyles.BatteryFull;
             ValrolioLevel.AboveImage = ValrolioStyles.BatteryEmpty;
             ValrolioLevel.Margin = 1;
-            ValrolioLevel.Bounds = _z02;
+            ValrolioLevel.Bounds = ValrolioStyles.BatteryLevelBounds;
 
             ValrolioChargingIndicator.Image = ValrolioStyles.BatteryCharging;
-            ValrolioChargingIndicator.Bounds = _z04;
+            ValrolioChargingIndicator.Bounds = ValrolioStyles.BatteryIndicatorBounds;
             ValrolioNotChargingIndicator.Image = ValrolioStyles.BatteryNotCharging;
             // Charging and not-charging share the same bounds, so they occupy one spot.
-            ValrolioNotChargingIndicator.Bounds = _z04;
+            ValrolioNotChargingIndicator.Bounds = ValrolioStyles.BatteryIndicatorBounds;
             ValrolioLowIndicator.Image = ValrolioStyles.BatteryLow;
-            ValrolioLowIndicator.Bounds = _z07;
+            ValrolioLowIndicator.Bounds = ValrolioStyles.BatteryIndicatorBounds;
 
             ValrolioLevel.AttachTo(this);
             ValrolioChargingIndicator.AttachTo(this);
@@ -60,13 +60,5 @@ namespace Valrolio.Gizmos
         public readonly ImageGizmo ValrolioChargingIndicator;
         public readonly ImageGizmo ValrolioNotChargingIndicator;
         public readonly ImageGizmo ValrolioLowIndicator;
-
-        private static readonly ZRectangle _z00 = ValrolioStyles.BatteryMeterBounds;
-        private static readonly ZRectangle _z02 = ValrolioStyles.BatteryLevelBounds;
-        private static readonly ZRectangle _z04 = ValrolioStyles.BatteryIndicatorBounds;
-        /// <summary>
-        /// Bounds for the low indicator: a 10x10 box at x=20.
-        /// </summary>
-        private static readonly ZRectangle _z07 = new ZRectangle(20, 0, 10, 10);
     }
 }
