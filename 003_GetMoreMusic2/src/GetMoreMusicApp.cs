@@ -405,7 +405,7 @@ namespace GetMoreMusic2
 		{
 			IZDataList modelSource = null;
 			int firstSlot = 0;
-			DataListPageGizmo list = (DataListPageGizmo)(object)pageStack.Peek();
+			DataListPageGizmo list = (DataListPageGizmo)pageStack.Peek();
 			IZDataItem sel = list.List.Current;
 			ZMediaObject selmobj = sel as ZMediaObject;
 			// An album plays from its first track; a single track plays its list from the selected
@@ -480,7 +480,7 @@ namespace GetMoreMusic2
 
 		private void ConfigureLeftDrawerOptions( DrawerAlertArgs args )
 		{
-			DataListPageGizmo list = (DataListPageGizmo)(object)pageStack.Peek();
+			DataListPageGizmo list = (DataListPageGizmo)pageStack.Peek();
 			ZMediaObject mobj = list.List.Current as ZMediaObject;
 			// Rating is offered only for media with metadata; Refresh is always offered.
 			if ( ( mobj != null ) && ( mobj.MetaData != null ) )
@@ -491,7 +491,7 @@ namespace GetMoreMusic2
 
 		private void ConfigureRightDrawerOptions( DrawerAlertArgs args )
 		{
-			DataListPageGizmo list = (DataListPageGizmo)(object)pageStack.Peek();
+			DataListPageGizmo list = (DataListPageGizmo)pageStack.Peek();
 			
 			ZMediaObject currentPlayable = list.List.Current as ZMediaObject;
 			ECategory selectedCategory = list.List.Current as ECategory;
@@ -534,7 +534,7 @@ namespace GetMoreMusic2
 		public bool ShouldShowDrawerTab( int tabIndex )
 		{
 			bool shouldShow = false;
-			DataListPageGizmo list = (DataListPageGizmo)(object)pageStack.Peek();
+			DataListPageGizmo list = (DataListPageGizmo)pageStack.Peek();
 			// never show drawers on Settings or Search apps
 			if ( list is SearchPageGizmo || list is ISettingsPage )
 			{
@@ -569,7 +569,7 @@ namespace GetMoreMusic2
 
 		private void RefreshListAction( object data )
 		{
-			DataListPageGizmo list = (DataListPageGizmo)(object)pageStack.Peek();
+			DataListPageGizmo list = (DataListPageGizmo)pageStack.Peek();
 			// Unlike RefreshListIfExpired, this refreshes whatever the status.
 			IZDataState state = list.List.Model as IZDataState;
 			if ( null != state && ZNetworkManager.Instance.Setup() )

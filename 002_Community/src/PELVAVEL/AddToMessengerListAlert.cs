@@ -67,7 +67,7 @@ namespace Community.PELVAVEL
         public override void HandleModelUpdate()
         {
             AddToMessengerListAlertArgs addToMessengerListAlertArgs;
-            addToMessengerListAlertArgs = (AddToMessengerListAlertArgs)(object)model;
+            addToMessengerListAlertArgs = (AddToMessengerListAlertArgs)model;
             // Prompt and name are joined with no separator, so any spacing has to come from the
             // ChooseMessengerList string.
             _buddyText.Text = CommunityStrings.ChooseMessengerList + addToMessengerListAlertArgs.BuddyName;
@@ -101,14 +101,14 @@ namespace Community.PELVAVEL
             public override void HandleModelUpdate()
             {
                 InvitationAlertItem invitationAlertItem;
-                invitationAlertItem = (InvitationAlertItem)(object)model;
+                invitationAlertItem = (InvitationAlertItem)model;
                 _label.Text = invitationAlertItem.Label;
             }
 
             public override void HandleSelect()
             {
                 InvitationAlertItem invitationAlertItem;
-                invitationAlertItem = (InvitationAlertItem)(object)model;
+                invitationAlertItem = (InvitationAlertItem)model;
                 // The chosen InvitationAlertItem goes to HandleAddToMessengerList, which decides
                 // the target list from that item.
                 Community.Instance.HandleAddToMessengerList(invitationAlertItem);

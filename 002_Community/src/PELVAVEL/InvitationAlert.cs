@@ -102,7 +102,7 @@ namespace Community.PELVAVEL
         public override void HandleModelUpdate()
         {
             InvitationAlertArgs invitationAlertArgs;
-            invitationAlertArgs = (InvitationAlertArgs)(object)model;
+            invitationAlertArgs = (InvitationAlertArgs)model;
             _buddyText.Text = invitationAlertArgs.BuddyName;
             // Giving the list its model here rebuilds its rows through CreateListItem, one
             // ItemGizmo per data item.
@@ -140,14 +140,14 @@ namespace Community.PELVAVEL
             public override void HandleModelUpdate()
             {
                 InvitationAlertItem invitationAlertItem;
-                invitationAlertItem = (InvitationAlertItem)(object)model;
+                invitationAlertItem = (InvitationAlertItem)model;
                 _label.Text = invitationAlertItem.Label;
             }
 
             public override void HandleSelect()
             {
                 InvitationAlertItem invitationAlertItem;
-                invitationAlertItem = (InvitationAlertItem)(object)model;
+                invitationAlertItem = (InvitationAlertItem)model;
                 // Unlike the other two alerts, this reaches HandleInvitation through the Community
                 // type itself and not through Community.Instance.
                 Community.HandleInvitation(invitationAlertItem);

@@ -113,7 +113,7 @@ namespace Community.PELVAVEL
 				this._art.URL = m.MetaData.AlbumArtURI;
 				this._title.Text = m.MetaData.Title;
 				this._artist.Text = m.MetaData.Artist;
-				ZMixMetaData mixMetaData = (ZMixMetaData)(object)m.MetaData;
+				ZMixMetaData mixMetaData = (ZMixMetaData)m.MetaData;
 				this._recommender.Text = CommunityStrings.From + ZStrings.Space + (mixMetaData.Recommender == null ? ZStrings.Space : mixMetaData.Recommender);
 				this._mixlistIcon.Visible = m.ImplementationName == Community.sMixlist;
 				this._newIcon.Visible = m.PlayCount == 0;

@@ -145,7 +145,7 @@ namespace Community.PELVAVEL
         public override void HandleModelUpdate()
         {
             SendRecommendationAlertArgs sendRecommendationAlertArgs;
-            sendRecommendationAlertArgs = (SendRecommendationAlertArgs)(object)model;
+            sendRecommendationAlertArgs = (SendRecommendationAlertArgs)model;
             _buddyText.Text = sendRecommendationAlertArgs.BuddyName;
             _songText.Text = sendRecommendationAlertArgs.SongName;
             _artistText.Text = sendRecommendationAlertArgs.ArtistName;
@@ -177,7 +177,7 @@ namespace Community.PELVAVEL
             public override void HandleModelUpdate()
             {
                 SendRecommendationAlertItem sendRecommendationAlertItem;
-                sendRecommendationAlertItem = (SendRecommendationAlertItem)(object)model;
+                sendRecommendationAlertItem = (SendRecommendationAlertItem)model;
                 _label.Text = sendRecommendationAlertItem.Label;
             }
 
@@ -188,7 +188,7 @@ namespace Community.PELVAVEL
             public override void HandleSelect()
             {
                 SendRecommendationAlertItem sendRecommendationAlertItem;
-                sendRecommendationAlertItem = (SendRecommendationAlertItem)(object)model;
+                sendRecommendationAlertItem = (SendRecommendationAlertItem)model;
                 Community.Instance.HandleSendRecommendation(sendRecommendationAlertItem);
             }
         }

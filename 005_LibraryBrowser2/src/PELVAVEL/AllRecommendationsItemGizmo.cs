@@ -62,7 +62,7 @@ namespace LibraryBrowser2.PELVAVEL
 
         public override void HandleModelUpdate()
         {
-            ValrolioAllRecommendedLibraryDataItem item = (ValrolioAllRecommendedLibraryDataItem)(object)model;
+            ValrolioAllRecommendedLibraryDataItem item = (ValrolioAllRecommendedLibraryDataItem)model;
             // The summary shows the total and the new track counts. The badge follows the item's
             // own flag, not the new count.
             _g00.Line2Text = ContentSummary.GetSummaryForSongAndNewCounts(item.TrackCount, item.NewTrackCount);
@@ -71,7 +71,7 @@ namespace LibraryBrowser2.PELVAVEL
 
         public override void HandleSelect()
         {
-            ValrolioAllRecommendedLibraryDataItem item = (ValrolioAllRecommendedLibraryDataItem)(object)model;
+            ValrolioAllRecommendedLibraryDataItem item = (ValrolioAllRecommendedLibraryDataItem)model;
             LibraryBrowserApp app = LibraryBrowserApp.Instance;
 
             app.Policy.HandleSelectDataItem(item);
@@ -83,7 +83,7 @@ namespace LibraryBrowser2.PELVAVEL
         /// </summary>
         public override void Apparate()
         {
-            ValrolioAllRecommendedLibraryDataItem item = (ValrolioAllRecommendedLibraryDataItem)(object)model;
+            ValrolioAllRecommendedLibraryDataItem item = (ValrolioAllRecommendedLibraryDataItem)model;
             item.RegisterDelegates();
             base.Apparate();
         }
@@ -94,7 +94,7 @@ namespace LibraryBrowser2.PELVAVEL
         /// </summary>
         public override void Disapparate()
         {
-            ValrolioAllRecommendedLibraryDataItem item = (ValrolioAllRecommendedLibraryDataItem)(object)model;
+            ValrolioAllRecommendedLibraryDataItem item = (ValrolioAllRecommendedLibraryDataItem)model;
             if (item != null)
             {
                 item.UnregisterDelegates();

@@ -59,7 +59,7 @@ namespace LibraryBrowser2.PELVAVEL
         /// </summary>
         public override void HandleModelUpdate()
         {
-            ValrolioArtistAllSongsLibraryDataItem item = (ValrolioArtistAllSongsLibraryDataItem)(object)model;
+            ValrolioArtistAllSongsLibraryDataItem item = (ValrolioArtistAllSongsLibraryDataItem)model;
 
             _g00.Line2Text = ContentSummary.GetSummaryForSongCount(item.Artist.TrackCount);
         }
@@ -69,7 +69,7 @@ namespace LibraryBrowser2.PELVAVEL
         /// </summary>
         public override void HandleSelect()
         {
-            ValrolioArtistAllSongsLibraryDataItem item = (ValrolioArtistAllSongsLibraryDataItem)(object)model;
+            ValrolioArtistAllSongsLibraryDataItem item = (ValrolioArtistAllSongsLibraryDataItem)model;
             LibraryBrowserApp app = LibraryBrowserApp.Instance;
 
             app.Policy.HandleSelectDataItem(item);

@@ -126,13 +126,13 @@ namespace LibraryBrowser2.PELVAVEL
 				// The double cast through object compiles for any model type but throws at run
 				// time if the model is not of this row's type; CreateItemHandler_0 is what keeps
 				// these in step.
-				ValrolioAllUnableToDownloadsLibraryDataItem _cast = (ValrolioAllUnableToDownloadsLibraryDataItem)(object)this.model;
+				ValrolioAllUnableToDownloadsLibraryDataItem _cast = (ValrolioAllUnableToDownloadsLibraryDataItem)this.model;
 				this._g08.Line2Text = ContentSummary.GetSummaryForUnavailableItems(_cast.Count);
 			}
 
 			public override void HandleSelect()
 			{
-				ValrolioAllUnableToDownloadsLibraryDataItem _cast = (ValrolioAllUnableToDownloadsLibraryDataItem)(object)this.model;
+				ValrolioAllUnableToDownloadsLibraryDataItem _cast = (ValrolioAllUnableToDownloadsLibraryDataItem)this.model;
 				LibraryBrowserApp.Instance.Policy.HandleSelectDataItem(_cast);
 			}
 		}
@@ -174,7 +174,7 @@ namespace LibraryBrowser2.PELVAVEL
 
 			public override void HandleModelUpdate()
 			{
-				ZAP.MixMaster.ZMixMasterPendingTrackItem _cast = (ZAP.MixMaster.ZMixMasterPendingTrackItem)(object)this.model;
+				ZAP.MixMaster.ZMixMasterPendingTrackItem _cast = (ZAP.MixMaster.ZMixMasterPendingTrackItem)this.model;
 				this._g20.Image = ValrolioPendingDownloadLibraryDataItem.GetImage(_cast);
 				this._g21.Line1Text = _cast.PendingRequest.MetaData.Title;
 				this._g21.Line2Text = _cast.PendingRequest.MetaData.Artist;
@@ -218,7 +218,7 @@ namespace LibraryBrowser2.PELVAVEL
 
 			public override void HandleModelUpdate()
 			{
-				ZAP.MixMaster.ZMixMasterPendingAlbumItem _cast = (ZAP.MixMaster.ZMixMasterPendingAlbumItem)(object)this.model;
+				ZAP.MixMaster.ZMixMasterPendingAlbumItem _cast = (ZAP.MixMaster.ZMixMasterPendingAlbumItem)this.model;
 				this._g24.Image = ValrolioPendingDownloadLibraryDataItem.GetImage(_cast);
 				this._g25.Line1Text = _cast.PendingRequest.MetaData.Title;
 				this._g25.Line2Text = _cast.PendingRequest.MetaData.Artist;
@@ -263,7 +263,7 @@ namespace LibraryBrowser2.PELVAVEL
 
 			public override void HandleModelUpdate()
 			{
-				ZAP.MixMaster.ZMixMasterPendingMixListItem _cast = (ZAP.MixMaster.ZMixMasterPendingMixListItem)(object)this.model;
+				ZAP.MixMaster.ZMixMasterPendingMixListItem _cast = (ZAP.MixMaster.ZMixMasterPendingMixListItem)this.model;
 				this._g28.Image = ValrolioPendingDownloadLibraryDataItem.GetImage(_cast);
 				// Line 1 is built in this order: Like, LikeSep, LikePrefix, the request title,
 				// then LikeSuffix.
@@ -320,7 +320,7 @@ namespace LibraryBrowser2.PELVAVEL
 
 			public override void HandleModelUpdate()
 			{
-				ZAP.MixMaster.ZMixMasterDownload _cast = (ZAP.MixMaster.ZMixMasterDownload)(object)this.model;
+				ZAP.MixMaster.ZMixMasterDownload _cast = (ZAP.MixMaster.ZMixMasterDownload)this.model;
 				this.ImageGizmo.Image = ValrolioActiveDownloadLibraryDataItem.GetActiveImage(_cast);
 				this._g32.Text = _cast.MediaObject.MetaData.Title;
 				this._g33.Text = _cast.MediaObject.MetaData.Artist;

@@ -82,7 +82,7 @@ namespace LibraryBrowser2.PELVAVEL
         /// </summary>
         public override void HandleModelUpdate()
         {
-            ZMediaObject song = (ZMediaObject)(object)model;
+            ZMediaObject song = (ZMediaObject)model;
 
             _g00.URL = song.MetaData.AlbumArtURI;
             _g01.Line1Text = song.MetaData.Title;
@@ -96,7 +96,7 @@ namespace LibraryBrowser2.PELVAVEL
 
         public override void HandleSelect()
         {
-            ZMediaObject song = (ZMediaObject)(object)model;
+            ZMediaObject song = (ZMediaObject)model;
             LibraryBrowserApp app = LibraryBrowserApp.Instance;
 
             app.Policy.HandleSelectDataItem(song);

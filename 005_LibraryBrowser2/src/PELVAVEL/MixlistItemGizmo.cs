@@ -67,7 +67,7 @@ namespace LibraryBrowser2.PELVAVEL
         /// </summary>
         public override void HandleModelUpdate()
         {
-            ZMixlistMediaObject mixlist = (ZMixlistMediaObject)(object)model;
+            ZMixlistMediaObject mixlist = (ZMixlistMediaObject)model;
 
             _g00.Line1Text = mixlist.MetaData.Title;
             // The second line shows the total and the unplayed count together, so the unplayed
@@ -80,7 +80,7 @@ namespace LibraryBrowser2.PELVAVEL
 
         public override void HandleSelect()
         {
-            ZMixlistMediaObject mixlist = (ZMixlistMediaObject)(object)model;
+            ZMixlistMediaObject mixlist = (ZMixlistMediaObject)model;
             LibraryBrowserApp app = LibraryBrowserApp.Instance;
 
             app.Policy.HandleSelectDataItem(mixlist);

@@ -57,7 +57,7 @@ namespace LibraryBrowser2.PELVAVEL
         /// </summary>
         public override void HandleModelUpdate()
         {
-            ZPlaylistMediaObject playlist = (ZPlaylistMediaObject)(object)model;
+            ZPlaylistMediaObject playlist = (ZPlaylistMediaObject)model;
 
             _g00.Line1Text = playlist.MetaData.Title;
             _g00.Line2Text = ContentSummary.GetSummaryForSongCount(playlist.TrackCount);
@@ -68,7 +68,7 @@ namespace LibraryBrowser2.PELVAVEL
         /// </summary>
         public override void HandleSelect()
         {
-            ZPlaylistMediaObject playlist = (ZPlaylistMediaObject)(object)model;
+            ZPlaylistMediaObject playlist = (ZPlaylistMediaObject)model;
             LibraryBrowserApp app = LibraryBrowserApp.Instance;
 
             app.Policy.HandleSelectDataItem(playlist);

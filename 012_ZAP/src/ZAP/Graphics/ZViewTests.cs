@@ -352,7 +352,7 @@ namespace ZAP.Graphics
 			child1.MoveToFront();
 			// Children is cast to ArrayList through object, which relies on the property handing
 			// back its underlying list. A higher index means drawn later, so nearer the front.
-			ArrayList childrenInOrder = (ArrayList)(object)view.Children;
+			ArrayList childrenInOrder = (ArrayList)view.Children;
 			Assert.IsTrue(childrenInOrder.IndexOf(child1) > childrenInOrder.IndexOf(child2));
 			Assert.IsTrue(childrenInOrder.IndexOf(child1) > childrenInOrder.IndexOf(child3));
 		}
@@ -373,7 +373,7 @@ namespace ZAP.Graphics
 			
 			// MoveToBack must put child3 at a lower index than both of its siblings.
 			child3.MoveToBack();
-			ArrayList childrenInOrder = (ArrayList)(object)view.Children;
+			ArrayList childrenInOrder = (ArrayList)view.Children;
 			Assert.IsTrue(childrenInOrder.IndexOf(child1) > childrenInOrder.IndexOf(child3));
 			Assert.IsTrue(childrenInOrder.IndexOf(child2) > childrenInOrder.IndexOf(child3));
 		}
@@ -406,7 +406,7 @@ namespace ZAP.Graphics
 		public void EmptyChildren()
 		{
 			ZView view = new ZView();
-			ArrayList childrenInOrder = (ArrayList)(object)view.Children;
+			ArrayList childrenInOrder = (ArrayList)view.Children;
 			Assert.IsTrue(childrenInOrder.Count == 0);
 		}
 		
