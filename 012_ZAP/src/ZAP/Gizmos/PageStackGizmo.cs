@@ -307,14 +307,10 @@ namespace ZAP.Gizmos
             // Otherwise we'll just end up with black screen.
             if (pageList.Count > minPopDepth)
             {
-                bool suspendResume = false;
-
                 // Deactivate current page and activate next one down the stack.
                 PageGizmo curr_page = Peek();
                 if (curr_page != null)
                 {
-                    suspendResume = curr_page.SuspendResume;
-
                     curr_page.Pop();
                     curr_page.Deactivate(false);
                     if (pageTransitions != null && !curr_page.SelfTransitioning)
