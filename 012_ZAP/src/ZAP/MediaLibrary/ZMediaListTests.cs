@@ -237,8 +237,8 @@ namespace ZAP.MediaLibrary {
 				iter.Seek(-1);
 				Assert.AreEqual(-1, test.IndexOf(all[5], iter, -1));	
 
-				// Seek(0, End) places the iterator on the last item, so a backward search from
-				// there covers every index.
+				// Seek(0, End) parks the iterator at End, past the last item, so a backward search
+				// from there starts at the last item and covers every index.
 				iter.Seek(0, SeekOrigin.End);
 				Assert.AreEqual(0, test.IndexOf(all[0], iter, -1));
 				Assert.AreEqual(test.Count - 1, test.IndexOf(all[all.Count - 1], iter, -1));
@@ -577,8 +577,8 @@ namespace ZAP.MediaLibrary {
 			
 			try {
 				iter = test.NewIterator();
-				// Seek(-5, End) lands 5 items before the end. Seek(0, End) is the last item, so
-				// this is the first of the final 5 plus one position back.
+				// Seek(-5, End) lands on the fifth item from the end, the first of the final 5:
+				// Seek(0, End) parks at End, past the last item, and Seek(-1, End) is the last item.
 				iter.Seek(-5, SeekOrigin.End);
 
 				test.RemoveRange(iter, 5);
