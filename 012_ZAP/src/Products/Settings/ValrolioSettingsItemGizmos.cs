@@ -32,23 +32,23 @@ namespace Valrolio.Settings
 		/// <summary>
 		/// The all-zero rectangle is used as a placeholder bounds for the row and both texts.
 		/// </summary>
-		private static readonly ZRectangle _z00 = new ZRectangle(0, 0, 0, 0);
+		private static readonly ZRectangle PlaceholderBounds = ZRectangle.Empty;
 
-		private static readonly ZRectangle _z02 = new ZRectangle(4, 2, 24, 14);
+		private static readonly ZRectangle TristateBounds = new ZRectangle(4, 2, 24, 14);
 
 		public ValrolioSettingsTristateItemGizmo()
 		{
 			theTristate = new ValrolioSettingsTristateGizmo();
 			theText1 = new TextGizmo();
 			theText2 = new TextGizmo();
-			Bounds = _z00;
+			Bounds = PlaceholderBounds;
 			Tristate = theTristate;
 			Text1 = theText1;
 			Text2 = theText2;
-			theTristate.Bounds = _z02;
-			theText1.Bounds = _z00;
+			theTristate.Bounds = TristateBounds;
+			theText1.Bounds = PlaceholderBounds;
 			theText1.Style = ValrolioSettingsStyles.ChoiceItemStyle;
-			theText2.Bounds = _z00;
+			theText2.Bounds = PlaceholderBounds;
 			theText2.Style = ValrolioSettingsStyles.ChoiceItemStyle;
 			// Children are attached only after their bounds and styles are set.
 			theTristate.AttachTo(this);

@@ -60,22 +60,22 @@ namespace Valrolio.DeviceTour
 		public readonly TextGizmo               theDetail = new TextGizmo();
 		public readonly TextGizmo               theStatus = new TextGizmo();
 		/// <summary>
-		/// The left tab says Back but uses the asset named in _z06, and the right tab says Next but
-		/// uses _z13; which asset goes with which tab is set by these constant names.
+		/// The left tab says Back but uses the asset named in BackButtonAsset, and the right tab says
+		/// Next but uses NextButtonAsset; which asset goes with which tab is set by these constant names.
 		/// </summary>
 		public readonly Gizmo_0                 theLeftTab  = new Gizmo_0();
 		public readonly Gizmo_1                 theRightTab = new Gizmo_1();
-		private static readonly ZString       _z06 = new ZString(@"ValrolioDeviceTourBackButton");
-		private static readonly ZString       _z13 = new ZString(@"ValrolioDeviceTourNextButton");
+		private static readonly ZString       BackButtonAsset = new ZString(@"ValrolioDeviceTourBackButton");
+		private static readonly ZString       NextButtonAsset = new ZString(@"ValrolioDeviceTourNextButton");
 		/// <summary>
 		/// The two tabs sit at y 546; the left one is at x 0 and the right one at x 1080, which is
 		/// 1280 - 200, so it ends at the right edge.
 		/// </summary>
-		private static readonly ZRectangle    _z05 = new ZRectangle(   0, 546,  200, 52);
-		private static readonly ZRectangle    _z07 = new ZRectangle(   0,   0,  200, 52);
-		private static readonly ZRectangle    _z09 = new ZRectangle(   0,  12,  200, 26);
-		private static readonly ZRectangle    _z12 = new ZRectangle(1080, 546,  200, 52);
-		private static readonly ZRectangle    _z14 = new ZRectangle(   0,  12,  200, 26);
+		private static readonly ZRectangle    BackTabBounds = new ZRectangle(   0, 546,  200, 52);
+		private static readonly ZRectangle    TabImageBounds = new ZRectangle(   0,   0,  200, 52);
+		private static readonly ZRectangle    BackLabelBounds = new ZRectangle(   0,  12,  200, 26);
+		private static readonly ZRectangle    NextTabBounds = new ZRectangle(1080, 546,  200, 52);
+		private static readonly ZRectangle    NextLabelBounds = new ZRectangle(   0,  12,  200, 26);
 
 		public ValrolioDeviceTourPage()
 		{
@@ -109,15 +109,15 @@ namespace Valrolio.DeviceTour
 			{
 				ImageGizmo                            Image    = new ImageGizmo();
 
-				Bounds           = _z05;
+				Bounds           = BackTabBounds;
 
-				Image.AssetName  = _z06;
-				Image.Bounds     = _z07;
+				Image.AssetName  = BackButtonAsset;
+				Image.Bounds     = TabImageBounds;
 
 				Label.Text       = ValrolioDeviceTourStrings.Back;
 				Label.Size        = 14;
 				Label.Align       = ZAlign.Center;
-				Label.Bounds      = _z09;
+				Label.Bounds      = BackLabelBounds;
 
 				Image.AttachTo(this);
 				Label.AttachTo(this);
@@ -132,15 +132,15 @@ namespace Valrolio.DeviceTour
 			{
 				ImageGizmo                          Image    = new ImageGizmo();
 
-				Bounds           = _z12;
+				Bounds           = NextTabBounds;
 
-				Image.AssetName  = _z13;
-				Image.Bounds     = _z07;
+				Image.AssetName  = NextButtonAsset;
+				Image.Bounds     = TabImageBounds;
 
 				Label.Text       = ValrolioDeviceTourStrings.Next;
 				Label.Size        = 14;
 				Label.Align       = ZAlign.Center;
-				Label.Bounds      = _z14;
+				Label.Bounds      = NextLabelBounds;
 
 				Image.AttachTo(this);
 				Label.AttachTo(this);

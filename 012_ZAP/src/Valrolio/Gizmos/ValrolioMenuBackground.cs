@@ -10,17 +10,17 @@ namespace Valrolio.Gizmos
     public class ValrolioMenuBackground : ImageGizmo
     {
 
-        private static readonly ZRectangle _z01 = new ZRectangle(0, 0, 1920, 271);
-        private static readonly ZRectangle _z02 = new ZRectangle(1559, 107, 282, 19);
+        private static readonly ZRectangle BackgroundBounds = new ZRectangle(0, 0, 1920, 271);
+        private static readonly ZRectangle BatteryBounds = new ZRectangle(1559, 107, 282, 19);
 
         public ValrolioMenuBackground()
         {
             var valrolioBattery = new ValrolioBattery();
             Image = ValrolioStyles.BottomPanel;
             Align = ZAlign.Left | ZAlign.Top;
-            Bounds = _z01;
+            Bounds = BackgroundBounds;
             // Battery bounds are relative to this panel.
-            valrolioBattery.Bounds = _z02;
+            valrolioBattery.Bounds = BatteryBounds;
             valrolioBattery.AttachTo(this);
         }
     }
