@@ -17,7 +17,7 @@ namespace Community.PELVAVEL
             this.Bounds = Valrolio.Gizmos.ValrolioStyles.FullScreen;
             this.Title = CommunityStrings.ApplicationTitle;
             this.List = this.MainList;
-            this.MainList.Bounds = _z01;
+            this.MainList.Bounds = ListBounds;
             // Rows are 69 pixels high, and every row gizmo below places its parts inside that
             // height.
             this.MainList.LineHeight = 69;
@@ -25,17 +25,17 @@ namespace Community.PELVAVEL
             // Only the selected row scrolls its contents.
             this.MainList.ScrollingItem = ScrollingItems.Selection;
             // The three menu rows are fixed, and they show in the order they are added here.
-            ZDataListArray c1 = new ZDataListArray();
-            YahooMessengerItem_3 c2 = new YahooMessengerItem_3();
-            c1.Add(c2);
-            OthersNearbyItem_4 c3 = new OthersNearbyItem_4();
-            c1.Add(c3);
-            RecommendationsItem_5 c4 = new RecommendationsItem_5();
-            c1.Add(c4);
-            this.MainList.Model = c1;
-            Scroller.BackgroundName = _z07;
-            Scroller.Bounds = _z08;
-            Scroller.CarName = _z09;
+            ZDataListArray items = new ZDataListArray();
+            YahooMessengerItem_3 messengerItem = new YahooMessengerItem_3();
+            items.Add(messengerItem);
+            OthersNearbyItem_4 nearbyItem = new OthersNearbyItem_4();
+            items.Add(nearbyItem);
+            RecommendationsItem_5 recommendationsItem = new RecommendationsItem_5();
+            items.Add(recommendationsItem);
+            this.MainList.Model = items;
+            Scroller.BackgroundName = ScrollbarBackAsset;
+            Scroller.Bounds = ScrollbarBounds;
+            Scroller.CarName = ScrollbarCarAsset;
             this.MainList.AttachTo(this);
             Scroller.AttachTo(this);
         }
@@ -47,55 +47,55 @@ namespace Community.PELVAVEL
         {
             if ((item is YahooMessengerItem))
             {
-                DataItemGizmo_0 v = new DataItemGizmo_0();
+                MessengerRowGizmo v = new MessengerRowGizmo();
                 return v;
             }
             if ((item is OthersNearbyItem))
             {
-                DataItemGizmo_1 v2 = new DataItemGizmo_1();
+                NearbyRowGizmo v2 = new NearbyRowGizmo();
                 return v2;
             }
-            DataItemGizmo_2 v4 = new DataItemGizmo_2();
+            RecommendationsRowGizmo v4 = new RecommendationsRowGizmo();
             return v4;
         }
-        internal sealed class DataItemGizmo_0 : DataItemGizmo
+        internal sealed class MessengerRowGizmo : DataItemGizmo
         {
-            private readonly TextGizmo _g13;
-            private readonly TextGizmo _g14;
-            internal DataItemGizmo_0()
+            private readonly TextGizmo statusText;
+            private readonly TextGizmo subStatusText;
+            internal MessengerRowGizmo()
             {
-                ImageGizmo g1 = new ImageGizmo();
-                TextGizmo g2 = new TextGizmo();
-                _g13 = new TextGizmo();
-                _g14 = new TextGizmo();
-                ImageGizmo g3 = new ImageGizmo();
-                g1.Bounds = MainPage._z18;
-                g1.AssetName = MainPage._z19;
-                g1.Align = ZAlign.Left;
-                g2.Bounds = MainPage._z20;
-                g2.Text = CommunityStrings.YahooMessengerTitle;
-                g2.Align = ZAlign.Left | ZAlign.Bottom;
-                g2.Size = 15;
-                _g13.Bounds = MainPage._z21;
-                _g13.Size = 12;
-                _g14.Bounds = MainPage._z22;
-                _g14.Size = 12;
-                g3.AssetName = MainPage._z23;
-                g3.Bounds = MainPage._z24;
-                g1.AttachTo(this);
-                g2.AttachTo(this);
-                _g13.AttachTo(this);
-                _g14.AttachTo(this);
-                g3.AttachTo(this);
+                ImageGizmo icon = new ImageGizmo();
+                TextGizmo title = new TextGizmo();
+                statusText = new TextGizmo();
+                subStatusText = new TextGizmo();
+                ImageGizmo chevron = new ImageGizmo();
+                icon.Bounds = MainPage.IconBounds;
+                icon.AssetName = MainPage.MessengerIconAsset;
+                icon.Align = ZAlign.Left;
+                title.Bounds = MainPage.TitleBounds;
+                title.Text = CommunityStrings.YahooMessengerTitle;
+                title.Align = ZAlign.Left | ZAlign.Bottom;
+                title.Size = 15;
+                statusText.Bounds = MainPage.StatusBounds;
+                statusText.Size = 12;
+                subStatusText.Bounds = MainPage.UnderIconLineBounds;
+                subStatusText.Size = 12;
+                chevron.AssetName = MainPage.ChevronAsset;
+                chevron.Bounds = MainPage.ChevronBounds;
+                icon.AttachTo(this);
+                title.AttachTo(this);
+                statusText.AttachTo(this);
+                subStatusText.AttachTo(this);
+                chevron.AttachTo(this);
             }
             /// <summary>
             /// Refreshes both status lines from the model each time it changes.
             /// </summary>
             public override void HandleModelUpdate()
             {
-                YahooMessengerItem c1 = (YahooMessengerItem) model;
-                _g13.Text = c1.Status;
-                _g14.Text = c1.SubStatus;
+                YahooMessengerItem item = (YahooMessengerItem) model;
+                statusText.Text = item.Status;
+                subStatusText.Text = item.SubStatus;
             }
             /// <summary>
             /// The model subscribes only while the row is on screen. Disapparate undoes this, so
@@ -103,109 +103,109 @@ namespace Community.PELVAVEL
             /// </summary>
             public override void Apparate()
             {
-                YahooMessengerItem c1 = (YahooMessengerItem) model;
-                c1.RegisterDelegates();
+                YahooMessengerItem item = (YahooMessengerItem) model;
+                item.RegisterDelegates();
                 base.Apparate();
             }
             public override void Disapparate()
             {
-                YahooMessengerItem c1 = (YahooMessengerItem) model;
-                c1.UnregisterDelegates();
+                YahooMessengerItem item = (YahooMessengerItem) model;
+                item.UnregisterDelegates();
                 base.Disapparate();
             }
         }
-        internal sealed class DataItemGizmo_1 : DataItemGizmo
+        internal sealed class NearbyRowGizmo : DataItemGizmo
         {
-            private readonly TextGizmo _g25;
-            internal DataItemGizmo_1()
+            private readonly TextGizmo statusText;
+            internal NearbyRowGizmo()
             {
-                ImageGizmo g1 = new ImageGizmo();
-                TextGizmo g2 = new TextGizmo();
-                _g25 = new TextGizmo();
-                ImageGizmo g3 = new ImageGizmo();
-                g1.Bounds = MainPage._z18;
-                g1.AssetName = MainPage._z29;
-                g1.Align = ZAlign.Left;
-                g2.Bounds = MainPage._z20;
-                g2.Text = CommunityStrings.OthersNearbyTitle;
-                g2.Align = ZAlign.Left | ZAlign.Bottom;
-                g2.Size = 15;
-                _g25.Bounds = MainPage._z21;
-                _g25.Size = 12;
-                g3.AssetName = MainPage._z23;
-                g3.Bounds = MainPage._z24;
-                g1.AttachTo(this);
-                g2.AttachTo(this);
-                _g25.AttachTo(this);
-                g3.AttachTo(this);
+                ImageGizmo icon = new ImageGizmo();
+                TextGizmo title = new TextGizmo();
+                statusText = new TextGizmo();
+                ImageGizmo chevron = new ImageGizmo();
+                icon.Bounds = MainPage.IconBounds;
+                icon.AssetName = MainPage.NearbyIconAsset;
+                icon.Align = ZAlign.Left;
+                title.Bounds = MainPage.TitleBounds;
+                title.Text = CommunityStrings.OthersNearbyTitle;
+                title.Align = ZAlign.Left | ZAlign.Bottom;
+                title.Size = 15;
+                statusText.Bounds = MainPage.StatusBounds;
+                statusText.Size = 12;
+                chevron.AssetName = MainPage.ChevronAsset;
+                chevron.Bounds = MainPage.ChevronBounds;
+                icon.AttachTo(this);
+                title.AttachTo(this);
+                statusText.AttachTo(this);
+                chevron.AttachTo(this);
             }
             public override void HandleModelUpdate()
             {
-                OthersNearbyItem c1 = (OthersNearbyItem) model;
+                OthersNearbyItem item = (OthersNearbyItem) model;
                 // Status is a method call here, unlike the Status property used on the other
                 // items.
-                _g25.Text = c1.Status();
+                statusText.Text = item.Status();
             }
             public override void Apparate()
             {
-                OthersNearbyItem c1 = (OthersNearbyItem) model;
-                c1.RegisterDelegates();
+                OthersNearbyItem item = (OthersNearbyItem) model;
+                item.RegisterDelegates();
                 base.Apparate();
             }
             public override void Disapparate()
             {
-                OthersNearbyItem c1 = (OthersNearbyItem) model;
-                c1.UnregisterDelegates();
+                OthersNearbyItem item = (OthersNearbyItem) model;
+                item.UnregisterDelegates();
                 base.Disapparate();
             }
         }
-        internal sealed class DataItemGizmo_2 : DataItemGizmo
+        internal sealed class RecommendationsRowGizmo : DataItemGizmo
         {
-            private readonly TextGizmo _g30;
-            private readonly ImageGizmo _g31;
-            internal DataItemGizmo_2()
+            private readonly TextGizmo statusText;
+            private readonly ImageGizmo newBadge;
+            internal RecommendationsRowGizmo()
             {
-                ImageGizmo g1 = new ImageGizmo();
-                TextGizmo g2 = new TextGizmo();
-                _g30 = new TextGizmo();
-                _g31 = new ImageGizmo();
-                ImageGizmo g3 = new ImageGizmo();
-                g1.Bounds = MainPage._z18;
-                g1.AssetName = MainPage._z35;
-                g1.Align = ZAlign.Left;
-                g2.Bounds = MainPage._z36;
-                g2.Text = CommunityStrings.RecommendationsTitle;
-                g2.Align = ZAlign.Center|ZAlign.Left | ZAlign.Bottom;
-                g2.Size = 15;
-                _g30.Bounds = MainPage._z22;
-                _g30.Size = 12;
-                _g31.AssetName = MainPage._z37;
-                _g31.Bounds = MainPage._z38;
-                g3.AssetName = MainPage._z23;
-                g3.Bounds = MainPage._z24;
-                g1.AttachTo(this);
-                g2.AttachTo(this);
-                _g30.AttachTo(this);
-                _g31.AttachTo(this);
-                g3.AttachTo(this);
+                ImageGizmo icon = new ImageGizmo();
+                TextGizmo title = new TextGizmo();
+                statusText = new TextGizmo();
+                newBadge = new ImageGizmo();
+                ImageGizmo chevron = new ImageGizmo();
+                icon.Bounds = MainPage.IconBounds;
+                icon.AssetName = MainPage.RecommendationsIconAsset;
+                icon.Align = ZAlign.Left;
+                title.Bounds = MainPage.RecommendationsTitleBounds;
+                title.Text = CommunityStrings.RecommendationsTitle;
+                title.Align = ZAlign.Center|ZAlign.Left | ZAlign.Bottom;
+                title.Size = 15;
+                statusText.Bounds = MainPage.UnderIconLineBounds;
+                statusText.Size = 12;
+                newBadge.AssetName = MainPage.NewBadgeAsset;
+                newBadge.Bounds = MainPage.NewBadgeBounds;
+                chevron.AssetName = MainPage.ChevronAsset;
+                chevron.Bounds = MainPage.ChevronBounds;
+                icon.AttachTo(this);
+                title.AttachTo(this);
+                statusText.AttachTo(this);
+                newBadge.AttachTo(this);
+                chevron.AttachTo(this);
             }
             public override void HandleModelUpdate()
             {
-                RecommendationsItem c1 = (RecommendationsItem) model;
-                _g30.Text = c1.Status;
+                RecommendationsItem item = (RecommendationsItem) model;
+                statusText.Text = item.Status;
                 // The new-recommendation badge shows only while the model reports new items.
-                _g31.Visible = c1.HasNewItems;
+                newBadge.Visible = item.HasNewItems;
             }
             public override void Apparate()
             {
-                RecommendationsItem c1 = (RecommendationsItem) model;
-                c1.RegisterDelegates();
+                RecommendationsItem item = (RecommendationsItem) model;
+                item.RegisterDelegates();
                 base.Apparate();
             }
             public override void Disapparate()
             {
-                RecommendationsItem c1 = (RecommendationsItem) model;
-                c1.UnregisterDelegates();
+                RecommendationsItem item = (RecommendationsItem) model;
+                item.UnregisterDelegates();
                 base.Disapparate();
             }
         }
@@ -239,34 +239,34 @@ namespace Community.PELVAVEL
                 Community.Instance.Push(new RecommendationsPage());
             }
         }
-        static readonly ZString _z07 = "Controls/Scrollbar Back.png";
-        static readonly ZString _z09 = "Controls/Controls - Roller Car.png";
-        static readonly ZString _z19 = "Messenger/Yahoo Icon30.jpg";
-        static readonly ZString _z23 = "List/List - Chevron.png";
-        static readonly ZString _z29 = "Messenger/Devices.png";
-        static readonly ZString _z35 = "Social/Recommendations_20x16.png";
-        static readonly ZString _z37 = "Social/new_recommendation.png";
+        static readonly ZString ScrollbarBackAsset = "Controls/Scrollbar Back.png";
+        static readonly ZString ScrollbarCarAsset = "Controls/Controls - Roller Car.png";
+        static readonly ZString MessengerIconAsset = "Messenger/Yahoo Icon30.jpg";
+        static readonly ZString ChevronAsset = "List/List - Chevron.png";
+        static readonly ZString NearbyIconAsset = "Messenger/Devices.png";
+        static readonly ZString RecommendationsIconAsset = "Social/Recommendations_20x16.png";
+        static readonly ZString NewBadgeAsset = "Social/new_recommendation.png";
         /// <summary>
         /// The list and the scrollbar start 85 pixels down and are 413 pixels tall. The 13-pixel
         /// scrollbar sits at x 527, so it ends at the 540-pixel list width.
         /// </summary>
-        static readonly ZRectangle _z01 = new ZRectangle(0, 85, 540, 413);
-        static readonly ZRectangle _z08 = new ZRectangle(527, 85, 13, 413);
+        static readonly ZRectangle ListBounds = new ZRectangle(0, 85, 540, 413);
+        static readonly ZRectangle ScrollbarBounds = new ZRectangle(527, 85, 13, 413);
         /// <summary>
         /// Row layout: the icon sits at 15,15 and the text column starts at x 55, clear of the
         /// 30-pixel icon. The chevron sits at x 500.
         /// </summary>
-        static readonly ZRectangle _z18 = new ZRectangle(15, 15, 30, 30);
-        static readonly ZRectangle _z20 = new ZRectangle(55, 15, 430, 25);
-        static readonly ZRectangle _z21 = new ZRectangle(55, 40, 430, 20);
+        static readonly ZRectangle IconBounds = new ZRectangle(15, 15, 30, 30);
+        static readonly ZRectangle TitleBounds = new ZRectangle(55, 15, 430, 25);
+        static readonly ZRectangle StatusBounds = new ZRectangle(55, 40, 430, 20);
         /// <summary>
         /// This second line starts at x 15, under the icon rather than beside it, and is used by
         /// the messenger and recommendations rows.
         /// </summary>
-        static readonly ZRectangle _z22 = new ZRectangle(15, 40, 370, 20);
-        static readonly ZRectangle _z24 = new ZRectangle(500, 19, 27, 24);
-        static readonly ZRectangle _z36 = new ZRectangle(55, 15, 400, 25);
-        static readonly ZRectangle _z38 = new ZRectangle(270, 23, 12, 12);
+        static readonly ZRectangle UnderIconLineBounds = new ZRectangle(15, 40, 370, 20);
+        static readonly ZRectangle ChevronBounds = new ZRectangle(500, 19, 27, 24);
+        static readonly ZRectangle RecommendationsTitleBounds = new ZRectangle(55, 15, 400, 25);
+        static readonly ZRectangle NewBadgeBounds = new ZRectangle(270, 23, 12, 12);
     }
 }
 #endregion
