@@ -950,9 +950,7 @@ namespace ZAP.MediaConductor
 		private void TuneAndPlay(ZChannel channel, ZMediaConductorOptions playOptions) {
 			ZMediaProvider mp = channel.MediaProvider;
 			if (mp == null) {
-				tuneSync.Enter();
-				tuneSync.Pulse();
-				tuneSync.Exit();
+				PulseTuneSync();
 				return;
 			}
 			ZMediaProviderStreamer	streamer = null;
@@ -984,9 +982,7 @@ namespace ZAP.MediaConductor
 				// returns early. The waiter is pulsed before returning.
 				if (tuneList == null) {
 					streamer.OnStateChange -= mediaProviderStateChangeDelegate;
-					tuneSync.Enter();
-					tuneSync.Pulse();
-					tuneSync.Exit();
+					PulseTuneSync();
 					return;
 				}
 			}
@@ -1013,6 +1009,10 @@ namespace ZAP.MediaConductor
 			}
 			// This wakes a PlayChannelInternal call on another context that is blocked in
 			// tuneSync.Wait.
+			PulseTuneSync();
+		}
+
+		private void PulseTuneSync() {
 			tuneSync.Enter();
 			tuneSync.Pulse();
 			tuneSync.Exit();
@@ -1584,9 +1584,7 @@ namespace ZAP.MediaConductor
 				try { TuneAndPlay(tuneStreamerEvt.Channel, tuneStreamerEvt.Options); }
 				catch (ZException) {
 					/** If an exception was thrown, wake the waiting caller */
-					tuneSync.Enter();
-					tuneSync.Pulse();
-					tuneSync.Exit();
+					PulseTuneSync();
 				}
 				return true;
 			}

@@ -125,8 +125,7 @@ namespace ZAP.Utils
 			rtRecord.EventType = GetTypeInAnyAssembly(strs[0]);
 			foreach (string item in strs)
 			{
-				int sep = item.IndexOf(" = ");
-				string[] keyVal = sep < 0 ? new string[0] : new string[] { item.Substring(0, sep), item.Substring(sep + 3) };
+				string[] keyVal = item.Split(" = ", 2);
 				if (keyVal.Length == 2)
 				{
 					ZString key = ZString.Create(keyVal[0].Trim());
