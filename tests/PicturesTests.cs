@@ -42,6 +42,8 @@ namespace DeviceTests
 			Assert.Contains("image zsm:/media/Photos/harbour.png [560,0 880x540]",screens[2]);
 			for (int i=0; i<3; i++)
 				Assert.DoesNotContain("(missing)",screens[i]);
+			// a photo row's white backdrop is behind its thumbnail and texts (listed before them)
+			Assert.Matches("colour 0xFFFFFFFF \\[4,17 178x118\\]\n *image zsm:/media/Photos/harbour.png \\[4,17 ",screens[2]);
 			// the slideshow's title: the first photo, then another after the 3 s delay
 			Assert.Contains("text \"Harbour at Dawn\" [0,40",screens[2]);
 			Assert.DoesNotContain("text \"Harbour at Dawn\" [0,40",screens[3]);

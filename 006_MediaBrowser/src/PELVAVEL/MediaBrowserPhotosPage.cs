@@ -232,11 +232,11 @@ internal class MediaBrowserPhotosPage : MediaBrowserPhotosPageGizmo {
 			_g00.Color = ValrolioStyles.White;
 			_g00.Bounds = new ZRectangle(1, 1, 178, 118);
 
+			_g00.AttachTo(this);
 			Thumbnail.AttachTo(this);
 			_g30.AttachTo(this);
 			_g31.AttachTo(this);
 			_g32.AttachTo(this);
-			_g00.AttachTo(this);
 		}
 
 		public override void HandleModelUpdate() {
