@@ -155,13 +155,11 @@ internal class MediaBrowserPhotosPage : MediaBrowserPhotosPageGizmo {
 			_g00.Color = ValrolioStyles.White;
 			_g00.Bounds = new ZRectangle(1, 1, 178, 118);
 
+			_g00.AttachTo(this);
 			Thumbnail.AttachTo(this);
 			_g20.AttachTo(this);
 			_g21.AttachTo(this);
 			_g22.AttachTo(this);
-			// The backdrop is attached last, after the thumbnail and text, unlike the album rows
-			// where it goes first.
-			_g00.AttachTo(this);
 		}
 
 		public override void HandleModelUpdate() {
