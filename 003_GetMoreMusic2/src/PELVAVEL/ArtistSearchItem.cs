@@ -10,15 +10,15 @@ namespace GetMoreMusic2.PELVAVEL {
 		private readonly TwoStringGizmo _g0 = new TwoStringGizmo();
 
 		/// <summary>
-		/// These rectangles are never assigned here, so they keep their default value.
+		/// The backdrop and text rectangles of CategoryItem's layout; this row has no logo.
 		/// </summary>
-		private static readonly ZRectangle _r2;
+		private static readonly ZRectangle _r2 = new ZRectangle(0, 0, 584, 100);
 
-		private static readonly ZRectangle _r3;
+		private static readonly ZRectangle _r3 = new ZRectangle(100, 14, 468, 40);
 
-		private static readonly ZRectangle _r4;
+		private static readonly ZRectangle _r4 = new ZRectangle(100, 54, 468, 30);
 
-		private static readonly ZRectangle _r5;
+		private static readonly ZRectangle _r5 = new ZRectangle(9, 11, 34, 42);
 
 		internal ArtistSearchItem() {
 			ColorGizmo gizmo0 = new ColorGizmo();
