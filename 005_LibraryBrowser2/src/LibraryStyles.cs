@@ -41,7 +41,9 @@ namespace LibraryBrowser2
             SongIcon = new ZImage("asset:/Valrolio.LibraryBrowser/song.png", false);
             GenreIcon = new ZImage("asset:/Valrolio.LibraryBrowser/genre.png", false);
             PlaylistIcon = new ZImage("asset:/Valrolio.LibraryBrowser/playlist.png", false);
+            DownloadManagerIcon = new ZImage("asset:/Valrolio.LibraryBrowser/download.png", false);
             ShuffleAllIcon = new ZImage("asset:/Valrolio.LibraryBrowser/shuffle_all.png", false);
+            DefaultPlaylistIcon = new ZImage("asset:/Valrolio.LibraryBrowser/playlist.png", false);
             DefaultDownloadIcon = new ZImage("asset:/Valrolio.LibraryBrowser/download.png", false);
             RecommendedDownloadIcon = new ZImage("asset:/Valrolio.LibraryBrowser/download_recommended.png", false);
             MixListItemDownloadIcon = new ZImage("asset:/Valrolio.LibraryBrowser/download_mix.png", false);
