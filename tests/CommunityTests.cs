@@ -76,6 +76,18 @@ namespace DeviceTests
 		}
 
 		[Fact]
+		public void OthersNearbySignsInWhenTheNetworkIsAlreadyUp()
+		{
+			// Get More Music joins CafeFree, so Community starts with the network up and Nearby not
+			// signed in; Others nearby signs in and opens
+			string network="wait 3000\nHome\nwait 500\nwheel +2\nSelect\nwait 3000\nwheel +1\nSelect\nwait 4000\n";
+			DeviceRun run=Run(network+"Home\nwait 500\nwheel +2\nSelect\nwait 3000\nwheel +1\nSelect\nwait 3000\nscreen\n");
+			Assert.DoesNotContain("exception",run.Output);
+			Assert.Contains("community: Nearby signed in, 2 buddies",run.Output);
+			Assert.Contains("text \"Kim Novak\"",run.Screens[0]);
+		}
+
+		[Fact]
 		public void AWrongPasswordIsRefusedAndNoGroupsOpen()
 		{
 			DeviceRun run=Run(ToCommunity+SignIn+"screen\n",prepare: root => {

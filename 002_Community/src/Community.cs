@@ -273,10 +273,12 @@ namespace Community {
             return;
           default:
             // An offline local network defers the push: connectingLocal makes
-            // OnLocalConnectionStatus push the page on Online, and OnNetworkConnected start
-            // Connect when the network arrives.
+            // OnLocalConnectionStatus push the page on Online. Connect starts here when the
+            // network is up, else OnNetworkConnected starts it when the network arrives.
             if (localNetwork.Connection.Status() != CommunityState.Authenticated) {
-              ZNetworkManager.Instance.Setup();
+              if (ZNetworkManager.Instance.Setup()) {
+                localNetwork.Connection.Connect(false);
+              }
               PushWiFiBallForward();
               connectingLocal = true;
               return;
