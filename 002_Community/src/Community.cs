@@ -368,7 +368,7 @@ namespace Community {
       }
       PageGizmo page = pageStack.Pop();
       // Top is recomputed from the new stack head; it stays null when that page is not a data list
-      // page, and OnDataStateChange then skips its loop.
+      // page, and OnDataStateChange then skips its loop or pops on past that page.
       top = pageStack.Peek() as DataListPageGizmo;
       return page;
     }
@@ -381,7 +381,7 @@ namespace Community {
           // the root page; the unconditional Pop after the loop then removes that page itself.
           while (pageStack.Count > 1 && state != data) {
             Pop();
-            state = top.List.Model as IZDataState;
+            state = top != null ? top.List.Model as IZDataState : null;
           }
         }
         // Runs even when top is null, so an Uninitialized event always pops one page off the
