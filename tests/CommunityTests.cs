@@ -68,7 +68,9 @@ namespace DeviceTests
 			Assert.DoesNotContain("exception",run.Output);
 			string[] screens=run.Screens;
 			Assert.Contains("community: Messenger signed in as robin",run.Output);
-			Assert.Contains("text \"[Community.zsb #5] robin\"",screens[0]);
+			// the status, and the friends online beside it
+			Assert.Contains("text \"[Community.zsb #5] robin\" [55,125 230x20]",screens[0]);
+			Assert.Contains("text \"3 [Community.zsb #10]\" [285,125 200x20]",screens[0]);
 			Assert.Contains("text \"Friends\"",screens[1]);
 			Assert.Contains("community: Messenger signed out",run.Output);
 			Assert.Contains("text \"[Community.zsb #7]\"",screens[2]);

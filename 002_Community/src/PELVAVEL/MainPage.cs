@@ -76,9 +76,10 @@ namespace Community.PELVAVEL
                 title.Text = CommunityStrings.YahooMessengerTitle;
                 title.Align = ZAlign.Left | ZAlign.Bottom;
                 title.Size = 15;
-                statusText.Bounds = MainPage.StatusBounds;
+                statusText.Bounds = MainPage.MessengerStatusBounds;
                 statusText.Size = 12;
-                subStatusText.Bounds = MainPage.UnderIconLineBounds;
+                subStatusText.Bounds = MainPage.SubStatusBounds;
+                subStatusText.Align = ZAlign.Right;
                 subStatusText.Size = 12;
                 chevron.AssetName = MainPage.ChevronAsset;
                 chevron.Bounds = MainPage.ChevronBounds;
@@ -260,8 +261,14 @@ namespace Community.PELVAVEL
         static readonly ZRectangle TitleBounds = new ZRectangle(55, 15, 430, 25);
         static readonly ZRectangle StatusBounds = new ZRectangle(55, 40, 430, 20);
         /// <summary>
+        /// The messenger row splits its status line: the status on the left, the sub-status
+        /// right-aligned beside it.
+        /// </summary>
+        static readonly ZRectangle MessengerStatusBounds = new ZRectangle(55, 40, 230, 20);
+        static readonly ZRectangle SubStatusBounds = new ZRectangle(285, 40, 200, 20);
+        /// <summary>
         /// This second line starts at x 15, under the icon rather than beside it, and is used by
-        /// the messenger and recommendations rows.
+        /// the recommendations row.
         /// </summary>
         static readonly ZRectangle UnderIconLineBounds = new ZRectangle(15, 40, 370, 20);
         static readonly ZRectangle ChevronBounds = new ZRectangle(500, 19, 27, 24);
