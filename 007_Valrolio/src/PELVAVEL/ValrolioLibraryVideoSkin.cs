@@ -18,10 +18,10 @@ namespace PELVAVEL
         internal readonly ValrolioLibraryVideoSkin.ColorGizmo_1 ValrolioLibraryVideoSkinBottom;
 
         /// <summary>
-        /// Rectangles for the top and bottom overlays. The first holds the same four values as the
-        /// full-screen size used by the other skins.
+        /// Rectangles for the top and bottom overlays. The first is the top bar, just below the
+        /// title line (_z05) and its dividing line (_z06), so the video shows under it.
         /// </summary>
-        private static readonly ZRectangle _z03 = new ZRectangle(0,0,480,800);
+        private static readonly ZRectangle _z03 = new ZRectangle(0,0,480,70);
         private static readonly ZRectangle _z05 = new ZRectangle(10,30,460,20);
         private static readonly ZRectangle _z06 = new ZRectangle(10,60,460,1);
         /// <summary>
