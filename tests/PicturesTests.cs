@@ -70,6 +70,7 @@ namespace DeviceTests
 			Assert.Contains("screen Valrolio.NowPlaying",screens[0]);
 			Assert.Contains("resource ZAP.Graphics.ZVideo",screens[0]);
 			Assert.Contains("PlayPointPause.png",screens[1]);
+			Assert.Contains("text \"Paused\"",screens[1]);
 			// the top bar over the video's top only
 			Assert.Contains("colour 0xFF111111 [0,0 480x70]",screens[1]);
 			// the position's digits, one text each: past 00:00

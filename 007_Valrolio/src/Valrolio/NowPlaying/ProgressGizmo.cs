@@ -142,7 +142,7 @@ namespace Valrolio.NowPlaying
 					case ZMediaPlayer.PlayMode.Stop:
 						PlayPoint.TickImage = ValrolioNowPlayingStyles.PlayPointPause;
 						SimplePlayMeter.Image = ValrolioNowPlayingStyles.PlayPointPause;
-						SimplePlayText.Text = new ZString("Muted");
+						SimplePlayText.Text = new ZString("Paused");
 						break;
 					case ZMediaPlayer.PlayMode.FastForward:
 						PlayPoint.TickImage = ValrolioNowPlayingStyles.PlayPointFF;
