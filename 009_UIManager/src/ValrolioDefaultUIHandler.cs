@@ -124,13 +124,13 @@ namespace UIManager
                                 // changes it by one.
                                 ZVolume.Level += delta;
                                 break;
-                            case ZButtonState.Released:
-                            // Each Held repeat and the release step the volume again, so one tap
-                            // that gets Pressed and then Up moves it by 2.
+                            // The Held step moves the volume again; the release does not, so one
+                            // tap that gets Pressed and then Up moves it by 1.
                             case ZButtonState.Held:
                                 //	Buttons handled elsewhere
                                 ZVolume.Level += delta;
                                 break;
+                            case ZButtonState.Released:
                             case ZButtonState.Repeat:
                             default:
                                 //	Do nothing
