@@ -373,9 +373,9 @@ namespace Valrolio.Gizmos
 		{
 			this.number = (int)value;
 			slider.SetNumber(value, anim);
-			Layout();
 			// hide the gizmo only when the rating is 0
 			this.Visible = !(number == 0);
+			Layout();
 		}
         /// <summary>
         /// Cycles 0 → -1 (only when cancel is shown left of the slider) → NumberMin+1 → … →
