@@ -34,12 +34,12 @@ public class WiFiView: PlayerView, IWiFiSkin {
         int playSpeed, DateTime time) {}
 
     public virtual void DisplayChannelInfo(ZChannel c) {
-        // The logo branch is taken only when ChannelLogo exists, and it requires ChannelText too
-        // since that is used unchecked; c itself must not be null.
+        // The logo branch is taken only when ChannelLogo exists; ChannelText may be missing in
+        // either branch. c itself must not be null.
         if (!ZString.IsNullOrEmpty(c.LargeLogoURI) && ChannelLogo != null) {
             ChannelLogo.URL = c.LargeLogoURI;
             ChannelLogo.SetTransparency(255);
-            ChannelText.SetTransparency(0);
+            if (ChannelText != null) ChannelText.SetTransparency(0);
         }
         else {
             if (ChannelLogo != null) {
