@@ -154,6 +154,8 @@ namespace DeviceTests
 			Assert.Contains("player: playing",run.Output);
 			Assert.DoesNotContain("text \"Lanterns\"",screens[1]);
 			Assert.Contains("text \"7\" [432,414 ",screens[1]);
+			// a song without album art shows the list's fallback logo
+			Assert.Contains("image asset:/DataBrowser/logo.png [8,64 48x30]",screens[1]);
 		}
 	}
 }

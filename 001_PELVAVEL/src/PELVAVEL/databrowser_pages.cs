@@ -311,6 +311,12 @@ namespace PELVAVEL
 	private static readonly ZAP.Core.ZString LogoAssetName;
 	private static readonly ZAP.Core.ZString CategoryLogoAssetName;
 
+	static BrowserPage()
+	{
+		LogoAssetName = "logo.png";
+		CategoryLogoAssetName = "categorylogo.png";
+	}
+
 	/// <summary>
 	/// Page is 640x432. The list and scroll bar share the band from y=64 to 425. The footer row at
 	/// y=414 is split left to right into Type (8..80), Status (80..430), Total (432..532) and Path
