@@ -325,7 +325,7 @@ namespace ZAP.Gizmos
         /// <summary>
         /// Clamps to the list bounds; only an in-range step restarts the 500 ms timer, so pushing
         /// against an end lets the overlay close. The default text takes the first three characters
-        /// of the label.
+        /// of the label, or all of a shorter one.
         /// </summary>
         private void SetIndexOverlayText(int delta)
         {
@@ -348,7 +348,7 @@ namespace ZAP.Gizmos
             }
             else
             {
-                ZString overlayText = model[overlayIndex].Label.Substring(0, 3);
+                ZString overlayText = model[overlayIndex].Label.Substring(0, Math.Min(3, model[overlayIndex].Label.Length));
                 ZText text = new ZText(overlayText, sDefault, 60, (uint)ZColors.White);
                 indexOverlay.SetResource(text, ZAlign.Center);
             }
