@@ -403,10 +403,9 @@ namespace ZAP.Utils
                     // handler throws.
                     ZAnimation animation = FindTransitionFor(args).Detach(alert.View);
                     
-                    args.CallResponse(result);
-
-                    // Removed only after the callback, so a handler that re-shows the same args
-                    // finds it still present and gets an update.
+                    // Removed, and the layer hidden if it empties, before the response (as a system
+                    // alert's response comes after its dismissal), so a handler that re-shows the
+                    // same args gets a new alert.
                     alerts.Remove(args);
                     PrioritizeAlerts(alerts);
 
@@ -420,6 +419,8 @@ namespace ZAP.Utils
                         ZEventDistributor.Instance.DistributeEvent(
                             new AlertLayerEvent(false, ZContext.Context, args, animation));
                     }
+
+                    args.CallResponse(result);
                 }
             }
         }
